@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Component with empty lifecycle hooks.
+/// </summary>
+public class CanvasHelper : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+using Assets2.Scripts.Net;
+using ddNet.BaseLogic.ddNetMessaging.Signals.Games;
+using ddNet.BaseLogic.ddNetMessaging.Signals;
+using ddNet.BaseLogic.ddNetMessaging;
+using ddNet.Logic.IXS.Model;
+
+/// <summary>
+/// Binds the shared invite notification to this game's model types with no extra behaviour.
+/// </summary>
+public class IXSGameInviteNotification : GameInviteNotificationBase<Game, Player, Statistics>
+{
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+using Assets.Scripts;
+
+using Promises;
+
+using I2.Loc;
+using Assets.Scripts.IXSHubs;
+using ddNet.BaseLogic.ddNetMessaging.Signals.Profile;
+using ddNet.BaseLogic.ddNetMessaging.Signals;
+using _DDNetLibs.rMobile.Core;
+
+/// <summary>
+/// This class provides the functionallity to run the Options screen. 
+/// It extends the abstract OptionsManager class.
+/// </summary>
+public class IXSOptionsManager : OptionsManager
+{
+	/// <summary>
+	/// A second call is ignored once the screen has been initialised.
+	/// </summary>
+	public override void Init()
+	{
+		 if(initialized)
+			return;
+		base.Init();
+	}
+}

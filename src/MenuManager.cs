@@ -1,0 +1,35 @@
+using _GarvoVoSharedScripts.MenuScreenNamespace;
+using garvoVo.BaseLogic.BaseModel;
+using garvoVo.Logic.IXS.Model;
+using System;
+using System.Linq;
+
+public class MenuManager : MenuScreenManagerBase<Game, Player, Statistics>
+{
+    public UnityEngine.GameObject AdditionalBackgrounds;
+
+    protected override void AdditionalSetup()
+    {
+        
+    }
+
+    protected override IAdditionalGameData CreateAdditionalGameData(bool stripped)
+    {
+        // The double cast through object lets the shared NewGameManager singleton be read as the
+        // IXS-specific manager; it throws if the scene holds another type.
+        var newManager = (IXSNewGameManager)(object)NewGameManager._;
+
+        return new IXSAdditionalData
+        {
+            Wanderer = false,
+            ScoringTiles = newManager.ScoringTiles.ToList(),
+            RandomSeed = (int)DateTime.Now.Ticks,
+            AsyncAIPriceing = newManager.AsyncAIPricing,
+            AsyncAIConstruction = newManager.AsyncAIConstruction
+        };
+    }
+
+    protected override void LocalOrCustomGameStartedAnalytics(IAdditionalGameData addData, GameType gameType)
+    {
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+
+public class ServerTimeHolder : zfMonoBehaviourSingleton<ServerTimeHolder>
+{
+    private DateTime time;
+    
+    private bool initialized = false;
+
+    void Update()
+    {
+        if (initialized)
+        {
+            time += TimeSpan.FromSeconds(UnityEngine.Time.deltaTime);
+        }
+    }
+
+    public DateTime Time
+    {
+        get
+        {
+            if (initialized)
+            {
+                return time;
+            }
+            else 
+            {
+                return DateTime.UtcNow;
+            }
+        }
+        set
+        {
+            time = value;
+            initialized = true;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Singleton slot for stats and achievements; holds no behaviour.
+/// </summary>
+public class SteamStatsAndAchievements : zfMonoBehaviourSingleton<SteamStatsAndAchievements>
+{
+
+}
