@@ -66,7 +66,10 @@ public class zfCanvasGroupTweener : ITweener
     public override void StartTransition(string transitionname, Action onComplete = null)
     {
         if (!TransitionDictionary.ContainsKey(transitionname))
+        {
+            if (onComplete != null) onComplete();
             return;
+        }
 
         // Re-requesting the current transition, or exiting an inactive object, only runs
         // onComplete so callers waiting on it are not stuck.

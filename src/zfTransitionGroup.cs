@@ -25,9 +25,8 @@ public class zfTransitionGroup
         
         foreach (var member in TransitionGroupMembers)
         {
-            // A member skipped by its tweener calls back synchronously, so the count can reach the
-            // total inside this loop. A member whose name its tweener does not know never calls
-            // back, and the group then never completes.
+            // A member skipped by its tweener, or whose name its tweener does not know, calls back
+            // synchronously, so the count can reach the total inside this loop.
             member.Tweener.StartTransition(member.TransitionName, () =>
             {
                 this.playedTransitions++;

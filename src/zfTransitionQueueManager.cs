@@ -181,7 +181,7 @@ public class zfTransitionQueueManager : zfMonoBehaviourSingleton<zfTransitionQue
                             continue;
                         }
 
-                        transitionGroupMember.Tweener = o.GetComponent<zfUGUITweener>();
+                        transitionGroupMember.Tweener = o.GetComponent<ITweener>();
                         Db.LogWarning("Found something to fix in TransitionQueueManager. Should run FixAllReferences when not in play mode", null);
                     }
                 }

@@ -75,7 +75,7 @@ public class zfUGUITweener : ITweener
         newdata.SaveData(GetComponent<RectTransform>());
         newdata.EaseType = GoEaseType.QuadInOut;
 
-        if (Transitions.Any(holder => holder.TransitionName == name))
+        if (Transitions.Any(holder => holder.TransitionName == newdata.TransitionName))
             return;
 
         this.Transitions.Add(newdata);
@@ -84,7 +84,10 @@ public class zfUGUITweener : ITweener
     public override void StartTransition(string transitionname, Action onComplete = null)
     {
         if (!TransitionDictionary.ContainsKey(transitionname))
+        {
+            if (onComplete != null) onComplete();
             return;
+        }
 
         if (transitionname == this.currentTransition || (transitionname.Contains(Transition.TransitionState.Exit.ToString()) && !gameObject.activeSelf))
         {

@@ -1,0 +1,62 @@
+// The start: loads the scene, runs its frames and takes a person's input, one command a line, from the
+// keyboard or from a file given with --script FILE.
+using System;
+using System.IO;
+using UnityEngine;
+
+public static class Program
+{
+    public static void Main(string[] args)
+    {
+        var input = args.Length > 1 && args[0] == "--script" ? new StreamReader(args[1]) : Console.In;
+        Scene.Build();
+        string line;
+        while (!Application.isQuitting && (line = input.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#"))
+                continue;
+            Console.WriteLine("> " + line);
+            if (!Command(line))
+                break;
+        }
+    }
+
+    /// <summary>Runs one typed command; false on quit.</summary>
+    public static bool Command(string line)
+    {
+        var parts = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        var arg = line.Length > parts[0].Length ? line.Substring(parts[0].Length).Trim() : "";
+        switch (parts[0])
+        {
+            case "quit":
+                return false;
+            case "screen":
+                Console.Write(Host.Screenshot());
+                return true;
+            case "wait":
+                Host.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+                return true;
+            case "click":
+                var target = arg.Contains("/") || !arg.Contains(".") ? Host.FindByPath(arg, false) : Host.FindButtonFor(arg)?.gameObject;
+                if (!Host.Click(target))
+                    Console.WriteLine("nothing clickable: " + arg);
+                break;
+            case "drag":
+                if (parts.Length < 3 || !Host.Drag(Host.FindByPath(parts[1], false), Host.FindByPath(parts[2], false)))
+                    Console.WriteLine("nothing draggable: " + arg);
+                break;
+            case "key":
+                Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));
+                break;
+            case "resize":
+                Host.Resize(int.Parse(parts[1]), int.Parse(parts[2]));
+                break;
+            default:
+                Console.WriteLine("commands: click Class.Method | click path/to/object | drag from to | key Name | resize W H | wait seconds | screen | quit");
+                return true;
+        }
+        Host.RunFrame();
+        return true;
+    }
+}

@@ -1,0 +1,161 @@
+// Stand-in for the Unity engine's UI (UnityEngine.UI, UnityEngine.Events, Canvas and CanvasGroup):
+// the components as plain state holders; a Button's onClick runs its listeners when the host clicks.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+
+namespace UnityEngine
+{
+    public enum RenderMode
+    {
+        ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace
+    }
+
+    public sealed class Canvas : Behaviour
+    {
+        public RenderMode renderMode { get; set; }
+        public float scaleFactor { get; set; } = 1f;
+    }
+
+    public sealed class CanvasGroup : Behaviour
+    {
+        public float alpha { get; set; } = 1f;
+        public bool blocksRaycasts { get; set; } = true;
+        public bool interactable { get; set; } = true;
+    }
+}
+
+namespace UnityEngine.Events
+{
+    public class UnityEventBase
+    {
+        protected readonly List<Delegate> listeners = new List<Delegate>();
+
+        public void RemoveAllListeners() { listeners.Clear(); }
+
+        /// <summary>True where a listener is the handler Class.Method (for the host's "click Class.Method").</summary>
+        public bool Handles(string className, string methodName)
+        {
+            return listeners.Any(d => d.Method.Name == methodName && (d.Target?.GetType().Name == className || d.Method.DeclaringType?.Name == className)
+                || methodName == null && d.Method.Name == className);
+        }
+    }
+
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) { listeners.Add(call); }
+        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
+        public void Invoke() { foreach (UnityAction l in listeners.ToList()) l(); }
+    }
+
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
+        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
+        public void Invoke(T0 arg) { foreach (UnityAction<T0> l in listeners.ToList()) l(arg); }
+    }
+
+    public delegate void UnityAction();
+
+    public delegate void UnityAction<T0>(T0 arg0);
+}
+
+namespace UnityEngine.UI
+{
+    public class UIBehaviour : MonoBehaviour { }
+
+    public class Graphic : UIBehaviour
+    {
+        public Color color { get; set; } = Color.white;
+    }
+
+    public class Text : Graphic
+    {
+        public string text { get; set; } = "";
+        public int fontSize { get; set; } = 14;
+    }
+
+    public class Image : Graphic
+    {
+        public Sprite sprite { get; set; }
+        public float fillAmount { get; set; } = 1f;
+    }
+
+    public class RawImage : Graphic
+    {
+        public Texture texture { get; set; }
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        public bool interactable { get; set; } = true;
+        public virtual void Select() { EventSystems.EventSystem.current?.SetSelectedGameObject(gameObject); }
+    }
+
+    public class Button : Selectable
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+    }
+
+    public class Toggle : Selectable
+    {
+        public class ToggleEvent : UnityEvent<bool> { }
+
+        private bool on;
+
+        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+
+        public bool isOn
+        {
+            get { return on; }
+            set
+            {
+                if (on == value) return;
+                on = value;
+                onValueChanged.Invoke(value);
+            }
+        }
+    }
+
+    public class InputField : Selectable
+    {
+        public class OnChangeEvent : UnityEvent<string> { }
+
+        public class SubmitEvent : UnityEvent<string> { }
+
+        private string value = "";
+
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+
+        public string text
+        {
+            get { return value; }
+            set
+            {
+                if (this.value == (value ?? "")) return;
+                this.value = value ?? "";
+                onValueChanged.Invoke(this.value);
+            }
+        }
+
+        public bool isFocused { get { return EventSystems.EventSystem.current?.currentSelectedGameObject == gameObject; } }
+
+        public void ActivateInputField() { Select(); }
+    }
+
+    public class ScrollRect : UIBehaviour
+    {
+        public RectTransform content { get; set; }
+        public float verticalNormalizedPosition { get; set; } = 1f;
+    }
+
+    public class CanvasScaler : UIBehaviour
+    {
+        public Vector2 referenceResolution { get; set; } = new Vector2(1920, 1080);
+        public float matchWidthOrHeight { get; set; }
+    }
+}
