@@ -61,6 +61,8 @@ public class TransitionTests
     [Fact]
     public void TheLayoutFollowsAScreenSizeChangeAndColoursCycle()
     {
+        // Only the first tweener in a process runs; each test loads the scene anew.
+        typeof(AutoMaterialTweener).GetField("instanceTaken", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
         Scene.Build();
         var canvas = Find("Canvas");
         ((RectTransform)canvas.transform).sizeDelta = new Vector2(2560, 1080);
