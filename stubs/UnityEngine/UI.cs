@@ -87,9 +87,16 @@ namespace UnityEngine.UI
         public Texture texture { get; set; }
     }
 
+    public struct ColorBlock
+    {
+        public Color normalColor, highlightedColor, pressedColor;
+        public float colorMultiplier, fadeDuration;
+    }
+
     public class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
+        public ColorBlock colors { get; set; }
         public virtual void Select() { EventSystems.EventSystem.current?.SetSelectedGameObject(gameObject); }
     }
 

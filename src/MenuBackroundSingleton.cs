@@ -1,0 +1,6 @@
+/// <summary>
+/// The menu's background; hidden while a game is shown.
+/// </summary>
+public class MenuBackroundSingleton : zfMonoBehaviourSingleton<MenuBackroundSingleton>
+{
+}
