@@ -1,9 +1,3 @@
-using UnityEngine;
-
-using I2.Loc;
-
-using ddNet.BaseLogic.ddNetMessaging.Signals;
-using ddNet.BaseLogic.ddNetMessaging;
 using ddNet.Logic.IXS.Model;
 
 

@@ -1,14 +1,3 @@
-using UnityEngine;
-using Assets.Scripts;
-
-using Promises;
-
-using I2.Loc;
-using Assets.Scripts.IXSHubs;
-using ddNet.BaseLogic.ddNetMessaging.Signals.Profile;
-using ddNet.BaseLogic.ddNetMessaging.Signals;
-using _DDNetLibs.rMobile.Core;
-
 /// <summary>
 /// This class provides the functionallity to run the Options screen. 
 /// It extends the abstract OptionsManager class.

@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using ddNet.Logic.IXS.Model;
-using ddNet.BaseLogic;
 using ddNet.BaseLogic.BaseModel;
-using ddNet.BaseLogic.Log;
 
 /// <summary>
 /// Runs the start-up sequence: first logo, second logo, then the product logo, which waits for

@@ -1,6 +1,5 @@
-using _GarvoVoSharedScripts.MenuScreenNamespace;
-using garvoVo.BaseLogic.BaseModel;
-using garvoVo.Logic.IXS.Model;
+using ddNet.BaseLogic.BaseModel;
+using ddNet.Logic.IXS.Model;
 using System;
 using System.Linq;
 

@@ -1,8 +1,5 @@
 using UnityEngine;
-using Newtonsoft.Json.Linq;
-using Newtonsoft.Json;
 using ddNet.BaseLogic.Profile;
-using ddNet.BaseLogic;
 
 public class MenuPlayer : MonoBehaviour {
     [HideInInspector]

@@ -69,6 +69,7 @@ public class GoTween : AbstractGoTween
     {
         float eased = Ease(config.easeType, t);
         foreach (var p in config.properties) p.Apply(target, eased);
+        config.onUpdateAction?.Invoke(this);
     }
 
     private static float Ease(GoEaseType type, float t)
@@ -91,6 +92,7 @@ public class GoTweenConfig
     internal readonly List<TweenProperty> properties = new List<TweenProperty>();
     internal GoEaseType easeType = GoEaseType.Linear;
     internal Action<AbstractGoTween> onCompleteAction;
+    internal Action<AbstractGoTween> onUpdateAction;
 
     internal class TweenProperty
     {
@@ -173,6 +175,7 @@ public class GoTweenConfig
     public GoTweenConfig materialColor(Color end, string propertyName = "_Color", bool isRelative = false) { return Prop(null, end, isRelative, propertyName); }
     public GoTweenConfig setEaseType(GoEaseType type) { easeType = type; return this; }
     public GoTweenConfig onComplete(Action<AbstractGoTween> action) { onCompleteAction = action; return this; }
+    public GoTweenConfig onUpdate(Action<AbstractGoTween> action) { onUpdateAction = action; return this; }
 }
 
 public static class Go

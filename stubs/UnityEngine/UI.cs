@@ -16,6 +16,7 @@ namespace UnityEngine
     {
         public RenderMode renderMode { get; set; }
         public float scaleFactor { get; set; } = 1f;
+        public float planeDistance { get; set; } = 100f;
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -68,6 +69,7 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color { get; set; } = Color.white;
+        public bool raycastTarget { get; set; } = true;
     }
 
     public class Text : Graphic

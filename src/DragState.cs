@@ -1,0 +1,12 @@
+/// <summary>
+/// Where a pressed card is in its drag: waiting, still below the trigger distance, dragging, or
+/// handed to the scroll view.
+/// </summary>
+public enum DragState
+{
+    None,
+    Waiting,
+    TriggerDist,
+    Dragging,
+    NoLongClick
+}
