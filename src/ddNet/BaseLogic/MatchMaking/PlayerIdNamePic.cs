@@ -1,0 +1,10 @@
+using System;
+
+namespace ddNet.BaseLogic.MatchMaking
+{
+    public class PlayerIdNamePic
+    {
+        public Guid Id { get; set; }
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace ddNet.BaseLogic.Mechanics.ELO_Rating
+{
+    public class ELOMatchResult
+    {
+        public Guid AccountId { get; set; }
+        public int RankingPoints { get; set; }
+    }
+}
