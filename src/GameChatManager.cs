@@ -1,0 +1,52 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The chat of an online match: the messages so far, and a badge that flags a new message while
+/// the chat panel is closed.
+/// </summary>
+public class GameChatManager : zfMonoBehaviourSingleton<GameChatManager>
+{
+    [SerializeField] private Text messages;
+    [SerializeField] private GameObject newMessageBadge;
+
+    private string ownName;
+    private Guid gameId;
+    private int ownIndex;
+    private Guid ownId;
+
+    public bool Shown { get; set; }
+
+    /// <summary>
+    /// Who this client writes as, kept for sending messages.
+    /// </summary>
+    public void Setup(string playerName, Guid gameId, int playerIndex, bool active, Guid playerId)
+    {
+        ownName = playerName;
+        this.gameId = gameId;
+        ownIndex = playerIndex;
+        ownId = playerId;
+    }
+
+    public void Clear()
+    {
+        messages.text = "";
+        HideAnims();
+    }
+
+    /// <summary>
+    /// Adds a line; a new message (not one loaded from the history) flags the closed chat.
+    /// </summary>
+    public void AddChat(string message, int playerIndex, string senderName, bool isNew)
+    {
+        messages.text += (messages.text.Length > 0 ? "\n" : "") + senderName + ": " + message;
+        if (isNew && !Shown)
+            newMessageBadge.SetActive(true);
+    }
+
+    public void HideAnims()
+    {
+        newMessageBadge.SetActive(false);
+    }
+}
