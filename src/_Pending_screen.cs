@@ -76,3 +76,59 @@ public class SoundManager : MonoBehaviourSingleton<SoundManager>
 {
     public void Play(string sound) { }
 }
+
+public enum DragTriggerDir
+{
+    None, Both, Horizontal, Vertical
+}
+
+public class TileDragController : UnityEngine.MonoBehaviour
+{
+    public static TileDragController draggedObject;
+    public int TileID;
+    public DragTriggerDir DragTriggerDir;
+    public void Setup(int tileID, Guid playerID) { }
+    public void SetSnap(TileDropController snap) { }
+    public void ClearSnap(TileDropController snap) { }
+    public int GetOrientation() { return 0; }
+    public void SetOrientation(int orientation) { }
+    public Promises.Promise DragSuccess(UnityEngine.RectTransform targetcontainer) { return null; }
+    public void FinalDrop() { }
+    public void PlaceTile(int xPos, int yPos) { }
+}
+
+public class TileSlotController : zfMonoBehaviourSingleton<TileSlotController>
+{
+    public void SetCurrentTile(UnityEngine.GameObject tile, TileDropController drop) { }
+}
+
+public class MapController : zfMonoBehaviourSingleton<MapController>
+{
+    public Promises.Promise SwitchAnimation(Player player, string origin, bool useData = false) { return null; }
+}
+
+public class DataHolder : zfMonoBehaviourSingleton<DataHolder>
+{
+    public void AddTileToSlots(Guid PlayerId, int tileId, int slotId = -1) { }
+}
+
+public class Prefabholder : zfMonoBehaviourSingleton<Prefabholder>
+{
+    public UnityEngine.GameObject GetTilePrefab(int tileId) { return null; }
+    public UnityEngine.GameObject GetGoldToken() { return null; }
+}
+
+public static class TrashMan
+{
+    public static UnityEngine.GameObject spawn(UnityEngine.GameObject prefab, UnityEngine.Vector3 position = default, UnityEngine.Quaternion rotation = default) { return null; }
+    public static void despawn(UnityEngine.GameObject go) { }
+}
+
+namespace ddNet.Logic.IXS.Controller
+{
+    public static class TileController
+    {
+        // Assumed rule entry: may tileId lie at board (x, y) turned orientation quarter turns?
+        public static bool CanPlaceTile(Game game, Player player, int tileId, int x, int y, int orientation) { return true; }
+    }
+}
