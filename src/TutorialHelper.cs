@@ -55,6 +55,100 @@ public class TutorialHelper : zfMonoBehaviourSingleton<TutorialHelper> {
     }
 
     /// <summary>
+    /// The four chapters, in the order the tutorial menu offers them.
+    /// </summary>
+    public enum TutorialType {
+        Basic,
+        Placement,
+        Scoring,
+        Finishing
+    }
+
+    // The steps of each chapter, numbered in the order the chapter shows them.
+    public const int Step_Tutorial1_Start = 0;
+    public const int Step_Tutorial1_CandleLight = 1;
+    public const int Step_Tutorial1_OilLamp = 2;
+    public const int Step_Tutorial1_IceCream = 3;
+    public const int Step_Tutorial1_Ferris = 4;
+    public const int Step_Tutorial1_TilePool = 5;
+    public const int Step_Tutorial1_ScoringPotential = 6;
+    public const int Step_Tutorial1_EmptySlot = 7;
+    public const int Step_Tutorial1_Region = 8;
+    public const int Step_Tutorial1_RoundIndicator = 9;
+    public const int Step_Tutorial1_IndustryPip = 10;
+    public const int Step_Tutorial1_CulturalPip = 11;
+    public const int Step_Tutorial1_CommercePip = 12;
+    public const int Step_Tutorial1_ResourceIndicator = 13;
+    public const int Step_Tutorial1_PawnPieces = 14;
+    public const int Step_Tutorial1_GoldTileReserves = 15;
+    public const int Step_Tutorial1_ReservePieces = 16;
+    public const int Step_Tutorial1_DrawablePieces = 17;
+    public const int Step_Tutorial1_Tradition = 18;
+    public const int Step_Tutorial1_City = 19;
+    public const int Step_Tutorial1_LastStep = 20;
+
+    public const int Step_Tutorial2_Choices = 0;
+    public const int Step_Tutorial2_SelectPlace = 1;
+    public const int Step_Tutorial2_Place = 2;
+    public const int Step_Tutorial2_Cancel = 3;
+    public const int Step_Tutorial2_SelectSameTile = 4;
+    public const int Step_Tutorial2_PlaceAsHouse = 5;
+    public const int Step_Tutorial2_PlaceAsCommerce = 6;
+    public const int Step_Tutorial2_Kitchen = 7;
+    public const int Step_Tutorial2_Industry = 8;
+    public const int Step_Tutorial2_Cultural = 9;
+    public const int Step_Tutorial2_Commerce = 10;
+    public const int Step_Tutorial2_Qualified = 11;
+    public const int Step_Tutorial2_LastStep = 12;
+
+    public const int Step_Tutorial3_ScoreTiles = 0;
+    public const int Step_Tutorial3_ScoreSelection = 1;
+    public const int Step_Tutorial3_ScoreHistoryCost = 2;
+    public const int Step_Tutorial3_PlaceCity = 3;
+    public const int Step_Tutorial3_PlayCity = 4;
+    public const int Step_Tutorial3_Scoring = 5;
+    public const int Step_Tutorial3_Round = 6;
+    public const int Step_Tutorial3_Income = 7;
+    public const int Step_Tutorial3_Goal = 8;
+    public const int Step_Tutorial3_Pawns = 9;
+    public const int Step_Tutorial3_Cultural = 10;
+    public const int Step_Tutorial3_Industrial = 11;
+    public const int Step_Tutorial3_Commerce = 12;
+    public const int Step_Tutorial3_History = 13;
+    public const int Step_Tutorial3_ForSale = 14;
+    public const int Step_Tutorial3_StartOffer = 15;
+    public const int Step_Tutorial3_Payment = 16;
+    public const int Step_Tutorial3_BuyPlacedTile = 17;
+    public const int Step_Tutorial3_NextPlayer = 18;
+    public const int Step_Tutorial3_Incorrect = 19;
+    public const int Step_Tutorial3_Resolve = 20;
+    public const int Step_Tutorial3_Outcome = 21;
+    public const int Step_Tutorial3_Done = 22;
+    public const int Step_Tutorial3_Pricing = 23;
+    public const int Step_Tutorial3_Scale = 24;
+    public const int Step_Tutorial3_Purchase = 25;
+    public const int Step_Tutorial3_LastStep = 26;
+
+    public const int Step_Tutorial4_ScoreInfo = 0;
+    public const int Step_Tutorial4_ScoreBar = 1;
+    public const int Step_Tutorial4_ScoreSelect = 2;
+    public const int Step_Tutorial4_ScoreDrawSelect = 3;
+    public const int Step_Tutorial4_ScoreRound = 4;
+    public const int Step_Tutorial4_ScoreIncome = 5;
+    public const int Step_Tutorial4_ScoreSummary = 6;
+    public const int Step_Tutorial4_ScoreMap = 7;
+    public const int Step_Tutorial4_ScorePact = 8;
+    public const int Step_Tutorial4_Peter = 9;
+    public const int Step_Tutorial4_ScoreSimulation = 10;
+    public const int Step_Tutorial4_ScoreHistory = 11;
+    public const int Step_Tutorial4_ScoreInteraction = 12;
+    public const int Step_Tutorial4_History = 13;
+    public const int Step_Tutorial4_Settings = 14;
+    public const int Step_Tutorial4_Turns = 15;
+    public const int Step_Tutorial4_LeftOver = 16;
+    public const int Step_Tutorial4_LastStep = 17;
+
+    /// <summary>
     /// Starts with no tutorial running (-1) and matchmaking enabled; the blocking image never eats
     /// clicks until a dialog asks for it.
     /// </summary>
@@ -140,7 +234,7 @@ public class TutorialHelper : zfMonoBehaviourSingleton<TutorialHelper> {
     /// Passing advance=true lets a tap continue only after the delay, so the dialog's enter
     /// transition is not skipped; block both catches clicks and disables map scrolling.
     /// </summary>
-    public void ShowTutorial (TutorialHelper.Corner position, string textId, bool isLocal, bool advance, bool block, float delay = 1f) {
+    public void ShowTutorial (TutorialHelper.Corner position, string textId, bool isLocal = true, bool advance = true, bool block = true, float delay = 1f) {
         SetMatchMaking(false);
         exitButton.gameObject.SetActive(true);
         backButton.gameObject.SetActive(true);

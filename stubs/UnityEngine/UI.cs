@@ -97,6 +97,39 @@ namespace UnityEngine.UI
 
     public class Selectable : UIBehaviour
     {
+        /// <summary>The active, enabled selectables, in the order they were enabled.</summary>
+        public static List<Selectable> allSelectables = new List<Selectable>();
+
+        private void OnEnable() { allSelectables.Add(this); }
+
+        private void OnDisable() { allSelectables.Remove(this); }
+
+        public Selectable FindSelectableOnLeft() { return FindSelectable(-Vector3.right); }
+        public Selectable FindSelectableOnRight() { return FindSelectable(Vector3.right); }
+        public Selectable FindSelectableOnUp() { return FindSelectable(Vector3.up); }
+        public Selectable FindSelectableOnDown() { return FindSelectable(-Vector3.up); }
+
+        /// <summary>The nearest selectable that lies in the given direction from this one.</summary>
+        private Selectable FindSelectable(Vector3 dir)
+        {
+            Selectable best = null;
+            float bestScore = 0f;
+            foreach (var other in allSelectables)
+            {
+                if (other == this || !other.interactable) continue;
+                var delta = other.transform.position - transform.position;
+                float dot = delta.x * dir.x + delta.y * dir.y + delta.z * dir.z;
+                if (dot <= 0f) continue;
+                float score = dot / (delta.magnitude * delta.magnitude);
+                if (score > bestScore)
+                {
+                    bestScore = score;
+                    best = other;
+                }
+            }
+            return best;
+        }
+
         public bool interactable { get; set; } = true;
         public ColorBlock colors { get; set; }
         public virtual void Select() { EventSystems.EventSystem.current?.SetSelectedGameObject(gameObject); }

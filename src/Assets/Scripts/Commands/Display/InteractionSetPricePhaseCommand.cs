@@ -51,11 +51,11 @@ namespace Assets.Scripts.Commands.Display
                             zfMonoBehaviourSingleton<CommerceController>.Instance.UpdateData(
                                 data.Data.Players[this.playerId], false);
                         }
-                        // The AI runs on a pool thread so its choice does not hold up the main
-                        // thread. The promise below resolves before the AI has chosen, and it
-                        // passes its prices back through MessageManager. Game data is read again
+                        // The AI runs on the main loop's next frame, as it touches the scene and the
+                        // command queues. The promise below resolves before the AI has chosen, and
+                        // it passes its prices back through MessageManager. Game data is read again
                         // inside the job to get the current state.
-                        System.Threading.ThreadPool.QueueUserWorkItem(o =>
+                        UnityMainThreadDispatcher.Instance.Enqueue(() =>
                         {
                             try
                             {
@@ -67,9 +67,9 @@ namespace Assets.Scripts.Commands.Display
                             }
                             catch (Exception e)
                             {
-                                // An exception on a pool thread has no caller to reach, so it is
+                                // An exception in the queued job has no caller to reach, so it is
                                 // only logged and the turn goes on without prices.
-                                _DDNetLibs.Db.LogException(e.Message, e, null);
+                                global::_DDNetLibs.Db.LogException(e.Message, e, null);
                             }
                         });
                     }

@@ -1,0 +1,11 @@
+using System;
+
+namespace Assets.Scripts.Commands.Display
+{
+    public class DisplayCastleRoadScoreCommand : DisplayScoreCommand
+    {
+        public DisplayCastleRoadScoreCommand(Guid playerId, int tileId, int score) : base(playerId, score)
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Assets.Scripts.Commands.Display
+{
+    public class DisplayCattleOnCastleRoadScoreCommand : DisplayScoreCommand
+    {
+        public DisplayCattleOnCastleRoadScoreCommand(Guid playerId, int tileId, int score) : base(playerId, score)
+        {
+        }
+    }
+}

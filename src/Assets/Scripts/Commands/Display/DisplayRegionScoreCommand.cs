@@ -1,0 +1,11 @@
+using System;
+
+namespace Assets.Scripts.Commands.Display
+{
+    public class DisplayRegionScoreCommand : DisplayScoreCommand
+    {
+        public DisplayRegionScoreCommand(Guid playerId, int regionId, int score) : base(playerId, score)
+        {
+        }
+    }
+}

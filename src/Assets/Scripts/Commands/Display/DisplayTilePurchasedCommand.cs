@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using Promises;
+
+namespace Assets.Scripts.Commands.Display
+{
+    /// <summary>
+    /// Moves a bought tile to the buyer and the coins to the seller.
+    /// </summary>
+    public class DisplayTilePurchasedCommand : GameDisplayCommand
+    {
+        private readonly Guid buyingplayerId;
+        private readonly Guid fromplayerId;
+        private readonly int pieceId;
+        private readonly int cost;
+        public DisplayTilePurchasedCommand(Guid buyingplayerId, Guid fromplayerId, int pieceId, int cost)
+        {
+            this.buyingplayerId = buyingplayerId;
+            this.fromplayerId = fromplayerId;
+            this.pieceId = pieceId;
+            this.cost = cost;
+        }
+
+        protected override Promise Show()
+        {
+            var def = new Deferred();
+            var tileDone = false;
+            var coinsDone = false;
+            zfMonoBehaviourSingleton<TileAnimationHelper>.Instance.BuyTile(buyingplayerId, fromplayerId, pieceId).Done(() =>
+            {
+                tileDone = true;
+                if (coinsDone) def.Resolve();
+            });
+            zfMonoBehaviourSingleton<TokenAnimationHelper>.Instance.BuyTile(buyingplayerId, fromplayerId, pieceId, cost).Done(() =>
+            {
+                coinsDone = true;
+                if (tileDone) def.Resolve();
+            });
+            return def.Promise();
+        }
+    }
+}

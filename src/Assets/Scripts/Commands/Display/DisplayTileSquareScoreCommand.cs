@@ -1,0 +1,11 @@
+using System;
+
+namespace Assets.Scripts.Commands.Display
+{
+    public class DisplayTileSquareScoreCommand : DisplayScoreCommand
+    {
+        public DisplayTileSquareScoreCommand(Guid playerId, int topleftindex, int toprightindex, int bottomleftindex, int bottomrightindex, int score) : base(playerId, score)
+        {
+        }
+    }
+}

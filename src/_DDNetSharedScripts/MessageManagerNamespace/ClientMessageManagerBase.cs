@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Assets._DDNetLibs.Net.SignalRHubs;
+using Assets.Scripts.Commands;
+using Assets.Scripts.Commands.Displays;
+using Assets.Scripts.Commands.Requests;
+using ddNet.BaseLogic.BaseModel;
+using ddNet.BaseLogic.ddNetMessaging;
+using _DDNetLibs;
+
+namespace _DDNetSharedScripts.MessageManagerNamespace
+{
+    /// <summary>
+    /// Runs the game's commands in three queues: what is displayed, what the player is asked, and
+    /// what is requested from the logic or the server. In each queue a command starts only when
+    /// the one before it has settled.
+    /// </summary>
+    public abstract class ClientMessageManagerBase<TGame, TPlayer, TStatistics, TSelf> : zfMonoBehaviourSingleton<TSelf>
+        where TGame : IBaseGame<TGame, TPlayer, TStatistics>
+        where TPlayer : IBasePlayer<TPlayer, TStatistics>
+        where TStatistics : IGameStatistics
+        where TSelf : ClientMessageManagerBase<TGame, TPlayer, TStatistics, TSelf>
+    {
+        private class CommandQueue
+        {
+            private readonly Queue<ICommand> commands = new Queue<ICommand>();
+            private bool running;
+
+            public bool IsEmpty
+            {
+                get { return !running && commands.Count == 0; }
+            }
+
+            public void Add(ICommand command)
+            {
+                commands.Enqueue(command);
+                if (!running)
+                    Next();
+            }
+
+            public void Clear()
+            {
+                commands.Clear();
+                running = false;
+            }
+
+            private void Next()
+            {
+                if (commands.Count == 0)
+                {
+                    running = false;
+                    return;
+                }
+                running = true;
+                var command = commands.Dequeue();
+                try
+                {
+                    command.Execute().Done(() => Next()).Fail(e =>
+                    {
+                        if (e != null)
+                            Db.LogException(command.GetType().Name + " " + command.MessageAsString(), e);
+                        Next();
+                    });
+                }
+                catch (Exception e)
+                {
+                    Db.LogException(command.GetType().Name + " " + command.MessageAsString(), e);
+                    Next();
+                }
+            }
+        }
+
+        private readonly CommandQueue displayQueue = new CommandQueue();
+        private readonly CommandQueue interactionQueue = new CommandQueue();
+        private readonly CommandQueue requestQueue = new CommandQueue();
+
+        /// <summary>Moves of an online turn, sent together when the turn ends.</summary>
+        public List<IddNetSignal> QueuedServerMessages = new List<IddNetSignal>();
+
+        public List<string> consoleMessages = new List<string>();
+
+        public Assembly GameAssembly { get; set; }
+
+        private void Start()
+        {
+            SetSpecificGameReferences();
+            RegisterListeners();
+        }
+
+        public abstract IGameHubBase GetGameHub();
+
+        protected abstract void SetSpecificGameReferences();
+
+        protected abstract void RegisterListeners();
+
+        public abstract void DisplayEndGameBecauseOfDueTime(int winnerid, Guid gameid, bool priority);
+
+        protected void TryDisplay(ICommand command)
+        {
+            displayQueue.Add(command);
+        }
+
+        protected void TryInteraction(ICommand command)
+        {
+            interactionQueue.Add(command);
+        }
+
+        protected void TryRequest(ICommand command)
+        {
+            requestQueue.Add(command);
+        }
+
+        public bool AreQueuesEmpty()
+        {
+            return displayQueue.IsEmpty && interactionQueue.IsEmpty && requestQueue.IsEmpty;
+        }
+
+        public void EmptyQueues()
+        {
+            displayQueue.Clear();
+            interactionQueue.Clear();
+            requestQueue.Clear();
+        }
+
+        public void RequestBackToMenu(bool toRunning = false)
+        {
+            TryRequest(new RequestBackToMenuCommand(toRunning));
+        }
+
+        public void RequestSurrenderAction(Guid playerId, Guid gameId)
+        {
+            TryRequest(new RequestSurrenderCommand(playerId, gameId));
+        }
+
+        public void DisplaySurrender(Guid surrenderId, Guid gameId)
+        {
+            TryDisplay(new DisplaySurrenderCommand(surrenderId, gameId));
+        }
+    }
+}

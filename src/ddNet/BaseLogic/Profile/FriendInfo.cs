@@ -1,0 +1,17 @@
+using System;
+
+namespace ddNet.BaseLogic.Profile
+{
+    /// <summary>
+    /// A player in the friend list: who it is, whether the friendship is accepted on both sides.
+    /// </summary>
+    public class FriendInfo
+    {
+        public Guid ddNetAccountID { get; set; }
+        public string DisplayName { get; set; }
+        public string ProfilePicUrl { get; set; }
+        public bool IsAI { get; set; }
+        public bool AcceptedSelf { get; set; }
+        public bool AcceptedOther { get; set; }
+    }
+}
