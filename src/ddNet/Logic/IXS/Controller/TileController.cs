@@ -253,6 +253,10 @@ namespace ddNet.Logic.IXS.Controller
                         region.TileIds.Add(tile.Id);
                     }
                 }
+                foreach (TileObject item in tile.Objects)
+                {
+                    player.Regions[tile.RegionIds[item.Field]].LandscapeObjects[(int)item.Type]++;
+                }
                 for (int side = 0; side < 4; side++)
                 {
                     if (NeighbourTile(game, player, tile.Coordinate.X, tile.Coordinate.Y, (Position)side) == null)
