@@ -102,4 +102,44 @@ public class RulesTests
         Assert.False(GameLogicController.RequestPlaceTile(game, a, mm, game.Players[a].TilesToPlace[0], 30, 30, 0));
         Assert.False(GameLogicController.RequestEndTurn(game, a, mm));
     }
+
+    [Fact]
+    public void TheTutorialBoardIsBuiltFromQueuedPlacements()
+    {
+        Game game = NewGame(2, 0, false);
+        Player player = game.Players[game.PlayerOrder[0]];
+        int[][] pieces =
+        {
+            new[] { 16, 18, 17, 0 }, new[] { 12, 19, 18, 3 }, new[] { 33, 18, 19, 1 }, new[] { 55, 17, 18, 2 }, new[] { 63, 17, 17, 1 },
+            new[] { 39, 17, 19, 2 }, new[] { 14, 19, 19, 2 }, new[] { 56, 16, 17, 0 }, new[] { 7, 17, 20, 3 }, new[] { 67, 18, 20, 2 },
+            new[] { 35, 19, 20, 1 }, new[] { 4, 15, 17, 2 }, new[] { 41, 19, 21, 2 }
+        };
+        player.TilesToPlace.AddRange(pieces.Select(p => p[0]));
+        foreach (int[] p in pieces)
+        {
+            TileController.PlacePiece(game, player, p[0], p[1], p[2], p[3], false);
+        }
+        Assert.Equal(13, player.TilePlacementOrders.Count);
+        TileController.DoAllPlacementOrders(player, game, new IXSDummyMessageManager());
+
+        Assert.Empty(player.TilesToPlace);
+        Assert.Empty(player.TilePlacementOrders);
+        Assert.Equal(35, player.Tiles[20 * 37 + 19]);
+        Assert.All(new[] { 35, 55, 33, 56 }, id => Assert.Contains(id, player.Regions[game.LandscapeTiles[id].RegionIds[4]].TileIds));
+        Assert.DoesNotContain(35, game.UnplacedTiles);
+    }
+
+    [Fact]
+    public void AGameSurvivesAJsonRoundTripAndPlaysOn()
+    {
+        Game game = NewGame(3, 11, false);
+        new GameLogicController().StartGame(game, new IXSDummyMessageManager());
+        Game copy = Newtonsoft.Json.JsonConvert.DeserializeObject<Game>(Newtonsoft.Json.JsonConvert.SerializeObject(game));
+
+        Assert.Equal(game.UnplacedTiles, copy.UnplacedTiles);
+        Assert.Equal(game.Players[game.PlayerOrder[0]].Tiles, copy.Players[game.PlayerOrder[0]].Tiles);
+        Assert.Equal(GamePhase.SetPrice, copy.GamePhase);
+        Assert.True(GameLogicController.EndPhase(copy, new IXSDummyMessageManager()));
+        Assert.Equal(GamePhase.Purchasing, copy.GamePhase);
+    }
 }

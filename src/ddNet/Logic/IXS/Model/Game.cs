@@ -32,6 +32,20 @@ namespace ddNet.Logic.IXS.Model
         [JsonIgnore]
         public string PreviousState { get; set; }
 
+        /// <summary>The first seat, for the two-player end screen.</summary>
+        [JsonIgnore]
+        public Guid PlayerOneID
+        {
+            get { return PlayerGuidsSorted.Count > 0 ? PlayerGuidsSorted[0] : Guid.Empty; }
+        }
+
+        /// <summary>The second seat, for the two-player end screen.</summary>
+        [JsonIgnore]
+        public Guid PlayerTwoID
+        {
+            get { return PlayerGuidsSorted.Count > 1 ? PlayerGuidsSorted[1] : Guid.Empty; }
+        }
+
         public List<TurnStep> GetAllTurnSteps()
         {
             return TurnSteps;
