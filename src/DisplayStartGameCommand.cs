@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 
+using ddNet.BaseLogic.AI;
 using ddNet.Logic.IXS.Controller;
 using ddNet.Logic.IXS.Model;
 using ddNet.BaseLogic.BaseModel;

@@ -98,7 +98,7 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton>
 		}
 		
 		// A tile still being dragged blocks ending the turn.
-		if (TileDragController.draggedObject != null && TileDragController.draggedObject.DragState != DragStates.Free)
+		if (TileDragController.draggedObject != null && TileDragController.draggedObject.DragState != DragState.Waiting)
 		{
 			return;
 		}

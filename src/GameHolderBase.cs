@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Managers;
 using ddNet.BaseLogic.BaseModel;
 using Assets._DDNetSharedScripts.BaseInterfaces;
 

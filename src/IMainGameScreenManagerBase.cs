@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using Assets.Scripts.AIBehaveRuntime;
 using Assets.Scripts.Commands;
 using Assets.Scripts.Shared;
-using RentaBex.Common.Plugin.Utils.Extensions;
+using System.Linq;
 
+using ddNet.BaseLogic.AI;
 using ddNet.Logic.IXS.AI;
 using ddNet.Logic.IXS.Model;
 using I2.Loc;
@@ -212,7 +213,7 @@ public abstract partial class IMainGameScreenManagerBase<T, TGame, TPlayer, TSta
                 {
                     // The first player key is taken as the inviter, so matching the local identity
                     // means this side sent the invite.
-                    if (_game.Players.Keys.First() == zfMonoBehaviourSingleton<ddNetIdentityManager>.Instance.ddNetId)
+                    if (_game.Players.Keys.First() == zfMonoBehaviourSingleton<ddNetIdentityManagervNext>.Instance.ddNetId)
                     {
                         joinWay = "inviteSent";
                     }

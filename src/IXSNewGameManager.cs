@@ -5,12 +5,9 @@ using System.Runtime.CompilerServices;
 using Promises;
 using Assets;
 using Assets.Scripts;
-using Assets.Scripts.UI;
-using Assets2.Scripts.Net;
 using ddNet.BaseLogic.ddNetMessaging;
 using ddNet.BaseLogic.ddNetMessaging.Signals.Games;
 using ddNet.BaseLogic.Profile;
-using Rewired;
 
 using I2.Loc;
 using UnityEngine;
@@ -83,7 +80,7 @@ public class IXSNewGameManager : NewGameManager
         // Restores the stored shuffle choice; any value other than 1 counts as off.
         SuffleToggle.isOn = (1 == PlayerPrefs.GetInt("Shuffle", 0));
         mode = GameManagerMode.Online;
-        ddNetIdentityManager.Instance.RegisterOrLogin().Done((() =>
+        ddNetIdentityManagervNext.Instance.RegisterOrLogin().Done((() =>
         {
             LPManager.Instance.Login().Done((s =>
             {
@@ -126,7 +123,7 @@ public class IXSNewGameManager : NewGameManager
 
                             // Only friends who have this game's prefix in their game list are
                             // offered.
-                            var playeronly = signal.Friends.Where( friendInfo => friendInfo.GamesInfo.Games.Contains( ddNetIdentityManager.Instance.GamePrefix ));
+                            var playeronly = signal.Friends.Where( friendInfo => friendInfo.GamesInfo.Games.Contains( ddNetIdentityManagervNext.Instance.GamePrefix ));
                             
                             foreach (var friend in playeronly)
                             {

@@ -2,41 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 
-using garvoVo.Logic.IXS.Model;
-using Assets._GarvoVoGame.Scripts.Tutorial;
-using Assets._GarvoVoSharedScripts.Amplitude;
-using Assets._GarvoVoSharedScripts.Amplitude.Events;
-using Assets._GarvoVoGame.Scripts.Amplitude;
-using garvoVo.Logic.IXS.Controller;
-using Coroutines;
-using garvoVo.Logic.IXS.Tutorial.States;
-using garvoVo.Logic.IXS.Item;
-using garvoVo.Sharpomatic.ScriptOmatic;
-using Assets._GarvoVoSharedLogic.Base.Profile;
-using Assets._GarvoVoGame.Scripts.Collect;
-using System.Net.NetworkInformation;
-using Assets._GarvoVoSharedGame.Scripts.Collect;
-using Assets._GarvoVoSharedGame.Scripts.Hub;
-using garvoVo.BaseLogic;
-using garvoVo.BaseLogic.Profile;
-using garvoVo.BaseLogic.garvoVoMessaging;
-using garvoVo.BaseLogic.garvoVoMessaging.Signals;
-using garvoVo.BaseLogic.Interfaces;
+using ddNet.Logic.IXS.Model;
+using Assets._DDNetSharedScripts.Amplitude;
+using Assets._DDNetSharedScripts.Amplitude.Events;
+using ddNet.Logic.IXS.Controller;
+using ddNet.BaseLogic.ddNetMessaging.Signals;
 using Promises;
-using Assets._GarvoVoSharedScripts.Events;
-using _GarvoVoLibs;
-using XInputDotNetPure;
-using Assets._GarvoVoGame.Scripts.SimplePopup;
-using Assets._GarvoVoGame.Scripts.StartScreen;
-using Assets._GarvoVoGame.Scripts.Instance;
-using Assets._GarvoVoSharedScripts.Tutorial;
-using Newtonsoft.Json;
-using Assets._GarvoVoSharedScripts.Quests;
-using garvoVo.BaseLogic.garvoVoMessaging.Signals.Chat;
-using garvoVo.Logic.IXS.Model.TileActions;
+using _DDNetLibs;
+using ddNet.BaseLogic.ddNetMessaging.Signals.Chat;
 
 class MainGameScreenManager : IMainGameScreenManagerBase<MainGameScreenManager,Game,Player,Statistics> {
 

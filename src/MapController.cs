@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using ddNet.Logic.IXS.Model;
-using Balancing;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -398,7 +397,7 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
 
         List<Transform> barrels = new List<Transform>();
         foreach (MapIcon icon in MapIcons[tileObject]) {
-            if(icon.type == MapIcon.IconType.Gold && !icon.isScroll)
+            if(icon.type == MapIcon.IconType.Barrel && !icon.isScroll)
                 barrels.Add(icon.transform);
         }
 

@@ -7,6 +7,11 @@ public class MenuManager : MenuScreenManagerBase<Game, Player, Statistics>
 {
     public UnityEngine.GameObject AdditionalBackgrounds;
 
+    public static new MenuManager Instance
+    {
+        get { return (MenuManager)MenuScreenManagerBase<Game, Player, Statistics>.Instance; }
+    }
+
     protected override void AdditionalSetup()
     {
         

@@ -1,20 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using Assets.Scripts;
 using Assets.Scripts.Commands;
 using Assets.Scripts.Commands.Display;
 using Assets.Scripts.IXSHubs;
-using _GarvoVoSharedScripts.MessageManagerNamespace;
-using Assets._GarvoVoLibs.Net.SignalRHubs;
-using Assets._GarvoVoSharedScripts.MenuScreenNamespace;
-using Assets._GarvoVoSharedScripts.GameHolderNamespace;
-using Assets._GarvoVoSharedScripts.OnlinePlayManagerNamespace;
-using Assets._GarvoVoSharedScripts.Helpers;
-using garvoVo.Logic.IXS.Controller;
-using garvoVo.Logic.IXS.Messages.Messages;
-using garvoVo.Logic.IXS.Model;
-using garvoVo.Logic.Base.garvoVoMessaging;
+using _DDNetSharedScripts.MessageManagerNamespace;
+using Assets._DDNetLibs.Net.SignalRHubs;
+using Assets._DDNetSharedScripts.OnlinePlayManagerNamespace;
+using Assets._DDNetSharedScripts.Helpers;
+using ddNet.Logic.IXS.Controller;
+using ddNet.Logic.IXS.Messages.Messages;
+using ddNet.Logic.IXS.Model;
 
 /// <summary>
 /// Bridges game logic and the screen: Display and Interaction calls become queued commands, Request
@@ -89,10 +85,10 @@ public class MessageManager : ClientMessageManagerBase<Game, Player, Statistics,
     {
         // The assembly holding the IXS model types is handed to the connection, presumably so it
         // can resolve message types from it.
-        Assembly assembly = typeof(garvoVo.Logic.IXS.Model.Player).Assembly;
+        Assembly assembly = typeof(ddNet.Logic.IXS.Model.Player).Assembly;
         // The prefix "ixs" is set before the hub connection is made, and the same prefix is passed
         // to SetConnection.
-        garvoVoIdentityManager.Instance.SetGamePrefix("ixs");
+        ddNetIdentityManagervNext.Instance.SetGamePrefix("ixs");
 
         //create game hub
         GameHub = new Assets.Scripts.IXSHubs.garvoVoGameIXSHub();
@@ -137,7 +133,7 @@ public class MessageManager : ClientMessageManagerBase<Game, Player, Statistics,
             }
             else
             {
-                _GarvoVoLibs.Db.Log("Message Received for game that does not exist on client", null);
+                _DDNetLibs.Db.Log("Message Received for game that does not exist on client", null);
             }
         });
         LPManager._.AddListener(typeof(RequestPurchaseMessage), (sender, args) =>
@@ -167,7 +163,7 @@ public class MessageManager : ClientMessageManagerBase<Game, Player, Statistics,
             }
             else
             {
-                _GarvoVoLibs.Db.Log("Message Received for game that does not exist on client", null);
+                _DDNetLibs.Db.Log("Message Received for game that does not exist on client", null);
             }
         });
         LPManager._.AddListener(typeof(RequestSetPriceMessage), (sender, args) =>
@@ -197,7 +193,7 @@ public class MessageManager : ClientMessageManagerBase<Game, Player, Statistics,
             }
             else
             {
-                _GarvoVoLibs.Db.Log("Message Received for game that does not exist on client", null);
+                _DDNetLibs.Db.Log("Message Received for game that does not exist on client", null);
             }
         });
         // Unlike the move listeners, an AI takeover is acted on only for the game on screen; for a
@@ -226,7 +222,7 @@ public class MessageManager : ClientMessageManagerBase<Game, Player, Statistics,
             }
             else
             {
-                _GarvoVoLibs.Db.Log("Message Received for game that does not exist on client", null);
+                _DDNetLibs.Db.Log("Message Received for game that does not exist on client", null);
             }
         });
     }

@@ -1,6 +1,5 @@
 using GalleLix.Util;
 using ddNet.Logic.IXS.Model;
-using ddNet.Logic.IXS.Model.Client;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using garvoVo.Logic.IXS.Model;
+using ddNet.Logic.IXS.Model;
 
 /// <summary>
 /// Singleton whose Init accepts a game and flag but does nothing with them.

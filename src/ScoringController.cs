@@ -2,7 +2,6 @@ using System;
 using Assets.Scripts;
 using GalleLix.Util;
 using ddNet.Logic.IXS.Model;
-using ddNet.Logic.IXS.Model.Client;
 using Promises;
 using System.Collections;
 using System.Collections.Generic;

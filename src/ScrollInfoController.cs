@@ -63,7 +63,7 @@ public class ScrollInfoController : zfMonoBehaviourSingleton<ScrollInfoControlle
 
         // These types score half a point each, truncated: 5 buildings give 2 points, or 4 when
         // doubled.
-        if (type == MapIcon.IconType.Building || type == MapIcon.IconType.Sheep || type == MapIcon.IconType.Ship)
+        if (type == MapIcon.IconType.Farm || type == MapIcon.IconType.Sheep || type == MapIcon.IconType.Ship)
         {
             multiplier = 0.5f;
         }

@@ -1,6 +1,5 @@
 using UnityEngine.UI;
-using garvoVo.Logic.IXS;
-using garvoVo.Logic.IXS.Model;
+using ddNet.Logic.IXS.Model;
 using System.Collections.Generic;
 using UnityEngine;
 

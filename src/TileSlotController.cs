@@ -4,7 +4,6 @@ using System.Linq;
 using _DDNetLibs;
 using ddNet.Logic.IXS;
 using ddNet.Logic.IXS.Model;
-using ddNet.Logic.IXS.Services;
 using Promises;
 using UnityEngine;
 using UnityEngine.UI;
@@ -34,7 +33,7 @@ public class TileSlotController : zfMonoBehaviourSingleton<TileSlotController>
 		Clear();
 		tiles = new Dictionary<int, GameObject>();
 		activePlayer = player;
-		GameData<Game, Player, Statistics> game = GameHolderIXS.Instance.GetCurrentGameData();
+		GameData<Game, Player, Statistics> game = GameHolder.Instance.GetCurrentGameData();
 
 		slotToTile = new List<GameObject>();
 
@@ -461,7 +460,7 @@ public class TileSlotController : zfMonoBehaviourSingleton<TileSlotController>
 	public Promise Confirm()
 	{
 		Deferred def = new Deferred();
-		GameData<Game, Player, Statistics> game = GameHolderIXS.Instance.GetCurrentGameData();
+		GameData<Game, Player, Statistics> game = GameHolder.Instance.GetCurrentGameData();
 
 		// Input stays blocked from here until the promise resolves, roughly 1.1s later.
 		InputBlock._.Block(true);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ddNet.Logic.IXS;
 using ddNet.Logic.IXS.Model;
-using ddNet.Logic.IXS.Services;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -82,7 +81,7 @@ public class TileViewController : zfMonoBehaviourSingleton<TileViewController>
 		// Placement highlights are shown only after the grow tween and never during construction,
 		// where dropping uses its own highlighting.
 		Go.to(transform, ParameterHolder.Instance.GUIMovementDuration, new GoTweenConfig().scale(.4f).onComplete((a) => {
-			if (GameHolderIXS._.GetCurrentGameData().Data.GamePhase != GamePhase.ConstructionPhase)
+			if (GameHolder._.GetCurrentGameData().Data.GamePhase != GamePhase.ConstructionPhase)
 			{
 				MapController.Instance.PrepareSlots(drag, true);
 			}
@@ -122,7 +121,7 @@ public class TileViewController : zfMonoBehaviourSingleton<TileViewController>
 
 		Run.After(ParameterHolder.Instance.GUIMovementDuration, () =>
 		{
-			if (GameHolderIXS._.GetCurrentGameData().Data.GamePhase != GamePhase.ConstructionPhase)
+			if (GameHolder._.GetCurrentGameData().Data.GamePhase != GamePhase.ConstructionPhase)
 			{
 				MapController.Instance.PrepareSlots(drag, true);
 			}

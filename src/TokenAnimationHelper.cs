@@ -1,10 +1,3 @@
-using Core.Maths;
-using Core.ObjectPooling;
-using Core.Patterns.Singleton;
-using Core.Sound;
-using Core.Utils;
-using DarkTonic.MasterAudio;
-using ddCoreNet;
 using ddNet.Logic.IXS.Model;
 using Promises;
 using System;

@@ -113,9 +113,9 @@ public class TopPanelManager : zfMonoBehaviourSingleton<TopPanelManager> {
 	                    Guid playerToCheckTime;
 	                    // The local player's own due time is shown while they must act; otherwise
 	                    // the opponent with the earliest due time is tracked.
-	                    if (game.Data.AwaitingInputFromPlayers.Contains(zfMonoBehaviourSingleton<ddNetIdentityManager>.Instance.ddNetId))
+	                    if (game.Data.AwaitingInputFromPlayers.Contains(zfMonoBehaviourSingleton<ddNetIdentityManagervNext>.Instance.ddNetId))
 	                    {
-	                        playerToCheckTime = zfMonoBehaviourSingleton<ddNetIdentityManager>.Instance.ddNetId;
+	                        playerToCheckTime = zfMonoBehaviourSingleton<ddNetIdentityManagervNext>.Instance.ddNetId;
 	                    }
 	                    else
 	                    {
@@ -145,7 +145,7 @@ public class TopPanelManager : zfMonoBehaviourSingleton<TopPanelManager> {
 
 
 	                    // Yellow means the local player must act, green means waiting on others.
-	                    if(zfMonoBehaviourSingleton<IXSGameHolder>.Instance.GetCurrentGameData().Data.AwaitingInputFromPlayers.Contains(zfMonoBehaviourSingleton<ddNetIdentityManager>.Instance.ddNetId))
+	                    if(zfMonoBehaviourSingleton<IXSGameHolder>.Instance.GetCurrentGameData().Data.AwaitingInputFromPlayers.Contains(zfMonoBehaviourSingleton<ddNetIdentityManagervNext>.Instance.ddNetId))
 	                    {
 	                        timer.color = Color.yellow;
 	                    }
@@ -164,7 +164,7 @@ public class TopPanelManager : zfMonoBehaviourSingleton<TopPanelManager> {
 	                        // Victory can be claimed only when the expired time belongs to someone
 	                        // else, no reload is running, the game has not ended, and no claim was
 	                        // just made.
-	                        if (!currentGame.Data.AwaitingInputFromPlayers.Contains(zfMonoBehaviourSingleton<ddNetIdentityManager>.Instance.ddNetId) && !zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Reloading && !currentGame.Data.MetaGameInfos.GameEnded && !HideVictory)
+	                        if (!currentGame.Data.AwaitingInputFromPlayers.Contains(zfMonoBehaviourSingleton<ddNetIdentityManagervNext>.Instance.ddNetId) && !zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Reloading && !currentGame.Data.MetaGameInfos.GameEnded && !HideVictory)
 	                        {
 	                            SetVictoryState(true);
 	                        }

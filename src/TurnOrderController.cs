@@ -1,15 +1,10 @@
-using Core.Patterns.Singleton;
-using DarkTonic.MasterAudio;
-using ddCoreNet;
-using ddNet.Logic.IXS.Database;
 using ddNet.Logic.IXS.Model;
-using ddNet.Logic.IXS.Database.Services;
+using _DDNetLibs;
 using Promises;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Core.Maths;
 
 /// <summary>
 /// Owns the sidebar of player panels. It places them by PlayerOrder, shows ready and waiting

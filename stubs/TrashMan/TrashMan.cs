@@ -26,6 +26,14 @@ public static class TrashMan
         return instance;
     }
 
+    public static GameObject spawn(GameObject prefab, Vector3 position, Quaternion rotation)
+    {
+        var instance = spawn(prefab);
+        instance.transform.position = position;
+        instance.transform.rotation = rotation;
+        return instance;
+    }
+
     public static void despawn(GameObject instance)
     {
         if (instance == null || !prefabOf.TryGetValue(instance, out var prefab))

@@ -6,6 +6,8 @@ namespace UnityEngine
     {
         public static Camera main { get { return Object.FindObjectOfType<Camera>(); } }
 
+        public float orthographicSize { get; set; } = 5f;
+
         public float aspect { get { return Screen.width / (float)Screen.height; } }
 
         public Vector3 ScreenToWorldPoint(Vector3 position) { return position; }

@@ -167,6 +167,11 @@ namespace UnityEngine
                 {
                     if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
                     if (f.IsInitOnly || f.GetValue(c) != null || f.FieldType.Assembly != typeof(Host).Assembly) continue;
+                    if (f.FieldType == typeof(AnimationCurve) || f.FieldType == typeof(Gradient))
+                    {
+                        f.SetValue(c, Activator.CreateInstance(f.FieldType));
+                        continue;
+                    }
                     var placeholder = Placeholder(f.FieldType, f.Name, c.transform);
                     if (placeholder != null) f.SetValue(c, placeholder);
                 }

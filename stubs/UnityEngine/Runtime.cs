@@ -59,6 +59,7 @@ namespace UnityEngine
     public struct Touch
     {
         public Vector2 position;
+        public Vector2 deltaPosition;
     }
 
     public static class Input
@@ -197,9 +198,71 @@ namespace UnityEngine
         private readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
         public Color GetColor(string property) { return colors.TryGetValue(property, out var c) ? c : Color.white; }
         public void SetColor(string property, Color value) { colors[property] = value; }
+        public void SetInt(string property, int value) { }
+        public void SetFloat(string property, float value) { }
     }
 
     public class Texture : Object { }
 
     public class Sprite : Object { }
+}
+
+namespace UnityEngine
+{
+    public struct Keyframe
+    {
+        public float time, value;
+        public Keyframe(float time, float value) { this.time = time; this.value = value; }
+    }
+
+    /// <summary>A curve through its keys, straight between them; an empty curve is 0.</summary>
+    [System.Serializable]
+    public class AnimationCurve
+    {
+        public Keyframe[] keys;
+
+        public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
+
+        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
+        }
+
+        public float Evaluate(float time)
+        {
+            if (keys.Length == 0) return 0f;
+            if (time <= keys[0].time) return keys[0].value;
+            for (int i = 1; i < keys.Length; i++)
+            {
+                if (time <= keys[i].time)
+                {
+                    var a = keys[i - 1];
+                    var b = keys[i];
+                    return a.value + (b.value - a.value) * (time - a.time) / (b.time - a.time);
+                }
+            }
+            return keys[keys.Length - 1].value;
+        }
+    }
+
+    /// <summary>A colour gradient; without keys it is white throughout.</summary>
+    [System.Serializable]
+    public class Gradient
+    {
+        public Color Evaluate(float time) { return Color.white; }
+    }
+
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = true; }
+        public void Stop() { isPlaying = false; }
+    }
+
+    public class Animator : Behaviour
+    {
+        private readonly System.Collections.Generic.Dictionary<string, bool> bools = new System.Collections.Generic.Dictionary<string, bool>();
+        public void SetBool(string name, bool value) { bools[name] = value; }
+        public bool GetBool(string name) { return bools.TryGetValue(name, out var v) && v; }
+    }
 }

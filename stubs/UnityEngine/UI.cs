@@ -80,6 +80,7 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
+        public Material material { get; set; }
         public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1f;
     }
@@ -97,6 +98,13 @@ namespace UnityEngine.UI
 
     public class Selectable : UIBehaviour
     {
+        public enum Transition
+        {
+            None, ColorTint
+        }
+
+        public Transition transition { get; set; } = Transition.ColorTint;
+
         /// <summary>The active, enabled selectables, in the order they were enabled.</summary>
         public static List<Selectable> allSelectables = new List<Selectable>();
 
@@ -191,6 +199,9 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour
     {
+        public class ScrollRectEvent : UnityEvent<Vector2> { }
+
+        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
         public RectTransform content { get; set; }
         public float verticalNormalizedPosition { get; set; } = 1f;
     }

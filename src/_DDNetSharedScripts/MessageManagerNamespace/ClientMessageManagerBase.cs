@@ -6,7 +6,7 @@ using Assets.Scripts.Commands;
 using Assets.Scripts.Commands.Displays;
 using Assets.Scripts.Commands.Requests;
 using ddNet.BaseLogic.BaseModel;
-using ddNet.BaseLogic.ddNetMessaging;
+using ddNet.BaseLogic.ddNetMessaging.Signals;
 using _DDNetLibs;
 
 namespace _DDNetSharedScripts.MessageManagerNamespace

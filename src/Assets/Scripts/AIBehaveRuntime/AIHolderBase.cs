@@ -1,7 +1,6 @@
 using ddNet.BaseLogic;
 using ddNet.BaseLogic.AI;
 using ddNet.BaseLogic.BaseModel;
-using ddNet.BaseLogic.Log;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

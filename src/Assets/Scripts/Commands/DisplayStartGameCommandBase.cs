@@ -1,6 +1,7 @@
 using ddNet.BaseLogic.BaseModel;
 using ddNet.BaseLogic.MatchMaking;
 using System;
+using Promises;
 using System.Collections.Generic;
 
 namespace Assets.Scripts.Commands
@@ -41,6 +42,31 @@ namespace Assets.Scripts.Commands
             this.gameType = gameType;
             this.turntimeminutes = turntimeminutes;
             this.additionalGameData = additionalGameData;
+        }
+
+        /// <summary>
+        /// Builds the game, keeps it as the current game with its AI and local seats, sets up the
+        /// AIs, then shows it through the ready-to-play command.
+        /// </summary>
+        public Promise<Exception> Execute()
+        {
+            var def = new Deferred<Exception>();
+            try
+            {
+                var data = CreateGameData();
+                data.AiPlayers.AddRange(aiplayers);
+                data.LocalPlayers.AddRange(localPlayers);
+                var holder = zfMonoBehaviourSingleton<GameHolderBase<TGame, TPlayer, TStatistics>>.Instance;
+                holder.Games[gameId] = data;
+                holder.CurrentGameGuid = gameId;
+                InitAIs(gameId);
+                new DisplayReadyToPlayCommand(gameId).Execute().Done(e => def.Resolve()).Fail(e => def.Reject(e));
+            }
+            catch (Exception e)
+            {
+                def.Reject(e);
+            }
+            return def.Promise();
         }
 
         public string MessageAsString()

@@ -129,8 +129,8 @@ namespace Assets.Scripts.Commands
 
             // Hides the menu and its extra backgrounds before showing the game screen, so both are
             // never visible together.
-            MenuScreenManager.Instance.gameObject.SetActive(false);
-            MenuScreenManager.Instance.AdditionalBackgrounds.SetActive(false);
+            MenuManager.Instance.gameObject.SetActive(false);
+            MenuManager.Instance.AdditionalBackgrounds.SetActive(false);
             MainGameScreenManager.Instance.gameObject.SetActive(true);
 
             // Phase and round index are forced so the board opens mid-match instead of at the
@@ -231,7 +231,7 @@ namespace Assets.Scripts.Commands
             };
             
             // Without a saved image, the default is the game prefix followed by "_STD".
-            string imageUrl = PlayerPrefs.GetString("ProfileImage", ddNetIdentityManager.Instance.GamePrefix + "_STD");
+            string imageUrl = PlayerPrefs.GetString("ProfileImage", ddNetIdentityManagervNext.Instance.GamePrefix + "_STD");
 
             GameHolder.Instance.Games[gameId] = new GameData<ddNet.Logic.IXS.Model.Game, ddNet.Logic.IXS.Model.Player, ddNet.Logic.IXS.Model.Statistics>()
             {
@@ -256,8 +256,8 @@ namespace Assets.Scripts.Commands
             game.Players[player3Guid].ImageUrl = "TutorialAvatarB";
             game.Players[player1Guid].ImageUrl = imageUrl;
 
-            MenuScreenManager.Instance.gameObject.SetActive(false);
-            MenuScreenManager.Instance.AdditionalBackgrounds.SetActive(false);
+            MenuManager.Instance.gameObject.SetActive(false);
+            MenuManager.Instance.AdditionalBackgrounds.SetActive(false);
             MainGameScreenManager.Instance.gameObject.SetActive(true);
 
             game.GamePhase = GamePhase.MatchterStarts;
@@ -313,7 +313,7 @@ namespace Assets.Scripts.Commands
             }
             };
             
-            string imageUrl = PlayerPrefs.GetString("ProfileImage", ddNetIdentityManager.Instance.GamePrefix + "_STD");
+            string imageUrl = PlayerPrefs.GetString("ProfileImage", ddNetIdentityManagervNext.Instance.GamePrefix + "_STD");
 
             GameHolder.Instance.Games[gameId] = new GameData<ddNet.Logic.IXS.Model.Game, ddNet.Logic.IXS.Model.Player, ddNet.Logic.IXS.Model.Statistics>()
             {
@@ -338,8 +338,8 @@ namespace Assets.Scripts.Commands
             game.Players[player3Guid].ImageUrl = "TutorialAvatarB";
             game.Players[player1Guid].ImageUrl = imageUrl;
 
-            MenuScreenManager.Instance.gameObject.SetActive(false);
-            MenuScreenManager.Instance.AdditionalBackgrounds.SetActive(false);
+            MenuManager.Instance.gameObject.SetActive(false);
+            MenuManager.Instance.AdditionalBackgrounds.SetActive(false);
             MainGameScreenManager.Instance.gameObject.SetActive(true);
 
             game.GamePhase = GamePhase.TilesPlacing;
@@ -426,7 +426,7 @@ namespace Assets.Scripts.Commands
             }
             };
             
-            string imageUrl = PlayerPrefs.GetString("ProfileImage", ddNetIdentityManager.Instance.GamePrefix + "_STD");
+            string imageUrl = PlayerPrefs.GetString("ProfileImage", ddNetIdentityManagervNext.Instance.GamePrefix + "_STD");
 
             GameHolder.Instance.Games[gameId] = new GameData<ddNet.Logic.IXS.Model.Game, ddNet.Logic.IXS.Model.Player, ddNet.Logic.IXS.Model.Statistics>()
             {
@@ -451,8 +451,8 @@ namespace Assets.Scripts.Commands
             game.Players[player3Guid].ImageUrl = "TutorialAvatarB";
             game.Players[player1Guid].ImageUrl = imageUrl;
 
-            MenuScreenManager.Instance.gameObject.SetActive(false);
-            MenuScreenManager.Instance.AdditionalBackgrounds.SetActive(false);
+            MenuManager.Instance.gameObject.SetActive(false);
+            MenuManager.Instance.AdditionalBackgrounds.SetActive(false);
             MainGameScreenManager.Instance.gameObject.SetActive(true);
 
             game.GamePhase = GamePhase.MatchterStarts;

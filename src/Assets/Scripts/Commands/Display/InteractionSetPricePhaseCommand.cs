@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using ddNet.BaseLogic.AI;
 using ddNet.Logic.IXS.Model;
 
 namespace Assets.Scripts.Commands.Display

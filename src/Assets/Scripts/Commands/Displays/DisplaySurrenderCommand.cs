@@ -1,7 +1,6 @@
 using Assets.Scripts.Bridges;
 using Assets.Scripts.Commands;
 using ddNet.Logic.IXS.Model;
-using ddNet.Logic.IXS.Restrictions;
 using Promises;
 using System;
 

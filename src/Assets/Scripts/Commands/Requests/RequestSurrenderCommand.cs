@@ -1,7 +1,6 @@
 using System;
 using Assets.Scripts.Commands;
 using ddNet.BaseLogic.ddNetMessaging.Signals;
-using ddNet.Logic.Base.ddNetMessaging.Signals;
 
 namespace Assets.Scripts.Commands.Requests
 {

@@ -229,6 +229,30 @@ namespace ddNet.Logic.IXS.Controller
             return true;
         }
 
+        /// <summary>
+        /// A player gives up: the seat drops out and the computer plays it on; with one player left
+        /// the game ends, the dropped-out players ranked last.
+        /// </summary>
+        public static bool Surrender(Game game, Guid playerId, IIXSMessageManager mm)
+        {
+            Player player;
+            if (!game.Players.TryGetValue(playerId, out player) || player.DroppedOut || game.MetaGameInfos.GameEnded)
+            {
+                return false;
+            }
+            player.DroppedOut = true;
+            List<Guid> ranking = game.PlayerGuidsSorted.OrderBy(id => game.Players[id].DroppedOut).ToList();
+            if (game.Players.Values.Count(p => !p.DroppedOut) > 1)
+            {
+                return player.IsAI || AITakeOver(game, playerId, mm);
+            }
+            game.AwaitingInputFromPlayers.Clear();
+            game.MetaGameInfos.GameEnded = true;
+            game.MetaGameInfos.WinnerId = ranking[0];
+            mm.DisplayVictory(ranking);
+            return true;
+        }
+
         /// <summary>Closes the current phase: the computer makes the move of every player still awaited.</summary>
         public static bool EndPhase(Game game, IIXSMessageManager mm)
         {
@@ -342,8 +366,8 @@ namespace ddNet.Logic.IXS.Controller
         }
 
         /// <summary>
-        /// Each scroll in a complete region pays for its resource, a point each (half for sheep and
-        /// ships), doubled when a fortress stands in the region; then a point per 5 gold.
+        /// Each scroll in a complete region pays for its resource, a point each (half for sheep,
+        /// ships and homesteads), doubled when a fortress stands in the region; then a point per 5 gold.
         /// </summary>
         private static void EndGame(Game game, IIXSMessageManager mm)
         {
@@ -358,7 +382,7 @@ namespace ddNet.Logic.IXS.Controller
                         LandscapeObjectType type = tile.BonusScore.Value;
                         bool doubled = region.LandscapeObjects[(int)LandscapeObjectType.Fortress] > 0;
                         mm.DisplayScrollScoring(playerId, region.Id, tile.Id, doubled);
-                        int perCount = type == LandscapeObjectType.Sheep || type == LandscapeObjectType.Ship ? 2 : 1;
+                        int perCount = type == LandscapeObjectType.Sheep || type == LandscapeObjectType.Ship || type == LandscapeObjectType.Homestead ? 2 : 1;
                         player.Score += ActionController.GetScorePerRessources(type, doubled ? 2 : 1, perCount, true, player, game, -1, mm);
                     }
                 }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ddNet.BaseLogic.ddNetMessaging;
+using ddNet.BaseLogic.ddNetMessaging.Signals;
 
 namespace ddNet.Logic.IXS.Messages.Signals
 {

@@ -1,4 +1,4 @@
-namespace ddNet.BaseLogic.ddNetMessaging
+namespace ddNet.BaseLogic.ddNetMessaging.Signals
 {
     /// <summary>
     /// Anything sent to the server.
