@@ -92,7 +92,7 @@ public class IXSNewGameManager : NewGameManager
                             var go = UnityEngine.Object.Instantiate(MenuPlayerDragPrefab);
                             MenuPlayer localPlayer = go.GetComponent<MenuPlayer>();
                             // The local player is always seat 0 and human, with colour 0.
-                            localPlayer.Init(isLocal: true,isAi: false,colorId: 0,playername: info.DisplayName,charid: new FriendInfo{ddNetAccountID = info.ddNetId, DisplayName = info.DisplayName},profilePicUrl: info.ProfilePicUrl);
+                            localPlayer.Init(true, false, 0, info.DisplayName, new FriendInfo{ddNetAccountID = info.ddNetId, DisplayName = info.DisplayName}, info.ProfilePicUrl);
                             
                             go.transform.SetParent(DropHandlers[0].transform);
                             DropHandlers[0].GetComponent<PlayerDropHandler>().Content = go;

@@ -1,5 +1,8 @@
 using System;
+using System.Linq;
+using Assets.Scripts.AIBehaveRuntime;
 using ddNet.BaseLogic.BaseModel;
+using ddNet.BaseLogic.MatchMaking;
 using UnityEngine;
 using UnityEngine.UI;
 using _DDNetLibs;
@@ -46,6 +49,31 @@ public abstract class MenuScreenManagerBase<TGame, TPlayer, TStats> : zfMonoBeha
     {
         MenuMask.SetActive(true);
         zfTransitionQueueManager.Instance.Play("ToLoadingScreen", () => gameObject.SetActive(false));
+    }
+
+    /// <summary>
+    /// The lobby's start button: the players in the seats, in seat order (shuffled when the
+    /// shuffle toggle is on; an empty seat is skipped), start a new local game with the AI levels
+    /// of their cards. Fewer than two players start nothing.
+    /// </summary>
+    public void StartGameClicked()
+    {
+        var seated = NewGameManager._.Players.Where(p => p != null).ToList();
+        if (seated.Count < 2)
+        {
+            Db.LogWarning("A game needs at least two players");
+            return;
+        }
+        if (NewGameManager._.SuffleToggle.isOn)
+            seated = seated.OrderBy(p => UnityEngine.Random.value).ToList();
+        var players = seated.Select(p => new PlayerIdNamePic { Id = Guid.NewGuid(), Name = p.Name }).ToList();
+        var ai = players.Where((p, i) => seated[i].AI).Select(p => p.Id).ToArray();
+        var local = players.Where((p, i) => !seated[i].AI).Select(p => p.Id).ToArray();
+        AIHolder.Instance.SelectedAIIndex = seated.Select(p => p.AIId).ToArray();
+        var data = CreateAdditionalGameData(false);
+        LocalOrCustomGameStartedAnalytics(data, GameType.Local);
+        SoundManager.Instance.Play("Click");
+        zfMonoBehaviourSingleton<MessageManager>.Instance.DisplayStartGame(true, GameType.Local, ai, players, local, Guid.NewGuid(), 0, data);
     }
 
     public void UpdateGame(Guid gameId)

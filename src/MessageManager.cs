@@ -11,6 +11,8 @@ using Assets._DDNetSharedScripts.Helpers;
 using ddNet.Logic.IXS.Controller;
 using ddNet.Logic.IXS.Messages.Messages;
 using ddNet.Logic.IXS.Model;
+using ddNet.BaseLogic.BaseModel;
+using ddNet.BaseLogic.MatchMaking;
 
 /// <summary>
 /// Bridges game logic and the screen: Display and Interaction calls become queued commands, Request
@@ -54,6 +56,11 @@ public class MessageManager : ClientMessageManagerBase<Game, Player, Statistics,
         {
             TryInteraction(new DisplayRequestPurchaseCommand(playerId, fromPlayer, tileIndex));
         }
+    }
+
+    public void DisplayStartGame(bool local, GameType gameType, Guid[] aiplayers, List<PlayerIdNamePic> playerIdNamePics, Guid[] localplayers, Guid gameid, int turntimeminutes, IAdditionalGameData additionalGameData)
+    {
+        TryDisplay(new DisplayStartGameCommand(local, gameType, aiplayers, playerIdNamePics, localplayers, gameid, turntimeminutes, additionalGameData));
     }
 
     public void DisplayStartTutorial(int v)

@@ -25,6 +25,12 @@ public class NewGameManager : zfMonoBehaviourSingleton<NewGameManager>
     public GameObject RankedWaiting;
     protected MenuPlayer[] players = new MenuPlayer[0];
 
+    /// <summary>The card in each seat, null where a seat is empty.</summary>
+    public MenuPlayer[] Players
+    {
+        get { return players; }
+    }
+
     public virtual void LocalClicked()
     {
         InitLocalGame();

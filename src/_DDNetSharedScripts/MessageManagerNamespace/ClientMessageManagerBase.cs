@@ -5,6 +5,7 @@ using Assets._DDNetLibs.Net.SignalRHubs;
 using Assets.Scripts.Commands;
 using Assets.Scripts.Commands.Displays;
 using Assets.Scripts.Commands.Requests;
+using _DDNetSharedScripts.Commands.Interactions;
 using ddNet.BaseLogic.BaseModel;
 using ddNet.BaseLogic.ddNetMessaging.Signals;
 using _DDNetLibs;
@@ -136,6 +137,11 @@ namespace _DDNetSharedScripts.MessageManagerNamespace
         public void DisplaySurrender(Guid surrenderId, Guid gameId)
         {
             TryDisplay(new DisplaySurrenderCommand(surrenderId, gameId));
+        }
+
+        public void InteractionAdvanceReplay()
+        {
+            TryInteraction(new InteractionAdvanceReplayCommand());
         }
     }
 }

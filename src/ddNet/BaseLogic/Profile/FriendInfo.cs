@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace ddNet.BaseLogic.Profile
 {
@@ -13,5 +14,14 @@ namespace ddNet.BaseLogic.Profile
         public bool IsAI { get; set; }
         public bool AcceptedSelf { get; set; }
         public bool AcceptedOther { get; set; }
+        public GamesInfo GamesInfo { get; set; } = new GamesInfo();
+    }
+
+    /// <summary>
+    /// The games a player has, by their game prefix.
+    /// </summary>
+    public class GamesInfo
+    {
+        public List<string> Games { get; set; } = new List<string>();
     }
 }

@@ -39,7 +39,7 @@ namespace Assets.Scripts.Commands.Requests
                     MessageManager.GameHub.SurrenderGame(signal).Done(()=>
                     {
                         MessageManager.GameHub.ArchiveGame(signal);
-                        _DDNetSharedScripts.Helpers.NetHelpers.CheckForOpenGamesWhereItIsMyTurn();
+                        global::_DDNetSharedScripts.Helpers.NetHelpers.CheckForOpenGamesWhereItIsMyTurn();
                     });
 
 
