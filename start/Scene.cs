@@ -1,76 +1,68 @@
 // The scene, as the engine would load it: the game's singletons, one GameObject each named after its
-// class, the canvas with its panels and the saved transitions, queues and button wiring that the
-// scene file would hold.
+// class, the canvas with the intro, the menu, the lobby and the match screen, and the saved
+// transitions, queues, prefabs and button wiring that the scene file would hold.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using Assets.Scripts.AIBehaveRuntime;
+using Assets.Scripts.Shared;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-public static class Scene
+public static partial class Scene
 {
+    private static readonly List<GameObject> toActivate = new List<GameObject>();
+
     /// <summary>Empties the engine and loads the scene; its objects wake up as they are activated.</summary>
     public static void Build()
     {
         Host.Reset();
         PlayerPrefs.Reload();
+        toActivate.Clear();
         new GameObject("EventSystem", typeof(EventSystem));
-        Singleton<ServerTimeHolder>();
-        Singleton<SteamStatsAndAchievements>();
+        new GameObject("Camera", typeof(Camera));
+        foreach (var type in new[] { typeof(ServerTimeHolder), typeof(SteamStatsAndAchievements), typeof(SoundManager), typeof(ParameterHolder), typeof(MenuBackroundSingleton), typeof(GameHolder), typeof(DataHolder), typeof(MessageManager), typeof(LPManager) })
+            Root(type.Name).AddComponent(type);
 
-        var canvas = new GameObject("Canvas");
-        canvas.SetActive(false);
+        var canvas = Root("Canvas");
         canvas.AddComponent<Canvas>();
         canvas.AddComponent<CanvasScaler>();
         ((RectTransform)canvas.transform).sizeDelta = new Vector2(1920, 1080);
         var manager = canvas.AddComponent<zfTransitionQueueManager>();
         var safeArea = Child(canvas, "SafeArea");
-        canvas.AddComponent<WideScreenHelper>();
-        Set(canvas.GetComponent<WideScreenHelper>(), "scaleHelperContainer", safeArea.transform);
-
-        var menu = Child(safeArea, "Menu", "Menu");
-        var menuTweener = Slide(menu, new Vector3(0, 0, 0), new Vector3(-1920, 0, 0), "Enter");
-        var local = Child(safeArea, "LocalGame", "Local game");
-        var localTweener = Slide(local, new Vector3(0, 0, 0), new Vector3(1920, 0, 0), "Exit");
-        var loading = Child(canvas, "LoadingScreen", "Loading");
-        var loadingTweener = loading.AddComponent<zfCanvasGroupTweener>();
-        loading.GetComponent<CanvasGroup>().alpha = 0f;
-        loadingTweener.Transitions.Add(new zfCanvasGroupData { TransitionName = "Enter", Alpha = 1f });
-        loadingTweener.Transitions.Add(new zfCanvasGroupData { TransitionName = "Exit", Alpha = 0f });
+        Set(canvas.AddComponent<WideScreenHelper>(), "scaleHelperContainer", safeArea.transform);
         Child(canvas, "Background").AddComponent<FullScreenUI>();
         Child(canvas, "BoardLayer").AddComponent<FullScreenUILayer>();
 
-        manager.Queues.Add(Queue("MenuToLocal", Group("MenuOut", menuTweener, "Exit"), Group("LocalIn", localTweener, "Enter")));
-        manager.Queues.Add(Queue("LocalToMenu", Group("LocalOut", localTweener, "Exit"), Group("MenuIn", menuTweener, "Enter")));
-        manager.Queues.Add(Queue("ToLoadingScreen", Group("LoadingIn", loadingTweener, "Enter")));
-        Button(menu, "LocalButton", "Local game", () => manager.Play("MenuToLocal"));
-        Button(local, "BackButton", "Back", () => manager.Play("LocalToMenu"));
-        Button(local, "StartButton", "Start", () => manager.Play("ToLoadingScreen"));
+        var match = BuildMatch(safeArea);
+        var loading = Fade(Child(canvas, "LoadingScreen", "Loading"), false);
+        BuildMenu(safeArea, manager, match, loading);
+        Child(canvas, "MovementLayer").AddComponent<MovementLayerManager>();
+        BuildDialogs(canvas);
+        BuildIntro(canvas);
 
-        var board = new GameObject("Board");
-        board.SetActive(false);
-        var boardTweener = board.AddComponent<zfTransformTweener>();
-        boardTweener.Transitions.Add(new zfTransformData { TransitionName = "Enter", LocalRotation = Quaternion.identity, LocalPosition = Vector3.zero, LocalScale = Vector3.one });
-        boardTweener.Transitions.Add(new zfTransformData { TransitionName = "Exit", LocalRotation = Quaternion.identity, LocalPosition = new Vector3(0, -10, 0), LocalScale = Vector3.one });
-        Set(boardTweener, "currentTransition", "Exit");
-        Button(local, "BoardButton", "Board", () => boardTweener.StartTransition("Enter"));
+        manager.Queues.Add(Queue("ToLoadingScreen", Group("LoadingIn", loading, "Enter")));
+        manager.Queues.Add(Queue("PlayStart", Group("LoadingOut", loading, "Exit"), Group("MatchIn", match, "Enter")));
 
-        var materials = new GameObject("Materials");
-        materials.SetActive(false);
+        var materials = Root("Materials");
         var colours = materials.AddComponent<AutoMaterialTweener>();
         colours.TargetMaterials = new[] { new Material { name = "Tiles" } };
         colours.MultColors = new[] { Color.white, Color.gray };
         colours.AddColors = new[] { new Color(0, 0, 0, 0), new Color(0.1f, 0.1f, 0, 0) };
 
-        canvas.SetActive(true);
-        board.SetActive(true);
-        materials.SetActive(true);
+        foreach (var g in toActivate)
+            g.SetActive(true);
         Host.RunFrame();
     }
 
-    private static T Singleton<T>() where T : Component
+    /// <summary>A root object, inactive until the whole scene is built, as a scene loads.</summary>
+    private static GameObject Root(string name)
     {
-        return new GameObject(typeof(T).Name).AddComponent<T>();
+        var g = new GameObject(name);
+        g.SetActive(false);
+        toActivate.Add(g);
+        return g;
     }
 
     private static GameObject Child(GameObject parent, string name, string text = null)
@@ -82,21 +74,27 @@ public static class Scene
         return g;
     }
 
-    private static void Button(GameObject parent, string name, string label, Action onClick)
+    private static T Child<T>(GameObject parent, string name, string text = null) where T : Component
     {
-        var g = Child(parent, name, label);
-        g.AddComponent<Button>().onClick.AddListener(() => onClick());
+        return Child(parent, name, text).AddComponent<T>();
+    }
+
+    private static Button Button(GameObject parent, string name, string label, Action onClick)
+    {
+        var button = Child<Button>(parent, name, label);
+        button.onClick.AddListener(() => onClick());
+        return button;
     }
 
     /// <summary>A panel that slides between a shown and a hidden pose, starting in the given one.</summary>
-    private static zfUGUITweener Slide(GameObject panel, Vector3 shown, Vector3 hidden, string start)
+    private static zfUGUITweener Slide(GameObject panel, bool shown, float hiddenX = -1920f)
     {
         var tweener = panel.AddComponent<zfUGUITweener>();
         var rect = (RectTransform)panel.transform;
-        rect.localPosition = start == "Enter" ? shown : hidden;
-        tweener.Transitions.Add(Pose("Enter", rect, shown));
-        tweener.Transitions.Add(Pose("Exit", rect, hidden));
-        Set(tweener, "currentTransition", start);
+        rect.localPosition = shown ? Vector3.zero : new Vector3(hiddenX, 0, 0);
+        tweener.Transitions.Add(Pose("Enter", rect, Vector3.zero));
+        tweener.Transitions.Add(Pose("Exit", rect, new Vector3(hiddenX, 0, 0)));
+        Set(tweener, "currentTransition", shown ? "Enter" : "Exit");
         return tweener;
     }
 
@@ -109,21 +107,48 @@ public static class Scene
         return pose;
     }
 
+    /// <summary>A panel that fades in and out; a hidden one ignores clicks.</summary>
+    private static zfCanvasGroupTweener Fade(GameObject panel, bool shown)
+    {
+        var tweener = panel.AddComponent<zfCanvasGroupTweener>();
+        var group = panel.GetComponent<CanvasGroup>();
+        group.alpha = shown ? 1f : 0f;
+        group.blocksRaycasts = shown;
+        tweener.Transitions.Add(new zfCanvasGroupData { TransitionName = "Enter", Alpha = 1f });
+        tweener.Transitions.Add(new zfCanvasGroupData { TransitionName = "Exit", Alpha = 0f });
+        Set(tweener, "currentTransition", shown ? "Enter" : "Exit");
+        return tweener;
+    }
+
     private static zfTransitionQueue Queue(string name, params zfTransitionGroup[] groups)
     {
         return new zfTransitionQueue { Name = name, TransitionGroups = new List<zfTransitionGroup>(groups) };
     }
 
-    private static zfTransitionGroup Group(string name, ITweener tweener, string transition)
+    /// <summary>A group of members played together, given as tweener, transition name pairs.</summary>
+    private static zfTransitionGroup Group(string name, params object[] members)
     {
         var group = new zfTransitionGroup { Name = name };
-        group.TransitionGroupMembers.Add(new zfTransitionGroupMember { Tweener = tweener, TransitionName = transition, ObjectName = tweener.gameObject.name });
+        for (int i = 0; i < members.Length; i += 2)
+        {
+            var tweener = (ITweener)members[i];
+            group.TransitionGroupMembers.Add(new zfTransitionGroupMember { Tweener = tweener, TransitionName = (string)members[i + 1], ObjectName = tweener.gameObject.name });
+        }
         return group;
     }
 
-    /// <summary>Sets a serialized private field, as the scene file does.</summary>
+    /// <summary>Sets a serialized field, public or private, as the scene file does.</summary>
     private static void Set(object target, string field, object value)
     {
-        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+        for (var t = target.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+            if (f != null)
+            {
+                f.SetValue(target, value);
+                return;
+            }
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
     }
 }
