@@ -1,4 +1,5 @@
 using System;
+using Assets.__ddNetVNext.Identity.IdentityManager;
 
 public class AccountInformationHolder : zfMonoBehaviourSingleton<AccountInformationHolder>
 {
@@ -15,10 +16,10 @@ public class AccountInformationHolder : zfMonoBehaviourSingleton<AccountInformat
         get
         {
             if (_id == Guid.Empty ||
-                (_id != zfMonoBehaviourSingleton<ddNetIdentityManager>.Instance.ddNetId
-                && zfMonoBehaviourSingleton<ddNetIdentityManager>.Instance.ddNetId != Guid.Empty))
+                (_id != zfMonoBehaviourSingleton<ddNetIdentityManagervNext>.Instance.ddNetId
+                && zfMonoBehaviourSingleton<ddNetIdentityManagervNext>.Instance.ddNetId != Guid.Empty))
             {
-                _id = zfMonoBehaviourSingleton<ddNetIdentityManager>.Instance.ddNetId;
+                _id = zfMonoBehaviourSingleton<ddNetIdentityManagervNext>.Instance.ddNetId;
             }
             if (_id == Guid.Empty)
             {

@@ -22,6 +22,7 @@ using System.Reflection;
 using _DDNetLibs;
 
 using System.Linq;
+using Assets.__ddNetVNext.Identity.IdentityManager;
 
 public class SRManager : zfMonoBehaviourSingleton<SRManager>
 {
@@ -58,7 +59,7 @@ public class SRManager : zfMonoBehaviourSingleton<SRManager>
 
     void Update()
     {          
-        if (!ParameterHolder.Instance.IsddNetVNext)
+        if (!ParameterHolder.Instance.IsddNetVNext && msgFeedHub != null)
         {
             msgFeedHub.Update();
             ddNetSignalRHubRunner.Update();
@@ -199,17 +200,17 @@ public class SRManager : zfMonoBehaviourSingleton<SRManager>
 
             signalRConnection.OnConnected += (con) =>
             {
-                if (ddNetIdentityManager._.ddNetId == Guid.Empty)
+                if (ddNetIdentityManagervNext._.ddNetId == Guid.Empty)
                 {
-                    ddNetIdentityManager.Instance.Logout();
+                    ddNetIdentityManagervNext.Instance.Logout();
 
-                    connectionDeferred.Reject();
+                    connectionDeferred?.Reject();
                 }
                 else
                 {
                     Db.Log("signalRConnection.OnConnected. Transport: " + con.Transport.Name);
 
-                    connectionDeferred.Resolve();
+                    connectionDeferred?.Resolve();
 
                     TopPanelManager._.SetConnectivity(Color.green);
 
@@ -222,7 +223,7 @@ public class SRManager : zfMonoBehaviourSingleton<SRManager>
 
                     NetHelpers.CheckIfUserIsInRankedQueue(gamePrefix).Done(signal =>
                     {
-                        MessageManager.GameHub.CancelMatchMaking(new CancelMatchMakingSignal { GamePrefix = ddNetIdentityManager._.GamePrefix }).Done(emptySignal =>
+                        MessageManager.GameHub.CancelMatchMaking(new CancelMatchMakingSignal { GamePrefix = ddNetIdentityManagervNext._.GamePrefix }).Done(emptySignal =>
                         {
                             if (signal.MatchMakingQueueRequest.RequestedGamesCount > 0)
                             {
@@ -241,7 +242,7 @@ public class SRManager : zfMonoBehaviourSingleton<SRManager>
                         {
                             if (id != null && token != null)
                             {
-                                Net.Social.ReportClientIdForOneSignal(new DoubleStringSignal(ddNetIdentityManager._.GamePrefix, id));
+                                Net.Social.ReportClientIdForOneSignal(new DoubleStringSignal(ddNetIdentityManagervNext._.GamePrefix, id));
 
                                 Db.Log("OneSignal ID: " + id);
                             }
@@ -267,6 +268,7 @@ public class SRManager : zfMonoBehaviourSingleton<SRManager>
 
                 msgFeedHub.SignalRConnection(new List<Guid>());
 
+                StopReportOnlineTask();
                 reportOnlineTask = NetHelpers.CreateReportOnlineTask(gamePrefix);
             };
 
@@ -308,7 +310,7 @@ public class SRManager : zfMonoBehaviourSingleton<SRManager>
             {
                 TopPanelManager._.SetConnectivity(Color.yellow);
 
-                if (!ddNetIdentityManager._.CheckCurrentBearerTokenValid())
+                if (!ddNetIdentityManagervNext._.CheckCurrentBearerTokenValid())
                 {
                     Db.LogWarning("signalRConnection.OnReconnecting: close connection because the accesstoken is not valid.");
                     signalRConnection.Close();
@@ -406,7 +408,7 @@ public class HeaderAuthenticator : IAuthenticationProvider
     {
         Debug.Log("Start Authentication");
 
-        ddNetIdentityManager._.RegisterOrLogin().Done(token =>
+        ddNetIdentityManagervNext._.RegisterOrLogin().Done(token =>
         {
             at = "bearer " + token;
 

@@ -3,22 +3,15 @@ using Newtonsoft.Json;
 
 using BestHTTP.SignalR.Hubs;
 
-using ddNet.BaseLogic.ddNetCommon.Objects;
-using ddNet.BaseLogic.ddNetGamePart;
 
 using ddNet.BaseLogic.ddNetMessaging;
 using ddNet.BaseLogic.ddNetMessaging.Signals;
 using ddNet.BaseLogic.ddNetMessaging.Signals.Matchmaking;
-using ddNet.BaseLogic.ddNetGamePart.Objects;
-using _DDNetLibs.Net;
 using ddNet.BaseLogic.ddNetMessaging.Signals.IAP;
 
 using _DDNetLibs;
 using _DDNetSharedScripts.Helpers;
 
-using ddNet.BaseLogic.ddNetPlayerServices.Objects;
-
-using Assets._DDNetLibs.Net.SignalRHubs.Tipps;
 
 public class ddNetMatchMakingHub : BestHTTP.SignalR.Hubs.Hub
 {

@@ -1,54 +1,33 @@
 using System;
 using UnityEngine;
 
-using Base=Assets.__garvoVoVNext;
-using Assets.__GarvoVoVNext.Identity;
-
-using Assets._GarvoVoLibs.Net;
+using Assets._DDNetLibs.Net;
 
 using Promises;
 
-using garvoVo.Logic.Base.garvoVoData;
-using garvoVo.Logic.Base.garvoVoAppData;
-using garvoVo.Logic.Base.garvoVoMessages.InApp;
-using garvoVo.Logic.Base.garvoVoApiCommands;
-
-using garvoVo.BaseLogic.garvoVoChatCommands.Live;
-using garvoVo.BaseLogic.garvoVoIdentityCommands;
-using garvoVo.BaseLogic.garvoVoIdentityCommands.Replys;
-using garvoVo.BaseLogic.garvoVoApiCommands.Replys;
-using garvoVo.BaseLogic.garvoVoAppCommands.Friends;
-using garvoVo.BaseLogic.garvoVoAppCommands.Cases;
-using garvoVo.BaseLogic.garvoVoAppCommands.Player;
-using garvoVo.BaseLogic.garvoVoAppCommands.Live;
-using garvoVo.BaseLogic.garvoVoChatCommands;
-using garvoVo.BaseLogic.garvoVoMessageCommands;
-using garvoVo.BaseLogic.garvoVoAppData;
-using garvoVo.BaseLogic.garvoVoAppCommands;
-using garvoVo.BaseLogic.garvoVoAppCommands.Campaign;
+using ddNet.Logic.Base.ddNetApiCommands;
 
 using BestHTTP;
-using BestHTTP.WebSocket;
 
 
-namespace Assets.__garvoVoVNext
+namespace Assets.__ddNetVNext
 {
 	public class Api
 	{
-		private static Promise<ApiReplyWrapper<RT>> Execute<RT, PT>(PT command, bool authorized, string accesstoken) where PT : garvoVo.Logic.Base.garvoVoApiCommands.IddNetApiCommandV2
+		private static Promise<ApiReplyWrapper<RT>> Execute<RT, PT>(PT command, bool authorized, string accesstoken) where PT : ddNet.Logic.Base.ddNetApiCommands.IddNetApiCommandV2
 																			where RT : EmptyApiReply, new()
 		{
 			// Single-use deferred; the response callback settles it exactly once, either resolved
 			// or rejected.
 			var promise = new Deferred<ApiReplyWrapper<RT>>();
 
-			// Map garvoVo.Logic.Base.garvoVoApiCommands.HTTPMethods -> BestHTTP.HTTPMethods
+			// Map ddNet.Logic.Base.ddNetApiCommands.HttpVerb -> BestHTTP.HTTPMethods
 			BestHTTP.HTTPMethods httpMethod;
-			if (command.HttpVerb == garvoVo.Logic.Base.garvoVoApiCommands.HttpVerb.POST)
+			if (command.HttpVerb == ddNet.Logic.Base.ddNetApiCommands.HttpVerb.POST)
 				httpMethod = BestHTTP.HTTPMethods.Post;
-			else if (command.HttpVerb == garvoVo.Logic.Base.garvoVoApiCommands.HttpVerb.GET)
+			else if (command.HttpVerb == ddNet.Logic.Base.ddNetApiCommands.HttpVerb.GET)
 				httpMethod = BestHTTP.HTTPMethods.Get;
-			else if (command.HttpVerb == garvoVo.Logic.Base.garvoVoApiCommands.HttpVerb.PUT)
+			else if (command.HttpVerb == ddNet.Logic.Base.ddNetApiCommands.HttpVerb.PUT)
 				httpMethod = BestHTTP.HTTPMethods.Put;
 			else
 				throw new System.Exception($"Unknown httpmethod: {command.HttpVerb}");
@@ -121,7 +100,7 @@ namespace Assets.__garvoVoVNext
 
 		// Standard Api call.
 		// If authorized == true, a token is fetched automatically.
-		public static Promise<ApiReplyWrapper<RT>> Call<RT, PT>(PT command, bool authorized) where PT : garvoVo.Logic.Base.garvoVoApiCommands.IddNetApiCommandV2
+		public static Promise<ApiReplyWrapper<RT>> Call<RT, PT>(PT command, bool authorized = false) where PT : ddNet.Logic.Base.ddNetApiCommands.IddNetApiCommandV2
 																	where RT : EmptyApiReply, new()
 		{
 			// Wraps Execute so that token fetch failures and call failures reach the caller
@@ -132,7 +111,7 @@ namespace Assets.__garvoVoVNext
 			{
 				// The token is fetched before every authorized call, so the request is sent only
 				// after it resolves.
-				zfMonoBehaviourSingleton<Identity.IdentityManager.garvoVoIdentityManagervNext>.Instance.AccessToken().Done(at =>
+				zfMonoBehaviourSingleton<Identity.IdentityManager.ddNetIdentityManagervNext>.Instance.AccessToken().Done(at =>
 				{
 					Execute<RT, PT>(command, true, at).Done(wrapper => promise.Resolve(wrapper)).Fail(wrapper => promise.Reject(wrapper));
 				}).Fail(error =>

@@ -6,10 +6,9 @@ using ddNet.BaseLogic.ddNetMessaging.Signals.Matchmaking;
 namespace _DDNetSharedScripts.Helpers
 {
     using ddNet.BaseLogic.ddNetMessaging.Signals;
-    using GPlay.Logging;
     using Promises;
-    using SRDebugger.Services;
     using Assets._DDNetSharedScripts.Helpers;
+    using Assets.__ddNetVNext.Identity.IdentityManager;
 
     public class NetHelpers
     {
@@ -98,12 +97,12 @@ namespace _DDNetSharedScripts.Helpers
                 .Done((signal =>
                 {
                     //get number of friend informing messages
-                    Net.Social.RequestNotificationsThreadForUser(new StringSignal(ddNetIdentityManager.Instance.GamePrefix)).Done(ct =>
+                    Net.Social.RequestNotificationsThreadForUser(new StringSignal(ddNetIdentityManagervNext.Instance.GamePrefix)).Done(ct =>
                     {
                         // Only notifications for this game prefix about a custom two-player game
                         // being created are added to the count.
                         var notifyCount = ct.ChatThread.ChatMessages.Count(msg => msg.Notification != null
-                                                                                   && msg.Notification.GamePrefix == ddNetIdentityManager.Instance.GamePrefix
+                                                                                   && msg.Notification.GamePrefix == ddNetIdentityManagervNext.Instance.GamePrefix
                                                                                    && msg.Notification.MessageType == typeof(ddNet.BaseLogic.ddNetMessaging.NotifyCustomTwoPlayerGameCreated).FullName);
                         BaseManagerHolder.OnlinePlayManager.SetOpenOnlineGames(signal.Integer + notifyCount);
 

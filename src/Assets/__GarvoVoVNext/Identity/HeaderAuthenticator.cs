@@ -6,7 +6,7 @@ using BestHTTP;
 using BestHTTP.SignalRCore;
 
 
-namespace Assets.__GarvoVoVNext.Identity
+namespace Assets.__ddNetVNext.Identity
 {
 	public class HeaderAuthenticator : IAuthenticationProvider
 	{
@@ -23,7 +23,7 @@ namespace Assets.__GarvoVoVNext.Identity
 
 		public void StartAuthentication()
 		{
-			zfMonoBehaviourSingleton<Assets.__garvoVoVNext.Identity.IdentityManager.garvoVoIdentityManagervNext>._.RegisterOrLogin().Done(token =>
+			zfMonoBehaviourSingleton<Assets.__ddNetVNext.Identity.IdentityManager.ddNetIdentityManagervNext>._.RegisterOrLogin().Done(token =>
 			{
 				// The "bearer " prefix is stored with the token because PrepareRequest copies at
 				// into the header unchanged.

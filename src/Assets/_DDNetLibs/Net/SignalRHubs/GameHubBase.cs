@@ -11,7 +11,6 @@ using ddNet.BaseLogic.ddNetMessaging.Signals.Games;
 using ddNet.BaseLogic.ddNetMessaging.Signals.IAP;
 using ddNet.BaseLogic.ddNetMessaging.Signals.Matchmaking;
 using ddNet.BaseLogic.ddNetMessaging.Signals.Statistics;
-using JetBrains.Annotations;
 using Newtonsoft.Json;
 using Promises;
 using ddNet.BaseLogic.BaseModel;

@@ -16,6 +16,7 @@ using System.Threading;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using _DDNetLibs;
+using Assets.__ddNetVNext.Identity.IdentityManager;
 
 namespace Assets._DDNetLibs.Net.SignalRHubs
 {
@@ -84,7 +85,7 @@ namespace Assets._DDNetLibs.Net.SignalRHubs
             Db.Log("ForceLogoutByServer");
             // Credentials are removed before the restart so the app does not sign back in
             // automatically.
-            zfMonoBehaviourSingleton<ddNetIdentityManager>._.RemoveAllCredentialsFromPlayerPrefs();
+            zfMonoBehaviourSingleton<ddNetIdentityManagervNext>._.RemoveAllCredentialsFromPlayerPrefs();
             zfMonoBehaviourSingleton<MessageManager>._.RestartApp();
         }
 
@@ -116,7 +117,7 @@ namespace Assets._DDNetLibs.Net.SignalRHubs
                 ReadMessages = recMsgs,
                 SessionId = sessionId,
                 OldSessionId = oldSessionId,
-                GamePrefix = zfMonoBehaviourSingleton<ddNetIdentityManager>._.GamePrefix,
+                GamePrefix = zfMonoBehaviourSingleton<ddNetIdentityManagervNext>._.GamePrefix,
             };
             return ddNetSignalRHubRunner.Execute<EmptySignal, ConnectionSignal>(this, "SignalrConnection", sig, Guid.NewGuid(), false, false);
         }
@@ -374,9 +375,7 @@ namespace Assets._DDNetLibs.Net.SignalRHubs
         {
             if (!exceptions.IsEmpty)
             {
-                // Count shrinks as items are dequeued, so one call logs roughly half of the
-                // pending exceptions; the remainder are logged on later frames.
-                for (int i = 0; i < exceptions.Count; i++)
+                while (!exceptions.IsEmpty)
                 {
                     Exception e;
                     if (exceptions.TryDequeue(out e))
@@ -393,10 +392,8 @@ namespace Assets._DDNetLibs.Net.SignalRHubs
             {
                 var tempList = new List<JObject>();
 
-                // The loop re-reads Count after each dequeue, so it runs about half the queued
-                // batches per frame (with 4 queued: i=0 Count 3, i=1 Count 2, stop); the rest are
-                // merged on a later Update.
-                for (int i = 0; i < messagesToProcess.Count; i++)
+                // Every queued batch is merged and run this frame.
+                while (!messagesToProcess.IsEmpty)
                 {
                     List<JObject> newList;
                     if (messagesToProcess.TryDequeue(out newList))
@@ -410,7 +407,7 @@ namespace Assets._DDNetLibs.Net.SignalRHubs
             {
                 var tempList = new List<JObject>();
 
-                for (int i = 0; i < directMessagesToProcess.Count; i++)
+                while (!directMessagesToProcess.IsEmpty)
                 {
                     List<JObject> newList;
                     if (directMessagesToProcess.TryDequeue(out newList))

@@ -6,7 +6,6 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
     using Newtonsoft.Json;
     using UnityEngine;
     using Assets.__ddNetVNext.Token;
-    using Assets.__DDNetVNext.Identity;
     using ddNet.BaseLogic.ddNetApiCommands_v2;
     using ddNet.BaseLogic.ddNetApiCommands_v2.Replys;
     using RentaBex.AccountManagement.Samples.Views;
@@ -54,7 +53,7 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
                 SaveLatestddNetUserInfoToDisk();
                 if (_currentTokenInfo != null)
                 {
-                    _DDNetLibs.Db.Log("Current ddNetId: " + _currentTokenInfo.ddNetId);
+                    global::_DDNetLibs.Db.Log("Current ddNetId: " + _currentTokenInfo.ddNetId);
                 }
             }
         }
@@ -139,7 +138,7 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
         private Promise<string> AcquireAccessTokenByUserNameAndPassword()
         {
             Deferred<string> def = new Deferred<string>();
-            _DDNetLibs.Db.Log("UserPricipalName: " + UserPrincipalName);
+            global::_DDNetLibs.Db.Log("UserPricipalName: " + UserPrincipalName);
             string email = UserPrincipalName;
             string pw = Password;
             // The scope asks for offline_access along with the game API so the reply carries a
@@ -244,7 +243,7 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
             {
                 if (PlayerPrefs.HasKey(playerPrefsToken))
                 {
-                    _DDNetLibs.Db.Log("has accesstoken");
+                    global::_DDNetLibs.Db.Log("has accesstoken");
                     ddNet.Logic.Base.Identity.TokenInfo tf = null;
                     string str = PlayerPrefs.GetString(playerPrefsToken);
                     try
@@ -261,22 +260,22 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
                     AccessToken().Done(t =>
                     {
                         zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.HideBlock();
-                        _DDNetLibs.Db.Log("RegisterOrLogin.AccessToken().Done"); 
+                        global::_DDNetLibs.Db.Log("RegisterOrLogin.AccessToken().Done"); 
                         def.Resolve(CurrentTokenInfo.AccessToken);
                     })
                     .Fail(err =>
                     {
                         zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.HideBlock();
-                        _DDNetLibs.Db.Log("RegisterOrLogin.AccessToken().Fail : " + err); 
+                        global::_DDNetLibs.Db.Log("RegisterOrLogin.AccessToken().Fail : " + err); 
                         def.Reject("Error: " + err);
                     });
                 }
                 else
                 {
-                    _DDNetLibs.Db.Log("No Key, register device");
-                    // With no stored token the promise is neither resolved nor rejected here, so
-                    // callers waiting on it get no result.
+                    global::_DDNetLibs.Db.Log("No Key, register device");
+                    // With no stored token the player signs in or registers through the panel.
                     ClearPlayerPrefData();
+                    RegisterOrLogin_PCWP(def);
                 }
             }).Fail(s =>
             {
@@ -285,11 +284,11 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
             Promise<string> prome = def.Promise();
             prome.Done(s =>
             {
-                _DDNetLibs.Db.Log("RegisterOrLogin Success, Start Longpolling");
+                global::_DDNetLibs.Db.Log("RegisterOrLogin Success, Start Longpolling");
                 zfMonoBehaviourSingleton<LPManager>.Instance.Login();
             }).Fail(s =>
             {
-                _DDNetLibs.Db.Log("RegisterOrLogin Error: " + s);
+                global::_DDNetLibs.Db.Log("RegisterOrLogin Error: " + s);
                 zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.ShowBlock(s, I2.Loc.ScriptLocalization.Get("Ok"), () =>
                 {
                     return;
@@ -313,22 +312,22 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
             RegisterDeviceFromPC()
             .Done(s =>
             {
-                _DDNetLibs.Db.Log("RegisterOrLogin, PC/WP.Done()=>");
+                global::_DDNetLibs.Db.Log("RegisterOrLogin, PC/WP.Done()=>");
                 AccessToken().Done(r =>
                 {
-                    _DDNetLibs.Db.Log("AccessToken().Done(() =>, PC/WP");
+                    global::_DDNetLibs.Db.Log("AccessToken().Done(() =>, PC/WP");
                     zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.HideBlock();
                     def.Resolve(r);
                 })
                 .Fail(r1 =>
                 {
                     zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.HideBlock();
-                    _DDNetLibs.Db.Log("AccessToken().Fail(() =>, PC/WP: " + r1);
+                    global::_DDNetLibs.Db.Log("AccessToken().Fail(() =>, PC/WP: " + r1);
                     def.Reject(r1);
                 });
             }).Fail(s1 =>
             {
-                _DDNetLibs.Db.Log("AccessToken().Fail(() =>, PC/WP: " + s1);
+                global::_DDNetLibs.Db.Log("AccessToken().Fail(() =>, PC/WP: " + s1);
                 def.Reject(s1);
             });
         }
@@ -350,27 +349,26 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
         {
             if (CurrentTokenInfo != null)
             {
-                _DDNetLibs.Db.Log("CurrentUTC: " + DateTime.UtcNow + Environment.NewLine +
+                global::_DDNetLibs.Db.Log("CurrentUTC: " + DateTime.UtcNow + Environment.NewLine +
                 "Accesstoken valid until: " + CurrentTokenInfo.ExpiresOn.ToUniversalTime() + Environment.NewLine +
                 "Refresh valid until: " + CurrentTokenInfo.RefreshTokenExpiresOn.ToUniversalTime());
-                _DDNetLibs.Db.Log("AccessToken not null");
+                global::_DDNetLibs.Db.Log("AccessToken not null");
                 if (CheckTokenTimeValid(CurrentTokenInfo.ExpiresOn) || CheckTokenTimeValid(CurrentTokenInfo.RefreshTokenExpiresOn))
                 {
                     return true;
                 }
             }
-            _DDNetLibs.Db.Log("Accesstoken not valid.");
+            global::_DDNetLibs.Db.Log("Accesstoken not valid.");
             return false;
         }
 
         /// <summary>
-        /// Uses a 30-second margin and compares ExpiresOn without converting it to UTC, unlike
-        /// CheckTokenTimeValid.
+        /// Uses a 30-second margin, in UTC like CheckTokenTimeValid.
         /// </summary>
         public bool CheckCurrentBearerTokenValid()
         {
             if (CurrentTokenInfo != null)
-                return DateTime.UtcNow + TimeSpan.FromSeconds(30) < CurrentTokenInfo.ExpiresOn;
+                return DateTime.UtcNow + TimeSpan.FromSeconds(30) < CurrentTokenInfo.ExpiresOn.ToUniversalTime();
             return false;
         }
         /// <summary>
@@ -379,7 +377,7 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
         /// </summary>
         public Promise<string> AccessToken()
         {
-            _DDNetLibs.Db.Log("AccessToken()");
+            global::_DDNetLibs.Db.Log("AccessToken()");
             Deferred<string> def = new Deferred<string>();
             if (wrongVersion)
             {
@@ -388,7 +386,7 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
             }
             if (CurrentTokenInfo != null)
             {
-                _DDNetLibs.Db.Log("CurrentUTC: " + DateTime.UtcNow + Environment.NewLine +
+                global::_DDNetLibs.Db.Log("CurrentUTC: " + DateTime.UtcNow + Environment.NewLine +
                     "Accesstoken valid until: " + CurrentTokenInfo.ExpiresOn.ToUniversalTime() + Environment.NewLine +
                     "Refresh valid until: " + CurrentTokenInfo.RefreshTokenExpiresOn.ToUniversalTime());
 
@@ -439,6 +437,7 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
         private Promise<string> AquireAccessTokenByUserCredentialsDoWork()
         {
             Deferred<string> def = new Deferred<string>();
+            AquireAccessTokenByUserCredentialsDoWork_PCWP(def);
             return def.Promise();
         }
 
@@ -448,7 +447,7 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
         /// </summary>
         private void AquireAccessTokenByUserCredentialsDoWork_PCWP(Deferred<string> def)
         {
-            _DDNetLibs.Db.Log("AcquireAccessToken, WP start");
+            global::_DDNetLibs.Db.Log("AcquireAccessToken, WP start");
             zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.ShowBlock(I2.Loc.ScriptLocalization.Get("Login"), "Cancel", () =>
             {
                 zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.HideBlock();
@@ -477,21 +476,21 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
             {
                 AcquireAccessTokenByUserNameAndPassword().Done(r =>
                 {
-                    _DDNetLibs.Db.Log("AcquireAccessTokenByUserNameAndPassword, WP done");
+                    global::_DDNetLibs.Db.Log("AcquireAccessTokenByUserNameAndPassword, WP done");
                     AccessToken().Done(s =>
                     {
-                        _DDNetLibs.Db.Log("AcquireAccessTokenByUserNameAndPassword.AccessToken, WP done");
+                        global::_DDNetLibs.Db.Log("AcquireAccessTokenByUserNameAndPassword.AccessToken, WP done");
                         zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.HideBlock();
                         def.Resolve(s);
                     }).Fail(s =>
                     {
-                        _DDNetLibs.Db.Log("AcquireAccessTokenByUserNameAndPassword.AccessToken, WP Fail");
+                        global::_DDNetLibs.Db.Log("AcquireAccessTokenByUserNameAndPassword.AccessToken, WP Fail");
                         zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.HideBlock();
                         def.Reject("AcquireAccessTokenByUserNameAndPassword.AccessToken, WP Fail. Inner Error:" + s);
                     });
                 }).Fail(error =>
                 {
-                    _DDNetLibs.Db.Log("AcquireAccessTokenByUserNameAndPassword, WP fail");
+                    global::_DDNetLibs.Db.Log("AcquireAccessTokenByUserNameAndPassword, WP fail");
                     def.Reject(error);
                 });
             }
@@ -561,7 +560,7 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
             PlayerPrefs.DeleteKey(playerPrefsUserId);
             PlayerPrefs.DeleteKey(playerPrefsToken);
             CurrentTokenInfo = null;
-            _DDNetLibs.Db.Log("Playerprefs cleared");
+            global::_DDNetLibs.Db.Log("Playerprefs cleared");
         }
 
 
