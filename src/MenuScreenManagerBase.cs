@@ -45,7 +45,11 @@ public abstract class MenuScreenManagerBase<TGame, TPlayer, TStats> : zfMonoBeha
     public void ReloadGame(TGame game)
     {
         MenuMask.SetActive(true);
-        zfTransitionQueueManager.Instance.Play("ToLoadingScreen", () => gameObject.SetActive(false));
+        zfTransitionQueueManager.Instance.Play("ToLoadingScreen", () =>
+        {
+            gameObject.SetActive(false);
+            MessageManager.Instance.DisplayReloadGame(((IBaseGameBase)game).Id);
+        });
     }
 
     public void UpdateGame(Guid gameId)

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Assets._DDNetSharedScripts.MessageManagerNamespace;
-using ddNet.BaseLogic.BaseController;
-using ddNet.Logic.Base.ddNetMessaging;
 using ddNet.Logic.IXS.Controller;
 using ddNet.Logic.IXS.Messages.Messages;
 using ddNet.Logic.IXS.Model;
-using ddNet.Logic.IXS.Model.AI;
 using ddNet.BaseLogic.Tools;
 using Game = ddNet.Logic.IXS.Model.Game;
 

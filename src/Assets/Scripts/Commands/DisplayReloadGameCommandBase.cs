@@ -40,6 +40,41 @@ namespace Assets.Scripts.Commands
         }
 
         /// <summary>
+        /// Unless a reload runs already: drops an unsent move, sets the game up from its start on the
+        /// match screen and replays every recorded move on it through the live message pipeline,
+        /// then shows it as reloaded.
+        /// </summary>
+        public Promise<Exception> Execute()
+        {
+            var def = new Deferred<Exception>();
+            try
+            {
+                if (CheckIfReloading())
+                {
+                    def.Resolve();
+                    return def.Promise();
+                }
+                SetToPreviousState();
+                var messages = ((ddNet.Logic.IXS.Model.Game)(object)game).GetAllTurnSteps().SelectMany(step => step.Actions).ToList();
+                AdditonalSetup();
+                var screen = zfMonoBehaviourSingleton<MainGameScreenManager>.Instance;
+                screen.Reloading = true;
+                screen.gameObject.SetActive(true);
+                screen.InitGameScreen(true, false, game.Id).Done(() => AdditionalStartGameAnimations().Done(() =>
+                    DoReplay(0, messages, () =>
+                    {
+                        DisplayReloadedGame();
+                        def.Resolve();
+                    })));
+            }
+            catch (Exception e)
+            {
+                def.Reject(e);
+            }
+            return def.Promise();
+        }
+
+        /// <summary>
         /// Replays the messages from the given index on, one after another, then calls oncomplete.
         /// </summary>
         public void DoReplay(int index, List<ddNet.Logic.Base.ddNetMessaging.ddNetMessageBase> messages, Action oncomplete)

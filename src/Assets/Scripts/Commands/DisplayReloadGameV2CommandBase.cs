@@ -1,14 +1,8 @@
-using Assets.Scripts.Helpers;
-using Assets.Scripts.View;
-using Assets.Scripts.View.Screens;
-using Assets.Scripts.View.GameView;
-using Assets.Scripts.Managers;
 using ddNet.BaseLogic.BaseModel;
 using Promises;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ddNet.Logic.Base;
 using ddNet.Logic.Base.ddNetMessaging;
 using Assets._DDNetSharedScripts.MessageManagerNamespace;
 using ddNet.Logic.IXS.Controller;
@@ -54,6 +48,52 @@ namespace Assets.Scripts.Commands
         public string MessageAsString()
         {
             return string.Empty;
+        }
+
+        /// <summary>
+        /// Rebuilds the game from its setup, replays all but its last turn step unseen, shows it on the
+        /// match screen, starts it there and replays the last turn step through the live message
+        /// pipeline; then the game is shown as reloaded, or its end when it has ended.
+        /// </summary>
+        public Promise<Exception> Execute()
+        {
+            var def = new Deferred<Exception>();
+            try
+            {
+                var steps = ((ddNet.Logic.IXS.Model.Game)(object)game).GetAllTurnSteps();
+                var rebuilt = CreateGameFromAddtionalData(game);
+                ReloadMessageManager.Game = rebuilt;
+                if (((ddNet.Logic.IXS.Model.Game)(object)rebuilt).GamePhase == ddNet.Logic.IXS.Model.GamePhase.MatchterStarts)
+                    new GameLogicController().StartGame((ddNet.Logic.IXS.Model.Game)(object)rebuilt, new IXSDummyMessageManager());
+                for (int i = 0; i < steps.Count - 1; i++)
+                    foreach (var action in steps[i].Actions)
+                        HandleReloadMessageManagerMessage(action);
+                var live = steps.Count > 0 ? steps[steps.Count - 1].Actions : new List<ddNetMessageBase>();
+
+                AdditonalSetup();
+                var screen = zfMonoBehaviourSingleton<MainGameScreenManager>.Instance;
+                screen.Reloading = true;
+                screen.gameObject.SetActive(true);
+                screen.InitGameScreen(true, false, rebuilt.Id).Done(() => AdditionalStartGameAnimations().Done(() =>
+                {
+                    StartGame(rebuilt);
+                    var sorted = ((ddNet.Logic.IXS.Model.Game)(object)rebuilt).PlayerGuidsSorted;
+                    foreach (var ai in zfMonoBehaviourSingleton<GameHolderBase<TGame, TPlayer, TStatistics>>.Instance.Games[rebuilt.Id].AiPlayers)
+                        InitAI(sorted.IndexOf(ai));
+                    DoReplay(0, live, () =>
+                    {
+                        DisplayReloadedGame();
+                        if (((ddNet.Logic.IXS.Model.Game)(object)rebuilt).MetaGameInfos.GameEnded)
+                            DisplayEndGame();
+                        def.Resolve();
+                    }, DisplayEndGame, rebuilt);
+                }));
+            }
+            catch (Exception e)
+            {
+                def.Reject(e);
+            }
+            return def.Promise();
         }
 
         /// <summary>

@@ -1,12 +1,9 @@
 using ddNet.BaseLogic.BaseModel;
-using ddNet.BaseLogic.MatchMaking;
 using ddNet.Logic.Base;
 using Promises;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.ConstrainedExecution;
-using static Assets.Scripts.Commands.Displays.DisplayStartGameCommand;
 
 namespace Assets.Scripts.Commands
 {

@@ -26,8 +26,8 @@ namespace Assets.Scripts.Commands.Displays
                 if (zfMonoBehaviourSingleton<GameHolderBase<Game,Player,Statistics>>.Instance.Games.ContainsKey(gameId))
                 {
                     GameControllerBridge.AiTakeOver(zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.Games[gameId].Data, _takeOverId, zfMonoBehaviourSingleton<MessageManager>.Instance);
-                    // The check compares the game id against the local player ids.
-                    if (zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.Games[gameId].LocalPlayers.Contains(gameId))
+                    // A local player taken over by the AI is out of the game and sees its end.
+                    if (zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.Games[gameId].LocalPlayers.Contains(_takeOverId))
                     {
                         zfMonoBehaviourSingleton<ScoresManager>.Instance.Init(zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>._.GetCurrentGameData().Data, true);
                         zfMonoBehaviourSingleton<MainGameScreenManager>._.DisplayEndGame();

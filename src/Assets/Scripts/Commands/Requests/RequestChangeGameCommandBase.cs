@@ -2,6 +2,7 @@ using System;
 using Assets.Scripts.Commands;
 using ddNet.BaseLogic.BaseModel;
 using ddNet.BaseLogic.ddNetMessaging.Signals.Games;
+using ddNet.Logic.IXS.Model;
 
 namespace Assets.Scripts.Commands.Requests
 {
