@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
+using Assets.__ddNetVNext.Identity.IdentityManager;
 using Assets._DDNetLibs.Net;
-using Assets._DDNetSharedScripts.Helpers;
 using BestHTTP;
 using ddNet.BaseLogic.BaseModel;
 using ddNet.BaseLogic.ddNetMessaging.Signals.Games;
@@ -56,7 +56,7 @@ public class GameDownloader : MonoBehaviour
             var game = signal.Game;
             game.MetaGameInfos.GameType = GameType.Ranked;
             MessageManager.Instance.AddLocalGameForDebugging(game);
-            ddNetIdentityManager.Instance.SetDebugId(signal.Game.AwaitingInputFromPlayers.First());
+            ddNetIdentityManagervNext.Instance.SetDebugId(signal.Game.AwaitingInputFromPlayers.First());
             AccountInformationHolder.Instance.Id = signal.Game.AwaitingInputFromPlayers.First();
         });
     }

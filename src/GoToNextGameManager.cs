@@ -1,20 +1,12 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Linq;
-using Promises;
 using System;
-using Assets.Scripts.IXSHubs;
+using Assets.__ddNetVNext.Identity.IdentityManager;
 using ddNet.Logic.IXS.Model;
 using ddNet.BaseLogic.BaseModel;
-using ddNet.BaseLogic.ddNetMessaging.Signals.Games;
-using ddNet.Logic.Base.ddNetMessaging;
 using ddNet.BaseLogic.ddNetMessaging.Signals;
-using ddNet.BaseLogic.ddNetMessaging;
-using ddNet.Logic.IXS.Controller;
-using _DDNetLibs.Base;
-using ddNet.BaseLogic.ddNetMessaging.Signals.Chat;
 using GalleLix.Util;
-using ddNet.BaseLogic.Profile;
 
 public class GoToNextGameManager : zfMonoBehaviourSingleton<GoToNextGameManager>
 {
@@ -66,7 +58,7 @@ public class GoToNextGameManager : zfMonoBehaviourSingleton<GoToNextGameManager>
                             continue;
 
                         // Only games waiting on this player's own move qualify.
-                        if (!keyValuePair.Value.Data.AwaitingInputFromPlayers.Contains(ddNetIdentityManager.Instance.ddNetId))
+                        if (!keyValuePair.Value.Data.AwaitingInputFromPlayers.Contains(ddNetIdentityManagervNext.Instance.ddNetId))
                             continue;
 
                         if (MainGameScreenManager.Instance.InTutorial)
@@ -94,7 +86,7 @@ public class GoToNextGameManager : zfMonoBehaviourSingleton<GoToNextGameManager>
                     // Assumes the chosen game has at least one other player; First throws when
                     // every seat holds this player's id.
                     var opponent = nextgame.Players.Values.
-                                       First(player => player.Id != ddNetIdentityManager.Instance.ddNetId);
+                                       First(player => player.Id != ddNetIdentityManagervNext.Instance.ddNetId);
                     
                     ProfilePicsRepo.Instance.GetProfilePic(opponent.ImageUrl).
                         Done((tuple) =>

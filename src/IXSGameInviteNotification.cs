@@ -1,8 +1,3 @@
-using UnityEngine;
-using Assets2.Scripts.Net;
-using ddNet.BaseLogic.ddNetMessaging.Signals.Games;
-using ddNet.BaseLogic.ddNetMessaging.Signals;
-using ddNet.BaseLogic.ddNetMessaging;
 using ddNet.Logic.IXS.Model;
 
 /// <summary>

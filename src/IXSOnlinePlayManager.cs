@@ -1,26 +1,20 @@
 using System.Collections.Generic;
 
-using UnityEngine;
 using _DDNetLibs;
-using _DDNetLibs.Base;
 using Assets.Scripts;
-using Assets.Scripts.IXSHubs;
+using Assets._DDNetSharedScripts.OnlinePlayManagerNamespace;
+using Assets.__ddNetVNext.Identity.IdentityManager;
 
-using Promises;
 
 using I2.Loc;
-using UnityEngine.SceneManagement;
 using System;
 using System.Linq;
 using ddNet.BaseLogic.ddNetMessaging;
 using ddNet.Logic.Base.ddNetMessaging;
 using ddNet.BaseLogic.ddNetMessaging.Signals.Games;
-using ddNet.BaseLogic.ddNetMessaging.Signals.Social;
 using ddNet.BaseLogic.BaseModel;
 using ddNet.Logic.IXS.Controller;
-using ddNet.BaseLogic.Profile;
 using ddNet.BaseLogic.ddNetMessaging.Signals;
-using _DDNetLibs.rMobile.Core;
 using ddNet.Logic.IXS.Model;
 using NetS = Assets._DDNetLibs.Net.Net;
 
@@ -74,7 +68,7 @@ public class IXSOnlinePlayManager : OnlinePlayManagerBase<Game, Player, Statisti
     /// </summary>
     public override void MyGamesAPICall(Guid focusid)
     {
-        ddNetIdentityManager.Instance.RegisterOrLogin().Done(() =>
+        ddNetIdentityManagervNext.Instance.RegisterOrLogin().Done(() =>
         {
             LoadingBlockerManager.Instance.ShowBlock(LocalizationManager.GetTermTranslation("Loading running games"),
                 LocalizationManager.GetTermTranslation("Cancel"), () =>
@@ -86,7 +80,7 @@ public class IXSOnlinePlayManager : OnlinePlayManagerBase<Game, Player, Statisti
                 {
 
                     NetS.Social.RequestNotificationsThreadForUser(
-                            new StringSignal(ddNetIdentityManager._.GamePrefix))
+                            new StringSignal(ddNetIdentityManagervNext._.GamePrefix))
                         .Done((chatThreadSignal =>
                         {
                             List<Game> unarchivedEndedGames = new List<Game>();
@@ -187,7 +181,7 @@ public class IXSOnlinePlayManager : OnlinePlayManagerBase<Game, Player, Statisti
                             zfMonoBehaviourSingleton<ServerTimeHolder>.Instance.Time = mygamessignal.ServerTime.ToUniversalTime();
                             zfMonoBehaviourSingleton<AccountInformationHolder>.Instance.Id = mygamessignal.UserId;
 
-                            Guid myid = ddNetIdentityManager._.ddNetId;
+                            Guid myid = ddNetIdentityManagervNext._.ddNetId;
                             // Ended games are dropped from the running list, and games waiting on
                             // this player's move are moved to the front.
                             games =

@@ -1,9 +1,3 @@
-using UnityEngine;
-using _DDNetLibs.Base;
-using Assets.Scripts.IXSHubs;
-using Promises;
-using ddNet.BaseLogic.ddNetMessaging.Signals.Statistics;
-using ddNet.BaseLogic.ddNetMessaging.Signals.Profile;
 using ddNet.Logic.IXS.Model;
 using ddNet.BaseLogic.ddNetMessaging.Signals;
 

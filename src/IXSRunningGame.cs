@@ -1,11 +1,9 @@
 using System;
-using System.Linq;
+using Assets.__ddNetVNext.Identity.IdentityManager;
 using ddNet.BaseLogic.ddNetMessaging;
 using ddNet.Logic.IXS.Model;
 using I2.Loc;
-using Newtonsoft.Json.Converters;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// One list row for a running game or an incoming invitation, showing up to five player slots, the
@@ -53,7 +51,7 @@ public class IXSRunningGame : RunningGameBase<Game, Player, Statistics>
                 ActionPending.gameObject.SetActive(true);
                 // The green "Waiting for Action" text shows only when the local player's id is
                 // among those the game awaits input from.
-                var waitingforaction = game.AwaitingInputFromPlayers.Contains(ddNetIdentityManager.Instance.ddNetId); ;
+                var waitingforaction = game.AwaitingInputFromPlayers.Contains(ddNetIdentityManagervNext.Instance.ddNetId); ;
                 if (waitingforaction)
                 {
                     ActionPending.text = ScriptLocalization.Get("Waiting for Action");
@@ -140,7 +138,7 @@ public class IXSRunningGame : RunningGameBase<Game, Player, Statistics>
             TimeLeft.color = Color.red;
             updatetime = false;
             TimeLeft.text = ScriptLocalization.Get("Out of Time");
-            if (neededaction != ddNetIdentityManager.Instance.ddNetId)
+            if (neededaction != ddNetIdentityManagervNext.Instance.ddNetId)
             {
                 SurrenderButton.gameObject.SetActive(false);
                 VictoryButton.gameObject.SetActive(true);

@@ -1,10 +1,7 @@
 using System;
-using ddNet.BaseLogic.ddNetMessaging;
 using ddNet.BaseLogic.ddNetMessaging.Signals;
-using ddNet.BaseLogic.ddNetMessaging.Signals.Statistics;
 using ddNet.Logic.IXS.Model;
 using I2.Loc;
-using UnityEngine.UI;
 
 public class IXSSmallProfile : SmallProfileManager
 {

@@ -1,6 +1,5 @@
 using System.Linq;
 using ddNet.Logic.IXS.Model;
-using ddNet.Logic.IXS.Model.Client;
 using UnityEngine;
 using UnityEngine.UI;
 
