@@ -48,7 +48,11 @@ public abstract class MenuScreenManagerBase<TGame, TPlayer, TStats> : zfMonoBeha
     public void ReloadGame(TGame game)
     {
         MenuMask.SetActive(true);
-        zfTransitionQueueManager.Instance.Play("ToLoadingScreen", () => gameObject.SetActive(false));
+        zfTransitionQueueManager.Instance.Play("ToLoadingScreen", () =>
+        {
+            gameObject.SetActive(false);
+            MessageManager.Instance.DisplayReloadGame(((IBaseGameBase)game).Id);
+        });
     }
 
     /// <summary>

@@ -519,8 +519,9 @@ namespace Server
                     Message = online.Game.Id.ToString(),
                     Notification = new NotifyCustomTwoPlayerGameCreated
                     {
+                        GameId = online.Game.Id,
+                        CreatorId = creator.Id,
                         GamePrefix = GamePrefix,
-                        MessageType = typeof(NotifyCustomTwoPlayerGameCreated).FullName,
                         PlayerIdNamePics = seats,
                         AdditionalGameData = setup,
                     },

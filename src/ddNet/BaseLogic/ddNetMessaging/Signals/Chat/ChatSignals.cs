@@ -15,7 +15,7 @@ namespace ddNet.BaseLogic.ddNetMessaging.Signals.Chat
         public Guid Sender { get; set; }
         public string Message { get; set; }
         public DateTime Time { get; set; }
-        public ddNetNotificationBase Notification { get; set; }
+        public NotificationBase Notification { get; set; }
     }
 
     public class ChatThread
