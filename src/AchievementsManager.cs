@@ -21,8 +21,8 @@ public class AchievementsManager : zfMonoBehaviourSingleton<AchievementsManager>
 	private AchievementInfo achievements = null;
 	
 	/// <summary>
-	/// Maps internal achievement names to service IDs. A queued name missing here throws
-	/// KeyNotFoundException when sendtoservice is true.
+	/// Maps internal achievement names to service IDs. A queued name missing here is not reported
+	/// to the service.
 	/// </summary>
 	Dictionary<string, string> AchievementIDToGooglePlayID = new Dictionary<string, string>()
 		{ { "Noob", "GOOGLE_PLAY_ACHIEVEMENT_ID_NOOB" }, { "DavidGoliath", "GOOGLE_PLAY_ACHIEVEMENT_ID_DAVIDGOLIATH" }, { "ClanLegend", "GOOGLE_PLAY_ACHIEVEMENT_ID_CLANLEGEND" }, { "Chieftain", "GOOGLE_PLAY_ACHIEVEMENT_ID_CHIEFTAIN" }, { "Landlord", "GOOGLE_PLAY_ACHIEVEMENT_ID_LANDLORD" } };
@@ -104,18 +104,23 @@ public class AchievementsManager : zfMonoBehaviourSingleton<AchievementsManager>
 	}
 	
 	public void UnlockNoob(Guid userid) {
+		UnlockAchievement(userid, "Noob", true);
 	}
 	
 	public void UnlockDavidGoliath(Guid userid) {
+		UnlockAchievement(userid, "DavidGoliath", true);
 	}
 	
 	public void UnlockClanLegend(Guid userid) {
+		UnlockAchievement(userid, "ClanLegend", true);
 	}
 	
 	public void UnlockChieftain(Guid userid) {
+		UnlockAchievement(userid, "Chieftain", true);
 	}
 	
 	public void UnlockLandlord(Guid userid) {
+		UnlockAchievement(userid, "Landlord", true);
 	}
 	
 	/// <summary>
@@ -148,7 +153,7 @@ public class AchievementsManager : zfMonoBehaviourSingleton<AchievementsManager>
 					                                                                                     I2.Loc.ScriptLocalization.Get(cleanname)), null);
 					UnlockAchievement(name);
 					
-					if (sendtoservice) {
+					if (sendtoservice && AchievementIDToGooglePlayID.ContainsKey(name)) {
 						_DDNetLibs.Db.Log("Sending " + AchievementIDToGooglePlayID[name] + " to google achievements", null);
 						// Builds whose identifier contains "amazon" skip the Google Play call but
 						// still log and mark the achievement locally.

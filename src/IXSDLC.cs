@@ -1,7 +1,4 @@
 using UnityEngine;
-using Assets2.Scripts.Net;
-using ddNet.BaseLogic.ddNetMessaging.Signals.Profile;
-using Assets.Scripts.IXSHubs;
 using ddNet.BaseLogic.ddNetMessaging.Signals;
 using ddNet.BaseLogic.Profile;
 using ddNet.Logic.IXS.Model;

@@ -3,14 +3,12 @@ using AsmodeeNet.Foundation;
 using BestHTTP;
 using ddNet.BaseLogic;
 using ddNet.BaseLogic.ddNetApiCommands.Replys;
-using ddNet.BaseLogic.GameModes.Online;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
-using UnityEngine.Networking;
 
 namespace Assets._DDNetSharedScripts.Amplitude
 {

@@ -7,7 +7,6 @@ using Assets._DDNetSharedScripts.Amplitude.UserProperties;
 using BestHTTP;
 using System;
 using UnityEngine;
-using UnityEngine.Networking;
 
 namespace Assets._DDNetSharedScripts.Amplitude
 {

@@ -3,7 +3,6 @@ using Assets._DDNetSharedScripts;
 using Assets._DDNetSharedScripts.Amplitude;
 using BestHTTP;
 using UnityEngine;
-using UnityEngine.Networking;
 
 namespace Assets._DDNetSharedScripts.Amplitude
 {
