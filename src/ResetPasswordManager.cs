@@ -90,6 +90,7 @@ public class ResetPasswordManager : zfMonoBehaviourSingleton<ResetPasswordManage
             // through CancelAction once the message is confirmed.
             if (reply.Reply.Done)
             {
+                zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.HideBlock();
                 Step2Tweener.StartTransition("Enter");
             }
             else
@@ -97,18 +98,17 @@ public class ResetPasswordManager : zfMonoBehaviourSingleton<ResetPasswordManage
                 zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.ShowBlock(reply.Reply.ResetPasswordError, I2.Loc.ScriptLocalization.Get("Ok"), () =>
                 {
                     CancelAction();
-                });
+                }, 0f, true);
             }
         })
         .Fail(err =>
         {
-            // A transport failure leaves both steps hidden and only shows the error with an empty
-            // confirm callback.
+            // A transport failure shows the error, then returns through CancelAction like a refusal.
             MonoBehaviourSingleton<SoundManager>.Instance.Play("Error");
             zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.ShowBlock(err.ClientError, I2.Loc.ScriptLocalization.Get("Ok"), () =>
             {
-
-            });
+                CancelAction();
+            }, 0f, true);
         });
     }
 
@@ -151,12 +151,13 @@ public class ResetPasswordManager : zfMonoBehaviourSingleton<ResetPasswordManage
             sendRequest.Email = mail;
             sendRequest.NewPassword = password;
             sendRequest.Token = code;
-            // Only a completed reply is handled here; on a refused reset the step is shown again
-            // after the message so the user can retry.
+            // On a refused reset or a transport failure the step is shown again after the message
+            // so the user can retry.
             zfMonoBehaviourSingleton<WebServiceHelper>.Instance.ApiCall<ResetPasswordApiReply, ResetPasswordApiCommand>(sendRequest, false).Done(reply =>
             {
                 if (reply.Reply.Done)
                 {
+                    zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.HideBlock();
                     zfMonoBehaviourSingleton<LoginPanel>.Instance.GetComponent<zfUGUITweener>().StartTransition("Enter");
                 }
                 else
@@ -165,10 +166,18 @@ public class ResetPasswordManager : zfMonoBehaviourSingleton<ResetPasswordManage
                     zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.ShowBlock(reply.Reply.ResetPasswordError, I2.Loc.ScriptLocalization.Get("Ok"), () =>
                     {
                         Step2Tweener.StartTransition("Enter");
-                    });
+                    }, 0f, true);
                 }
 
 
+            })
+            .Fail(error =>
+            {
+                MonoBehaviourSingleton<SoundManager>.Instance.Play("Error");
+                zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.ShowBlock(error.ClientError, I2.Loc.ScriptLocalization.Get("Ok"), () =>
+                {
+                    Step2Tweener.StartTransition("Enter");
+                }, 0f, true);
             });
         }
     }
