@@ -22,6 +22,10 @@ namespace Assets._DDNetLibs.Net
 
 namespace Assets._DDNetLibs.Net.SignalRHubs
 {
+    public interface IGameHubBase
+    {
+    }
+
     public static class ddNetSignalRHubRunner
     {
         public static Promise<TReply> Execute<TReply, TParam>(Hub hub, string method, TParam signal, bool a = false, bool b = false)
@@ -96,39 +100,18 @@ public class LoginPanel : zfMonoBehaviourSingleton<LoginPanel>
     public static bool IsEmail(string s) { return s.Contains("@"); }
 }
 
-public class GameData<T, Q, R>
+namespace Assets.Scripts.IXSHubs
 {
-    public T Data { get; set; }
-    public bool IsLocal = false;
-    public List<Guid> LocalPlayers = new List<Guid>();
-}
+    public class PendingGameReply
+    {
+        public Game Game;
+    }
 
-public class GameHolderBase<T, Q, R> : zfMonoBehaviourSingleton<GameHolderBase<T, Q, R>>
-{
-    public Guid CurrentGameGuid { get; set; }
-    public Dictionary<Guid, GameData<T, Q, R>> Games { get; } = new Dictionary<Guid, GameData<T, Q, R>>();
-    public GameData<T, Q, R> GetCurrentGameData() { return Games.TryGetValue(CurrentGameGuid, out var g) ? g : null; }
-}
-
-public class GameHolder : GameHolderBase<Game, Player, Statistics>
-{
-}
-
-public class PendingGameReply
-{
-    public Game Game;
-}
-
-public class PendingGameHub
-{
-    public Promise<PendingGameReply> Game(GameSignal signal) { throw new NotImplementedException(); }
-}
-
-public class MessageManager : zfMonoBehaviourSingleton<MessageManager>
-{
-    public static PendingGameHub GameHub;
-    public void RequestBackToMenu(bool toRunning) { }
-    public void RequestChangeGame(Guid gameId) { }
+    public class garvoVoGameIXSHub : Hub, Assets._DDNetLibs.Net.SignalRHubs.IGameHubBase
+    {
+        public garvoVoGameIXSHub() : base("garvoVoGameIXSHub") { }
+        public Promise<PendingGameReply> Game(GameSignal signal) { throw new NotImplementedException(); }
+    }
 }
 
 // Belongs in stubs/UnityEngine/UI.cs (InputField): int selectionFocusPosition { get; set; } and void MoveTextEnd(bool shift).
@@ -139,4 +122,10 @@ public static class PendingInputFieldMembers
         public int selectionFocusPosition { get { return 0; } set { } }
         public void MoveTextEnd(bool shift) { }
     }
+}
+
+// Belongs on MessageManager/ClientMessageManagerBase (the lead's): RequestChangeGame(Guid gameId).
+public static class PendingMessageManagerMembers
+{
+    public static void RequestChangeGame(this MessageManager manager, Guid gameId) { throw new NotImplementedException(); }
 }
