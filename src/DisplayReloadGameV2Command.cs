@@ -1,3 +1,4 @@
+using ddNet.BaseLogic.AI;
 using Assets.Scripts;
 using Assets.Scripts.AIBehaveRuntime;
 using Assets.Scripts.Bridges;

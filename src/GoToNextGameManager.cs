@@ -1,3 +1,4 @@
+using ddNet.BaseLogic.ddNetMessaging.Signals.Games;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Linq;

@@ -1,3 +1,4 @@
+using Assets.__ddNetVNext.Identity.IdentityManager;
 using System.Collections.Generic;
 using Assets.Scripts.AIBehaveRuntime;
 using Assets.Scripts.Commands;

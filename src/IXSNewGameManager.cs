@@ -1,3 +1,4 @@
+using Assets.__ddNetVNext.Identity.IdentityManager;
 using System.Linq;
 using System;
 using System.Runtime.CompilerServices;

@@ -1,3 +1,4 @@
+using ddNet.BaseLogic.ddNetMessaging.Signals.Chat;
 using System.Collections.Generic;
 
 using _DDNetLibs;

@@ -1,3 +1,4 @@
+using Assets.__ddNetVNext.Identity.IdentityManager;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -61,6 +62,15 @@ public class MessageManager : ClientMessageManagerBase<Game, Player, Statistics,
     public void DisplayStartGame(bool local, GameType gameType, Guid[] aiplayers, List<PlayerIdNamePic> playerIdNamePics, Guid[] localplayers, Guid gameid, int turntimeminutes, IAdditionalGameData additionalGameData)
     {
         TryDisplay(new DisplayStartGameCommand(local, gameType, aiplayers, playerIdNamePics, localplayers, gameid, turntimeminutes, additionalGameData));
+    }
+
+    /// <summary>
+    /// Opens a running game on the match screen, rebuilt from its setup and turn steps.
+    /// </summary>
+    public void DisplayReloadGame(Guid gameId)
+    {
+        var data = GameHolderBase<Game, Player, Statistics>.Instance.Games[gameId];
+        TryDisplay(new DisplayReloadGameV2Command(data.Data, data.IsLocal));
     }
 
     public void DisplayStartTutorial(int v)

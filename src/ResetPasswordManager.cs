@@ -105,7 +105,7 @@ public class ResetPasswordManager : zfMonoBehaviourSingleton<ResetPasswordManage
         {
             // A transport failure shows the error, then returns through CancelAction like a refusal.
             MonoBehaviourSingleton<SoundManager>.Instance.Play("Error");
-            zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.ShowBlock(err.ClientError, I2.Loc.ScriptLocalization.Get("Ok"), () =>
+            zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.ShowBlock(err.ErrorVNext, I2.Loc.ScriptLocalization.Get("Ok"), () =>
             {
                 CancelAction();
             }, 0f, true);
@@ -174,7 +174,7 @@ public class ResetPasswordManager : zfMonoBehaviourSingleton<ResetPasswordManage
             .Fail(error =>
             {
                 MonoBehaviourSingleton<SoundManager>.Instance.Play("Error");
-                zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.ShowBlock(error.ClientError, I2.Loc.ScriptLocalization.Get("Ok"), () =>
+                zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.ShowBlock(error.ErrorVNext, I2.Loc.ScriptLocalization.Get("Ok"), () =>
                 {
                     Step2Tweener.StartTransition("Enter");
                 }, 0f, true);

@@ -1,3 +1,4 @@
+using Assets.__ddNetVNext.Identity.IdentityManager;
 using System;
 using System.Linq;
 using ddNet.BaseLogic.BaseModel;

@@ -40,6 +40,21 @@ public class ddNetSocialHub : Hub
         return ddNetSignalRHubRunner.Execute<ChatThreadSignal, StringSignal>(this, "RequestNotificationsThreadForUser", gamePrefix);
     }
 
+    public Promise<EmptySignal> FriendRequest(GuidSignal accountId)
+    {
+        return ddNetSignalRHubRunner.Execute(this, "FriendRequest", accountId);
+    }
+
+    public Promise<EmptySignal> AcceptFriendRequest(GuidSignal accountId)
+    {
+        return ddNetSignalRHubRunner.Execute(this, "AcceptFriendRequest", accountId);
+    }
+
+    public Promise<EmptySignal> RejectFriendRequest(GuidSignal accountId)
+    {
+        return ddNetSignalRHubRunner.Execute(this, "RejectFriendRequest", accountId);
+    }
+
     public Promise<EmptySignal> RemoveReplayFromAccount(RemoveReplayFromAccountSignal signal)
     {
         return ddNetSignalRHubRunner.Execute(this, "RemoveReplayFromAccount", signal);

@@ -38,7 +38,13 @@ public static partial class Scene
         var commerce = Child<CommerceController>(match, "Commerce");
         var pricing = new DragCounterController[3];
         for (int i = 0; i < pricing.Length; i++)
-            pricing[i] = Child<DragCounterController>(commerce.gameObject, "Price" + (i + 1));
+        {
+            var price = Child(commerce.gameObject, "Price" + (i + 1));
+            price.AddComponent<CanvasGroup>();
+            price.AddComponent<Image>();
+            price.AddComponent<Button>();
+            pricing[i] = price.AddComponent<DragCounterController>();
+        }
         Set(commerce, "pricingController", pricing);
         Set(commerce, "coinVisuals", new[] { Child<Image>(commerce.gameObject, "Coins1"), Child<Image>(commerce.gameObject, "Coins5"), Child<Image>(commerce.gameObject, "Coins10") });
         Set(commerce, "coinStages", new[] { 1, 5, 10 });
@@ -62,16 +68,16 @@ public static partial class Scene
         Set(tileSlots, "constructionConfirm", confirm);
 
         var map = Child<MapController>(match, "Map");
-        var fog = new GameObject("Fog");
-        fog.SetActive(false);
+        var fog = Host.Prefab("Fog");
         fog.AddComponent<Image>();
         fog.AddComponent<TileDropController>();
         Set(map, "FogPrefab", fog);
         var zoom = Child<MapZoom>(match, "MapZoom");
         Set(zoom, "zoomAnimation", AnimationCurve.Linear(0, 0, 1, 1));
-        Set(zoom, "cameraControl", Child<OrthographicCameraController>(match, "CameraControl"));
+        Set(zoom, "cameraControl", camera.gameObject.AddComponent<OrthographicCameraController>());
 
         var scoring = Child<ScoringController>(match, "Scoring");
+        Slide(scoring.gameObject, true);
         var scoringSlots = new Transform[4];
         var infos = new ScoringInfo[4];
         var frames = new GameObject[4];
@@ -115,7 +121,8 @@ public static partial class Scene
         hotSeat.gameObject.AddComponent<Button>().onClick.AddListener(hotSeat.BlendClicked);
         var gameOver = Child<GameOverScreen>(match, "GameOver");
         Button(gameOver.gameObject, "ExitButton", "To the menu", gameOver.ExitClicked);
-        foreach (var type in new[] { typeof(TileViewController), typeof(TileBagInfoController), typeof(TileAnimationHelper), typeof(TokenAnimationHelper), typeof(ActionPromptController), typeof(GameOverlaysManager), typeof(InputBlock), typeof(KrakenController), typeof(HelpLayer), typeof(ScoringHistoryController), typeof(ScoresManager) })
+        Child<CanvasGroup>(match, "TileBagInfoController").gameObject.AddComponent<TileBagInfoController>();
+        foreach (var type in new[] { typeof(TileViewController), typeof(TileAnimationHelper), typeof(TokenAnimationHelper), typeof(ActionPromptController), typeof(GameOverlaysManager), typeof(InputBlock), typeof(KrakenController), typeof(HelpLayer), typeof(ScoringHistoryController), typeof(ScoresManager) })
             Child(match, type.Name).AddComponent(type);
 
         BuildPrefabs();
@@ -174,8 +181,7 @@ public static partial class Scene
     /// <summary>An inactive object to clone, with a label its clones show.</summary>
     private static GameObject Prefab(string name, string label)
     {
-        var prefab = new GameObject(name);
-        prefab.SetActive(false);
+        var prefab = Host.Prefab(name);
         if (label != null)
             Child(prefab, "Label", label);
         return prefab;

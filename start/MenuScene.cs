@@ -110,14 +110,13 @@ public static partial class Scene
     /// <summary>A player card prefab: name, picture, and the drag handler that moves or copies it.</summary>
     private static GameObject PlayerCard(string name, System.Type dragHandler)
     {
-        var card = new GameObject(name);
-        card.SetActive(false);
+        var card = Host.Prefab(name);
         var player = card.AddComponent<MenuPlayer>();
         player.NameText = Child<Text>(card, "Name");
         player.Image = Child<RawImage>(card, "Picture");
         card.AddComponent<Button>();
         card.AddComponent<CanvasGroup>();
-        card.AddComponent(dragHandler);
+        Set(card.AddComponent(dragHandler), "DragTriggerDir", DragTriggerDir.Horizontal);
         return card;
     }
 

@@ -2,6 +2,7 @@
 // keyboard or from a file given with --script FILE.
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 public static class Program
@@ -25,8 +26,8 @@ public static class Program
     /// <summary>Runs one typed command; false on quit.</summary>
     public static bool Command(string line)
     {
-        var parts = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        var arg = line.Length > parts[0].Length ? line.Substring(parts[0].Length).Trim() : "";
+        var parts = System.Text.RegularExpressions.Regex.Matches(line, "\"[^\"]*\"|\\S+").Select(m => m.Value.Trim('"')).ToArray();
+        var arg = string.Join(" ", parts.Skip(1));
         switch (parts[0])
         {
             case "quit":
@@ -46,6 +47,17 @@ public static class Program
                 if (parts.Length < 3 || !Host.Drag(Host.FindByPath(parts[1], false), Host.FindByPath(parts[2], false)))
                     Console.WriteLine("nothing draggable: " + arg);
                 break;
+            case "type":
+                var field = Host.FindByPath(parts.Length > 1 ? parts[1] : "", false)?.GetComponent<UnityEngine.UI.InputField>();
+                if (field == null)
+                    Console.WriteLine("no input field: " + arg);
+                else
+                {
+                    field.Select();
+                    field.text = parts.Length > 2 ? parts[2] : "";
+                    field.onEndEdit.Invoke(field.text);
+                }
+                break;
             case "key":
                 Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));
                 break;
@@ -53,7 +65,7 @@ public static class Program
                 Host.Resize(int.Parse(parts[1]), int.Parse(parts[2]));
                 break;
             default:
-                Console.WriteLine("commands: click Class.Method | click path/to/object | drag from to | key Name | resize W H | wait seconds | screen | quit");
+                Console.WriteLine("commands: click Class.Method | click path/to/object | drag from to | type field text | key Name | resize W H | wait seconds | screen | quit");
                 return true;
         }
         Host.RunFrame();

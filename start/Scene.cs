@@ -6,24 +6,35 @@ using System.Collections.Generic;
 using System.Reflection;
 using Assets.Scripts.AIBehaveRuntime;
 using Assets.Scripts.Shared;
+using Assets.__ddNetVNext.Identity.IdentityManager;
+using Assets._DDNetSharedScripts.Amplitude;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static partial class Scene
 {
     private static readonly List<GameObject> toActivate = new List<GameObject>();
+    private static Camera camera;
 
     /// <summary>Empties the engine and loads the scene; its objects wake up as they are activated.</summary>
     public static void Build()
     {
         Host.Reset();
+        Host.SceneLoader = Build;
         PlayerPrefs.Reload();
         toActivate.Clear();
         new GameObject("EventSystem", typeof(EventSystem));
-        new GameObject("Camera", typeof(Camera));
-        foreach (var type in new[] { typeof(ServerTimeHolder), typeof(SteamStatsAndAchievements), typeof(SoundManager), typeof(ParameterHolder), typeof(MenuBackroundSingleton), typeof(GameHolder), typeof(DataHolder), typeof(MessageManager), typeof(LPManager) })
-            Root(type.Name).AddComponent(type);
+        camera = Root("Camera").AddComponent<Camera>();
+        foreach (var type in new[] { typeof(ServerTimeHolder), typeof(SteamStatsAndAchievements), typeof(SoundManager), typeof(ParameterHolder), typeof(MenuBackroundSingleton), typeof(GameHolder), typeof(DataHolder), typeof(MessageManager), typeof(LPManager),
+            typeof(ddNetIdentityManagervNext), typeof(SRManager), typeof(SRCoreManager), typeof(WebServiceHelper), typeof(AccountInformationHolder), typeof(AchievementsManager), typeof(AmplitudeManager), typeof(GoToNextGameManager),
+            typeof(IXSOnlinePlayManager), typeof(ProfileRepo), typeof(ProfilePicsRepo), typeof(ChatThreadsManager), typeof(ReplayManager) })
+        {
+            var component = Root(type.Name).AddComponent(type);
+            if (component is ParameterHolder parameters)
+                parameters.IsddNetVNext = false;
+        }
 
         var canvas = Root("Canvas");
         canvas.AddComponent<Canvas>();
@@ -82,7 +93,7 @@ public static partial class Scene
     private static Button Button(GameObject parent, string name, string label, Action onClick)
     {
         var button = Child<Button>(parent, name, label);
-        button.onClick.AddListener(() => onClick());
+        button.onClick.AddListener((UnityAction)Delegate.CreateDelegate(typeof(UnityAction), onClick.Target, onClick.Method));
         return button;
     }
 
@@ -107,13 +118,12 @@ public static partial class Scene
         return pose;
     }
 
-    /// <summary>A panel that fades in and out; a hidden one ignores clicks.</summary>
+    /// <summary>A panel that fades in and out.</summary>
     private static zfCanvasGroupTweener Fade(GameObject panel, bool shown)
     {
         var tweener = panel.AddComponent<zfCanvasGroupTweener>();
         var group = panel.GetComponent<CanvasGroup>();
         group.alpha = shown ? 1f : 0f;
-        group.blocksRaycasts = shown;
         tweener.Transitions.Add(new zfCanvasGroupData { TransitionName = "Enter", Alpha = 1f });
         tweener.Transitions.Add(new zfCanvasGroupData { TransitionName = "Exit", Alpha = 0f });
         Set(tweener, "currentTransition", shown ? "Enter" : "Exit");

@@ -32,6 +32,10 @@ namespace Promises {
 			promise.Settle( PromiseState.Resolved, default( T ) );
 		}
 
+		public static implicit operator Promise<T>( Deferred<T> deferred ) {
+			return deferred.Promise();
+		}
+
 		public void Resolve( T value ) {
 			promise.Settle( PromiseState.Resolved, value );
 		}

@@ -470,7 +470,7 @@ namespace Server
                         ChatThread = new ChatThread { Id = account.Id, ChatMessages = account.Notifications.Where(n => n.Notification == null || n.Notification.GamePrefix == prefix).ToList() },
                     };
                 case "ddnetsocialhub.removereplayfromaccount":
-                    account.RemovedReplays.Add(call.Arg<ddNet.BaseLogic.ddNetMessaging.Signals.Social.RemoveReplayFromAccountSignal>().GameId);
+                    account.RemovedReplays.Add(call.Arg<ddNet.BaseLogic.ddNetMessaging.Signals.RemoveReplayFromAccountSignal>().GameId);
                     return new EmptySignal();
                 case "ddnetsocialhub.concretereplay":
                     return new ddNet.BaseLogic.ddNetMessaging.Signals.Social.GameReplayDataSignal { Replay = Replay(account, call.Arg<GuidSignal>().Guid) };

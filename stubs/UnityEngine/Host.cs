@@ -17,11 +17,19 @@ namespace UnityEngine
     {
         public const float FrameTime = 1f / 30f;
 
+        /// <summary>How far the pointer moves sideways when a drag starts.</summary>
+        public const float DragStep = 100f;
+
         internal static readonly List<GameObject> roots = new List<GameObject>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
         internal static readonly List<Invocation> invokes = new List<Invocation>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+
+        internal static bool reloadRequested;
+
+        /// <summary>Builds the scene; the start program sets it, and a scene load calls it.</summary>
+        public static System.Action SceneLoader;
 
         /// <summary>Plugins that tick once a frame (GoKit's tweens) hook in here.</summary>
         public static event Action FrameUpdate;
@@ -198,6 +206,14 @@ namespace UnityEngine
         }
 
         // ---------- Instantiate ----------
+
+        /// <summary>A prefab: an object outside the scene that stays asleep and is only cloned.</summary>
+        public static GameObject Prefab(string name)
+        {
+            var g = new GameObject(name) { prefab = true };
+            roots.Remove(g);
+            return g;
+        }
 
         internal static Object Clone(Object original, Transform parent)
         {
@@ -411,10 +427,18 @@ namespace UnityEngine
             RunCoroutines(false);
             foreach (var b in behaviours.ToList())
                 if (b.started && !b.destroyed && b.isActiveAndEnabled) Call(b, "LateUpdate");
+            GUI.labels.Clear();
+            foreach (var b in behaviours.ToList())
+                if (b.started && !b.destroyed && b.isActiveAndEnabled) Call(b, "OnGUI");
             RunCoroutines(true);
             foreach (var o in destroyQueue.ToList()) DestroyNow(o);
             destroyQueue.Clear();
             Input.EndFrame();
+            if (reloadRequested && SceneLoader != null)
+            {
+                reloadRequested = false;
+                SceneLoader();
+            }
         }
 
         /// <summary>Runs frames for the given seconds of real time.</summary>
@@ -432,7 +456,16 @@ namespace UnityEngine
             var parts = path.Trim('/').Split('/');
             var all = AllObjects().Where(g => includeInactive || g.activeInHierarchy).ToList();
             return all.FirstOrDefault(g => Matches(g, parts))
+                ?? all.FirstOrDefault(g => g.components.OfType<Text>().Any(t => t.text == path))
                 ?? (includeInactive ? null : AllObjects().FirstOrDefault(g => Matches(g, parts)));
+        }
+
+        /// <summary>The object itself or the nearest one above it with a handler of the kind, as events bubble up.</summary>
+        private static GameObject Handler<T>(GameObject g)
+        {
+            for (var t = g.transform; t != null; t = t.parent)
+                if (t.GetComponent<T>() != null) return t.gameObject;
+            return g;
         }
 
         private static bool Matches(GameObject g, string[] parts)
@@ -470,6 +503,8 @@ namespace UnityEngine
         public static bool Click(GameObject g)
         {
             if (g == null || !Clickable(g)) return false;
+            if (g.GetComponent<Selectable>() == null && g.GetComponent<IPointerClickHandler>() == null)
+                g = Handler<Selectable>(g) is GameObject s && s.GetComponent<Selectable>() != null ? s : Handler<IPointerClickHandler>(g);
             var data = new PointerEventData(EventSystem.current) { position = ScreenPoint(g), pointerPress = g, pointerEnter = g };
             data.pointerCurrentRaycast = new RaycastResult { gameObject = g };
             foreach (var h in g.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
@@ -486,13 +521,23 @@ namespace UnityEngine
         public static bool Drag(GameObject from, GameObject to)
         {
             if (from == null || !Clickable(from)) return false;
-            var data = new PointerEventData(EventSystem.current) { position = ScreenPoint(from), pointerDrag = from, pointerPress = from };
+            from = Handler<IBeginDragHandler>(from);
+            var start = ScreenPoint(from);
+            Input.mousePosition = start;
+            var data = new PointerEventData(EventSystem.current) { position = start, pointerDrag = from, pointerPress = from };
             data.pointerCurrentRaycast = new RaycastResult { gameObject = from };
             foreach (var h in from.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
-            data.position = to == null ? data.position : ScreenPoint(to);
-            data.pointerEnter = to;
-            data.pointerCurrentRaycast = new RaycastResult { gameObject = to };
-            foreach (var h in from.GetComponents<IDragHandler>()) h.OnDrag(data);
+            // The pointer first leaves the object sideways, as a finger pulls a card out of a list,
+            // then moves onto the target.
+            foreach (var point in new[] { start + new Vector2(DragStep, 0), to == null ? start : ScreenPoint(to) })
+            {
+                Input.mousePosition = point;
+                data.delta = point - data.position;
+                data.position = point;
+                data.pointerEnter = to;
+                data.pointerCurrentRaycast = new RaycastResult { gameObject = to };
+                foreach (var h in from.GetComponents<IDragHandler>()) h.OnDrag(data);
+            }
             if (to != null)
             {
                 for (var t = to.transform; t != null; t = t.parent)
@@ -524,6 +569,7 @@ namespace UnityEngine
         {
             var sb = new StringBuilder();
             foreach (var g in roots.ToList()) Print(g, 0, sb);
+            foreach (var label in GUI.labels) sb.Append(label).Append('\n');
             return sb.ToString();
         }
 

@@ -79,6 +79,7 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfValue = true;
         internal bool placeholder;
+        internal bool prefab;
 
         public GameObject() : this("New Game Object") { }
 
@@ -105,7 +106,7 @@ namespace UnityEngine
 
         public bool activeInHierarchy
         {
-            get { return !destroyed && activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
+            get { return !destroyed && activeSelfValue && (transform.parent == null ? !prefab : transform.parent.gameObject.activeInHierarchy); }
         }
 
         public void SetActive(bool value)

@@ -192,6 +192,10 @@ namespace UnityEngine.UI
             }
         }
 
+        public int selectionFocusPosition { get; set; }
+
+        public void MoveTextEnd(bool shift) { selectionFocusPosition = value.Length; }
+
         public bool isFocused { get { return EventSystems.EventSystem.current?.currentSelectedGameObject == gameObject; } }
 
         public void ActivateInputField() { Select(); }

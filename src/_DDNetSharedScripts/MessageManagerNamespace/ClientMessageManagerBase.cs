@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Assets._DDNetLibs.Net.SignalRHubs;
 using Assets.Scripts.Commands;
@@ -137,6 +138,37 @@ namespace _DDNetSharedScripts.MessageManagerNamespace
         public void DisplaySurrender(Guid surrenderId, Guid gameId)
         {
             TryDisplay(new DisplaySurrenderCommand(surrenderId, gameId));
+        }
+
+        public void RequestChangeGame(Guid gameId)
+        {
+            TryRequest(new RequestChangeGameCommand(gameId));
+        }
+
+        public void DisplayReplayGame(GameReplayData data)
+        {
+            TryDisplay(new DisplayReplayGameCommand(data));
+        }
+
+        /// <summary>
+        /// Keeps a game as a local game with every seat played on this device, and opens it.
+        /// </summary>
+        public void AddLocalGameForDebugging(TGame game)
+        {
+            zfMonoBehaviourSingleton<GameHolderBase<TGame, TPlayer, TStatistics>>.Instance.Games[game.Id] = new GameData<TGame, TPlayer, TStatistics>
+            {
+                Data = game,
+                IsLocal = true,
+                AiPlayers = new List<Guid>(),
+                LocalPlayers = game.Players.Keys.ToList()
+            };
+            zfMonoBehaviourSingleton<MenuScreenManagerBase<TGame, TPlayer, TStatistics>>.Instance.ReloadGame(game);
+        }
+
+        /// <summary>Loads the scene anew, as the app does when it starts.</summary>
+        public void RestartApp()
+        {
+            UnityEngine.SceneManagement.SceneManager.LoadScene(0);
         }
 
         public void InteractionAdvanceReplay()

@@ -24,6 +24,11 @@ namespace Assets._DDNetLibs.Net
             return JsonConvert.SerializeObject(obj, Formatting.None, Settings);
         }
 
+        public static string SerializePretty(object obj)
+        {
+            return JsonConvert.SerializeObject(obj, Formatting.Indented, Settings);
+        }
+
         public static T Deserialize<T>(string json)
         {
             return JsonConvert.DeserializeObject<T>(json, Settings);

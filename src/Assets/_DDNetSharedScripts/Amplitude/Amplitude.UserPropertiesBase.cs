@@ -1,3 +1,4 @@
+using Assets.__ddNetVNext.Identity.IdentityManager;
 using _DDNetSharedScripts;
 using Assets._DDNetSharedScripts.Amplitude;
 using System;
@@ -35,7 +36,7 @@ namespace Assets._DDNetSharedScripts.Amplitude
         {
             app_boot_session_id = AmplitudeManager.Instance.app_boot_session_id;
             this.backend_platform = "IXMETIA";
-            this.backend_user_id = ddNetIdentityManager.Instance.ddNetId.ToString();
+            this.backend_user_id = ddNetIdentityManagervNext.Instance.ddNetId.ToString();
             this.ua_platform = "AsmodeeCrossPromo";
             this.ua_user_id = this.ua_channel = String.Empty;
             if (Application.platform != RuntimePlatform.Android && Application.platform != RuntimePlatform.IPhonePlayer)

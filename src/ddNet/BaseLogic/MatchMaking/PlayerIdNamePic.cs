@@ -6,5 +6,6 @@ namespace ddNet.BaseLogic.MatchMaking
     {
         public Guid Id { get; set; }
         public string Name { get; set; }
+        public string ImageUrl { get; set; }
     }
 }

@@ -15,6 +15,8 @@ namespace ddNet.BaseLogic.ddNetMessaging
         {
             get { return GetType().FullName; }
         }
+
+        public string GamePrefix { get; set; }
     }
 
     /// <summary>
@@ -23,7 +25,6 @@ namespace ddNet.BaseLogic.ddNetMessaging
     public class NotifyCustomTwoPlayerGameCreated : NotificationBase
     {
         public Guid GameId { get; set; }
-        public string GamePrefix { get; set; }
         public Guid CreatorId { get; set; }
         public string CreatorPicture { get; set; }
         public List<PlayerIdNamePic> PlayerIdNamePics { get; set; } = new List<PlayerIdNamePic>();

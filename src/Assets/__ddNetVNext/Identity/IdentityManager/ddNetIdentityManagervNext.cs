@@ -9,7 +9,6 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
     using ddNet.BaseLogic.ddNetApiCommands_v2;
     using ddNet.BaseLogic.ddNetApiCommands_v2.Replys;
     using RentaBex.AccountManagement.Samples.Views;
-    using RentaBex.AccountManagement.SDK;
 
     /// <summary>
     /// Singleton that owns the signed-in token state, persists it to PlayerPrefs and hands out

@@ -6,5 +6,7 @@ namespace ddNet.BaseLogic.Mechanics.ELO_Rating
     {
         public Guid AccountId { get; set; }
         public int RankingPoints { get; set; }
+        public int RankingPointsOld { get; set; }
+        public string RankName { get; set; }
     }
 }

@@ -2,7 +2,7 @@ using ddNet.BaseLogic.BaseModel;
 
 namespace ddNet.Logic.IXS.Model
 {
-    public class Statistics : IGameStatistics
+    public class Statistics : GameStatisticsBase
     {
         public int TilesPlaced { get; set; }
         public int GoldEarned { get; set; }

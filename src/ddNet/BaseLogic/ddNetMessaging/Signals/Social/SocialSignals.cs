@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using ddNet.BaseLogic.BaseModel;
 using ddNet.BaseLogic.Profile;
 
-namespace ddNet.BaseLogic.ddNetMessaging.Signals.Social
+namespace ddNet.BaseLogic.ddNetMessaging.Signals
 {
     public class RemoveReplayFromAccountSignal : ddNetBaseSignal<RemoveReplayFromAccountSignal>
     {
@@ -20,7 +20,10 @@ namespace ddNet.BaseLogic.ddNetMessaging.Signals.Social
             GameId = gameId;
         }
     }
+}
 
+namespace ddNet.BaseLogic.ddNetMessaging.Signals.Social
+{
     public class GameReplayDataSignal : ddNetBaseSignal<GameReplayDataSignal>
     {
         public GameReplayData Replay { get; set; }
