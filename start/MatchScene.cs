@@ -166,8 +166,10 @@ public static partial class Scene
             holder.ScoringTilePrefabs[i] = Prefab("ScoringCard" + i, "Scoring card " + i);
         holder.GoldToken = Prefab("GoldToken", "");
         holder.ScoreToken = Prefab("ScoreToken", "");
-        holder.NewTileMarker = Prefab("NewTileMarker", null);
-        holder.RotateMarker = Prefab("RotateMarker", null);
+        holder.NewTileMarker = Prefab("NewTileMarker", "new");
+        holder.NewTileMarker.AddComponent<CanvasGroup>();
+        holder.RotateMarker = Prefab("RotateMarker", "tap to turn");
+        holder.RotateMarker.AddComponent<CanvasGroup>();
 
         var ai = Root("AIHolder").AddComponent<AIHolder>();
         ai.AIPrefabs = new GameObject[5];

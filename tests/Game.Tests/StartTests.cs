@@ -25,14 +25,27 @@ public class StartTests
         return output.ToString();
     }
 
+    /// <summary>Loads the scene with saved data in a fresh folder of its own.</summary>
+    public static void Load()
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString()));
+        UnityEngine.Random.InitState(1);
+        Scene.Build();
+    }
+
+    /// <summary>Plays the intro through to the main menu.</summary>
+    public static void ToMenu()
+    {
+        Load();
+        Type("wait 4", "click Intro", "wait 2");
+    }
+
     [Fact]
     public void TheProgramStartsShowsItsScreenAndQuits()
     {
-        Scene.Build();
+        Load();
         var screen = Type("screen");
-        Assert.Contains("Menu \"Menu\"", screen);
-        Assert.Contains("LocalButton \"Local game\"", screen);
-        Assert.DoesNotContain("Loading", screen);
+        Assert.Contains("StudioLogo \"Studio\"", screen);
         Assert.False(Program.Command("quit"));
     }
 }

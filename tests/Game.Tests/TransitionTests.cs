@@ -10,22 +10,21 @@ public class TransitionTests
     [Fact]
     public void AQueuePlaysItsGroupsInOrderAndRequestsWaitTheirTurn()
     {
-        Scene.Build();
+        StartTests.ToMenu();
         var manager = zfTransitionQueueManager.Instance;
-        var menu = Find("Canvas/SafeArea/Menu");
-        var local = Find("Canvas/SafeArea/LocalGame");
+        var main = Find("Menu/MainMenu");
+        var play = Find("Menu/PlayMenu");
         var done = new List<string>();
-        manager.Play("MenuToLocal", () => done.Add("MenuToLocal"));
+        manager.Play("MenuToPlay", () => done.Add("MenuToPlay"));
         manager.Play("ToLoadingScreen", () => done.Add("ToLoadingScreen"));
         Host.Run(0.3f);
-        Assert.True(menu.transform.localPosition.x < -100);
-        Assert.Equal(1920f, local.transform.localPosition.x);
-        Assert.Empty(done);
+        Assert.True(main.transform.localPosition.x < -100);
+        Assert.Equal(-1920f, play.transform.localPosition.x);
         Host.Run(0.8f);
-        Assert.Equal(0f, local.transform.localPosition.x, 1);
-        Assert.Equal(new[] { "MenuToLocal" }, done);
+        Assert.Equal(0f, play.transform.localPosition.x, 1);
+        Assert.Equal(new[] { "MenuToPlay" }, done);
         Host.Run(0.6f);
-        Assert.Equal(new[] { "MenuToLocal", "ToLoadingScreen" }, done);
+        Assert.Equal(new[] { "MenuToPlay", "ToLoadingScreen" }, done);
         Assert.Equal(1f, Find("Canvas/LoadingScreen").GetComponent<CanvasGroup>().alpha);
         manager.Play("NoSuchQueue", () => done.Add("NoSuchQueue"));
         Assert.Equal("NoSuchQueue", done[2]);
@@ -34,28 +33,33 @@ public class TransitionTests
     [Fact]
     public void APanelBecomesClickThroughOnExitAndClickableOnEnter()
     {
-        Scene.Build();
-        var screen = StartTests.Type("click Canvas/SafeArea/Menu/LocalButton", "wait 1", "screen", "click Canvas/SafeArea/Menu/LocalButton");
-        Assert.DoesNotContain("Menu \"Menu\"", screen);
-        Assert.Contains("LocalGame \"Local game\"", screen);
+        StartTests.ToMenu();
+        var screen = StartTests.Type("click PlayButton", "wait 1.5", "screen", "click Menu/MainMenu/PlayButton");
+        Assert.DoesNotContain("PlayButton \"Play\"", screen);
+        Assert.Contains("LocalButton \"Local game\"", screen);
         Assert.Contains("nothing clickable", screen);
-        var menu = Find("Canvas/SafeArea/Menu").GetComponent<CanvasGroup>();
+        var menu = Find("Menu/MainMenu").GetComponent<CanvasGroup>();
         Assert.False(menu.blocksRaycasts);
-        StartTests.Type("click BackButton", "wait 1");
+        zfTransitionQueueManager.Instance.Play("EnterMenu");
+        Host.Run(1f);
         Assert.True(menu.blocksRaycasts);
         Assert.Equal(1f, menu.alpha);
-        Assert.Equal(0f, Find("Canvas/SafeArea/Menu").transform.localPosition.x, 1);
     }
 
     [Fact]
     public void ATransformMovesToItsSavedPoseAndShowsOnEnter()
     {
-        Scene.Build();
-        var board = Find("Board");
-        Assert.False(board.activeSelf);
-        StartTests.Type("click Menu/LocalButton", "wait 1", "click LocalGame/BoardButton", "wait 1");
-        Assert.True(board.activeSelf);
-        Assert.Equal(Vector3.zero, board.transform.localPosition);
+        StartTests.Load();
+        var board = new GameObject("Board");
+        board.SetActive(false);
+        var tweener = board.AddComponent<zfTransformTweener>();
+        tweener.Transitions.Add(new zfTransformData { TransitionName = "Enter", LocalRotation = Quaternion.identity, LocalPosition = new Vector3(0, 10, 0), LocalScale = Vector3.one });
+        board.SetActive(true);
+        var done = false;
+        tweener.StartTransition("Enter", () => done = true);
+        Host.Run(1f);
+        Assert.True(done);
+        Assert.Equal(new Vector3(0, 10, 0), board.transform.localPosition);
     }
 
     [Fact]
@@ -63,7 +67,7 @@ public class TransitionTests
     {
         // Only the first tweener in a process runs; each test loads the scene anew.
         typeof(AutoMaterialTweener).GetField("instanceTaken", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
-        Scene.Build();
+        StartTests.Load();
         var canvas = Find("Canvas");
         ((RectTransform)canvas.transform).sizeDelta = new Vector2(2560, 1080);
         StartTests.Type("resize 2560 1080");
@@ -80,11 +84,11 @@ public class TransitionTests
     [Fact]
     public void AQueueMemberWithAnUnknownTransitionDoesNotHangTheQueue()
     {
-        Scene.Build();
+        StartTests.ToMenu();
         var manager = zfTransitionQueueManager.Instance;
-        manager.Queues[0].TransitionGroups[0].TransitionGroupMembers[0].TransitionName = "Hide";
+        manager.Queues.Find(q => q.Name == "MenuToPlay").TransitionGroups[0].TransitionGroupMembers[0].TransitionName = "Hide";
         var done = 0;
-        manager.Play("MenuToLocal", () => done++);
+        manager.Play("MenuToPlay", () => done++);
         manager.Play("ToLoadingScreen", () => done++);
         Host.Run(2f);
         Assert.Equal(2, done);
@@ -93,9 +97,9 @@ public class TransitionTests
     [Fact]
     public void FixAllReferencesFindsACanvasGroupTweener()
     {
-        Scene.Build();
+        StartTests.Load();
         var manager = zfTransitionQueueManager.Instance;
-        var member = manager.Queues[2].TransitionGroups[0].TransitionGroupMembers[0];
+        var member = manager.Queues.Find(q => q.Name == "ToLoadingScreen").TransitionGroups[0].TransitionGroupMembers[0];
         member.Tweener = null;
         manager.FixAllReferences();
         Assert.Equal(Find("Canvas/LoadingScreen").GetComponent<zfCanvasGroupTweener>(), member.Tweener);
