@@ -251,7 +251,7 @@ public abstract class IntroManagerBase<T, Q, R> : zfMonoBehaviourSingleton<Intro
 			currentTween2.complete();
 			currentTween2 = null;
 		}
-		if (waitRun != null)
+		if (waitRun != null && !waitRun.isDone)
 		{
 			waitRun.Abort();
 			waitRun = null;

@@ -165,9 +165,9 @@ public class PlayerCopyDragHandler : MonoBehaviour, IBeginDragHandler, IEndDragH
         else
         {
             // After a successful drop, the slot the card came from is emptied and its player
-            // cleared in the setup.
+            // cleared in the setup, unless the card was dropped back on it.
             var droph = startParentTransform.GetComponent<PlayerDropHandler>();
-            if (droph != null)
+            if (droph != null && droph.Content != draggedObject.gameObject)
             {
                 droph.Content = null;
                 droph.CheckContent();

@@ -145,7 +145,8 @@ public class PlayerDragHandler : MonoBehaviour, IBeginDragHandler,IEndDragHandle
         else
         {
             var droph = startParentTransform.GetComponent<PlayerDropHandler>();
-            if (droph != null)
+            // A card dropped back on its own slot stays there.
+            if (droph != null && droph.Content != gameObject)
             {
                 droph.Content = null;
                 droph.CheckContent();

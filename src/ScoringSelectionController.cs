@@ -145,8 +145,7 @@ public class ScoringSelectionController : zfMonoBehaviourSingleton<ScoringSelect
             }
             else
             {
-                // Random.value can return 1, which would make the index equal Count.
-                int index = (int)(Random.value * remainingScoring.Count);
+                int index = Random.Range(0, remainingScoring.Count);
                 this.manager.ScoringTiles[i] = remainingScoring[index];
                 remainingScoring.RemoveAt(index);
             }

@@ -98,7 +98,7 @@ public static partial class Scene
         Set(Child<ScrollInfoController>(match, "ScrollInfo"), "ressourceSprites", new Sprite[7]);
         var seaMonster = Child<SeaMonsterController>(match, "SeaMonster");
         Set(seaMonster, "Fins", new[] { Child(seaMonster.gameObject, "Fin1").transform, Child(seaMonster.gameObject, "Fin2").transform });
-        var endTurn = Child<EndTurnButton>(match, "EndTurnButton");
+        var endTurn = Child<EndTurnButton>(match, "EndTurnButton", "End turn");
         ((Button)Get(endTurn, "button")).onClick.AddListener(endTurn.EndTurn);
 
         var shops = Child<PlayerShopController>(match, "PlayerShops");
@@ -122,7 +122,11 @@ public static partial class Scene
         var gameOver = Child<GameOverScreen>(match, "GameOver");
         Button(gameOver.gameObject, "ExitButton", "To the menu", gameOver.ExitClicked);
         Child<CanvasGroup>(match, "TileBagInfoController").gameObject.AddComponent<TileBagInfoController>();
-        foreach (var type in new[] { typeof(TileViewController), typeof(TileAnimationHelper), typeof(TokenAnimationHelper), typeof(ActionPromptController), typeof(GameOverlaysManager), typeof(InputBlock), typeof(KrakenController), typeof(HelpLayer), typeof(ScoringHistoryController), typeof(ScoresManager) })
+        var overlays = Child<GameOverlaysManager>(match, "GameOverlaysManager");
+        var intro = Child<CanvasGroup>(overlays.gameObject, "PlayersIntro");
+        Set(overlays, "intro", intro);
+        Set(overlays, "introText", Child<Text>(intro.gameObject, "Players"));
+        foreach (var type in new[] { typeof(TileViewController), typeof(TileAnimationHelper), typeof(TokenAnimationHelper), typeof(ActionPromptController), typeof(InputBlock), typeof(KrakenController), typeof(HelpLayer), typeof(ScoringHistoryController), typeof(ScoresManager) })
             Child(match, type.Name).AddComponent(type);
 
         BuildPrefabs();

@@ -153,6 +153,17 @@ public static partial class Scene
         Button(yesNo, "YesButton", "Yes", dialog.DoAction1);
         Button(yesNo, "NoButton", "No", dialog.DoAction2);
 
+        var login = Child<LoginPanel>(canvas, "LoginPanel");
+        login.Panel = Child(login.gameObject, "Panel");
+        login.Panel.SetActive(false);
+        Child(login.Panel, "Title", "Sign in");
+        login.Email = Child<InputField>(login.Panel, "Email");
+        login.Password = Child<InputField>(login.Panel, "Password");
+        login.ErrorText = Child<Text>(login.Panel, "Error");
+        Button(login.Panel, "LoginButton", "Sign in", login.LoginClicked);
+        login.RegisterButton = Button(login.Panel, "RegisterButton", "Register", login.RegisterClicked);
+        Button(login.Panel, "CancelButton", "Cancel", login.CancelClicked);
+
         var parental = Child(canvas, "ParentalLock");
         Slide(parental, false, 1920f);
         var parentalLock = parental.AddComponent<ParentalLockManager>();

@@ -54,6 +54,7 @@ namespace UnityEngine
             global::Go.Reset();
             Time.Reset();
             Input.Reset();
+            Application.isQuitting = false;
             Screen.SetSize(1920, 1080);
         }
 

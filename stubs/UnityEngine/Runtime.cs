@@ -127,7 +127,7 @@ namespace UnityEngine
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isQuitting { get; private set; }
+        public static bool isQuitting { get; internal set; }
 
         /// <summary>Ends the program's frame loop.</summary>
         public static void Quit() { isQuitting = true; }
