@@ -31,7 +31,7 @@ public static partial class Scene
         for (int i = 0; i < panels.Length; i++)
         {
             panels[i] = Child<PlayerStatsController>(turnOrder.gameObject, "PlayerPanel" + (i + 1));
-            ((Button)Get(panels[i], "button")).onClick.AddListener(panels[i].Clicked);
+            Set(panels[i], "button", Button(panels[i].gameObject, "ShowBoard", "Board", panels[i].Clicked));
         }
         Set(turnOrder, "playerInfos", panels);
 
@@ -98,8 +98,8 @@ public static partial class Scene
         Set(Child<ScrollInfoController>(match, "ScrollInfo"), "ressourceSprites", new Sprite[7]);
         var seaMonster = Child<SeaMonsterController>(match, "SeaMonster");
         Set(seaMonster, "Fins", new[] { Child(seaMonster.gameObject, "Fin1").transform, Child(seaMonster.gameObject, "Fin2").transform });
-        var endTurn = Child<EndTurnButton>(match, "EndTurnButton", "End turn");
-        ((Button)Get(endTurn, "button")).onClick.AddListener(endTurn.EndTurn);
+        var endTurn = Child<EndTurnButton>(match, "EndTurnButton");
+        Set(endTurn, "button", Button(match, "EndTurn", "End turn", endTurn.EndTurn));
 
         var shops = Child<PlayerShopController>(match, "PlayerShops");
         for (int i = 0; i < 5; i++)
@@ -191,17 +191,5 @@ public static partial class Scene
         if (label != null)
             Child(prefab, "Label", label);
         return prefab;
-    }
-
-    /// <summary>Reads a serialized field, public or private.</summary>
-    private static object Get(object target, string field)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-            if (f != null)
-                return f.GetValue(target);
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
     }
 }

@@ -99,6 +99,7 @@ namespace UnityEngine
         {
             if (!(c is Behaviour b) || b.awoken || c.destroyed) return;
             b.awoken = true;
+            FillPlaceholders(c);
             if (b is MonoBehaviour mb) behaviours.Add(mb);
             Call(c, "Awake");
             if (b.enabledValue && c.gameObject.activeInHierarchy && !c.destroyed) Enable(b);

@@ -129,7 +129,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObjectValue = this;
             components.Add(c);
-            Host.FillPlaceholders(c);
+            if (!(c is Behaviour)) Host.FillPlaceholders(c);
             if (activeInHierarchy) Host.Awaken(c);
             return c;
         }

@@ -5,7 +5,8 @@ using Promises;
 namespace Assets.Scripts.Commands.Display
 {
     /// <summary>
-    /// Moves a bought tile to the buyer and the coins to the seller.
+    /// Moves a bought tile to the buyer and the coins to the seller; where the seat on screen is played
+    /// by the computer, the sidebar and shops are only refreshed.
     /// </summary>
     public class DisplayTilePurchasedCommand : GameDisplayCommand
     {
@@ -23,14 +24,25 @@ namespace Assets.Scripts.Commands.Display
 
         protected override Promise Show()
         {
-            var def = new Deferred();
-            var tileDone = false;
-            var coinsDone = false;
-            zfMonoBehaviourSingleton<TileAnimationHelper>.Instance.BuyTile(buyingplayerId, fromplayerId, pieceId).Done(() =>
+            var active = zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer;
+            if ((active == buyingplayerId || active == fromplayerId) && !IsActive(active))
             {
-                tileDone = true;
-                if (coinsDone) def.Resolve();
-            });
+                zfMonoBehaviourSingleton<TurnOrderController>.Instance.UpdateInfos();
+                zfMonoBehaviourSingleton<PlayerShopController>.Instance.UpdateShops(false);
+                return Resolved();
+            }
+            var def = new Deferred();
+            // The active player's bought tile was dragged into the hand already.
+            var tileDone = IsActive(buyingplayerId);
+            var coinsDone = false;
+            if (!tileDone)
+            {
+                zfMonoBehaviourSingleton<TileAnimationHelper>.Instance.BuyTile(buyingplayerId, fromplayerId, pieceId).Done(() =>
+                {
+                    tileDone = true;
+                    if (coinsDone) def.Resolve();
+                });
+            }
             zfMonoBehaviourSingleton<TokenAnimationHelper>.Instance.BuyTile(buyingplayerId, fromplayerId, pieceId, cost).Done(() =>
             {
                 coinsDone = true;

@@ -36,9 +36,13 @@ namespace Assets.Scripts.Commands.Display
             get { return zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.GetCurrentGameData(); }
         }
 
+        /// <summary>
+        /// True for the seat on screen when a person plays it here; its hand and coins are on the
+        /// commerce panel. A seat the computer plays, even on screen, shows only in the sidebar.
+        /// </summary>
         protected static bool IsActive(Guid playerId)
         {
-            return zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer == playerId;
+            return zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer == playerId && CurrentGame.LocalPlayers.Contains(playerId);
         }
 
         /// <summary>
