@@ -866,10 +866,9 @@ class MainGameScreenManager : IMainGameScreenManagerBase<MainGameScreenManager,G
 
 		foreach(Player player in theGame.Players.Values) {
 			if (player.DroppedOut) {
-				// Dropped-out players get -1 both in the ranking and on the player itself, so they
-				// sort after anyone whose key is zero or more.
+				// Dropped-out players get -1 in the ranking, so they sort after anyone whose key is
+				// zero or more.
 				playerscores[player.Id] = -1;
-				player.Score = -1;
 			} else {
 				// Ranking key is score plus gold rounded down to a multiple of 5, scaled by 0.001,
 				// so gold only breaks ties between equal scores. Example: score 40 with 23 gold

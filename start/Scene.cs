@@ -16,6 +16,9 @@ using UnityEngine.UI;
 public static partial class Scene
 {
     private static readonly List<GameObject> toActivate = new List<GameObject>();
+
+    /// <summary>The servers' stand-in, started once; every HTTP request and hub call goes to it.</summary>
+    public static readonly Server.GameServer Server = StartServer();
     private static Camera camera;
 
     /// <summary>Empties the engine and loads the scene; its objects wake up as they are activated.</summary>
@@ -33,7 +36,10 @@ public static partial class Scene
         {
             var component = Root(type.Name).AddComponent(type);
             if (component is ParameterHolder parameters)
+            {
                 parameters.IsddNetVNext = false;
+                parameters.BaseUrl = Server.BaseUrl;
+            }
         }
 
         var canvas = Root("Canvas");
@@ -65,6 +71,15 @@ public static partial class Scene
         foreach (var g in toActivate)
             g.SetActive(true);
         Host.RunFrame();
+    }
+
+    private static Server.GameServer StartServer()
+    {
+        var server = new Server.GameServer();
+        server.Start();
+        BestHTTP.HTTPManager.RedirectBase = server.BaseUrl;
+        BestHTTP.SignalR.Connection.Server = server;
+        return server;
     }
 
     /// <summary>A root object, inactive until the whole scene is built, as a scene loads.</summary>

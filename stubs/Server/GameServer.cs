@@ -264,8 +264,21 @@ namespace Server
             context.Response.Close();
         }
 
+        /// <summary>The analytics events received, as the form bodies they came in.</summary>
+        public readonly List<string> AnalyticsEvents = new List<string>();
+
         private object Route(string path, string body, string authorization, ref int status)
         {
+            if (path == "httpapi")
+            {
+                lock (sync)
+                    AnalyticsEvents.Add(WebUtility.UrlDecode(body));
+                return 1;
+            }
+            if (path == "")
+            {
+                return "<html><body>Current IP Address: 127.0.0.1</body></html>";
+            }
             if (path == "connect/token")
             {
                 var form = body.Split('&').Where(p => p.Length > 0).Select(p => p.Split('='))

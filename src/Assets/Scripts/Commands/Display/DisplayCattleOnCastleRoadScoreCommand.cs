@@ -1,10 +1,11 @@
+using System.Collections.Generic;
 using System;
 
 namespace Assets.Scripts.Commands.Display
 {
     public class DisplayCattleOnCastleRoadScoreCommand : DisplayScoreCommand
     {
-        public DisplayCattleOnCastleRoadScoreCommand(Guid playerId, int tileId, int score) : base(playerId, score)
+        public DisplayCattleOnCastleRoadScoreCommand(Guid playerId, int tileId, int score) : base(playerId, score, -1, new List<int> { tileId })
         {
         }
     }

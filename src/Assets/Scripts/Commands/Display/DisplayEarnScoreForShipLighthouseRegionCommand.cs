@@ -4,7 +4,7 @@ namespace Assets.Scripts.Commands.Display
 {
     public class DisplayEarnScoreForShipLighthouseRegionCommand : DisplayScoreCommand
     {
-        public DisplayEarnScoreForShipLighthouseRegionCommand(Guid playerId, int regionId, int score) : base(playerId, score)
+        public DisplayEarnScoreForShipLighthouseRegionCommand(Guid playerId, int regionId, int score) : base(playerId, score, regionId)
         {
         }
     }

@@ -5,7 +5,8 @@ using Promises;
 namespace Assets.Scripts.Commands.Display
 {
     /// <summary>
-    /// Turns the screen to the player who acts next; on a shared device the curtain passes it on.
+    /// Turns the screen to the player who acts next (on a shared device the curtain passes it on), and
+    /// moves the sidebar to a new first player.
     /// </summary>
     public class DisplayFocusPlayerCommand : GameDisplayCommand
     {
@@ -26,7 +27,7 @@ namespace Assets.Scripts.Commands.Display
                 HotSeatBlend._.Show(true);
             zfMonoBehaviourSingleton<TurnOrderController>.Instance.UpdateInfos();
             zfMonoBehaviourSingleton<ScoringController>.Instance.UpdateAvailableScoring();
-            return Resolved();
+            return zfMonoBehaviourSingleton<TurnOrderController>.Instance.UpdateTurnOrder();
         }
     }
 }

@@ -4,7 +4,7 @@ namespace Assets.Scripts.Commands.Display
 {
     public class DisplayLargestSeaScoreCommand : DisplayScoreCommand
     {
-        public DisplayLargestSeaScoreCommand(Guid playerId, int regionId, int score) : base(playerId, score)
+        public DisplayLargestSeaScoreCommand(Guid playerId, int regionId, int score) : base(playerId, score, regionId)
         {
         }
     }

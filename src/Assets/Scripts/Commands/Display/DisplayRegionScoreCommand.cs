@@ -4,7 +4,7 @@ namespace Assets.Scripts.Commands.Display
 {
     public class DisplayRegionScoreCommand : DisplayScoreCommand
     {
-        public DisplayRegionScoreCommand(Guid playerId, int regionId, int score) : base(playerId, score)
+        public DisplayRegionScoreCommand(Guid playerId, int regionId, int score) : base(playerId, score, regionId)
         {
         }
     }

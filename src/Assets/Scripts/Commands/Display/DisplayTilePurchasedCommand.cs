@@ -1,12 +1,12 @@
 using System;
-using System.Collections.Generic;
 using Promises;
 
 namespace Assets.Scripts.Commands.Display
 {
     /// <summary>
-    /// Moves a bought tile to the buyer and the coins to the seller; where the seat on screen is played
-    /// by the computer, the sidebar and shops are only refreshed.
+    /// Moves a bought tile from the seller's shop to the buyer and the coins to the seller. Where the
+    /// seat on screen is played by the computer, or the shops already show the sale, the sidebar and
+    /// shops are only refreshed.
     /// </summary>
     public class DisplayTilePurchasedCommand : GameDisplayCommand
     {
@@ -14,6 +14,7 @@ namespace Assets.Scripts.Commands.Display
         private readonly Guid fromplayerId;
         private readonly int pieceId;
         private readonly int cost;
+
         public DisplayTilePurchasedCommand(Guid buyingplayerId, Guid fromplayerId, int pieceId, int cost)
         {
             this.buyingplayerId = buyingplayerId;
@@ -24,16 +25,19 @@ namespace Assets.Scripts.Commands.Display
 
         protected override Promise Show()
         {
+            var shops = zfMonoBehaviourSingleton<PlayerShopController>.Instance;
             var active = zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer;
-            if ((active == buyingplayerId || active == fromplayerId) && !IsActive(active))
+            bool onScreen = active == buyingplayerId || active == fromplayerId;
+            bool inShop = IsActive(fromplayerId) || shops.GetPlayerShop(fromplayerId).GetTileShop(pieceId) != null;
+            if (onScreen && !IsActive(active) || !inShop)
             {
                 zfMonoBehaviourSingleton<TurnOrderController>.Instance.UpdateInfos();
-                zfMonoBehaviourSingleton<PlayerShopController>.Instance.UpdateShops(false);
+                shops.UpdateShops(false);
                 return Resolved();
             }
             var def = new Deferred();
             // The active player's bought tile was dragged into the hand already.
-            var tileDone = IsActive(buyingplayerId);
+            var tileDone = IsActive(buyingplayerId) || shops.GetPlayerShop(buyingplayerId).GetEmptySlot() == null;
             var coinsDone = false;
             if (!tileDone)
             {

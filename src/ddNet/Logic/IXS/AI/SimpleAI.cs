@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ddNet.Logic.IXS.Controller;
 using ddNet.Logic.IXS.Model;
+using Newtonsoft.Json;
 
 namespace ddNet.Logic.IXS.AI
 {
@@ -39,13 +40,24 @@ namespace ddNet.Logic.IXS.AI
 
         public void DoConstructionPhase(Game game, IIXSMessageManager mm, Guid playerId)
         {
-            Player player = game.Players[playerId];
-            foreach (int tileId in player.TilesToPlace.ToList())
+            // The requests may be applied later, so each choice is made on a copy of the game that
+            // already holds the tiles chosen before it; a tile that fits nowhere yet may fit once the
+            // others are placed.
+            Game plan = JsonConvert.DeserializeObject<Game>(JsonConvert.SerializeObject(game));
+            Player player = plan.Players[playerId];
+            bool placed = true;
+            while (placed)
             {
-                int[] place = ChoosePlacement(game, player, tileId);
-                if (place != null)
+                placed = false;
+                foreach (int tileId in player.TilesToPlace.ToList())
                 {
-                    mm.RequestPlaceTile(playerId, tileId, place[0], place[1], place[2]);
+                    int[] place = ChoosePlacement(plan, player, tileId);
+                    if (place != null)
+                    {
+                        TileController.PlaceTile(plan, player, tileId, place[0], place[1], place[2], new IXSDummyMessageManager());
+                        mm.RequestPlaceTile(playerId, tileId, place[0], place[1], place[2]);
+                        placed = true;
+                    }
                 }
             }
             mm.RequestEndTurn(playerId);

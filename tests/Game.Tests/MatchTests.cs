@@ -1,0 +1,80 @@
+using System;
+using System.Linq;
+using ddNet.Logic.IXS.Controller;
+using ddNet.Logic.IXS.Model;
+using Newtonsoft.Json;
+using Xunit;
+
+public class MatchTests
+{
+    private static GameData<Game, Player, Statistics> Current
+    {
+        get { return GameHolder.Instance.GetCurrentGameData(); }
+    }
+
+    /// <summary>A local game from the lobby with the computer in every seat, by AI card name.</summary>
+    public static string StartAIGame(params string[] cards)
+    {
+        MenuTests.ToLobby();
+        var lines = new System.Collections.Generic.List<string> { "click Seat1/PlayerCard(Clone)" };
+        for (int i = 0; i < cards.Length; i++)
+            lines.AddRange(new[] { "drag \"" + cards[i] + "\" Seat" + (i + 1), "wait 1" });
+        lines.AddRange(new[] { "click ScoringSelectionController.Continue", "wait 1", "click MenuManager.StartGameClicked", "wait 10" });
+        return StartTests.Type(lines.ToArray());
+    }
+
+    [Fact]
+    public void ARoundPlaysItsPhasesOnScreenWithTheComputerInEverySeat()
+    {
+        StartAIGame("Easy AI", "Medium AI");
+        var game = Current.Data;
+        var output = StartTests.Type("wait 20", "screen");
+        Assert.True(game.CurrentRoundIndex >= 1);
+        Assert.Equal(game.PlayerGuidsSorted[game.CurrentRoundIndex % 2], game.PlayerOrder[0]);
+        Assert.All(game.Players.Values, p => Assert.True(p.Statistics.TilesPlaced >= 1));
+        foreach (var player in game.Players.Values)
+            Assert.Contains("gold \"" + player.Gold + " gold\"", output);
+    }
+
+    [Fact]
+    public void AScoringCardScoresTheBoardByItsRule()
+    {
+        var player = new Player();
+        int n = Player.BoardSize;
+        foreach (var cell in new[] { 18 * n + 18, 18 * n + 19, 19 * n + 18, 19 * n + 19, 19 * n + 20, 18 * n + 20 })
+            player.Tiles[cell] = 1;
+        Assert.Equal(4, ActionController.ScoreCard(0, player, null, null));
+    }
+
+    [Fact]
+    public void AfterTheLastRoundThePlayersAreRankedByScoreThenGoldOnTheGameOverScreen()
+    {
+        StartAIGame("Easy AI", "Medium AI", "Hard AI", "Easy AI", "Medium AI");
+        var output = StartTests.Type("wait 400", "screen");
+        var game = Current.Data;
+        Assert.True(game.MetaGameInfos.GameEnded);
+        Assert.Equal(5, game.Rounds.Count);
+        var ranked = game.Players.Values.OrderByDescending(p => p.Score).ThenByDescending(p => p.Gold - p.Gold % 5).ToList();
+        Assert.Contains("title \"" + ranked[0].Name + " wins!\"", output);
+        Assert.Contains("1. " + ranked[0].Name + "  " + ranked[0].Score + " points", output);
+        foreach (var player in game.Players.Values)
+            Assert.Contains("score \"" + player.Score + " points\"", output);
+    }
+
+    [Fact]
+    public void ARequestThatBreaksARuleChangesNeitherTheGameNorTheScreen()
+    {
+        StartAIGame("Easy AI", "Medium AI");
+        var game = Current.Data;
+        var before = JsonConvert.SerializeObject(game);
+        var screen = StartTests.Type("screen");
+        var player = game.PlayerGuidsSorted[0];
+        var held = game.Players[player].AvailableTiles;
+        var other = game.UnplacedTiles.First(id => !held.Contains(id));
+        MessageManager.Instance.RequestPlaceTile(player, other, 18, 17, 0);
+        MessageManager.Instance.RequestPurchase(player, player, held.First());
+        MessageManager.Instance.RequestSetPrice(player, new System.Collections.Generic.List<int> { 100, 100, -1 });
+        Assert.Equal(before, JsonConvert.SerializeObject(game));
+        Assert.Equal(screen, StartTests.Type("screen"));
+    }
+}
