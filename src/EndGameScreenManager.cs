@@ -170,7 +170,7 @@ public class EndGameScreenManager : zfMonoBehaviourSingleton<EndGameScreenManage
         // The replay choice is offered only for ELO and ranked matches. ExitGameClicked reads its
         // active state.
         ReplayToggle.gameObject.SetActive((game.Data.MetaGameInfos.GameType == GameType.EloMatch) ||
-            (game.Data.MetaGameInfos.GameType == GameType.RankedMatch));
+            (game.Data.MetaGameInfos.GameType == GameType.Ranked));
 
         ReplayToggle.isOn = false;
 
@@ -306,7 +306,7 @@ public class EndGameScreenManager : zfMonoBehaviourSingleton<EndGameScreenManage
 		
 		
 		endButton.onClick.AddListener(() => {
-			if (game.Data.MetaGameInfos.GameType == GameType.EloMatch || game.Data.MetaGameInfos.GameType == GameType.RankedMatch) {
+			if (game.Data.MetaGameInfos.GameType == GameType.EloMatch || game.Data.MetaGameInfos.GameType == GameType.Ranked) {
 				MessageManager.GameHub.ArchiveGame(new GuidSignal(game.Data.Id));
 				
 				GameHolder.Instance.Games.Remove(game.Data.Id);

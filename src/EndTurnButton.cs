@@ -109,7 +109,7 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton>
 		GameData<Game, Player, Statistics> data = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData();
 		zfMonoBehaviourSingleton<ActionPromptController>.Instance.HideActionPrompt();
 		
-		if (data.Data.GamePhase == GamePhase.Pricing)
+		if (data.Data.GamePhase == GamePhase.SetPrice)
 		{
 			if (MainGameScreenManager.Instance.Tutorial == 2)
 			{

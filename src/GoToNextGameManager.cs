@@ -50,7 +50,7 @@ public class GoToNextGameManager : zfMonoBehaviourSingleton<GoToNextGameManager>
                         if (keyValuePair.Value.IsLocal)
                             continue;
 
-                        if (keyValuePair.Value.Data.MetaGameInfos.GameType == GameType.TUTORIAL)
+                        if (keyValuePair.Value.Data.MetaGameInfos.GameType == GameType.Tutorial)
                             continue;
 
                         // The game being shown now is never offered, so clicking always switches

@@ -198,7 +198,7 @@ public class IXSOnlinePlayManager : OnlinePlayManagerBase<Game, Player, Statisti
                             foreach (var game in allgames.Values)
                             {
                           
-                                if (game.MetaGameInfos.GameType != GameType.TUTORIAL)
+                                if (game.MetaGameInfos.GameType != GameType.Tutorial)
                                     continue;
 
                                 locals.Add(game);

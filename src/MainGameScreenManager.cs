@@ -29,7 +29,7 @@ class MainGameScreenManager : IMainGameScreenManagerBase<MainGameScreenManager,G
 			AmplitudeManager.Instance.InGame = true;
 		}
 		GameData<Game,Player,Statistics> game = GameHolderBase<Game,Player,Statistics>.Instance.GetCurrentGameData();
-		lastSave = GamePhase.INIT_CITIES;
+		lastSave = GamePhase.MatchterStarts;
 		if (!tutorial) {
 			OptionsManager.Instance.SetSpeed(-1);
 		}
@@ -68,7 +68,7 @@ class MainGameScreenManager : IMainGameScreenManagerBase<MainGameScreenManager,G
 				slots.Add(-1);
 			}
 			// Setup prices
-			if (game.Data.GamePhase == GamePhase.SET_PRICE) {
+			if (game.Data.GamePhase == GamePhase.SetPrice) {
 				// In the price-setting phase, a slot whose price is still -1 is shown as empty.
 				// This indexes TilePrices for every slot, padded ones included, so TilePrices
 				// needs at least as many entries as the slot list.
@@ -139,7 +139,7 @@ class MainGameScreenManager : IMainGameScreenManagerBase<MainGameScreenManager,G
 					def.Resolve();
 				});
 				// Shop for price?
-				if (game.Data.GamePhase == GamePhase.SET_PRICE) {
+				if (game.Data.GamePhase == GamePhase.SetPrice) {
 					PlayerShopController.Instance.Setup();
 					PlayerShopController.Instance.UpdateShops(true);
 					List<Guid> Turns = game.Data.PlayerOrder;

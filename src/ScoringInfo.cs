@@ -44,7 +44,7 @@ public class ScoringInfo : MonoBehaviour
                 score = ActionController.GetScoreForCompleteRegion(player, 1, LandscapeType.MOUNTAIN, 1);
                 break;
             case 2:
-                score = ActionController.GetScorePerRessources(LandscapeObjectType.BROCH, 1, 1, false, player, game.Data, -1, null);
+                score = ActionController.GetScorePerRessources(LandscapeObjectType.Fortress, 1, 1, false, player, game.Data, -1, null);
                 break;
             case 3:
                 score = ActionController.GetScoreForCompleteRegion(player, 3, LandscapeType.MOUNTAIN, 3);
@@ -56,7 +56,7 @@ public class ScoringInfo : MonoBehaviour
                 score = ActionController.GetScoreForForBrochFarmLighthouseSet(player);
                 break;
             case 6:
-                score = ActionController.GetScoreForMostRessources(player, LandscapeObjectType.FARM, game.Data);
+                score = ActionController.GetScoreForMostRessources(player, LandscapeObjectType.Homestead, game.Data);
                 break;
             case 7:
                 score = ActionController.GetScoreForMostRessources(player, LandscapeObjectType.BRIDGE, game.Data);

@@ -245,7 +245,7 @@ public class TileDragController : MonoBehaviour, IBeginDragHandler, IDragHandler
 		var game = GameHolder.Instance.GetCurrentGameData();
 
 
-		if(game.Data.GamePhase == GamePhase.ShopDraw) {
+		if(game.Data.GamePhase == GamePhase.Purchasing) {
 
 			// During the shop phase, grabbing a new tile sends any previously dragged tile home
 			// first.
@@ -514,7 +514,7 @@ public class TileDragController : MonoBehaviour, IBeginDragHandler, IDragHandler
 		if(GameHolder.Instance.GetCurrentGameData().Data.GamePhase == GamePhase.Construction) {
 			EndTurnButton.Instance.Deactivate();					
 		}
-		if(GameHolder.Instance.GetCurrentGameData().Data.GamePhase == GamePhase.ShopDraw) {
+		if(GameHolder.Instance.GetCurrentGameData().Data.GamePhase == GamePhase.Purchasing) {
 			CommerceController.Instance.HideShopPreview();
 			EndTurnButton.Instance.ActivatePurchase(MainGameScreenManager.Instance.ActiveLocalPlayer, Guid.Empty, -1);		
 			inShopDrop = false;

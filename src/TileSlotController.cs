@@ -39,7 +39,7 @@ public class TileSlotController : zfMonoBehaviourSingleton<TileSlotController>
 
 		// Stored slots take priority over the game state, so a previously set-up slot layout
 		// survives a respawn instead of being rebuilt from TilesToPlace or AvailableTiles.
-		List<int> tileIds = DataHolder.Instance.SlotsStored(player.Id) ? new List<int>() : game.Data.GamePhase == GamePhase.ConstructionPhase
+		List<int> tileIds = DataHolder.Instance.SlotsStored(player.Id) ? new List<int>() : game.Data.GamePhase == GamePhase.Construction
 			? player.TilesToPlace
 			: player.AvailableTiles;
 
@@ -56,7 +56,7 @@ public class TileSlotController : zfMonoBehaviourSingleton<TileSlotController>
 		{
 			// Instant placement is used for database restores, or outside shopping when no
 			// tutorial runs (-1); otherwise tiles are animated out of the bag one by one.
-			if (instantUpdate || (game.Data.GamePhase != GamePhase.ShoppingPhase && MainGameScreenManager.Instance.Tutorial == -1))
+			if (instantUpdate || (game.Data.GamePhase != GamePhase.Purchasing && MainGameScreenManager.Instance.Tutorial == -1))
 			{
 				for (int i = 0; i < tileIds.Count; i++)
 				{

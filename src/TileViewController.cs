@@ -81,7 +81,7 @@ public class TileViewController : zfMonoBehaviourSingleton<TileViewController>
 		// Placement highlights are shown only after the grow tween and never during construction,
 		// where dropping uses its own highlighting.
 		Go.to(transform, ParameterHolder.Instance.GUIMovementDuration, new GoTweenConfig().scale(.4f).onComplete((a) => {
-			if (GameHolder._.GetCurrentGameData().Data.GamePhase != GamePhase.ConstructionPhase)
+			if (GameHolder._.GetCurrentGameData().Data.GamePhase != GamePhase.Construction)
 			{
 				MapController.Instance.PrepareSlots(drag, true);
 			}
@@ -121,7 +121,7 @@ public class TileViewController : zfMonoBehaviourSingleton<TileViewController>
 
 		Run.After(ParameterHolder.Instance.GUIMovementDuration, () =>
 		{
-			if (GameHolder._.GetCurrentGameData().Data.GamePhase != GamePhase.ConstructionPhase)
+			if (GameHolder._.GetCurrentGameData().Data.GamePhase != GamePhase.Construction)
 			{
 				MapController.Instance.PrepareSlots(drag, true);
 			}

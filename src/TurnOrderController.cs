@@ -123,7 +123,7 @@ public class TurnOrderController : zfMonoBehaviourSingleton<TurnOrderController>
             info.ShowWaitingIndicator(true);
             // In the TILE phase, players act in sequence. Everyone up to and including PlayerId is
             // shown ready, and later players have their indicator hidden.
-            if (data.Data.GamePhase == GamePhase.TILE)
+            if (data.Data.GamePhase == GamePhase.Purchasing)
             {
                 if (!foundActive)
                 {

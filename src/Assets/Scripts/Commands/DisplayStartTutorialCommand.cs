@@ -343,7 +343,7 @@ namespace Assets.Scripts.Commands
             MenuManager.Instance.AdditionalBackgrounds.SetActive(false);
             MainGameScreenManager.Instance.gameObject.SetActive(true);
 
-            game.GamePhase = GamePhase.TilesPlacing;
+            game.GamePhase = GamePhase.Construction;
             game.CurrentRoundIndex = 0;
 
 

@@ -4,13 +4,11 @@ namespace ddNet.BaseLogic.BaseModel
     {
         Local = 0,
         Tutorial = 1,
-        TUTORIAL = 1,
         Debug = 2,
         Automatch = 3,
         OnlineInvite = 4,
         OnlineClosed = 5,
         Ranked = 6,
-        RankedMatch = 6,
         EloMatch = 7,
         Challenge = 8,
         MultiplayerMatch = 9,

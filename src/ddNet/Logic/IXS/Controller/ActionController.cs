@@ -18,11 +18,11 @@ namespace ddNet.Logic.IXS.Controller
             {
                 case 0: return GetScorePerSquaresOnMap(player, mm, 2);
                 case 1: return GetScoreForCompleteRegion(player, 1, LandscapeType.MOUNTAIN, 1, mm);
-                case 2: return GetScorePerRessources(LandscapeObjectType.BROCH, 1, 1, false, player, game, -1, mm);
+                case 2: return GetScorePerRessources(LandscapeObjectType.Fortress, 1, 1, false, player, game, -1, mm);
                 case 3: return GetScoreForCompleteRegion(player, 3, LandscapeType.MOUNTAIN, 3, mm);
                 case 4: return GetScorePerBrochsOnMountains(player, mm);
                 case 5: return GetScoreForForBrochFarmLighthouseSet(player, mm);
-                case 6: return GetScoreForMostRessources(player, LandscapeObjectType.FARM, game, mm);
+                case 6: return GetScoreForMostRessources(player, LandscapeObjectType.Homestead, game, mm);
                 case 7: return GetScoreForMostRessources(player, LandscapeObjectType.BRIDGE, game, mm);
                 case 8: return GetScoreForAnimalsNextToFarms(player, game, mm);
                 case 9: return GetScoreForMostIncome(game, player, mm);
@@ -109,7 +109,7 @@ namespace ddNet.Logic.IXS.Controller
         public static int GetScoreForForBrochFarmLighthouseSet(Player player, IIXSMessageManager mm = null)
         {
             int[] objects = player.LandscapeObjects;
-            int score = 5 * Math.Min(objects[(int)LandscapeObjectType.Fortress], Math.Min(objects[(int)LandscapeObjectType.FARM], objects[(int)LandscapeObjectType.Lighthouse]));
+            int score = 5 * Math.Min(objects[(int)LandscapeObjectType.Fortress], Math.Min(objects[(int)LandscapeObjectType.Homestead], objects[(int)LandscapeObjectType.Lighthouse]));
             if (mm != null)
             {
                 mm.DisplayBroochFarmLighthouseSetScore(player.Id, score);
@@ -135,7 +135,7 @@ namespace ddNet.Logic.IXS.Controller
             int score = 0;
             foreach (LandscapeTile tile in TileController.PlacedTiles(game, player))
             {
-                for (int farm = tile.Objects.Count(o => o.Type == LandscapeObjectType.FARM); farm > 0; farm--)
+                for (int farm = tile.Objects.Count(o => o.Type == LandscapeObjectType.Homestead); farm > 0; farm--)
                 {
                     List<LandscapeTile> around = new List<LandscapeTile> { tile };
                     for (int side = 0; side < 4; side++)

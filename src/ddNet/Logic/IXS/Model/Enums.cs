@@ -6,22 +6,14 @@ namespace ddNet.Logic.IXS.Model
     public enum GamePhase
     {
         MatchterStarts = 0,
-        INIT_CITIES = 0,
         /// <summary>Income is paid and three tiles are drawn per player.</summary>
         StartOfRound = 1,
         /// <summary>Every player prices two of the drawn tiles and discards the third.</summary>
         SetPrice = 2,
-        SET_PRICE = 2,
-        Pricing = 2,
         /// <summary>In turn order each player may buy one tile from another player's shop.</summary>
         Purchasing = 3,
-        ShoppingPhase = 3,
-        ShopDraw = 3,
-        TILE = 3,
         /// <summary>Every player places the tiles bought or kept.</summary>
         Construction = 4,
-        ConstructionPhase = 4,
-        TilesPlacing = 4,
         /// <summary>The round's scoring cards are evaluated; also the phase of an ended game.</summary>
         END_TURN = 5
     }
@@ -40,10 +32,8 @@ namespace ddNet.Logic.IXS.Model
     public enum LandscapeObjectType
     {
         Fortress = 0,
-        BROCH = 0,
         GoldenBull = 1,
         Homestead = 2,
-        FARM = 2,
         Lighthouse = 3,
         Sheep = 4,
         Ship = 5,
