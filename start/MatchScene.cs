@@ -44,6 +44,9 @@ public static partial class Scene
             price.AddComponent<Image>();
             price.AddComponent<Button>();
             pricing[i] = price.AddComponent<DragCounterController>();
+            var counter = pricing[i];
+            Set(counter, "plusMarker", Button(price, "Plus", "+", () => counter.OnValueChangeClicked(true)).gameObject.AddComponent<Image>());
+            Set(counter, "minusMarker", Button(price, "Minus", "-", () => counter.OnValueChangeClicked(false)).gameObject.AddComponent<Image>());
         }
         Set(commerce, "pricingController", pricing);
         Set(commerce, "coinVisuals", new[] { Child<Image>(commerce.gameObject, "Coins1"), Child<Image>(commerce.gameObject, "Coins5"), Child<Image>(commerce.gameObject, "Coins10") });

@@ -529,9 +529,11 @@ namespace UnityEngine
             var data = new PointerEventData(EventSystem.current) { position = start, pointerDrag = from, pointerPress = from };
             data.pointerCurrentRaycast = new RaycastResult { gameObject = from };
             foreach (var h in from.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
-            // The pointer first leaves the object sideways, as a finger pulls a card out of a list,
-            // then moves onto the target.
-            foreach (var point in new[] { start + new Vector2(DragStep, 0), to == null ? start : ScreenPoint(to) })
+            // The pointer first moves a step toward the target (sideways where the target is on the
+            // same spot, as a finger pulls a card out of a list), then onto the target.
+            var end = to == null ? start : ScreenPoint(to);
+            var step = (end - start).magnitude < 1f ? new Vector2(DragStep, 0) : (end - start) * (DragStep / (end - start).magnitude);
+            foreach (var point in new[] { start + step, end })
             {
                 Input.mousePosition = point;
                 data.delta = point - data.position;

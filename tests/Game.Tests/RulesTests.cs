@@ -90,8 +90,8 @@ public class RulesTests
         Assert.False(GameLogicController.RequestPurchase(game, b, mm, a, game.Players[a].AvailableTiles[0]));
         Assert.True(GameLogicController.RequestPurchase(game, a, mm, b, tile));
         Assert.False(GameLogicController.RequestPurchase(game, a, mm, b, game.Players[b].AvailableTiles[0]));
-        Assert.Equal(4, game.Players[a].Gold);
-        Assert.Equal(6, game.Players[b].Gold);
+        Assert.Equal(1, game.Players[a].Gold);
+        Assert.Equal(5, game.Players[b].Gold);
         Assert.True(GameLogicController.RequestEndTurn(game, a, mm));
         Assert.True(GameLogicController.RequestEndTurn(game, b, mm));
 

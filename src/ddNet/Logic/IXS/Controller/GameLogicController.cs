@@ -12,8 +12,9 @@ namespace ddNet.Logic.IXS.Controller
 {
     /// <summary>
     /// The rules. A round: income (base income plus the tiles linked to the castle by road), three
-    /// tiles drawn per player, prices set on two and the third discarded, one purchase per player
-    /// in turn order paid to the seller, unbought tiles paid for by their owner, placement, and the
+    /// tiles drawn per player, prices set on two (paid as stakes) and the third discarded, one
+    /// purchase per player in turn order paid to the seller, who gets the stake back; unbought
+    /// tiles are kept by their owner for the stake paid; placement, and the
     /// round's scoring cards; then the first player passes on. After the last round scrolls and
     /// gold (a point per 5) score. A request that the rules do not allow is refused (false) and
     /// changes nothing. Seats with Player.IsAI are played by the rules themselves.
@@ -89,7 +90,7 @@ namespace ddNet.Logic.IXS.Controller
             RunAIs(game, mm);
         }
 
-        /// <summary>Prices for the drawn tiles in slot order: exactly all but two are -1 (discarded), the rest 1 or more and together no more than the player's gold.</summary>
+        /// <summary>Prices for the drawn tiles in slot order: exactly all but two are -1 (discarded), the rest 1 or more and together no more than the player's gold, which pays them as stakes on the tiles.</summary>
         public static bool RequestSetPrice(Game game, Guid playerId, IIXSMessageManager mm, List<int> prices)
         {
             Player player;
@@ -100,11 +101,12 @@ namespace ddNet.Logic.IXS.Controller
             }
             game.PreviousState = Snapshot(game);
             player.TilePrices = prices.ToList();
+            player.Gold -= prices.Where(p => p > 0).Sum();
             mm.DisplaySetTilePrices(playerId, prices);
             return true;
         }
 
-        /// <summary>The player whose purchasing turn it is buys one priced tile from another player.</summary>
+        /// <summary>The player whose purchasing turn it is buys one priced tile from another player; the seller gets the price and the stake on the tile back.</summary>
         public static bool RequestPurchase(Game game, Guid playerId, IIXSMessageManager mm, Guid fromPlayer, int tileId)
         {
             Player buyer;
@@ -117,7 +119,7 @@ namespace ddNet.Logic.IXS.Controller
             int slot = seller.AvailableTiles.IndexOf(tileId);
             int price = seller.TilePrices[slot];
             buyer.Gold -= price;
-            seller.Gold += price;
+            seller.Gold += 2 * price;
             seller.Statistics.GoldEarned += price;
             seller.AvailableTiles.RemoveAt(slot);
             seller.TilePrices.RemoveAt(slot);
@@ -131,7 +133,7 @@ namespace ddNet.Logic.IXS.Controller
 
         /// <summary>
         /// Whether the buyer may buy the tile now: it is priced in the seller's shop and the buyer
-        /// keeps enough gold to pay for his own tiles that stay unsold.
+        /// has the gold for it, his own tiles' stakes being paid already.
         /// </summary>
         public static bool CanBuy(Game game, Guid buyerId, Guid sellerId, int tileId)
         {
@@ -142,7 +144,7 @@ namespace ddNet.Logic.IXS.Controller
                 return false;
             }
             int slot = seller.AvailableTiles.IndexOf(tileId);
-            return slot >= 0 && seller.TilePrices[slot] > 0 && buyer.Gold - seller.TilePrices[slot] >= buyer.TilePrices.Where(p => p > 0).Sum();
+            return slot >= 0 && seller.TilePrices[slot] > 0 && buyer.Gold >= seller.TilePrices[slot];
         }
 
         public static bool RequestPlaceTile(Game game, Guid playerId, IIXSMessageManager mm, int tileId, int x, int y, int orientation)
@@ -333,7 +335,6 @@ namespace ddNet.Logic.IXS.Controller
                 Player player = game.Players[playerId];
                 for (int slot = 0; slot < player.AvailableTiles.Count; slot++)
                 {
-                    player.Gold -= player.TilePrices[slot];
                     player.TilesToPlace.Add(player.AvailableTiles[slot]);
                     mm.DisplayTileSaved(playerId, player.AvailableTiles[slot]);
                 }
