@@ -42,6 +42,7 @@ public static class TrashMan
             return;
         }
         instance.SetActive(false);
+        instance.transform.SetParent(null, false);
         if (!pools.TryGetValue(prefab, out var pool))
             pools[prefab] = pool = new Stack<GameObject>();
         if (!pool.Contains(instance))

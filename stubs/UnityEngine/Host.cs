@@ -470,15 +470,22 @@ namespace UnityEngine
             return g;
         }
 
+        /// <summary>Each part is a name, "*" for any, or a name@x,y at that place, as the screen print shows it.</summary>
         private static bool Matches(GameObject g, string[] parts)
         {
             var t = g.transform;
             for (int i = parts.Length - 1; i >= 0; i--)
             {
-                if (t == null || t.gameObject.name != parts[i]) return false;
+                if (t == null || parts[i] != "*" && t.gameObject.name + Place(t.gameObject) != parts[i] && t.gameObject.name != parts[i]) return false;
                 t = t.parent;
             }
             return true;
+        }
+
+        private static string Place(GameObject g)
+        {
+            var p = ((RectTransform)g.transform).anchoredPosition;
+            return p == Vector2.zero ? "" : "@" + Math.Round(p.x) + "," + Math.Round(p.y);
         }
 
         /// <summary>The button whose click handler is Class.Method, as the scene wired it.</summary>
@@ -603,7 +610,7 @@ namespace UnityEngine
         {
             if (!HasContent(g)) return;
             var label = Label(g);
-            sb.Append(new string(' ', depth * 2)).Append(g.name).Append(label.Length > 0 ? " " + label : "").Append('\n');
+            sb.Append(new string(' ', depth * 2)).Append(g.name).Append(Place(g)).Append(label.Length > 0 ? " " + label : "").Append('\n');
             foreach (var c in g.transform.children.ToList()) Print(c.gameObject, depth + 1, sb);
         }
     }

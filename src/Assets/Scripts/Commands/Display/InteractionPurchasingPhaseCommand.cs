@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using ddNet.Logic.IXS.Controller;
 using Promises;
 
 namespace Assets.Scripts.Commands.Display
 {
     /// <summary>
-    /// Asks a player to buy a tile from another player's shop: an AI seat decides through its AI, the active local player gets the shops and the end-turn button.
+    /// Asks a player to buy a tile from another player's shop: an AI seat decides through its AI, the
+    /// active local player gets the priced shops, whose tiles drag into a free slot, and the end-turn
+    /// button.
     /// </summary>
     public class InteractionPurchasingPhaseCommand : GameDisplayCommand
     {
@@ -24,8 +28,21 @@ namespace Assets.Scripts.Commands.Display
                 ai.DoPurchasePhase(CurrentGame.Data, zfMonoBehaviourSingleton<MessageManager>.Instance, playerId);
             else if (IsActive(playerId))
             {
+                var game = CurrentGame.Data;
+                foreach (var seller in game.PlayerOrder.Where(id => id != playerId))
+                {
+                    var sellerId = seller;
+                    var shop = zfMonoBehaviourSingleton<PlayerShopController>.Instance.GetPlayerShop(seller);
+                    shop.Setup(game.Players[seller], true);
+                    shop.ShowShop().Done(() => shop.ShowPricing(game.Players[sellerId], true).Done(() =>
+                    {
+                        // Each offered tile can be dragged into a free slot; one the player cannot
+                        // afford only shakes.
+                        foreach (var offer in shop.GetComponentsInChildren<TilePurchaseController>().Where(o => o.Slot.childCount > 0))
+                            offer.Slot.GetChild(0).GetComponent<TileDragController>().SetupPurchase(offer.TileIndex, sellerId, GameLogicController.CanBuy(game, playerId, sellerId, offer.TileIndex), offer);
+                    }));
+                }
                 zfMonoBehaviourSingleton<TileSlotController>.Instance.SetupPurchase();
-                zfMonoBehaviourSingleton<PlayerShopController>.Instance.ShowShops();
                 zfMonoBehaviourSingleton<ActionPromptController>.Instance.ShowActionPrompt(ddNet.Logic.IXS.Model.GamePhase.Purchasing);
                 zfMonoBehaviourSingleton<TurnOrderController>.Instance.SetInteraction(true);
                 zfMonoBehaviourSingleton<EndTurnButton>.Instance.Activate(playerId);
