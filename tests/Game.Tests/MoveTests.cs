@@ -55,12 +55,11 @@ public class MoveTests
         WaitForTurn(GamePhase.Purchasing);
         var seller = Game.Players[Game.PlayerGuidsSorted[1]];
         var offered = seller.AvailableTiles.ToList();
-        var gold = Me.Gold;
         var price = seller.TilePrices[0];
         // Unchanged counters price the second and third tile; the first, discarded, left its slot free.
         StartTests.Type("wait 2", "drag Shop2/Offer1/Slot/* Slot1", "wait 2", "click EndTurnButton.EndTurn", "wait 3");
         Assert.Contains(offered[0], Me.TilesToPlace);
-        Assert.Equal(gold - price, Me.Gold);
+        Assert.Equal(price, seller.Statistics.GoldEarned);
     }
 
     [Fact]
