@@ -56,10 +56,11 @@ public class MoveTests
         var seller = Game.Players[Game.PlayerGuidsSorted[1]];
         var offered = seller.AvailableTiles.ToList();
         var price = seller.TilePrices[0];
+        var earned = seller.Statistics.GoldEarned;
         // Unchanged counters price the second and third tile; the first, discarded, left its slot free.
         StartTests.Type("wait 2", "drag Shop2/Offer1/Slot/* Slot1", "wait 2", "click EndTurnButton.EndTurn", "wait 3");
         Assert.Contains(offered[0], Me.TilesToPlace);
-        Assert.Equal(price, seller.Statistics.GoldEarned);
+        Assert.Equal(earned + price, seller.Statistics.GoldEarned);
     }
 
     [Fact]
