@@ -38,9 +38,14 @@ public class DisplayReloadGameV2Command : DisplayReloadGameV2CommandBase<Game, P
         DisplayReloadGameCommand.LeaveMenu();
     }
 
+    /// <summary>
+    /// The loading screen leaves and the match screen comes in, as when a game starts.
+    /// </summary>
     protected override Promise AdditionalStartGameAnimations()
     {
-        return DisplayReloadGameCommand.Resolved();
+        var def = new Deferred();
+        zfMonoBehaviourSingleton<zfTransitionQueueManager>.Instance.Play("PlayStart", def.Resolve);
+        return def.Promise();
     }
 
     protected override void InitAI(int index)

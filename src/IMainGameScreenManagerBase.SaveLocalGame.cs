@@ -1,18 +1,22 @@
 using ddNet.Logic.IXS.Model;
+using Assets._DDNetLibs.Net;
 using UnifiedIO;
 
 public abstract partial class IMainGameScreenManagerBase<T, TGame, TPlayer, TStatistics>
 {
     /// <summary>
     /// Writes the current local game to the local games folder, as "/games/&lt;id&gt;.gam", from
-    /// where it is opened again.
+    /// where the menu opens it again; its AI seats are saved as played by the computer.
     /// </summary>
     protected void SaveLocalGame()
     {
         var game = zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.GetCurrentGameData();
         if (game == null || !game.IsLocal)
             return;
+        var saved = JsonHelper.Deserialize<Game>(JsonHelper.Serialize(game.Data));
+        foreach (var ai in game.AiPlayers)
+            saved.Players[ai].IsAI = true;
         Directory.Create("/games");
-        File.WriteText("/games/" + game.Data.Id + ".gam", Assets._DDNetLibs.Net.JsonHelper.SerializePretty(game.Data));
+        File.WriteText("/games/" + game.Data.Id + ".gam", JsonHelper.SerializePretty(saved));
     }
 }

@@ -497,7 +497,7 @@ public abstract partial class IMainGameScreenManagerBase<T, TGame, TPlayer, TSta
     }
     public void OnApplicationQuit()
     {
-        if (this.LastStadium != null)
+        if (zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.CurrentGameGuid != System.Guid.Empty)
         {
             SaveLocalGame();
         }

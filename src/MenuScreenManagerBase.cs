@@ -80,6 +80,18 @@ public abstract class MenuScreenManagerBase<TGame, TPlayer, TStats> : zfMonoBeha
         zfMonoBehaviourSingleton<MessageManager>.Instance.DisplayStartGame(true, GameType.Local, ai, players, local, Guid.NewGuid(), 0, data);
     }
 
+    /// <summary>
+    /// Opens the local game saved last, where it was left.
+    /// </summary>
+    public void ContinueLocalGameClicked()
+    {
+        var saved = UnifiedIO.Directory.GetFiles("/games").FirstOrDefault();
+        if (saved == null)
+            return;
+        SoundManager.Instance.Play("Click");
+        zfMonoBehaviourSingleton<MessageManager>.Instance.AddLocalGameForDebugging(Assets._DDNetLibs.Net.JsonHelper.Deserialize<ddNet.Logic.IXS.Model.Game>(UnifiedIO.File.ReadText(saved)));
+    }
+
     public void UpdateGame(Guid gameId)
     {
         Db.Log("MenuScreenManagerBase::UpdateGame " + gameId);

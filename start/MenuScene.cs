@@ -48,6 +48,7 @@ public static partial class Scene
         var newGame = BuildLobby(lobby, menu);
         Button(play, "LocalButton", "Local game", newGame.LocalClicked);
         Button(play, "CustomButton", "Custom game", newGame.CustomClicked);
+        Button(play, "ContinueButton", "Continue the saved game", menu.ContinueLocalGameClicked);
 
         queues.Queues.Add(Queue("EnterMenu", Group("MainIn", mainSlide, "Enter")));
         queues.Queues.Add(Queue("MenuToPlay", Group("MainOut", mainSlide, "Exit"), Group("PlayIn", playSlide, "Enter")));
@@ -148,6 +149,7 @@ public static partial class Scene
 
         var yesNo = Child(canvas, "YesNoPanel");
         Slide(yesNo, false, 1920f);
+        yesNo.AddComponent<Image>();
         var dialog = yesNo.AddComponent<YesNoActionPanelManager>();
         dialog.ContentText = Child<Text>(yesNo, "Question");
         Button(yesNo, "YesButton", "Yes", dialog.DoAction1);

@@ -58,6 +58,9 @@ public static class Program
                     field.onEndEdit.Invoke(field.text);
                 }
                 break;
+            case "focus":
+                Host.Focus(arg == "on");
+                break;
             case "key":
                 Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));
                 break;
@@ -65,7 +68,7 @@ public static class Program
                 Host.Resize(int.Parse(parts[1]), int.Parse(parts[2]));
                 break;
             default:
-                Console.WriteLine("commands: click Class.Method | click path/to/object | drag from to | type field text | key Name | resize W H | wait seconds | screen | quit");
+                Console.WriteLine("commands: click Class.Method | click path/to/object | drag from to | type field text | key Name | focus on/off | resize W H | wait seconds | screen | quit");
                 return true;
         }
         Host.RunFrame();

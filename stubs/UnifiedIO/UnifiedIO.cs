@@ -11,6 +11,13 @@ namespace UnifiedIO
             System.IO.Directory.CreateDirectory(Paths.Full(path));
         }
 
+        /// <summary>The files in the folder, newest first.</summary>
+        public static string[] GetFiles(string path)
+        {
+            var dir = new DirectoryInfo(Paths.Full(path));
+            return dir.Exists ? System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.OrderByDescending(dir.GetFiles(), f => f.LastWriteTimeUtc), f => path.TrimEnd('/') + "/" + f.Name)) : new string[0];
+        }
+
         public static void DeleteContents(string path)
         {
             var dir = new DirectoryInfo(Paths.Full(path));

@@ -402,6 +402,11 @@ namespace UnityEngine
             }
         }
 
+        internal static void SendToAll(string method)
+        {
+            foreach (var b in behaviours.ToList()) Call(b, method);
+        }
+
         internal static void SendMessage(GameObject g, string method, object value)
         {
             foreach (var c in g.components.OfType<MonoBehaviour>().ToList())
@@ -570,6 +575,12 @@ namespace UnityEngine
         }
 
         public static void PressKey(KeyCode key) { Input.Press(key); }
+
+        /// <summary>The app gains or loses focus, as when a person switches away from it.</summary>
+        public static void Focus(bool focused)
+        {
+            foreach (var b in behaviours.ToList()) Call(b, "OnApplicationFocus", new object[] { focused });
+        }
 
         public static void Resize(int width, int height) { Screen.SetSize(width, height); }
 

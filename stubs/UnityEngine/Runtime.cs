@@ -129,8 +129,12 @@ namespace UnityEngine
         public static bool isPlaying { get { return true; } }
         public static bool isQuitting { get; internal set; }
 
-        /// <summary>Ends the program's frame loop.</summary>
-        public static void Quit() { isQuitting = true; }
+        /// <summary>Tells the scripts the app quits, and ends the program's frame loop.</summary>
+        public static void Quit()
+        {
+            Host.SendToAll("OnApplicationQuit");
+            isQuitting = true;
+        }
     }
 
     public static class PlayerPrefs

@@ -35,6 +35,13 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() { listeners.Clear(); }
 
+        /// <summary>A listener that throws is logged, and the others still run, as in the engine.</summary>
+        protected static void Run(System.Action listener)
+        {
+            try { listener(); }
+            catch (System.Exception e) { Debug.LogException(e); }
+        }
+
         /// <summary>True where a listener is the handler Class.Method (for the host's "click Class.Method").</summary>
         public bool Handles(string className, string methodName)
         {
@@ -47,14 +54,14 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) { listeners.Add(call); }
         public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-        public void Invoke() { foreach (UnityAction l in listeners.ToList()) l(); }
+        public void Invoke() { foreach (UnityAction l in listeners.ToList()) Run(() => l()); }
     }
 
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
         public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
-        public void Invoke(T0 arg) { foreach (UnityAction<T0> l in listeners.ToList()) l(arg); }
+        public void Invoke(T0 arg) { foreach (UnityAction<T0> l in listeners.ToList()) Run(() => l(arg)); }
     }
 
     public delegate void UnityAction();

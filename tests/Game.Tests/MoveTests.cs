@@ -75,4 +75,29 @@ public class MoveTests
         StartTests.Type("drag \"Tile " + tile + "\" " + LegalCell(tile), "wait 2", "click EndTurnButton.EndTurn", "wait 3");
         Assert.Contains((byte)tile, Me.Tiles);
     }
+
+    [Fact]
+    public void SurrenderingAfterTheQuestionEndsTheGameWithThePlayerLastAndTheMenuComesBack()
+    {
+        StartGame();
+        var output = StartTests.Type("click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton", "wait 5", "screen");
+        Assert.True(Me.DroppedOut);
+        Assert.Contains("2. Local Player  dropped out", output);
+        Assert.Contains("PlayButton \"Play\"", StartTests.Type("click GameOver/ExitButton", "wait 5", "screen"));
+    }
+
+    [Fact]
+    public void ALocalGameSavedWhenTheAppLosesFocusOpensAgainWhereItWas()
+    {
+        StartGame();
+        StartTests.Type("click Price1/Plus", "click EndTurnButton.EndTurn", "wait 3", "focus off");
+        var saved = Newtonsoft.Json.JsonConvert.SerializeObject(Game.Players.Values.Select(p => new { p.Gold, p.AvailableTiles }));
+        var phase = Game.GamePhase;
+        StartTests.Type("click MenuButton", "wait 1", "click ToMainMenuButton", "wait 5");
+        Assert.Null(GameHolder.Instance.GetCurrentGameData());
+        StartTests.Type("click PlayButton", "wait 1.5", "click MenuManager.ContinueLocalGameClicked", "wait 10");
+        Assert.Equal(phase, Game.GamePhase);
+        Assert.Equal(saved, Newtonsoft.Json.JsonConvert.SerializeObject(Game.Players.Values.Select(p => new { p.Gold, p.AvailableTiles })));
+        Assert.True(Game.Players[Game.PlayerGuidsSorted[1]].IsAI);
+    }
 }

@@ -151,7 +151,8 @@ namespace _DDNetSharedScripts.MessageManagerNamespace
         }
 
         /// <summary>
-        /// Keeps a game as a local game with every seat played on this device, and opens it.
+        /// Keeps a game as a local game with every seat a person plays on this device (the
+        /// computer plays its AI seats), and opens it.
         /// </summary>
         public void AddLocalGameForDebugging(TGame game)
         {
@@ -160,7 +161,7 @@ namespace _DDNetSharedScripts.MessageManagerNamespace
                 Data = game,
                 IsLocal = true,
                 AiPlayers = new List<Guid>(),
-                LocalPlayers = game.Players.Keys.ToList()
+                LocalPlayers = game.Players.Keys.Where(id => !game.Players[id].IsAI).ToList()
             };
             zfMonoBehaviourSingleton<MenuScreenManagerBase<TGame, TPlayer, TStatistics>>.Instance.ReloadGame(game);
         }

@@ -20,6 +20,7 @@ namespace ddNet.BaseLogic.BaseModel
         Guid Id { get; }
         string Name { get; }
         string ImageUrl { get; }
+        bool IsAI { get; }
     }
 
     public interface IBasePlayer<TPlayer, TStatistics> : IBasePlayerBase
