@@ -73,6 +73,7 @@ public class DisplayReloadGameCommand : DisplayReloadGameCommandBase<Game, Playe
         zfMonoBehaviourSingleton<MenuScreenManagerBase<Game, Player, Statistics>>.Instance.gameObject.SetActive(false);
         if (zfMonoBehaviourSingleton<MenuBackroundSingleton>.Instance != null)
             zfMonoBehaviourSingleton<MenuBackroundSingleton>.Instance.gameObject.SetActive(false);
+        TopPanelManager.Instance.ChangeState(GameState.InGame);
     }
 
     public static Promise Resolved()

@@ -3,8 +3,8 @@ using Promises;
 namespace Assets.Scripts.Commands
 {
     /// <summary>
-    /// Shows a new game: the menu's extra backgrounds go with the menu, and the players' intro
-    /// follows at once.
+    /// Shows a new game: the menu's extra backgrounds go with the menu, the top bar turns to the
+    /// game, and the players' intro follows at once.
     /// </summary>
     public class DisplayReadyToPlayCommand : DisplayReadyToPlayCommandBase
     {
@@ -22,6 +22,7 @@ namespace Assets.Scripts.Commands
         protected override void AdditionalSetup()
         {
             MenuManager.Instance.AdditionalBackgrounds.SetActive(false);
+            TopPanelManager.Instance.ChangeState(GameState.InGame);
         }
     }
 }

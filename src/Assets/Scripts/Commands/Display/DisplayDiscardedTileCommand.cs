@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Promises;
 
 namespace Assets.Scripts.Commands.Display
 {
     /// <summary>
-    /// Takes a discarded tile out of the player's slots.
+    /// Takes a discarded tile out of the player's slots, from the hand where it is on screen.
     /// </summary>
     public class DisplayDiscardedTileCommand : GameDisplayCommand
     {
@@ -20,8 +21,9 @@ namespace Assets.Scripts.Commands.Display
         protected override Promise Show()
         {
             zfMonoBehaviourSingleton<DataHolder>.Instance.RemoveTileFromSlot(playerId, tileId);
-            if (IsActive(playerId))
-                return zfMonoBehaviourSingleton<TileSlotController>.Instance.DiscardTile(tileId);
+            var slots = zfMonoBehaviourSingleton<TileSlotController>.Instance;
+            if (IsActive(playerId) && Enumerable.Range(0, 3).Any(slot => slots.GetTileId(slot) == tileId))
+                return slots.DiscardTile(tileId);
             return Resolved();
         }
     }
