@@ -129,6 +129,7 @@ public class DragCounterController : MonoBehaviour, IBeginDragHandler, IDragHand
         this.tileId = tileId;
 
         Button button = GetComponent<Button>();
+        button.onClick.RemoveAllListeners();
         button.onClick.AddListener(() => this.OnClick());
     }
 

@@ -52,7 +52,7 @@ public class MapZoom : zfMonoBehaviourSingleton<MapZoom>
     {
         // Input is ignored while a tile is being dragged so wheel or pinch cannot rescale the map
         // under it.
-        if (!zoomEnabled || (TileDragController.draggedObject != null && TileDragController.draggedObject.DragState != DragState.None))
+        if (!zoomEnabled || (TileDragController.draggedObject != null && TileDragController.draggedObject.DragState != DragState.Waiting))
         {
             return;
         }

@@ -55,6 +55,7 @@ public class TileDragController : MonoBehaviour, IBeginDragHandler, IDragHandler
 
 		var button = GetComponent<Button>();
 		inShopDrop = false;
+		button.onClick.RemoveAllListeners();
 		button.onClick.AddListener(() => ClickToRotate() );
 		button.enabled = true;
 
@@ -108,9 +109,9 @@ public class TileDragController : MonoBehaviour, IBeginDragHandler, IDragHandler
 	}
 
 	public int GetOrientation() {
-		// Only exact multiples of 90 are recognised, so this must be read after a rotation tween
+		// Only multiples of 90 are recognised, so this must be read after a rotation tween
 		// finishes; any other angle reads as 0.
-		int rotation = (int)transform.localEulerAngles.z;
+		int rotation = Mathf.RoundToInt(transform.localEulerAngles.z);
 		if( rotation % 360 == 270 ) {
 			return 3;
 		} else if ( rotation % 360 == 180 ) {

@@ -39,9 +39,9 @@ public class TileSlotController : zfMonoBehaviourSingleton<TileSlotController>
 
 		// Stored slots take priority over the game state, so a previously set-up slot layout
 		// survives a respawn instead of being rebuilt from TilesToPlace or AvailableTiles.
-		List<int> tileIds = DataHolder.Instance.SlotsStored(player.Id) ? new List<int>() : game.Data.GamePhase == GamePhase.Construction
+		List<int> tileIds = DataHolder.Instance.SlotsStored(player.Id) ? new List<int>() : new List<int>(game.Data.GamePhase == GamePhase.Construction
 			? player.TilesToPlace
-			: player.AvailableTiles;
+			: player.AvailableTiles);
 
 		if (DataHolder.Instance.SlotsStored(player.Id))
 		{
