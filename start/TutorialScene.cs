@@ -48,6 +48,10 @@ public static partial class Scene
         Set(tutorial, "matchMakingButton", queue);
         Set(tutorial, "matchmakingButton", (RectTransform)queue.transform);
         Set(tutorial, "historyButton", (RectTransform)Child<Button>(match, "HistoryButton", "History").transform);
+        var zoom = match.transform.Find("MapZoom").GetComponent<MapZoom>();
+        Button(match, "ZoomInButton", "+", () => zoom.ZoomIn());
+        Button(match, "ZoomOutButton", "-", () => zoom.ZoomOut());
+        Set(match.transform.Find("Map").GetComponent<MapController>(), "MapScroll", Child<ScrollRect>(match, "MapScroll"));
         Set(tutorial, "settingButton", (RectTransform)match.transform.Find("MenuButton"));
     }
 }

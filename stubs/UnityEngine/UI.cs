@@ -80,7 +80,10 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        public Material material { get; set; }
+        private static readonly Material defaultMaterial = new Material { name = "Default UI Material" };
+        private Material ownMaterial;
+        /// <summary>The default UI material until one is set, as the engine hands out.</summary>
+        public Material material { get { return ownMaterial ?? defaultMaterial; } set { ownMaterial = value; } }
         public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1f;
     }
@@ -201,9 +204,13 @@ namespace UnityEngine.UI
         public void ActivateInputField() { Select(); }
     }
 
-    public class ScrollRect : UIBehaviour
+    /// <summary>A drag on an enabled scroll view moves its content and reports the move.</summary>
+    public class ScrollRect : UIBehaviour, EventSystems.IBeginDragHandler, EventSystems.IDragHandler
     {
         public class ScrollRectEvent : UnityEvent<Vector2> { }
+
+        public void OnBeginDrag(EventSystems.PointerEventData eventData) { }
+        public void OnDrag(EventSystems.PointerEventData eventData) { if (enabled) onValueChanged.Invoke(eventData.delta); }
 
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
         public RectTransform content { get; set; }
