@@ -56,7 +56,7 @@ public class TileDropController : MonoBehaviour, IDropHandler
         legalOrientations.Clear();
         for (int orientation = 0; orientation < 4; orientation++)
         {
-            if (TileController.CanPlace(game, player, tile.TileID, x, y, orientation))
+            if (TileController.Fits(game, player, tile.TileID, x, y, orientation))
                 legalOrientations.Add(orientation);
         }
         return legalOrientations.Count > 0;

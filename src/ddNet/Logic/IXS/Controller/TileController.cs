@@ -48,7 +48,13 @@ namespace ddNet.Logic.IXS.Controller
         /// </summary>
         public static bool CanPlace(Game game, Player player, int tileId, int x, int y, int orientation)
         {
-            if (!player.TilesToPlace.Contains(tileId) || !OnBoard(x, y) || player.Tiles[y * Player.BoardSize + x] != Player.NoTile || orientation < 0 || orientation > 3)
+            return player.TilesToPlace.Contains(tileId) && Fits(game, player, tileId, x, y, orientation);
+        }
+
+        /// <summary>The landscape rule alone, for a tile the player need not hold (the tutorial's rehearsal).</summary>
+        public static bool Fits(Game game, Player player, int tileId, int x, int y, int orientation)
+        {
+            if (!OnBoard(x, y) || player.Tiles[y * Player.BoardSize + x] != Player.NoTile || orientation < 0 || orientation > 3)
             {
                 return false;
             }
