@@ -455,6 +455,11 @@ namespace UnityEngine
         /// <summary>Finds an object by name or by a path of names from a root, active ones first.</summary>
         public static GameObject FindByPath(string path, bool includeInactive)
         {
+            // "Name#3" is the third of the objects so named, in the order the screen lists them.
+            var hash = path.LastIndexOf('#');
+            int nth;
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out nth))
+                return AllObjects().Where(g => (includeInactive || g.activeInHierarchy) && Matches(g, path.Substring(0, hash).Trim('/').Split('/'))).Skip(nth - 1).FirstOrDefault();
             var parts = path.Trim('/').Split('/');
             var all = AllObjects().Where(g => includeInactive || g.activeInHierarchy).ToList();
             return all.FirstOrDefault(g => Matches(g, parts))
