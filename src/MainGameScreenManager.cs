@@ -575,9 +575,6 @@ class MainGameScreenManager : IMainGameScreenManagerBase<MainGameScreenManager,G
 				Run.After(12.5f, delegate {
 					TutorialHelper.Instance.ShowTutorial(TutorialHelper.Corner.TopLeft, "Tutorial_207", true, true, true);
 				});
-				// Increments one extra time, together with the increment at the end, so the step
-				// right after PlayCity is skipped.
-				TutorialStep++;
 				break;
 				case TutorialHelper.Step_Tutorial3_Scoring:
 				TutorialHelper.Instance.ShowTutorial(TutorialHelper.Corner.TopLeft, "Tutorial_208", true, true, true);

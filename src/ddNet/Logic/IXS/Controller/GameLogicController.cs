@@ -83,6 +83,12 @@ namespace ddNet.Logic.IXS.Controller
                 StartRound(game, mm);
                 return;
             }
+            // A board set up in Construction with every tile placed (the tutorial's) ends its round.
+            if (game.GamePhase == GamePhase.Construction && game.AwaitingInputFromPlayers.Count == 0)
+            {
+                EndRound(game, mm);
+                return;
+            }
             foreach (Guid playerId in game.AwaitingInputFromPlayers.ToList())
             {
                 AskForMove(game, playerId, mm, true);
