@@ -9,7 +9,7 @@ using UnityEngine.EventSystems;
 /// when the rules allow it in at least one orientation. A temporary cell was opened by tentative
 /// tiles and goes away with the last of them.
 /// </summary>
-public class TileDropController : MonoBehaviour, IDropHandler
+public class TileDropController : MonoBehaviour, IDropHandler, IPointerExitHandler
 {
     // Which cell holds each snapped tile, so a tile dropped on another cell leaves its old one.
     private static readonly Dictionary<TileDragController, TileDropController> snapped = new Dictionary<TileDragController, TileDropController>();
@@ -97,6 +97,15 @@ public class TileDropController : MonoBehaviour, IDropHandler
         tile.SetSnap(this);
         tile.DragSuccess(GetComponent<RectTransform>());
         TileSlotController.Instance.SetCurrentTile(tile.gameObject, this);
+    }
+
+    public void OnPointerExit(PointerEventData eventData)
+    {
+        var tile = held;
+        if (tile == null || tile != TileDragController.draggedObject)
+            return;
+        tile.ClearSnap(this);
+        ReleaseTile();
     }
 
     public void ReleaseTile()

@@ -1,3 +1,4 @@
+using ddNet.Logic.IXS.Model;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -12,7 +13,8 @@ public class TileShopDropController : MonoBehaviour, IDropHandler
     public void OnDrop(PointerEventData eventData)
     {
         var tile = TileDragController.draggedObject;
-        if (!AcceptDrop || tile == null || tile.DragTriggerDir == DragTriggerDir.None)
+        var game = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data;
+        if (!AcceptDrop || tile == null || tile.DragTriggerDir == DragTriggerDir.None || game.GamePhase != GamePhase.Purchasing)
             return;
         tile.DragSuccess((RectTransform)transform).Done(() => tile.PlaceInShopDrop(transform.GetSiblingIndex()));
     }

@@ -77,6 +77,9 @@ public static partial class Scene
         Set(map, "FogPrefab", fog);
         var zoom = Child<MapZoom>(match, "MapZoom");
         Set(zoom, "zoomAnimation", AnimationCurve.Linear(0, 0, 1, 1));
+        Set(zoom, "zoomSpeed", 0.5f);
+        Set(zoom, "pinchZoomSpeed", 0.5f);
+        Set(zoom, "minZoom", 0.3f);
         Set(zoom, "cameraControl", camera.gameObject.AddComponent<OrthographicCameraController>());
 
         var scoring = Child<ScoringController>(match, "Scoring");
@@ -87,7 +90,11 @@ public static partial class Scene
         for (int i = 0; i < 4; i++)
         {
             scoringSlots[i] = Child(scoring.gameObject, "ScoringCard" + (i + 1)).transform;
-            infos[i] = scoringSlots[i].gameObject.AddComponent<ScoringInfo>();
+            infos[i] = Child<ScoringInfo>(scoring.gameObject, "ScoringInfo" + (i + 1));
+            Set(infos[i], "scoreText", Child<Text>(infos[i].gameObject, "Score"));
+            Set(infos[i], "scoreInfoText", Child<Text>(infos[i].gameObject, "Rule"));
+            infos[i].Interactable = true;
+            infos[i].gameObject.SetActive(false);
             frames[i] = Child(scoringSlots[i].gameObject, "Frame");
         }
         Set(scoring, "ScoringSlots", scoringSlots);
@@ -124,7 +131,22 @@ public static partial class Scene
         hotSeat.gameObject.AddComponent<Button>().onClick.AddListener(hotSeat.BlendClicked);
         var gameOver = Child<GameOverScreen>(match, "GameOver");
         Button(gameOver.gameObject, "ExitButton", "To the menu", gameOver.ExitClicked);
-        Child<CanvasGroup>(match, "TileBagInfoController").gameObject.AddComponent<TileBagInfoController>();
+        var bagPanel = Child<CanvasGroup>(match, "TileBagInfoController");
+        bagPanel.alpha = 0f;
+        var bag = bagPanel.gameObject.AddComponent<TileBagInfoController>();
+        Button(match, "TileBag", "Tile bag", bag.Show);
+        Button(bag.gameObject, "CloseButton", "Close", bag.Hide);
+        var scoringPanel = Child<ScoringInfoPanelManager>(match, "ScoringInfoPanel");
+        Slide(scoringPanel.gameObject, false);
+        scoringPanel.ScoringCards = new RectTransform[4];
+        for (int i = 0; i < 4; i++)
+        {
+            int card = i;
+            scoringPanel.ScoringCards[i] = (RectTransform)Child<Button>(scoringPanel.gameObject, "Card" + (i + 1)).transform;
+            scoringPanel.ScoringCards[i].GetComponent<Button>().onClick.AddListener(() => scoringPanel.ScoringCardClicked(card));
+        }
+        scoringPanel.InfoText = Child<Text>(scoringPanel.gameObject, "InfoText");
+        Button(match, "ScoringInfoButton", "Scorings", scoringPanel.ToggleShow);
         var overlays = Child<GameOverlaysManager>(match, "GameOverlaysManager");
         var intro = Child<CanvasGroup>(overlays.gameObject, "PlayersIntro");
         Set(overlays, "intro", intro);

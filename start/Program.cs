@@ -64,11 +64,16 @@ public static class Program
             case "key":
                 Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));
                 break;
+            case "scroll":
+                Input.mouseScrollDelta = new Vector2(0, float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+                Host.RunFrame();
+                Input.mouseScrollDelta = Vector2.zero;
+                break;
             case "resize":
                 Host.Resize(int.Parse(parts[1]), int.Parse(parts[2]));
                 break;
             default:
-                Console.WriteLine("commands: click Class.Method | click path/to/object | drag from to | type field text | key Name | focus on/off | resize W H | wait seconds | screen | quit");
+                Console.WriteLine("commands: click Class.Method | click path/to/object | drag from to | type field text | key Name | scroll wheel | focus on/off | resize W H | wait seconds | screen | quit");
                 return true;
         }
         Host.RunFrame();

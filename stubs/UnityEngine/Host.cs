@@ -537,6 +537,8 @@ namespace UnityEngine
         }
 
         /// <summary>A drag from one object onto another: begin, drag, drop, end, as the event system sends them.</summary>
+        private static GameObject pointerOver;
+
         public static bool Drag(GameObject from, GameObject to)
         {
             if (from == null || !Clickable(from)) return false;
@@ -558,6 +560,10 @@ namespace UnityEngine
                 data.pointerEnter = to;
                 data.pointerCurrentRaycast = new RaycastResult { gameObject = to };
                 foreach (var h in from.GetComponents<IDragHandler>()) h.OnDrag(data);
+                // The pointer leaves what it rested on since the last drop.
+                var left = pointerOver == null || pointerOver == to ? null : Handler<IPointerExitHandler>(pointerOver);
+                if (left != null) foreach (var h in left.GetComponents<IPointerExitHandler>()) h.OnPointerExit(data);
+                pointerOver = to;
             }
             if (to != null)
             {
@@ -626,7 +632,8 @@ namespace UnityEngine
         {
             if (!HasContent(g)) return;
             var label = Label(g);
-            sb.Append(new string(' ', depth * 2)).Append(g.name).Append(Place(g)).Append(label.Length > 0 ? " " + label : "").Append('\n');
+            var turn = Math.Round(g.transform.localEulerAngles.z) % 360;
+            sb.Append(new string(' ', depth * 2)).Append(g.name).Append(Place(g)).Append(turn == 0 ? "" : " turned " + turn).Append(label.Length > 0 ? " " + label : "").Append('\n');
             foreach (var c in g.transform.children.ToList()) Print(c.gameObject, depth + 1, sb);
         }
     }

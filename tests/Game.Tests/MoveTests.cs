@@ -30,13 +30,6 @@ public class MoveTests
             StartTests.Type("wait 0.5");
     }
 
-    /// <summary>The drop cell on the board where the tile fits, as the screen shows it.</summary>
-    private static string LegalCell(int tileId)
-    {
-        var place = TileController.LegalPlacements(Game, Me, tileId).First();
-        return "Fog(Clone)@" + (place[0] - 18) * 256 + "," + -(place[1] - 18) * 256;
-    }
-
     [Fact]
     public void PricesSetOnTheCountersAreTheTilesPricesAndTheZeroTileIsDiscarded()
     {
@@ -63,17 +56,63 @@ public class MoveTests
         Assert.Equal(earned + price, seller.Statistics.GoldEarned);
     }
 
+    /// <summary>The drop cell at board cell x, y, as the screen shows it.</summary>
+    private static string Cell(int x, int y)
+    {
+        return "Fog(Clone)@" + (x - 18) * 256 + "," + -(y - 18) * 256;
+    }
+
+    private static UnityEngine.Transform TileObject(int tileId)
+    {
+        return UnityEngine.Host.FindByPath("Tile " + tileId, false).transform.parent;
+    }
+
     [Fact]
-    public void AHandTileDroppedOnALegalCellIsPlacedAndAnIllegalDropReturnsIt()
+    public void AHandTileSnapsToALegalCellTurnsOnATapGoesBackWhenDraggedAwayAndIsPlacedWithTheEndTurn()
     {
         StartGame();
         StartTests.Type("click EndTurnButton.EndTurn");
         WaitForTurn(GamePhase.Purchasing);
         StartTests.Type("click EndTurnButton.EndTurn");
         WaitForTurn(GamePhase.Construction);
+        var cells = new[] { new[] { 19, 18 }, new[] { 17, 18 }, new[] { 18, 17 }, new[] { 18, 19 } };
+        var illegal = Me.TilesToPlace.SelectMany(t => cells.Select(c => new[] { t, c[0], c[1] }))
+            .First(p => !TileController.LegalPlacements(Game, Me, p[0]).Any(l => l[0] == p[1] && l[1] == p[2]));
+        StartTests.Type("drag \"Tile " + illegal[0] + "\" " + Cell(illegal[1], illegal[2]), "wait 2");
+        Assert.StartsWith("Slot", TileObject(illegal[0]).parent.name);
+
         var tile = Me.TilesToPlace[0];
-        StartTests.Type("drag \"Tile " + tile + "\" " + LegalCell(tile), "wait 2", "click EndTurnButton.EndTurn", "wait 3");
+        var place = TileController.LegalPlacements(Game, Me, tile).GroupBy(l => l[0] * 100 + l[1]).OrderByDescending(g => g.Count()).First().ToList();
+        StartTests.Type("drag \"Tile " + tile + "\" " + Cell(place[0][0], place[0][1]), "wait 2");
+        var dragger = TileObject(tile).GetComponent<TileDragController>();
+        Assert.False(TileObject(tile).parent.name.StartsWith("Slot"));
+        var turned = dragger.GetOrientation();
+        StartTests.Type("click \"Tile " + tile + "\"", "wait 2");
+        Assert.Contains(dragger.GetOrientation(), place.Select(l => l[2]));
+        Assert.True(place.Count == 1 || dragger.GetOrientation() != turned);
+
+        StartTests.Type("drag \"Tile " + tile + "\" TileSlots", "wait 2");
+        Assert.StartsWith("Slot", TileObject(tile).parent.name);
+        var zoom = MapZoom.Instance.GetZoom();
+        StartTests.Type("scroll 1");
+        Assert.True(MapZoom.Instance.GetZoom() > zoom);
+        StartTests.Type("drag \"Tile " + tile + "\" " + Cell(place[0][0], place[0][1]), "wait 2", "click EndTurnButton.EndTurn", "wait 3");
         Assert.Contains((byte)tile, Me.Tiles);
+    }
+
+    [Fact]
+    public void AnotherBoardTheTileBagAScoringCardsPointsAndAnEnlargedTileShowAndTheWheelZoomsAfterADrag()
+    {
+        StartGame();
+        StartTests.Type("click PlayerPanel2/ShowBoard", "wait 1");
+        Assert.Equal(Game.PlayerGuidsSorted[1], MapController.Instance.ViewPlayer);
+        var output = StartTests.Type("click PlayerPanel1/ShowBoard", "wait 1", "click TileBag", "wait 1", "click ScoringCard1/*/Label", "wait 1", "click Slot1/*", "wait 1", "screen");
+        Assert.Contains("\"Tile 1\"", output.Substring(output.IndexOf("TileBagInfoController")));
+        Assert.Contains("Rule@0,-50 \"Scoring card " + Game.RoundScorings[0].Id + "\"", output);
+        Assert.Contains("\"Tile " + Me.AvailableTiles[0] + "\"", output.Substring(output.IndexOf("TileViewController")));
+        var zoom = MapZoom.Instance.GetZoom();
+        StartTests.Type("scroll 1");
+        Assert.True(MapZoom.Instance.GetZoom() > zoom);
     }
 
     [Fact]

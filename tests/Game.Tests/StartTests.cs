@@ -30,6 +30,8 @@ public class StartTests
     {
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString()));
         UnityEngine.Random.InitState(1);
+        // The chosen language is the plugin's own static state; each test starts in the first one.
+        I2.Loc.LocalizationManager.CurrentLanguage = "English";
         Scene.Build();
     }
 
