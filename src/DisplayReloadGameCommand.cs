@@ -75,6 +75,14 @@ public class DisplayReloadGameCommand : DisplayReloadGameCommandBase<Game, Playe
             zfMonoBehaviourSingleton<MenuBackroundSingleton>.Instance.gameObject.SetActive(false);
     }
 
+    /// <summary>The loading screen gives way to the match screen.</summary>
+    public static Promise ShowMatch()
+    {
+        var def = new Deferred();
+        zfMonoBehaviourSingleton<zfTransitionQueueManager>.Instance.Play("PlayStart", () => def.Resolve());
+        return def.Promise();
+    }
+
     public static Promise Resolved()
     {
         var def = new Deferred();
@@ -97,7 +105,7 @@ public class DisplayReloadGameCommand : DisplayReloadGameCommandBase<Game, Playe
 
     protected override Promise AdditionalStartGameAnimations()
     {
-        return Resolved();
+        return ShowMatch();
     }
 
     /// <summary>

@@ -40,7 +40,7 @@ public class DisplayReloadGameV2Command : DisplayReloadGameV2CommandBase<Game, P
 
     protected override Promise AdditionalStartGameAnimations()
     {
-        return DisplayReloadGameCommand.Resolved();
+        return DisplayReloadGameCommand.ShowMatch();
     }
 
     protected override void InitAI(int index)

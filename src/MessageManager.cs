@@ -65,12 +65,13 @@ public class MessageManager : ClientMessageManagerBase<Game, Player, Statistics,
     }
 
     /// <summary>
-    /// Opens a running game on the match screen, rebuilt from its setup and turn steps.
+    /// Opens a running game on the match screen, rebuilt from its setup and turn steps; it runs
+    /// outside the queues, as its last moves wait for them to empty.
     /// </summary>
     public void DisplayReloadGame(Guid gameId)
     {
         var data = GameHolderBase<Game, Player, Statistics>.Instance.Games[gameId];
-        TryDisplay(new DisplayReloadGameV2Command(data.Data, data.IsLocal));
+        new DisplayReloadGameV2Command(data.Data, data.IsLocal).Execute();
     }
 
     public void DisplayStartTutorial(int v)
@@ -105,6 +106,7 @@ public class MessageManager : ClientMessageManagerBase<Game, Player, Statistics,
         Assembly assembly = typeof(ddNet.Logic.IXS.Model.Player).Assembly;
         // The prefix "ixs" is set before the hub connection is made, and the same prefix is passed
         // to SetConnection.
+        ddNetIdentityManagervNext.Instance.Init();
         ddNetIdentityManagervNext.Instance.SetGamePrefix("ixs");
 
         //create game hub
@@ -213,6 +215,27 @@ public class MessageManager : ClientMessageManagerBase<Game, Player, Statistics,
                 _DDNetLibs.Db.Log("Message Received for game that does not exist on client", null);
             }
         });
+        LPManager._.AddListener(typeof(NotifyEndTurnMessage), (sender, args) =>
+        {
+            var msg = (NotifyEndTurnMessage)args.Message;
+            GameData<Game, Player, Statistics> data;
+            if (!GameHolderBase<Game, Player, Statistics>._.Games.TryGetValue(msg.GameId, out data))
+            {
+                _DDNetLibs.Db.Log("Message Received for game that does not exist on client", null);
+            }
+            else if (msg.GameId == GameHolderBase<Game, Player, Statistics>._.CurrentGameGuid)
+            {
+                DisplayRequestEndTurn(msg.PlayerId, args.Priority);
+            }
+            else
+            {
+                GameLogicController.RequestEndTurn(data.Data, msg.PlayerId, new IXSDummyMessageManager());
+                OnlinePlayManagerBase<Game, Player, Statistics>.Instance.UpdateGame(msg.GameId);
+            }
+        });
+        // A game another player started with this account (an accepted invitation) joins the running games.
+        LPManager._.AddListener(typeof(ddNet.BaseLogic.ddNetMessaging.NotifyGameCreatedMessage), (sender, args) =>
+            OnlinePlayManagerBase<Game, Player, Statistics>.Instance.MyGamesAPICall(((ddNet.BaseLogic.ddNetMessaging.NotifyGameCreatedMessage)args.Message).GameId));
         // Unlike the move listeners, an AI takeover is acted on only for the game on screen; for a
         // background game it is ignored without logging.
         LPManager._.AddListener(typeof(NotifyAiTakeOverMessage), (sender, args) =>

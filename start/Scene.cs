@@ -57,6 +57,7 @@ public static partial class Scene
         BuildMenu(safeArea, manager, match, loading);
         Child(canvas, "MovementLayer").AddComponent<MovementLayerManager>();
         BuildDialogs(canvas);
+        BuildOnline(canvas, safeArea, manager);
         BuildIntro(canvas);
 
         manager.Queues.Add(Queue("ToLoadingScreen", Group("LoadingIn", loading, "Enter")));
@@ -79,6 +80,14 @@ public static partial class Scene
         server.Start();
         BestHTTP.HTTPManager.RedirectBase = server.BaseUrl;
         BestHTTP.SignalR.Connection.Server = server;
+        // The server's clock runs with the frames as well, so waiting for an AI opponent takes game time.
+        var ahead = 0.0;
+        server.Clock = () => DateTime.UtcNow.AddSeconds(ahead);
+        Host.FrameUpdate += () =>
+        {
+            ahead += Time.unscaledDeltaTime;
+            server.Tick();
+        };
         return server;
     }
 

@@ -34,6 +34,8 @@ namespace Server
         public HashSet<Guid> Pending = new HashSet<Guid>();
         public HashSet<Guid> Archived = new HashSet<Guid>();
         public HashSet<Guid> Surrendered = new HashSet<Guid>();
+        /// <summary>The seats awaited at the last change; a seat newly awaited gets a new due time.</summary>
+        public HashSet<Guid> Awaited = new HashSet<Guid>();
         public List<ChatThreadMessage> Chat = new List<ChatThreadMessage>();
         public bool Started;
         public bool Scored;
@@ -106,6 +108,13 @@ namespace Server
         /// <summary>How long a queued player waits for another before an AI takes the other seat.</summary>
         public TimeSpan AIFillDelay { get; set; } = TimeSpan.FromSeconds(10);
         public int TurnTimeInMinutes { get; set; } = 60 * 24;
+        /// <summary>The clock of matchmaking, due times and game times; a host may run it ahead of the wall clock.</summary>
+        public Func<DateTime> Clock { get; set; } = () => DateTime.UtcNow;
+
+        private DateTime Now
+        {
+            get { return Clock(); }
+        }
 
         public OnlineGame FindGame(Guid gameId)
         {
@@ -127,11 +136,11 @@ namespace Server
             switch (name)
             {
                 case "ddnetgameixshub.joinqueue":
-                    Enqueue(account.Id, Math.Max(1, call.Arg<JoinQueueSignal>().GameRequestCount), DateTime.UtcNow);
+                    Enqueue(account.Id, Math.Max(1, call.Arg<JoinQueueSignal>().GameRequestCount), Now);
                     Match(call.After);
                     return new EmptySignal();
                 case "ddnetgameixshub.fastqueue":
-                    Enqueue(account.Id, 1, call.Arg<BoolSignal>().Bool ? DateTime.MinValue : DateTime.UtcNow);
+                    Enqueue(account.Id, 1, call.Arg<BoolSignal>().Bool ? DateTime.MinValue : Now);
                     Match(call.After);
                     return new EmptySignal();
                 case "ddnetgameixshub.setready":
@@ -188,7 +197,7 @@ namespace Server
                     };
                 case "ddnetgameixshub.chatingame":
                     var said = call.Arg<ChatInGameSignal>();
-                    Playing(account, said.GameId, true).Chat.Add(new ChatThreadMessage { Sender = account.Id, Message = said.Message, Time = DateTime.UtcNow });
+                    Playing(account, said.GameId, true).Chat.Add(new ChatThreadMessage { Sender = account.Id, Message = said.Message, Time = Now });
                     return new EmptySignal();
                 case "ddnetgameixshub.requestchatthreadforgame":
                     var chatGame = Playing(account, call.Arg<GuidSignal>().Guid, true);
@@ -247,7 +256,7 @@ namespace Server
 
         private MyGamesAsTurnStepsReply MyGamesAsTurnSteps(Account account)
         {
-            var reply = new MyGamesAsTurnStepsReply { ServerTime = DateTime.UtcNow, UserId = account.Id };
+            var reply = new MyGamesAsTurnStepsReply { ServerTime = Now, UserId = account.Id };
             foreach (var online in GamesOf(account.Id).Where(g => g.Started && !g.Archived.Contains(account.Id)))
             {
                 if (online.Game.MetaGameInfos.GameEnded)
@@ -302,7 +311,7 @@ namespace Server
             });
             foreach (var human in online.Humans)
             {
-                Send(human, new[] { new NotifyGameCreatedMessage { GameId = online.Game.Id, GamePrefix = GamePrefix } }, after);
+                Send(human, new ddNetMessageBase[] { online.Game.MetaGameInfos.GameType == GameType.Ranked ? new NotifyMatchFoundMessage { GameId = online.Game.Id } : new NotifyGameCreatedMessage { GameId = online.Game.Id, GamePrefix = GamePrefix } }, after);
             }
         }
 
@@ -373,32 +382,26 @@ namespace Server
             return new GameCommandReplySignal { GameId = signal.GameId, Success = ok, Error = ok ? null : "The rules refused the turn" };
         }
 
+        /// <summary>Each seat is due TimeForTurn after it was last awaited; seats not awaited are due that long from now.</summary>
         private void UpdateDueTimes(OnlineGame online)
         {
             var game = online.Game;
-            var now = DateTime.UtcNow;
-            foreach (var human in online.Humans)
+            var now = Now;
+            foreach (var seat in game.PlayerGuidsSorted)
             {
-                if (game.AwaitingInputFromPlayers.Contains(human) && !game.MetaGameInfos.GameEnded)
+                if (!game.AwaitingInputFromPlayers.Contains(seat) || !game.MetaGameInfos.PlayerDueTimes.ContainsKey(seat) || !online.Awaited.Contains(seat))
                 {
-                    if (!game.MetaGameInfos.PlayerDueTimes.ContainsKey(human))
-                    {
-                        game.MetaGameInfos.PlayerDueTimes[human] = now + game.MetaGameInfos.TimeForTurn;
-                        online.Setup.PlayerDueTimes[human] = game.MetaGameInfos.PlayerDueTimes[human].Ticks;
-                    }
-                }
-                else
-                {
-                    game.MetaGameInfos.PlayerDueTimes.Remove(human);
-                    online.Setup.PlayerDueTimes.Remove(human);
+                    game.MetaGameInfos.PlayerDueTimes[seat] = now + game.MetaGameInfos.TimeForTurn;
+                    online.Setup.PlayerDueTimes[seat] = game.MetaGameInfos.PlayerDueTimes[seat].Ticks;
                 }
             }
+            online.Awaited = new HashSet<Guid>(game.AwaitingInputFromPlayers);
         }
 
         /// <summary>Every awaited player whose time is up is taken over by the AI.</summary>
         private GameCommandReplySignal EndBecauseOfDueTime(OnlineGame online, List<Action> after)
         {
-            var late = online.Game.MetaGameInfos.PlayerDueTimes.Where(d => d.Value < DateTime.UtcNow && online.Game.AwaitingInputFromPlayers.Contains(d.Key)).Select(d => d.Key).ToList();
+            var late = online.Game.MetaGameInfos.PlayerDueTimes.Where(d => d.Value < Now && online.Game.AwaitingInputFromPlayers.Contains(d.Key)).Select(d => d.Key).ToList();
             var ok = late.Count > 0 && Advance(online, Guid.Empty, after, mm => late.All(id => GameLogicController.AITakeOver(online.Game, id, mm)));
             return new GameCommandReplySignal { GameId = online.Game.Id, Success = ok, Error = ok ? null : "no player is out of time" };
         }
@@ -406,7 +409,7 @@ namespace Server
         private void Score(OnlineGame online)
         {
             online.Scored = true;
-            online.EndTime = DateTime.UtcNow;
+            online.EndTime = Now;
             var game = online.Game;
             var ranked = game.MetaGameInfos.GameType == GameType.Ranked || game.MetaGameInfos.GameType == GameType.Automatch || game.MetaGameInfos.GameType == GameType.EloMatch;
             var ratings = game.PlayerGuidsSorted.ToDictionary(id => id, id => FindAccountLocked(id) != null ? accounts[id].Elo : 1000);
@@ -468,7 +471,7 @@ namespace Server
                 {
                     seats = waiting.Take(2).ToList();
                 }
-                else if (waiting.Count == 1 && DateTime.UtcNow - waiting[0].Since >= AIFillDelay)
+                else if (waiting.Count == 1 && Now - waiting[0].Since >= AIFillDelay)
                 {
                     seats = waiting;
                 }
@@ -515,7 +518,7 @@ namespace Server
                 accounts[invited].Notifications.Add(new ChatThreadMessage
                 {
                     Sender = creator.Id,
-                    Time = DateTime.UtcNow,
+                    Time = Now,
                     Message = online.Game.Id.ToString(),
                     Notification = new NotifyCustomTwoPlayerGameCreated
                     {
@@ -578,8 +581,8 @@ namespace Server
             };
         }
 
-        /// <summary>Once a second: matchmaking with AI seats for who waited long enough.</summary>
-        private void Tick()
+        /// <summary>Once a second (and whenever a host calls it): matchmaking with AI seats for who waited long enough.</summary>
+        public void Tick()
         {
             var after = new List<Action>();
             lock (sync)

@@ -101,11 +101,17 @@ namespace Assets._DDNetLibs.Net.SignalRHubs
             return hub.Connection != null && hub.Connection.State == ConnectionStates.Connected;
         }
 
+        /// <summary>A call made while the connection opens waits for it.</summary>
+        private static bool IsOpening(Hub hub)
+        {
+            return hub.Connection != null && (hub.Connection.State == ConnectionStates.Authenticating || hub.Connection.State == ConnectionStates.Connecting);
+        }
+
         private static void Send(HubCall call)
         {
             if (!IsConnected(call.Hub))
             {
-                if (!call.FailSafe)
+                if (!call.FailSafe && !IsOpening(call.Hub))
                 {
                     Finish(call, null, "not connected");
                 }
