@@ -9,7 +9,7 @@ using _DDNetLibs;
 
 /// <summary>
 /// The main menu: it is shown when the intro or a game is left, and opens the menu panels through
-/// the transition queues "EnterMenu", "MenuToPlay" and "MenuToRunning".
+/// the transition queues "EnterMenu", "MenuToPlay" and "MenuToRunning" (which loads the running games).
 /// </summary>
 public abstract class MenuScreenManagerBase<TGame, TPlayer, TStats> : zfMonoBehaviourSingleton<MenuScreenManagerBase<TGame, TPlayer, TStats>>
 {
@@ -40,6 +40,7 @@ public abstract class MenuScreenManagerBase<TGame, TPlayer, TStats> : zfMonoBeha
     {
         SoundManager.Instance.Play("Click");
         zfTransitionQueueManager.Instance.Play("MenuToRunning");
+        Assets._DDNetSharedScripts.OnlinePlayManagerNamespace.OnlinePlayManagerBase<ddNet.Logic.IXS.Model.Game, ddNet.Logic.IXS.Model.Player, ddNet.Logic.IXS.Model.Statistics>.Instance.MyGamesAPICall(Guid.Empty);
     }
 
     /// <summary>

@@ -148,6 +148,7 @@ public static partial class Scene
 
         var yesNo = Child(canvas, "YesNoPanel");
         Slide(yesNo, false, 1920f);
+        yesNo.AddComponent<Image>();
         var dialog = yesNo.AddComponent<YesNoActionPanelManager>();
         dialog.ContentText = Child<Text>(yesNo, "Question");
         Button(yesNo, "YesButton", "Yes", dialog.DoAction1);

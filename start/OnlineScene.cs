@@ -1,6 +1,5 @@
 // The scene's online parts: the running-games panel with its row prefab, ranked matchmaking, the
 // connection light in the top bar, and the menu buttons that open them.
-using System;
 using ddNet.Logic.IXS.Model;
 using UnityEngine;
 using UnityEngine.UI;
@@ -22,7 +21,7 @@ public static partial class Scene
         online.RunningGamePrefab = RunningGameRow();
         online.OpenGamesText = Child<Text>(main, "OpenGames");
         Button(running, "BackButton", "Back", () => queues.Play("RunningToMenu"));
-        Button(main, "RunningButton", "Running games", menu.RunningClicked).onClick.AddListener(() => online.MyGamesAPICall(Guid.Empty));
+        Button(main, "RunningButton", "Running games", menu.RunningClicked);
         queues.Queues.Add(Queue("MenuToRunning", Group("MainOut", mainSlide, "Exit"), Group("RunningIn", runningSlide, "Enter")));
         queues.Queues.Add(Queue("RunningToMenu", Group("RunningOut", runningSlide, "Exit"), Group("MainIn", mainSlide, "Enter")));
         var back = queues.Queues.Find(q => q.Name == "ExitSideBars").TransitionGroups[0];

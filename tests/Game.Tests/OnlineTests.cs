@@ -1,40 +1,148 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
+using Assets.__ddNetVNext.Identity.IdentityManager;
+using BestHTTP.SignalR;
+using ddNet.BaseLogic.MatchMaking;
+using ddNet.BaseLogic.ddNetMessaging.Signals;
+using ddNet.BaseLogic.ddNetMessaging.Signals.Games;
+using ddNet.Logic.IXS.Messages.Messages;
+using ddNet.Logic.IXS.Messages.Signals;
 using ddNet.Logic.IXS.Model;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 
 public class OnlineTests
 {
-    private readonly ITestOutputHelper log;
-    public OnlineTests(ITestOutputHelper log) { this.log = log; }
+    private static Server.GameServer Server
+    {
+        get { return Scene.Server; }
+    }
 
-    /// <summary>From the main menu, registers a new account through the running games' sign-in.</summary>
-    public static string SignIn(string email, string password = "secret1")
+    private static Guid Me
+    {
+        get { return ddNetIdentityManagervNext.Instance.ddNetId; }
+    }
+
+    /// <summary>From the main menu, registers a new account through the running games' sign-in panel.</summary>
+    public static string SignIn(string email)
     {
         StartTests.ToMenu();
-        return StartTests.Type("click RunningButton", "wait 1", "type Email " + email, "type Password " + password, "click RegisterButton", "wait 3");
+        return StartTests.Type("click RunningButton", "wait 1", "type Email " + email, "type Password secret1", "click RegisterButton", "wait 3");
+    }
+
+    /// <summary>Signs in, joins the ranked queue and waits until an AI opponent fills the other seat and the game shows.</summary>
+    public static Game RankedGame(string email)
+    {
+        SignIn(email);
+        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click MenuManager.PlayClicked", "wait 1.5", "click IXSMatchmakingManager.JoinQueueClicked", "wait 17");
+        return GameHolder.Instance.GetCurrentGameData().Data;
+    }
+
+    /// <summary>A second player on another device: an account signed in over HTTP and connected to the hubs.</summary>
+    private static string OtherDevice(string email)
+    {
+        Server.CreateAccount(email, "secret2");
+        var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "grant_type", "password" }, { "username", email }, { "password", "secret2" } });
+        var reply = new HttpClient().PostAsync(Server.BaseUrl + "connect/token", form).Result.Content.ReadAsStringAsync().Result;
+        var connection = "device-" + email;
+        Assert.True(Server.Connect(connection, "bearer " + JObject.Parse(reply)["access_token"]));
+        return connection;
     }
 
     [Fact]
-    public void Scratch()
+    public void AWrongPasswordIsRefusedAndTheRightOneGivesAValidToken()
     {
-        SignIn("anna@example.org");
-        var o = StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click MenuManager.PlayClicked", "wait 1.5", "click IXSMatchmakingManager.JoinQueueClicked", "wait 17");
-        var data = GameHolder.Instance.GetCurrentGameData();
-        log.WriteLine(string.Join(",", data.LocalPlayers) + " active " + MainGameScreenManager.Instance.ActiveLocalPlayer + " phase " + data.Data.GamePhase + " awaiting " + string.Join(",", data.Data.AwaitingInputFromPlayers) + " ai " + string.Join(",", data.AiPlayers) + " queues " + MessageManager.Instance.AreQueuesEmpty());
-        foreach (var q in new[] { "displayQueue", "interactionQueue", "requestQueue" })
-        {
-            var queue = typeof(MessageManager).BaseType.GetField(q, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(MessageManager.Instance);
-            var cmds = (System.Collections.IEnumerable)queue.GetType().GetField("commands", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(queue);
-            log.WriteLine(q + ": " + queue.GetType().GetField("running", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(queue) + " " + string.Join(",", cmds.Cast<object>().Select(c => c.GetType().Name)));
-        }
-        var screen = StartTests.Type("screen");
-        log.WriteLine(screen.Substring(screen.IndexOf("TileSlots"), 400));
-        o = StartTests.Type("click EndTurn", "wait 3", "screen");
-        var server = Scene.Server.FindGame(data.Data.Id).Game;
-        log.WriteLine("server: phase " + server.GamePhase + " round " + server.CurrentRoundIndex + " prices " + string.Join(";", server.Players.Values.Select(p => p.Name + ":" + string.Join(",", p.TilePrices))) + " awaiting " + string.Join(",", server.AwaitingInputFromPlayers));
-        log.WriteLine("client: phase " + data.Data.GamePhase + " prices " + string.Join(";", data.Data.Players.Values.Select(p => p.Name + ":" + string.Join(",", p.TilePrices))) + " awaiting " + string.Join(",", data.Data.AwaitingInputFromPlayers));
-        log.WriteLine(o);
+        var account = Server.CreateAccount("bea@example.org", "right1");
+        StartTests.ToMenu();
+        var output = StartTests.Type("click RunningButton", "wait 1", "type Email bea@example.org", "type Password wrong1", "click LoginButton", "wait 3", "screen");
+        Assert.Equal(Guid.Empty, Me);
+        Assert.Contains("MessageText \"The user name or password is incorrect.\"", output);
+        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click RunningButton", "wait 1", "type Email bea@example.org", "type Password right1", "click LoginButton", "wait 3");
+        Assert.Equal(account.Id, Me);
+        Assert.True(ddNetIdentityManagervNext.Instance.CheckCurrentBearerTokenValid());
+        Assert.Same(account, Server.Authenticate(ddNetIdentityManagervNext.Instance.CurrentTokenInfo.AccessToken));
+    }
+
+    [Fact]
+    public void TheConnectionShowsGreenComesBackAfterADropShowsANoticeAndObeysAForcedLogout()
+    {
+        SignIn("carl@example.org");
+        var light = Host.FindByPath("TopPanelManager/Connection", false).GetComponent<Image>();
+        Assert.Equal(Color.green, light.color);
+        Server.DropConnections(Me);
+        StartTests.Type("wait 1");
+        Assert.Equal(Color.yellow, light.color);
+        StartTests.Type("wait 5");
+        Assert.Equal(Color.green, light.color);
+        Assert.True(Server.IsConnected(Me));
+        Server.GlobalNotification("The servers restart at noon");
+        Assert.Contains("MessageText \"The servers restart at noon\"", StartTests.Type("wait 1", "screen"));
+        Server.ForceLogout(Me);
+        StartTests.Type("wait 1");
+        Assert.False(PlayerPrefs.HasKey("vnext_credtoken"));
+        Assert.Contains("StudioLogo \"Studio\"", StartTests.Type("screen"));
+    }
+
+    [Fact]
+    public void AnOnlineTurnIsSentWhenItEndsAndBothSidesMoveOn()
+    {
+        var game = RankedGame("dora@example.org");
+        Assert.Equal(GamePhase.SetPrice, game.GamePhase);
+        StartTests.Type("click EndTurn", "wait 3");
+        var online = Server.FindGame(game.Id).Game;
+        Assert.Equal(GamePhase.Purchasing, online.GamePhase);
+        Assert.Equal(online.GamePhase, GameHolder.Instance.GetCurrentGameData().Data.GamePhase);
+        Assert.Equal(online.Players[Me].TilePrices, GameHolder.Instance.GetCurrentGameData().Data.Players[Me].TilePrices);
+        Assert.Contains(online.TurnSteps.SelectMany(s => s.Actions), m => m is NotifyEndTurnMessage end && end.PlayerId == Me);
+        Assert.Empty(MessageManager.Instance.QueuedServerMessages);
+    }
+
+    [Fact]
+    public void ATurnTheServerRefusesChangesNothingThere()
+    {
+        var game = RankedGame("emil@example.org");
+        var before = JsonConvert.SerializeObject(Server.FindGame(game.Id).Game);
+        bool refused = false;
+        MessageManager.GameHub.EndTurn(new EndTurnSignal { GameId = game.Id, Signals = new List<IddNetSignal> { new RequestSetPriceSignal { Prices = new List<int> { 9, 9, 9 } } } })
+            .Fail(() => refused = true);
+        StartTests.Type("wait 1");
+        Assert.True(refused);
+        Assert.Equal(before, JsonConvert.SerializeObject(Server.FindGame(game.Id).Game));
+    }
+
+    [Fact]
+    public void TheRunningGamesListShowsTheGamesAndAnInvitationThatCanBeAccepted()
+    {
+        var game = RankedGame("finn@example.org");
+        var friend = OtherDevice("gina@example.org");
+        var seats = new[] { new PlayerIdNamePic { Id = Server.FindAccount("gina@example.org").Id, Name = "gina" }, new PlayerIdNamePic { Id = Me, Name = "finn" } };
+        var invited = (Guid)((JToken)Server.Invoke(friend, "ddNetGameIXSHub", "CustomGame", new[] { JToken.FromObject(new CustomGameSignal { Players = seats.ToList() }) }))["Guid"];
+        var output = StartTests.Type("click MenuButton", "wait 1", "click ToRunningGamesButton", "wait 4", "screen");
+        Assert.Contains("ActionPending \"Invited\"", output);
+        Assert.Contains("ActionPending \"Your turn\"", output);
+        Assert.Contains("Turn \"1 / " + game.Rounds.Count + "\"", output);
+        Assert.Contains("TimeLeft \"Time left 23:59:", output);
+        StartTests.Type("click AcceptButton", "wait 3");
+        Assert.True(Server.FindGame(invited).Started);
+        Assert.Equal(2, IXSOnlinePlayManager.Instance.Rows.Count(r => r.Game != null));
+    }
+
+    [Fact]
+    public void ARunningGameOpensAgainWhereItStoodAndCanBeSurrenderedOnline()
+    {
+        var game = RankedGame("hugo@example.org");
+        StartTests.Type("click EndTurn", "wait 3", "click MenuButton", "wait 1", "click ToRunningGamesButton", "wait 4");
+        var output = StartTests.Type("click RunningGame(Clone)", "wait 6", "screen");
+        Assert.Contains("promptText \"Purchasing", output);
+        Assert.Equal(game.Id, GameHolder.Instance.CurrentGameGuid);
+        StartTests.Type("click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton", "wait 3");
+        var online = Server.FindGame(game.Id);
+        Assert.Contains(Me, online.Surrendered);
+        Assert.True(online.Game.Players[Me].DroppedOut);
     }
 }

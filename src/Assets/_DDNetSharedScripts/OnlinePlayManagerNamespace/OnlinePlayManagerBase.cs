@@ -32,6 +32,7 @@ namespace Assets._DDNetSharedScripts.OnlinePlayManagerNamespace
 
         protected Dictionary<Guid, T> allgames = new Dictionary<Guid, T>();
         private readonly List<RunningGameBase<T, Q, R>> rows = new List<RunningGameBase<T, Q, R>>();
+        private int fills;
 
         public IEnumerable<RunningGameBase<T, Q, R>> Rows
         {
@@ -87,6 +88,8 @@ namespace Assets._DDNetSharedScripts.OnlinePlayManagerNamespace
         protected IEnumerator Fill(List<T> games, List<T> localGames, List<T> aiNotJoinedGames,
             List<NotifyCustomTwoPlayerGameCreated> invites, Guid focusId)
         {
+            // A newer fill replaces one still adding its rows.
+            var fill = ++fills;
             foreach (var row in rows)
                 Destroy(row.gameObject);
             rows.Clear();
@@ -104,11 +107,15 @@ namespace Assets._DDNetSharedScripts.OnlinePlayManagerNamespace
             {
                 AddRow().Init(invite);
                 yield return null;
+                if (fill != fills)
+                    yield break;
             }
             foreach (var game in games.Concat(localGames).Concat(aiNotJoinedGames))
             {
                 AddRow().Init(game, game.Id == focusId);
                 yield return null;
+                if (fill != fills)
+                    yield break;
             }
 
             SetOpenOnlineGames(invites.Count + games.Count(game => WaitsForMe((IXSGame)(object)game, me)));
