@@ -27,6 +27,9 @@ public static partial class Scene
         var back = queues.Queues.Find(q => q.Name == "ExitSideBars").TransitionGroups[0];
         back.TransitionGroupMembers.Add(new zfTransitionGroupMember { Tweener = runningSlide, TransitionName = "Exit", ObjectName = running.name });
 
+        var next = toActivate.Find(g => g.name == "GoToNextGameManager");
+        next.AddComponent<Button>().onClick.AddListener(next.GetComponent<GoToNextGameManager>().Clicked);
+
         var matchmaking = Root("IXSMatchmakingManager").AddComponent<IXSMatchmakingManager>();
         var play = menuObject.transform.Find("PlayMenu").gameObject;
         Button(play, "RankedButton", "Ranked game", matchmaking.JoinQueueClicked);

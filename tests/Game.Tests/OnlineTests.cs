@@ -130,6 +130,38 @@ public class OnlineTests
         StartTests.Type("click AcceptButton", "wait 3");
         Assert.True(Server.FindGame(invited).Started);
         Assert.Equal(2, IXSOnlinePlayManager.Instance.Rows.Count(r => r.Game != null));
+        Host.Click(IXSOnlinePlayManager.Instance.Rows.Single(r => r.Game != null && r.Game.Id == game.Id).gameObject);
+        output = StartTests.Type("wait 6", "screen");
+        Assert.Contains("GoToNextGameManager\n  title \"gina\"", output);
+        StartTests.Type("click GoToNextGameManager", "wait 6");
+        Assert.Equal(invited, GameHolder.Instance.CurrentGameGuid);
+    }
+
+    [Fact]
+    public void AnOpponentOutOfTimeIsShownAndTakenOverByTheAIWhenTheVictoryIsClaimed()
+    {
+        SignIn("ida@example.org");
+        var friend = OtherDevice("jan@example.org");
+        var opponent = Server.FindAccount("jan@example.org").Id;
+        var seats = new List<PlayerIdNamePic> { new PlayerIdNamePic { Id = opponent, Name = "jan" }, new PlayerIdNamePic { Id = Me, Name = "ida" } };
+        var id = (Guid)((JToken)Server.Invoke(friend, "ddNetGameIXSHub", "CustomGame", new[] { JToken.FromObject(new CustomGameSignal { Players = seats }) }))["Guid"];
+        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click RunningButton", "wait 3", "click AcceptButton", "wait 3", "click RunningGame(Clone)", "wait 6", "click EndTurn", "wait 3");
+        var clock = Server.Clock;
+        Server.Clock = () => clock().AddDays(2);
+        try
+        {
+            var output = StartTests.Type("click MenuButton", "wait 1", "click ToRunningGamesButton", "wait 4", "screen");
+            Assert.Contains("TimeLeft \"Out of time\"", output);
+            StartTests.Type("click VictoryButton", "wait 3");
+        }
+        finally
+        {
+            Server.Clock = clock;
+        }
+        var game = Server.FindGame(id).Game;
+        Assert.True(game.Players[opponent].IsAI);
+        Assert.Contains(game.TurnSteps.SelectMany(s => s.Actions), m => m is NotifyAiTakeOverMessage takeover && takeover.PlayerId == opponent);
+        Assert.Equal(GamePhase.Purchasing, game.GamePhase);
     }
 
     [Fact]
