@@ -3,6 +3,7 @@ using System.Linq;
 using Assets.Scripts.AIBehaveRuntime;
 using ddNet.BaseLogic.BaseModel;
 using ddNet.BaseLogic.MatchMaking;
+using ddNet.BaseLogic.ddNetMessaging.Signals.Games;
 using UnityEngine;
 using UnityEngine.UI;
 using _DDNetLibs;
@@ -59,7 +60,8 @@ public abstract class MenuScreenManagerBase<TGame, TPlayer, TStats> : zfMonoBeha
     /// <summary>
     /// The lobby's start button: the players in the seats, in seat order (shuffled when the
     /// shuffle toggle is on; an empty seat is skipped), start a new local game with the AI levels
-    /// of their cards. Fewer than two players start nothing.
+    /// of their cards, or in the online lobby a custom game with the invited friends. Fewer than
+    /// two players start nothing.
     /// </summary>
     public void StartGameClicked()
     {
@@ -71,6 +73,15 @@ public abstract class MenuScreenManagerBase<TGame, TPlayer, TStats> : zfMonoBeha
         }
         if (NewGameManager._.SuffleToggle.isOn)
             seated = seated.OrderBy(p => UnityEngine.Random.value).ToList();
+        if (NewGameManager._.mode == GameManagerMode.Online)
+        {
+            // Online the server makes the game with the friends' accounts and AI seats; it starts once every friend accepted.
+            var seats = seated.Select(p => new PlayerIdNamePic { Id = p.AI ? Guid.NewGuid() : p.FriendInfo.ddNetAccountID, Name = p.Name }).ToList();
+            SoundManager.Instance.Play("Click");
+            MessageManager.GameHub.CustomGame(new CustomGameSignal { GamePrefix = ParameterHolder.Instance.Prefix, Players = seats, AdditionalGameData = CreateAdditionalGameData(false) })
+                .Done(id => RunningClicked());
+            return;
+        }
         var players = seated.Select(p => new PlayerIdNamePic { Id = Guid.NewGuid(), Name = p.Name }).ToList();
         var ai = players.Where((p, i) => seated[i].AI).Select(p => p.Id).ToArray();
         var local = players.Where((p, i) => !seated[i].AI).Select(p => p.Id).ToArray();

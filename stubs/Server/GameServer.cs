@@ -469,6 +469,7 @@ namespace Server
                         Friends = of.Friends.Select(id => accounts[id]).Select(f => new ddNet.BaseLogic.Profile.FriendInfo
                         {
                             ddNetAccountID = f.Id, DisplayName = f.Name, AcceptedSelf = true, AcceptedOther = true,
+                            GamesInfo = new ddNet.BaseLogic.Profile.GamesInfo { Games = { GamePrefix } },
                         }).ToList(),
                     };
                 case "ddnetsocialhub.mychatthreadinfoswithfriends":

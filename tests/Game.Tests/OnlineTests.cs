@@ -165,6 +165,28 @@ public class OnlineTests
     }
 
     [Fact]
+    public void ALeftQueueFindsNoMatchAndAFriendsAcceptanceStartsTheCustomGame()
+    {
+        SignIn("kai@example.org");
+        var friend = OtherDevice("lea@example.org");
+        var lea = Server.FindAccount("lea@example.org");
+        Server.MakeFriends(Me, lea.Id);
+        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click MenuManager.PlayClicked", "wait 1.5", "click IXSMatchmakingManager.JoinQueueClicked", "wait 2", "click CancelSearchButton", "wait 15");
+        Assert.Equal(Guid.Empty, GameHolder.Instance.CurrentGameGuid);
+        StartTests.Type("click IXSNewGameManager.CustomClicked", "wait 1");
+        var gate = ParentalLockManager.Instance;
+        StartTests.Type("type Answer " + (int.Parse(gate.LeftDigit.text) + int.Parse(gate.RightDigit.text)), "click PassButton", "wait 2",
+            "drag lea Seat2", "wait 1", "click ScoringSelectionController.Continue", "wait 1", "click MenuManager.StartGameClicked", "wait 3");
+        var id = Guid.Parse(lea.Notifications.Single().Message);
+        Assert.False(Server.FindGame(id).Started);
+        Server.Invoke(friend, "ddNetGameIXSHub", "CustomGameReply", new[] { JToken.FromObject(new CustomGameReplySignal { GameId = id, Accept = true }) });
+        var output = StartTests.Type("wait 3", "screen");
+        Assert.Equal(new[] { Me, lea.Id }, Server.FindGame(id).Game.PlayerGuidsSorted);
+        Assert.Contains("Gametype \"Friends game\"", output);
+        Assert.Contains("playerName \"lea\"", output);
+    }
+
+    [Fact]
     public void ARunningGameOpensAgainWhereItStoodAndCanBeSurrenderedOnline()
     {
         var game = RankedGame("hugo@example.org");
