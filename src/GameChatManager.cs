@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using ddNet.BaseLogic.ddNetMessaging.Signals.Chat;
 
 /// <summary>
 /// The chat of an online match: the messages so far, and a badge that flags a new message while
@@ -10,6 +11,7 @@ public class GameChatManager : zfMonoBehaviourSingleton<GameChatManager>
 {
     [SerializeField] private Text messages;
     [SerializeField] private GameObject newMessageBadge;
+    [SerializeField] private InputField input;
 
     private string ownName;
     private Guid gameId;
@@ -43,6 +45,19 @@ public class GameChatManager : zfMonoBehaviourSingleton<GameChatManager>
         messages.text += (messages.text.Length > 0 ? "\n" : "") + senderName + ": " + message;
         if (isNew && !Shown)
             newMessageBadge.SetActive(true);
+    }
+
+    /// <summary>
+    /// Sends the typed line to the game's chat on the server and adds it here.
+    /// </summary>
+    public void SendClicked()
+    {
+        if (string.IsNullOrEmpty(input.text))
+            return;
+        var text = input.text;
+        input.text = "";
+        MessageManager.GameHub.ChatInGame(new ChatInGameSignal { GameId = gameId, Message = text });
+        AddChat(text, ownIndex, ownName, false);
     }
 
     public void HideAnims()

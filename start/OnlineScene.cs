@@ -1,5 +1,6 @@
 // The scene's online parts: the running-games panel with its row prefab, ranked matchmaking, the
-// connection light in the top bar, and the menu buttons that open them.
+// next game that waits, the match chat's input, the connection light in the top bar, and the menu
+// buttons that open them.
 using ddNet.Logic.IXS.Model;
 using UnityEngine;
 using UnityEngine.UI;
@@ -37,6 +38,10 @@ public static partial class Scene
         waiting.SetActive(false);
         Button(waiting, "CancelSearchButton", "Cancel search", matchmaking.CancelQueueClicked);
         menuObject.transform.Find("Lobby").GetComponent<NewGameManager>().RankedWaiting = waiting;
+
+        var chat = safeArea.transform.Find("MainGameScreen/Chat").GetComponent<GameChatManager>();
+        Set(chat, "input", Child<InputField>(chat.gameObject, "ChatInput"));
+        Button(chat.gameObject, "SendButton", "Send", chat.SendClicked);
 
         Set(canvas.transform.Find("TopPanelManager").GetComponent<TopPanelManager>(), "connectivityImage", Child<Image>(canvas.transform.Find("TopPanelManager").gameObject, "Connection"));
     }

@@ -6,6 +6,7 @@ using Assets.__ddNetVNext.Identity.IdentityManager;
 using BestHTTP.SignalR;
 using ddNet.BaseLogic.MatchMaking;
 using ddNet.BaseLogic.ddNetMessaging.Signals;
+using ddNet.BaseLogic.ddNetMessaging.Signals.Chat;
 using ddNet.BaseLogic.ddNetMessaging.Signals.Games;
 using ddNet.Logic.IXS.Messages.Messages;
 using ddNet.Logic.IXS.Messages.Signals;
@@ -21,6 +22,12 @@ public class OnlineTests
     private static Server.GameServer Server
     {
         get { return Scene.Server; }
+    }
+
+    /// <summary>A text as the screen shows it in the language in use.</summary>
+    private static string Term(string term)
+    {
+        return I2.Loc.ScriptLocalization.Get(term);
     }
 
     private static Guid Me
@@ -123,10 +130,10 @@ public class OnlineTests
         var seats = new[] { new PlayerIdNamePic { Id = Server.FindAccount("gina@example.org").Id, Name = "gina" }, new PlayerIdNamePic { Id = Me, Name = "finn" } };
         var invited = (Guid)((JToken)Server.Invoke(friend, "ddNetGameIXSHub", "CustomGame", new[] { JToken.FromObject(new CustomGameSignal { Players = seats.ToList() }) }))["Guid"];
         var output = StartTests.Type("click MenuButton", "wait 1", "click ToRunningGamesButton", "wait 4", "screen");
-        Assert.Contains("ActionPending \"Invited\"", output);
-        Assert.Contains("ActionPending \"Your turn\"", output);
+        Assert.Contains("ActionPending \"" + Term("Invited") + "\"", output);
+        Assert.Contains("ActionPending \"" + Term("Waiting for Action") + "\"", output);
         Assert.Contains("Turn \"1 / " + game.Rounds.Count + "\"", output);
-        Assert.Contains("TimeLeft \"Time left 23:59:", output);
+        Assert.Contains("TimeLeft \"" + Term("Time Left") + " 23:59:", output);
         StartTests.Type("click AcceptButton", "wait 3");
         Assert.True(Server.FindGame(invited).Started);
         Assert.Equal(2, IXSOnlinePlayManager.Instance.Rows.Count(r => r.Game != null));
@@ -151,7 +158,7 @@ public class OnlineTests
         try
         {
             var output = StartTests.Type("click MenuButton", "wait 1", "click ToRunningGamesButton", "wait 4", "screen");
-            Assert.Contains("TimeLeft \"Out of time\"", output);
+            Assert.Contains("TimeLeft \"" + Term("Out of Time") + "\"", output);
             StartTests.Type("click VictoryButton", "wait 3");
         }
         finally
@@ -182,8 +189,22 @@ public class OnlineTests
         Server.Invoke(friend, "ddNetGameIXSHub", "CustomGameReply", new[] { JToken.FromObject(new CustomGameReplySignal { GameId = id, Accept = true }) });
         var output = StartTests.Type("wait 3", "screen");
         Assert.Equal(new[] { Me, lea.Id }, Server.FindGame(id).Game.PlayerGuidsSorted);
-        Assert.Contains("Gametype \"Friends game\"", output);
+        Assert.Contains("Gametype \"" + Term("OnlineInvite") + "\"", output);
         Assert.Contains("playerName \"lea\"", output);
+    }
+
+    [Fact]
+    public void TheGameChatLoadsWhenTheMatchOpensAndSendsALine()
+    {
+        SignIn("max@example.org");
+        var friend = OtherDevice("nia@example.org");
+        var seats = new List<PlayerIdNamePic> { new PlayerIdNamePic { Id = Server.FindAccount("nia@example.org").Id, Name = "nia" }, new PlayerIdNamePic { Id = Me, Name = "max" } };
+        var id = (Guid)((JToken)Server.Invoke(friend, "ddNetGameIXSHub", "CustomGame", new[] { JToken.FromObject(new CustomGameSignal { Players = seats }) }))["Guid"];
+        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click RunningButton", "wait 3", "click AcceptButton", "wait 5");
+        Server.Invoke(friend, "ddNetGameIXSHub", "ChatInGame", new[] { JToken.FromObject(new ChatInGameSignal { GameId = id, Message = "Good luck!" }) });
+        var output = StartTests.Type("click RunningGame(Clone)", "wait 6", "click ChatButton", "wait 1", "type ChatInput \"Thanks, you too\"", "click SendButton", "wait 1", "screen");
+        Assert.Contains("messages \"nia: Good luck! max: Thanks, you too\"", output);
+        Assert.Equal(new[] { "Good luck!", "Thanks, you too" }, Server.FindGame(id).Chat.Select(m => m.Message));
     }
 
     [Fact]
@@ -192,7 +213,7 @@ public class OnlineTests
         var game = RankedGame("hugo@example.org");
         StartTests.Type("click EndTurn", "wait 3", "click MenuButton", "wait 1", "click ToRunningGamesButton", "wait 4");
         var output = StartTests.Type("click RunningGame(Clone)", "wait 6", "screen");
-        Assert.Contains("promptText \"Purchasing", output);
+        Assert.Contains("promptText \"Purchasing\"", output);
         Assert.Equal(game.Id, GameHolder.Instance.CurrentGameGuid);
         StartTests.Type("click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton", "wait 3");
         var online = Server.FindGame(game.Id);
