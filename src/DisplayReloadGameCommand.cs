@@ -76,6 +76,14 @@ public class DisplayReloadGameCommand : DisplayReloadGameCommandBase<Game, Playe
         TopPanelManager.Instance.ChangeState(GameState.InGame);
     }
 
+    /// <summary>The loading screen gives way to the match screen.</summary>
+    public static Promise ShowMatch()
+    {
+        var def = new Deferred();
+        zfMonoBehaviourSingleton<zfTransitionQueueManager>.Instance.Play("PlayStart", () => def.Resolve());
+        return def.Promise();
+    }
+
     public static Promise Resolved()
     {
         var def = new Deferred();
@@ -98,7 +106,7 @@ public class DisplayReloadGameCommand : DisplayReloadGameCommandBase<Game, Playe
 
     protected override Promise AdditionalStartGameAnimations()
     {
-        return Resolved();
+        return ShowMatch();
     }
 
     /// <summary>

@@ -38,14 +38,9 @@ public class DisplayReloadGameV2Command : DisplayReloadGameV2CommandBase<Game, P
         DisplayReloadGameCommand.LeaveMenu();
     }
 
-    /// <summary>
-    /// The loading screen leaves and the match screen comes in, as when a game starts.
-    /// </summary>
     protected override Promise AdditionalStartGameAnimations()
     {
-        var def = new Deferred();
-        zfMonoBehaviourSingleton<zfTransitionQueueManager>.Instance.Play("PlayStart", def.Resolve);
-        return def.Promise();
+        return DisplayReloadGameCommand.ShowMatch();
     }
 
     protected override void InitAI(int index)

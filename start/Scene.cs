@@ -58,6 +58,7 @@ public static partial class Scene
         Child(canvas, "MovementLayer").AddComponent<MovementLayerManager>();
         BuildDialogs(canvas);
         BuildTutorial(safeArea, manager);
+        BuildOnline(canvas, safeArea, manager);
         BuildIntro(canvas);
 
         manager.Queues.Add(Queue("ToLoadingScreen", Group("LoadingIn", loading, "Enter")));
@@ -80,6 +81,14 @@ public static partial class Scene
         server.Start();
         BestHTTP.HTTPManager.RedirectBase = server.BaseUrl;
         BestHTTP.SignalR.Connection.Server = server;
+        // The server's clock runs with the frames as well, so waiting for an AI opponent takes game time.
+        var ahead = 0.0;
+        server.Clock = () => DateTime.UtcNow.AddSeconds(ahead);
+        Host.FrameUpdate += () =>
+        {
+            ahead += Time.unscaledDeltaTime;
+            server.Tick();
+        };
         return server;
     }
 

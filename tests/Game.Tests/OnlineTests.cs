@@ -1,0 +1,223 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using Assets.__ddNetVNext.Identity.IdentityManager;
+using BestHTTP.SignalR;
+using ddNet.BaseLogic.MatchMaking;
+using ddNet.BaseLogic.ddNetMessaging.Signals;
+using ddNet.BaseLogic.ddNetMessaging.Signals.Chat;
+using ddNet.BaseLogic.ddNetMessaging.Signals.Games;
+using ddNet.Logic.IXS.Messages.Messages;
+using ddNet.Logic.IXS.Messages.Signals;
+using ddNet.Logic.IXS.Model;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class OnlineTests
+{
+    private static Server.GameServer Server
+    {
+        get { return Scene.Server; }
+    }
+
+    /// <summary>A text as the screen shows it in the language in use.</summary>
+    private static string Term(string term)
+    {
+        return I2.Loc.ScriptLocalization.Get(term);
+    }
+
+    private static Guid Me
+    {
+        get { return ddNetIdentityManagervNext.Instance.ddNetId; }
+    }
+
+    /// <summary>From the main menu, registers a new account through the running games' sign-in panel.</summary>
+    public static string SignIn(string email)
+    {
+        StartTests.ToMenu();
+        return StartTests.Type("click RunningButton", "wait 1", "type Email " + email, "type Password secret1", "click RegisterButton", "wait 3");
+    }
+
+    /// <summary>Signs in, joins the ranked queue and waits until an AI opponent fills the other seat and the game shows.</summary>
+    public static Game RankedGame(string email)
+    {
+        SignIn(email);
+        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click MenuManager.PlayClicked", "wait 1.5", "click IXSMatchmakingManager.JoinQueueClicked", "wait 17");
+        return GameHolder.Instance.GetCurrentGameData().Data;
+    }
+
+    /// <summary>A second player on another device: an account signed in over HTTP and connected to the hubs.</summary>
+    private static string OtherDevice(string email)
+    {
+        Server.CreateAccount(email, "secret2");
+        var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "grant_type", "password" }, { "username", email }, { "password", "secret2" } });
+        var reply = new HttpClient().PostAsync(Server.BaseUrl + "connect/token", form).Result.Content.ReadAsStringAsync().Result;
+        var connection = "device-" + email;
+        Assert.True(Server.Connect(connection, "bearer " + JObject.Parse(reply)["access_token"]));
+        return connection;
+    }
+
+    [Fact]
+    public void AWrongPasswordIsRefusedAndTheRightOneGivesAValidToken()
+    {
+        var account = Server.CreateAccount("bea@example.org", "right1");
+        StartTests.ToMenu();
+        var output = StartTests.Type("click RunningButton", "wait 1", "type Email bea@example.org", "type Password wrong1", "click LoginButton", "wait 3", "screen");
+        Assert.Equal(Guid.Empty, Me);
+        Assert.Contains("MessageText \"The user name or password is incorrect.\"", output);
+        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click RunningButton", "wait 1", "type Email bea@example.org", "type Password right1", "click LoginButton", "wait 3");
+        Assert.Equal(account.Id, Me);
+        Assert.True(ddNetIdentityManagervNext.Instance.CheckCurrentBearerTokenValid());
+        Assert.Same(account, Server.Authenticate(ddNetIdentityManagervNext.Instance.CurrentTokenInfo.AccessToken));
+    }
+
+    [Fact]
+    public void TheConnectionShowsGreenComesBackAfterADropShowsANoticeAndObeysAForcedLogout()
+    {
+        SignIn("carl@example.org");
+        var light = Host.FindByPath("TopPanelManager/Connection", false).GetComponent<Image>();
+        Assert.Equal(Color.green, light.color);
+        Server.DropConnections(Me);
+        StartTests.Type("wait 1");
+        Assert.Equal(Color.yellow, light.color);
+        StartTests.Type("wait 5");
+        Assert.Equal(Color.green, light.color);
+        Assert.True(Server.IsConnected(Me));
+        Server.GlobalNotification("The servers restart at noon");
+        Assert.Contains("MessageText \"The servers restart at noon\"", StartTests.Type("wait 1", "screen"));
+        Server.ForceLogout(Me);
+        StartTests.Type("wait 1");
+        Assert.False(PlayerPrefs.HasKey("vnext_credtoken"));
+        Assert.Contains("StudioLogo \"Studio\"", StartTests.Type("screen"));
+    }
+
+    [Fact]
+    public void AnOnlineTurnIsSentWhenItEndsAndBothSidesMoveOn()
+    {
+        var game = RankedGame("dora@example.org");
+        Assert.Equal(GamePhase.SetPrice, game.GamePhase);
+        StartTests.Type("click EndTurn", "wait 3");
+        var online = Server.FindGame(game.Id).Game;
+        Assert.Equal(GamePhase.Purchasing, online.GamePhase);
+        Assert.Equal(online.GamePhase, GameHolder.Instance.GetCurrentGameData().Data.GamePhase);
+        Assert.Equal(online.Players[Me].TilePrices, GameHolder.Instance.GetCurrentGameData().Data.Players[Me].TilePrices);
+        Assert.Contains(online.TurnSteps.SelectMany(s => s.Actions), m => m is NotifyEndTurnMessage end && end.PlayerId == Me);
+        Assert.Empty(MessageManager.Instance.QueuedServerMessages);
+    }
+
+    [Fact]
+    public void ATurnTheServerRefusesChangesNothingThere()
+    {
+        var game = RankedGame("emil@example.org");
+        var before = JsonConvert.SerializeObject(Server.FindGame(game.Id).Game);
+        bool refused = false;
+        MessageManager.GameHub.EndTurn(new EndTurnSignal { GameId = game.Id, Signals = new List<IddNetSignal> { new RequestSetPriceSignal { Prices = new List<int> { 9, 9, 9 } } } })
+            .Fail(() => refused = true);
+        StartTests.Type("wait 1");
+        Assert.True(refused);
+        Assert.Equal(before, JsonConvert.SerializeObject(Server.FindGame(game.Id).Game));
+    }
+
+    [Fact]
+    public void TheRunningGamesListShowsTheGamesAndAnInvitationThatCanBeAccepted()
+    {
+        var game = RankedGame("finn@example.org");
+        var friend = OtherDevice("gina@example.org");
+        var seats = new[] { new PlayerIdNamePic { Id = Server.FindAccount("gina@example.org").Id, Name = "gina" }, new PlayerIdNamePic { Id = Me, Name = "finn" } };
+        var invited = (Guid)((JToken)Server.Invoke(friend, "ddNetGameIXSHub", "CustomGame", new[] { JToken.FromObject(new CustomGameSignal { Players = seats.ToList() }) }))["Guid"];
+        var output = StartTests.Type("click MenuButton", "wait 1", "click ToRunningGamesButton", "wait 4", "screen");
+        Assert.Contains("ActionPending \"" + Term("Invited") + "\"", output);
+        Assert.Contains("ActionPending \"" + Term("Waiting for Action") + "\"", output);
+        Assert.Contains("Turn \"1 / " + game.Rounds.Count + "\"", output);
+        Assert.Contains("TimeLeft \"" + Term("Time Left") + " 23:59:", output);
+        StartTests.Type("click AcceptButton", "wait 3");
+        Assert.True(Server.FindGame(invited).Started);
+        Assert.Equal(2, IXSOnlinePlayManager.Instance.Rows.Count(r => r.Game != null));
+        Host.Click(IXSOnlinePlayManager.Instance.Rows.Single(r => r.Game != null && r.Game.Id == game.Id).gameObject);
+        output = StartTests.Type("wait 6", "screen");
+        Assert.Contains("GoToNextGameManager\n  title \"gina\"", output);
+        StartTests.Type("click GoToNextGameManager", "wait 6");
+        Assert.Equal(invited, GameHolder.Instance.CurrentGameGuid);
+    }
+
+    [Fact]
+    public void AnOpponentOutOfTimeIsShownAndTakenOverByTheAIWhenTheVictoryIsClaimed()
+    {
+        SignIn("ida@example.org");
+        var friend = OtherDevice("jan@example.org");
+        var opponent = Server.FindAccount("jan@example.org").Id;
+        var seats = new List<PlayerIdNamePic> { new PlayerIdNamePic { Id = opponent, Name = "jan" }, new PlayerIdNamePic { Id = Me, Name = "ida" } };
+        var id = (Guid)((JToken)Server.Invoke(friend, "ddNetGameIXSHub", "CustomGame", new[] { JToken.FromObject(new CustomGameSignal { Players = seats }) }))["Guid"];
+        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click RunningButton", "wait 3", "click AcceptButton", "wait 3", "click RunningGame(Clone)", "wait 6", "click EndTurn", "wait 3");
+        var clock = Server.Clock;
+        Server.Clock = () => clock().AddDays(2);
+        try
+        {
+            var output = StartTests.Type("click MenuButton", "wait 1", "click ToRunningGamesButton", "wait 4", "screen");
+            Assert.Contains("TimeLeft \"" + Term("Out of Time") + "\"", output);
+            StartTests.Type("click VictoryButton", "wait 3");
+        }
+        finally
+        {
+            Server.Clock = clock;
+        }
+        var game = Server.FindGame(id).Game;
+        Assert.True(game.Players[opponent].IsAI);
+        Assert.Contains(game.TurnSteps.SelectMany(s => s.Actions), m => m is NotifyAiTakeOverMessage takeover && takeover.PlayerId == opponent);
+        Assert.Equal(GamePhase.Purchasing, game.GamePhase);
+    }
+
+    [Fact]
+    public void ALeftQueueFindsNoMatchAndAFriendsAcceptanceStartsTheCustomGame()
+    {
+        SignIn("kai@example.org");
+        var friend = OtherDevice("lea@example.org");
+        var lea = Server.FindAccount("lea@example.org");
+        Server.MakeFriends(Me, lea.Id);
+        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click MenuManager.PlayClicked", "wait 1.5", "click IXSMatchmakingManager.JoinQueueClicked", "wait 2", "click CancelSearchButton", "wait 15");
+        Assert.Equal(Guid.Empty, GameHolder.Instance.CurrentGameGuid);
+        StartTests.Type("click IXSNewGameManager.CustomClicked", "wait 1");
+        var gate = ParentalLockManager.Instance;
+        StartTests.Type("type Answer " + (int.Parse(gate.LeftDigit.text) + int.Parse(gate.RightDigit.text)), "click PassButton", "wait 2",
+            "drag lea Seat2", "wait 1", "click ScoringSelectionController.Continue", "wait 1", "click MenuManager.StartGameClicked", "wait 3");
+        var id = Guid.Parse(lea.Notifications.Single().Message);
+        Assert.False(Server.FindGame(id).Started);
+        Server.Invoke(friend, "ddNetGameIXSHub", "CustomGameReply", new[] { JToken.FromObject(new CustomGameReplySignal { GameId = id, Accept = true }) });
+        var output = StartTests.Type("wait 3", "screen");
+        Assert.Equal(new[] { Me, lea.Id }, Server.FindGame(id).Game.PlayerGuidsSorted);
+        Assert.Contains("Gametype \"" + Term("OnlineInvite") + "\"", output);
+        Assert.Contains("playerName \"lea\"", output);
+    }
+
+    [Fact]
+    public void TheGameChatLoadsWhenTheMatchOpensAndSendsALine()
+    {
+        SignIn("max@example.org");
+        var friend = OtherDevice("nia@example.org");
+        var seats = new List<PlayerIdNamePic> { new PlayerIdNamePic { Id = Server.FindAccount("nia@example.org").Id, Name = "nia" }, new PlayerIdNamePic { Id = Me, Name = "max" } };
+        var id = (Guid)((JToken)Server.Invoke(friend, "ddNetGameIXSHub", "CustomGame", new[] { JToken.FromObject(new CustomGameSignal { Players = seats }) }))["Guid"];
+        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click RunningButton", "wait 3", "click AcceptButton", "wait 5");
+        Server.Invoke(friend, "ddNetGameIXSHub", "ChatInGame", new[] { JToken.FromObject(new ChatInGameSignal { GameId = id, Message = "Good luck!" }) });
+        var output = StartTests.Type("click RunningGame(Clone)", "wait 6", "click ChatButton", "wait 1", "type ChatInput \"Thanks, you too\"", "click SendButton", "wait 1", "screen");
+        Assert.Contains("messages \"nia: Good luck! max: Thanks, you too\"", output);
+        Assert.Equal(new[] { "Good luck!", "Thanks, you too" }, Server.FindGame(id).Chat.Select(m => m.Message));
+    }
+
+    [Fact]
+    public void ARunningGameOpensAgainWhereItStoodAndCanBeSurrenderedOnline()
+    {
+        var game = RankedGame("hugo@example.org");
+        StartTests.Type("click EndTurn", "wait 3", "click MenuButton", "wait 1", "click ToRunningGamesButton", "wait 4");
+        var output = StartTests.Type("click RunningGame(Clone)", "wait 6", "screen");
+        Assert.Contains("promptText \"Purchasing\"", output);
+        Assert.Equal(game.Id, GameHolder.Instance.CurrentGameGuid);
+        StartTests.Type("click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton", "wait 3");
+        var online = Server.FindGame(game.Id);
+        Assert.Contains(Me, online.Surrendered);
+        Assert.True(online.Game.Players[Me].DroppedOut);
+    }
+}
