@@ -190,9 +190,10 @@ public class TutorialHelper : zfMonoBehaviourSingleton<TutorialHelper> {
     public void EndOfTutorial () {
         YesNoActionPanelManager.Instance.Init(ScriptLocalization.Get("ContinueTutorial"), // Question to ask the player
             () => {
-                MessageManager.Instance.DisplayStartTutorial(MainGameScreenManager.Instance.Tutorial + 1);
+                int next = MainGameScreenManager.Instance.Tutorial + 1;
                 MainGameScreenManager._.Tutorial = -1;
                 SetMatchMaking(true);
+                MessageManager.Instance.DisplayStartTutorial(next);
             },   // Code to run on the player pressing yes
             () => {
                 MainGameScreenManager.Instance.End_Reason = "objective_completed";
