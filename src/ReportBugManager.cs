@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>The bug report panel: it opens with what the player can send, the connection's state.</summary>
+/// <summary>The bug report panel: it opens with what the player can send, the connection's state and the kind of build.</summary>
 public class ReportBugManager : zfMonoBehaviourSingleton<ReportBugManager>
 {
     public GameObject Panel;
@@ -10,7 +10,8 @@ public class ReportBugManager : zfMonoBehaviourSingleton<ReportBugManager>
     public void ShowWithoutPromise()
     {
         var sr = SRManager.Instance;
-        InfoText.text = "Connection: " + (sr != null && sr.IsOnline ? sr.ConnectionId : "offline") + "\nVersion: " + Application.version;
+        InfoText.text = "Connection: " + (sr != null && sr.IsOnline ? sr.ConnectionId : "offline") + "\nVersion: " + Application.version
+            + "\nBuild: " + (DebugLibDetector.IsDebugDll(typeof(ReportBugManager).Assembly) ? "debug" : "release");
         Panel.SetActive(true);
     }
 

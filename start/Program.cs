@@ -40,7 +40,7 @@ public static class Program
                 return true;
             case "click":
                 var target = arg.Contains("/") || !arg.Contains(".") ? Host.FindByPath(arg, false) : Host.FindButtonFor(arg)?.gameObject;
-                if (!Host.Click(target))
+                if (!Host.Click(target) && !GUI.Click(arg))
                     Console.WriteLine("nothing clickable: " + arg);
                 break;
             case "drag":
@@ -61,11 +61,30 @@ public static class Program
             case "key":
                 Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));
                 break;
+            case "menu":
+                var item = Host.FindByPath(parts[1], true)?.GetComponents<MonoBehaviour>().SelectMany(c => c.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+                    .Where(m => m.GetCustomAttributes(typeof(ContextMenu), true).Cast<ContextMenu>().Any(a => a.menuItem == parts[2])).Select(m => (c, m))).FirstOrDefault();
+                if (item?.m == null)
+                    Console.WriteLine("no context menu: " + arg);
+                else
+                {
+                    foreach (var pair in parts.Skip(3).Select(p => p.Split('=', 2)))
+                        item.Value.c.GetType().GetField(pair[0]).SetValue(item.Value.c, Convert.ChangeType(pair[1], item.Value.c.GetType().GetField(pair[0]).FieldType));
+                    item.Value.m.Invoke(item.Value.c, null);
+                }
+                break;
+            case "focus":
+                foreach (var g in Host.AllObjects().ToList())
+                    g.SendMessage("OnApplicationFocus", arg == "on");
+                break;
+            case "push":
+                OneSignal.Open(new System.Collections.Generic.Dictionary<string, object> { { "Id", parts.Length > 1 ? parts[1] : Guid.Empty.ToString() } });
+                break;
             case "resize":
                 Host.Resize(int.Parse(parts[1]), int.Parse(parts[2]));
                 break;
             default:
-                Console.WriteLine("commands: click Class.Method | click path/to/object | drag from to | type field text | key Name | resize W H | wait seconds | screen | quit");
+                Console.WriteLine("commands: click Class.Method | click path/to/object | drag from to | type field text | key Name | menu object \"item\" [field=value] | focus on|off | push [gameid] | resize W H | wait seconds | screen | quit");
                 return true;
         }
         Host.RunFrame();

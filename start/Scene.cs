@@ -57,6 +57,7 @@ public static partial class Scene
         BuildMenu(safeArea, manager, match, loading);
         Child(canvas, "MovementLayer").AddComponent<MovementLayerManager>();
         BuildDialogs(canvas);
+        BuildPlatform(canvas);
         BuildIntro(canvas);
 
         manager.Queues.Add(Queue("ToLoadingScreen", Group("LoadingIn", loading, "Enter")));

@@ -1,6 +1,6 @@
 // Stand-in for the OneSignal push-notification plugin: the app registers its handler as with the real
 // SDK; Open(...) plays the user tapping a notification with that additional data, and IdsAvailable
-// answers a fixed device id. Nothing leaves the machine.
+// answers a fixed device id and push token. Nothing leaves the machine.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -35,8 +35,9 @@ public class OneSignal
 
     private static NotificationOpened opened;
 
-    /// <summary>The push id this device answers to IdsAvailable.</summary>
+    /// <summary>The push id and token this device answers to IdsAvailable.</summary>
     public static string PlayerId = "onesignal-device";
+    public static string PushToken = "onesignal-push-token";
 
     public static UnityBuilder StartInit(string appId, string googleProjectNumber)
     {
@@ -45,7 +46,7 @@ public class OneSignal
 
     public static void IdsAvailable(IdsAvailableCallback callback)
     {
-        callback(PlayerId, null);
+        callback(PlayerId, PushToken);
     }
 
     /// <summary>A tap on a notification whose payload carries this additional data (e.g. "Id": a game id).</summary>

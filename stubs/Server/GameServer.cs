@@ -22,6 +22,7 @@ using ddNet.BaseLogic.ddNetApiCommands_v2.Replys;
 using ddNet.BaseLogic.ddNetMessaging;
 using ddNet.BaseLogic.ddNetMessaging.Signals;
 using ddNet.BaseLogic.ddNetMessaging.Signals.Chat;
+using ddNet.BaseLogic.ddNetMessaging.Signals.IAP;
 using ddNet.BaseLogic.Identity;
 using ddNet.Logic.Base.ddNetApiCommands;
 using ddNet.Logic.Base.ddNetMessaging;
@@ -316,8 +317,40 @@ namespace Server
                     return new MergeKeySetReply { AccountMergeKeySet = new AccountMergeKeySet { AccountName = account.Email, Key = account.MergeKey } };
                 }
             }
+            if (path == "api/account/passwordresettoken" || path == "api/account/resetpassword")
+            {
+                return ResetPassword(path, JsonHelper.Deserialize<ResetPasswordApiCommand>(body));
+            }
             status = 404;
             return new EmptyApiReply { Error = "no such command: " + path };
+        }
+
+        private readonly Dictionary<string, string> resetCodes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>The e-mails sent (reset codes), as "to: text"; each is also printed, as the mail would arrive.</summary>
+        public readonly List<string> Mails = new List<string>();
+
+        private ResetPasswordApiReply ResetPassword(string path, ResetPasswordApiCommand command)
+        {
+            lock (sync)
+            {
+                Account account;
+                if (!accountsByEmail.TryGetValue(command.Email ?? string.Empty, out account))
+                    return new ResetPasswordApiReply { ResetPasswordError = "No account with this e-mail address." };
+                if (path == "api/account/passwordresettoken")
+                {
+                    resetCodes[command.Email] = random.Next(100000, 1000000).ToString();
+                    Mails.Add(command.Email + ": your password reset code is " + resetCodes[command.Email]);
+                    Console.WriteLine("Mail to " + Mails[Mails.Count - 1]);
+                    return new ResetPasswordApiReply { Done = true };
+                }
+                string code;
+                if (string.IsNullOrEmpty(command.NewPassword) || !resetCodes.TryGetValue(command.Email, out code) || code != command.Token)
+                    return new ResetPasswordApiReply { ResetPasswordError = "The code is wrong." };
+                resetCodes.Remove(command.Email);
+                account.PasswordHash = Hash(account.Salt, command.NewPassword);
+                return new ResetPasswordApiReply { Done = true };
+            }
         }
 
         private object Token(Dictionary<string, string> form, ref int status)
@@ -500,13 +533,18 @@ namespace Server
                         },
                     };
                 case "ddnetiaphub.executeiap":
-                    var product = call.Args.Length > 0 ? (string)call.Args[0]["ProductId"] : null;
-                    return new IsSuccessSignal { IsSuccess = product != null && account.PaidProducts.Contains(product), Error = "not paid" };
+                    var purchase = call.Arg<ExecuteIAPSignal>();
+                    var paid = Store.AppStore.IsValidReceipt(purchase.ProductId, purchase.Receipt);
+                    if (paid)
+                        account.PaidProducts.Add(purchase.ProductId);
+                    return new IsSuccessSignal { IsSuccess = paid, Error = paid ? null : "not paid" };
                 case "ddnetiaphub.myiaps":
-                    return new { IAPs = account.PaidProducts.ToList() };
+                    return new IAPsSignal { ProductIds = account.PaidProducts.ToList() };
                 case "ddnetiaphub.availableiaps":
-                    return new { IAPs = Products.ToList() };
+                    return new IAPsSignal { ProductIds = Products.ToList() };
                 case "ddnetiaphub.restoreiaps":
+                    foreach (var receipt in call.Arg<RestoreIAPsSignal>().Receipts.Where(r => Store.AppStore.IsValidReceipt(r.Key, r.Value)))
+                        account.PaidProducts.Add(receipt.Key);
                     return new EmptySignal();
                 case "ddnetiaphub.iapversion":
                     return new IntegerSignal { Integer = 1 };

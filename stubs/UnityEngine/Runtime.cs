@@ -180,7 +180,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class ContextMenu : Attribute
     {
-        public ContextMenu(string itemName) { }
+        public readonly string menuItem;
+        public ContextMenu(string itemName) { menuItem = itemName; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

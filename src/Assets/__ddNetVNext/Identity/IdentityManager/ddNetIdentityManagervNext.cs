@@ -80,6 +80,11 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
 
         public string GamePrefix { get; set; }
 
+        private void Start()
+        {
+            Init();
+        }
+
         #region Public Interface
         /// <summary>
         /// Resets the version-check timer, optionally isolates PlayerPrefs keys for a throwaway
