@@ -39,7 +39,7 @@ public static partial class Scene
         var reset = Child(canvas, "ResetPassword");
         Slide(reset, false, 1920f);
         var resetManager = reset.AddComponent<ResetPasswordManager>();
-        var step2 = Child(reset, "Step2");
+        var step2 = Child(canvas, "ResetPasswordStep2");
         Set(resetManager, "Step2Tweener", Slide(step2, false, 1920f));
         Set(resetManager, "EmailLabel", Child<Text>(reset, "EmailLabel", "E-mail"));
         foreach (var field in new[] { "EmailTextField1", "EmailTextField2", "EmailTextField3" })

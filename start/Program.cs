@@ -70,7 +70,8 @@ public static class Program
                 {
                     foreach (var pair in parts.Skip(3).Select(p => p.Split('=', 2)))
                         item.Value.c.GetType().GetField(pair[0]).SetValue(item.Value.c, Convert.ChangeType(pair[1], item.Value.c.GetType().GetField(pair[0]).FieldType));
-                    item.Value.m.Invoke(item.Value.c, null);
+                    try { item.Value.m.Invoke(item.Value.c, null); }
+                    catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException); }
                 }
                 break;
             case "focus":

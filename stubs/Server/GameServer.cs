@@ -274,6 +274,7 @@ namespace Server
             {
                 lock (sync)
                     AnalyticsEvents.Add(WebUtility.UrlDecode(body));
+                Console.WriteLine("Analytics received: " + System.Text.RegularExpressions.Regex.Match(WebUtility.UrlDecode(body), "\"event_type\":\"(\\w+)\"").Groups[1].Value);
                 return 1;
             }
             if (path == "")
