@@ -117,11 +117,11 @@ public class PlatformTests
     [Fact]
     public void BootMatchStartResumeAndMatchStopAreSentAsEvents()
     {
-        var before = Scene.Server.AnalyticsEvents.Count;
         MatchTests.StartAIGame("Easy AI", "Medium AI");
         StartTests.Type("wait 10", "focus off", "focus on", "click MenuButton", "wait 1", "click ToMainMenuButton", "wait 3");
-        Until(() => Scene.Server.AnalyticsEvents.Count >= before + 4);
-        var events = Scene.Server.AnalyticsEvents.Skip(before).ToList();
+        var session = Assets._DDNetSharedScripts.Amplitude.AmplitudeManager.Instance.app_boot_session_id;
+        Until(() => Scene.Server.AnalyticsEvents.Count(e => e.Contains(session)) >= 4);
+        var events = Scene.Server.AnalyticsEvents.Where(e => e.Contains(session)).ToList();
         Assert.Equal(new[] { "APP_BOOT", "MATCH_START", "APP_BOOT", "MATCH_STOP" },
             events.Select(e => System.Text.RegularExpressions.Regex.Match(e, "\"event_type\":\"(\\w+)\"").Groups[1].Value));
         Assert.Contains("\"mode\":\"Local\",\"map_id\":\"not_applicable\",\"activated_dlc\":\"null\"", events[1]);
