@@ -58,6 +58,9 @@ public static class Program
                     field.onEndEdit.Invoke(field.text);
                 }
                 break;
+            case "focus":
+                Host.Focus(arg == "on");
+                break;
             case "key":
                 Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));
                 break;
@@ -74,10 +77,6 @@ public static class Program
                     catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException); }
                 }
                 break;
-            case "focus":
-                foreach (var g in Host.AllObjects().ToList())
-                    g.SendMessage("OnApplicationFocus", arg == "on");
-                break;
             case "push":
                 OneSignal.Open(new System.Collections.Generic.Dictionary<string, object> { { "Id", parts.Length > 1 ? parts[1] : Guid.Empty.ToString() } });
                 break;
@@ -85,7 +84,7 @@ public static class Program
                 Host.Resize(int.Parse(parts[1]), int.Parse(parts[2]));
                 break;
             default:
-                Console.WriteLine("commands: click Class.Method | click path/to/object | drag from to | type field text | key Name | menu object \"item\" [field=value] | focus on|off | push [gameid] | resize W H | wait seconds | screen | quit");
+                Console.WriteLine("commands: click Class.Method | click path/to/object | drag from to | type field text | key Name | menu object \"item\" [field=value] | focus on/off | push [gameid] | resize W H | wait seconds | screen | quit");
                 return true;
         }
         Host.RunFrame();

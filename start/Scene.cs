@@ -58,6 +58,7 @@ public static partial class Scene
         Child(canvas, "MovementLayer").AddComponent<MovementLayerManager>();
         BuildDialogs(canvas);
         BuildPlatform(canvas);
+        BuildTutorial(safeArea, manager);
         BuildIntro(canvas);
 
         manager.Queues.Add(Queue("ToLoadingScreen", Group("LoadingIn", loading, "Enter")));

@@ -402,6 +402,11 @@ namespace UnityEngine
             }
         }
 
+        internal static void SendToAll(string method)
+        {
+            foreach (var b in behaviours.ToList()) Call(b, method);
+        }
+
         internal static void SendMessage(GameObject g, string method, object value)
         {
             foreach (var c in g.components.OfType<MonoBehaviour>().ToList())
@@ -455,6 +460,11 @@ namespace UnityEngine
         /// <summary>Finds an object by name or by a path of names from a root, active ones first.</summary>
         public static GameObject FindByPath(string path, bool includeInactive)
         {
+            // "Name#3" is the third of the objects so named, in the order the screen lists them.
+            var hash = path.LastIndexOf('#');
+            int nth;
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out nth))
+                return AllObjects().Where(g => (includeInactive || g.activeInHierarchy) && Matches(g, path.Substring(0, hash).Trim('/').Split('/'))).Skip(nth - 1).FirstOrDefault();
             var parts = path.Trim('/').Split('/');
             var all = AllObjects().Where(g => includeInactive || g.activeInHierarchy).ToList();
             return all.FirstOrDefault(g => Matches(g, parts))
@@ -470,15 +480,22 @@ namespace UnityEngine
             return g;
         }
 
+        /// <summary>Each part is a name, "*" for any, or a name@x,y at that place, as the screen print shows it.</summary>
         private static bool Matches(GameObject g, string[] parts)
         {
             var t = g.transform;
             for (int i = parts.Length - 1; i >= 0; i--)
             {
-                if (t == null || t.gameObject.name != parts[i]) return false;
+                if (t == null || parts[i] != "*" && t.gameObject.name + Place(t.gameObject) != parts[i] && t.gameObject.name != parts[i]) return false;
                 t = t.parent;
             }
             return true;
+        }
+
+        private static string Place(GameObject g)
+        {
+            var p = ((RectTransform)g.transform).anchoredPosition;
+            return p == Vector2.zero ? "" : "@" + Math.Round(p.x) + "," + Math.Round(p.y);
         }
 
         /// <summary>The button whose click handler is Class.Method, as the scene wired it.</summary>
@@ -529,9 +546,11 @@ namespace UnityEngine
             var data = new PointerEventData(EventSystem.current) { position = start, pointerDrag = from, pointerPress = from };
             data.pointerCurrentRaycast = new RaycastResult { gameObject = from };
             foreach (var h in from.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
-            // The pointer first leaves the object sideways, as a finger pulls a card out of a list,
-            // then moves onto the target.
-            foreach (var point in new[] { start + new Vector2(DragStep, 0), to == null ? start : ScreenPoint(to) })
+            // The pointer first moves a step toward the target (sideways where the target is on the
+            // same spot, as a finger pulls a card out of a list), then onto the target.
+            var end = to == null ? start : ScreenPoint(to);
+            var step = (end - start).magnitude < 1f ? new Vector2(DragStep, 0) : (end - start) * (DragStep / (end - start).magnitude);
+            foreach (var point in new[] { start + step, end })
             {
                 Input.mousePosition = point;
                 data.delta = point - data.position;
@@ -561,6 +580,12 @@ namespace UnityEngine
         }
 
         public static void PressKey(KeyCode key) { Input.Press(key); }
+
+        /// <summary>The app gains or loses focus, as when a person switches away from it.</summary>
+        public static void Focus(bool focused)
+        {
+            foreach (var b in behaviours.ToList()) Call(b, "OnApplicationFocus", new object[] { focused });
+        }
 
         public static void Resize(int width, int height) { Screen.SetSize(width, height); }
 
@@ -601,7 +626,7 @@ namespace UnityEngine
         {
             if (!HasContent(g)) return;
             var label = Label(g);
-            sb.Append(new string(' ', depth * 2)).Append(g.name).Append(label.Length > 0 ? " " + label : "").Append('\n');
+            sb.Append(new string(' ', depth * 2)).Append(g.name).Append(Place(g)).Append(label.Length > 0 ? " " + label : "").Append('\n');
             foreach (var c in g.transform.children.ToList()) Print(c.gameObject, depth + 1, sb);
         }
     }

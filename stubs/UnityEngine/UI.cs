@@ -35,6 +35,13 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() { listeners.Clear(); }
 
+        /// <summary>A listener that throws is logged, and the others still run, as in the engine.</summary>
+        protected static void Run(System.Action listener)
+        {
+            try { listener(); }
+            catch (System.Exception e) { Debug.LogException(e); }
+        }
+
         /// <summary>True where a listener is the handler Class.Method (for the host's "click Class.Method").</summary>
         public bool Handles(string className, string methodName)
         {
@@ -47,14 +54,14 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) { listeners.Add(call); }
         public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-        public void Invoke() { foreach (UnityAction l in listeners.ToList()) l(); }
+        public void Invoke() { foreach (UnityAction l in listeners.ToList()) Run(() => l()); }
     }
 
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
         public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
-        public void Invoke(T0 arg) { foreach (UnityAction<T0> l in listeners.ToList()) l(arg); }
+        public void Invoke(T0 arg) { foreach (UnityAction<T0> l in listeners.ToList()) Run(() => l(arg)); }
     }
 
     public delegate void UnityAction();
@@ -80,7 +87,10 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        public Material material { get; set; }
+        private static readonly Material defaultMaterial = new Material { name = "Default UI Material" };
+        private Material ownMaterial;
+        /// <summary>The default UI material until one is set, as the engine hands out.</summary>
+        public Material material { get { return ownMaterial ?? defaultMaterial; } set { ownMaterial = value; } }
         public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1f;
     }
@@ -201,9 +211,13 @@ namespace UnityEngine.UI
         public void ActivateInputField() { Select(); }
     }
 
-    public class ScrollRect : UIBehaviour
+    /// <summary>A drag on an enabled scroll view moves its content and reports the move.</summary>
+    public class ScrollRect : UIBehaviour, EventSystems.IBeginDragHandler, EventSystems.IDragHandler
     {
         public class ScrollRectEvent : UnityEvent<Vector2> { }
+
+        public void OnBeginDrag(EventSystems.PointerEventData eventData) { }
+        public void OnDrag(EventSystems.PointerEventData eventData) { if (enabled) onValueChanged.Invoke(eventData.delta); }
 
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
         public RectTransform content { get; set; }
