@@ -102,7 +102,7 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerExitHandl
     public void OnPointerExit(PointerEventData eventData)
     {
         var tile = held;
-        if (tile == null || tile != TileDragController.draggedObject)
+        if (tile == null || tile != TileDragController.draggedObject || tile.DragState != DragState.Dragging)
             return;
         tile.ClearSnap(this);
         ReleaseTile();

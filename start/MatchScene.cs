@@ -188,6 +188,11 @@ public static partial class Scene
             tile.AddComponent<Image>();
             tile.AddComponent<Button>();
             tile.AddComponent<TileDragController>();
+            foreach (var o in tiles[i].Objects)
+                if (o.Type <= LandscapeObjectType.Whiskey)
+                    Icon(tile, o.Type, o.Field, false);
+            if (tiles[i].BonusScore != null)
+                Icon(tile, tiles[i].BonusScore.Value, 4, true);
             holder.TilePrefabs[i] = tile;
         }
         holder.ScoringTilePrefabs = new GameObject[16];
@@ -210,6 +215,18 @@ public static partial class Scene
     }
 
     /// <summary>An inactive object to clone, with a label its clones show.</summary>
+    /// <summary>An object or the scroll on a tile's field, the icon MapController shows and counts.</summary>
+    private static void Icon(GameObject tile, LandscapeObjectType type, int field, bool scroll)
+    {
+        var icon = Child<MapIcon>(tile, scroll ? "Scroll" : "Icon");
+        Child(icon.gameObject, "Label", (scroll ? "scroll: " : "") + type);
+        icon.gameObject.AddComponent<Image>();
+        icon.type = MapIcon.GetIconFromRessource(type);
+        icon.isScroll = scroll;
+        icon.region = field;
+        icon.highlight = Child<Image>(icon.gameObject, "Highlight");
+    }
+
     private static GameObject Prefab(string name, string label)
     {
         var prefab = Host.Prefab(name);

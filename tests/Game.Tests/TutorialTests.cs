@@ -56,7 +56,7 @@ public class TutorialTests
         output += StartTests.Type(Taps(7, 6));
         Assert.Equal(Enumerable.Range(100, 15).Select(i => "Tutorial_" + i), Dialogs(output).OrderBy(d => d));
         Assert.Contains("MapPreview\n          Tile31(Clone)", output);
-        Assert.Contains("Tile72(Clone)\n            Label \"Tile 72\"\n            NewTileMarker", output);
+        Assert.Matches("Tile72\\(Clone\\).*\n(            .*\n)*            NewTileMarker", output);
         Assert.Empty(GameHolder.Instance.GetCurrentGameData().Data.Players.Values.SelectMany(p => p.TilesToPlace));
         output = StartTests.Type("click NoButton", "wait 8", "screen");
         Assert.Contains("TutorialButton \"Tutorial\"", output);
