@@ -105,7 +105,13 @@ public static partial class Scene
         Set(scoring, "roundDisplay", RoundTrack(scoring.gameObject, "RoundTrack6", 6));
         Set(scoring, "roundDisplay5", RoundTrack(scoring.gameObject, "RoundTrack5", 5));
 
-        Set(Child<ScrollInfoController>(match, "ScrollInfo"), "ressourceSprites", new Sprite[7]);
+        var scrollInfo = Child<ScrollInfoController>(match, "ScrollInfo");
+        Set(scrollInfo, "ressourceSprites", new Sprite[7]);
+        var scrollPanel = Child(scrollInfo.gameObject, "Scroll");
+        Set(scrollInfo, "scroll", (RectTransform)scrollPanel.transform);
+        Set(scrollInfo, "ressourceCount", Child<Text>(scrollPanel, "Count"));
+        Set(scrollInfo, "score", Child<Text>(scrollPanel, "Points"));
+        Set(scrollInfo, "inputBlock", Button(scrollInfo.gameObject, "InputBlock", null, scrollInfo.HideInfo).gameObject.AddComponent<Image>());
         var seaMonster = Child<SeaMonsterController>(match, "SeaMonster");
         Set(seaMonster, "Fins", new[] { Child(seaMonster.gameObject, "Fin1").transform, Child(seaMonster.gameObject, "Fin2").transform });
         var endTurn = Child<EndTurnButton>(match, "EndTurnButton");
@@ -224,7 +230,6 @@ public static partial class Scene
         icon.type = MapIcon.GetIconFromRessource(type);
         icon.isScroll = scroll;
         icon.region = field;
-        icon.highlight = Child<Image>(icon.gameObject, "Highlight");
     }
 
     private static GameObject Prefab(string name, string label)
