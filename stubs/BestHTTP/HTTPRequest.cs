@@ -100,6 +100,7 @@ namespace BestHTTP
                     message.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
                 }
             }
+            HTTPManager.Sending();
             Task.Run(() => Transfer(message));
             return this;
         }
@@ -148,7 +149,7 @@ namespace BestHTTP
 
         private void Finish(HTTPResponse response, HTTPRequestStates state, Exception exception)
         {
-            HTTPManager.Post(() =>
+            HTTPManager.Answer(() =>
             {
                 State = state;
                 Exception = exception;

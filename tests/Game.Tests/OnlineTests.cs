@@ -102,6 +102,9 @@ public class OnlineTests
         Assert.Equal(GamePhase.SetPrice, game.GamePhase);
         StartTests.Type("click EndTurn", "wait 3");
         var online = Server.FindGame(game.Id).Game;
+        // The server's AI seat answers from its own thread; frames run until both sides show it.
+        for (int i = 0; i < 40 && (online.GamePhase != GamePhase.Purchasing || GameHolder.Instance.GetCurrentGameData().Data.GamePhase != GamePhase.Purchasing); i++)
+            StartTests.Type("wait 0.5");
         Assert.Equal(GamePhase.Purchasing, online.GamePhase);
         Assert.Equal(online.GamePhase, GameHolder.Instance.GetCurrentGameData().Data.GamePhase);
         Assert.Equal(online.Players[Me].TilePrices, GameHolder.Instance.GetCurrentGameData().Data.Players[Me].TilePrices);
