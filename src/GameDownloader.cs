@@ -158,15 +158,14 @@ public class GameDownloader : MonoBehaviour
                                 {
                                     GameId = g.Id,
                                     PlayerDict = DictPlayerInfos,
-                                    PlayerOrder = g.PlayerGuidsSorted,
                                     AdditionalGameData = g.NetworkGameInfos.AdditionalGameData,
                                     GameEndTime = DateTime.UtcNow,
                                     GameStartTime = g.MetaGameInfos.GameStartDate,
                                     Version = g.NetworkGameInfos.Version
                                 };
 
-                                // PlayerOrder starts as the game's own sorted list, so the adds
-                                // below append to that same list when it is not null.
+                                // PlayerOrder starts as a list of its own, so the adds below do
+                                // not append to the game's sorted list.
                                 if (replayinfo.PlayerOrder == null)
                                 {
                                     replayinfo.PlayerOrder = new System.Collections.Generic.List<Guid>();

@@ -172,9 +172,13 @@ namespace _DDNetSharedScripts.MessageManagerNamespace
             UnityEngine.SceneManagement.SceneManager.LoadScene(0);
         }
 
+        /// <summary>
+        /// The replay's next step runs a tenth of a second later beside the queues: it waits for them
+        /// to empty and would never see them so from inside one, nor re-queue itself in the same frame.
+        /// </summary>
         public void InteractionAdvanceReplay()
         {
-            TryInteraction(new InteractionAdvanceReplayCommand());
+            Run.After(.1f, () => new InteractionAdvanceReplayCommand().Execute().Fail(e => Db.LogException("InteractionAdvanceReplayCommand", e)));
         }
     }
 }

@@ -1,0 +1,24 @@
+using Xunit;
+
+public class ReplayTests
+{
+    [Fact]
+    public void AFinishedGamePlaysBackPausesTakesOneStepAndGoesOnToItsEnd()
+    {
+        var game = OnlineTests.RankedGame("rita@example.org");
+        StartTests.Type("click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton", "wait 5");
+        var steps = Scene.Server.FindGame(game.Id).Game.TurnSteps.Count;
+        var output = StartTests.Type("menu GameDownloader \"ShowReplay\" GameId=" + game.Id, "wait 8", "click ReplayPauseButton", "wait 2", "screen");
+        Assert.Contains("ReplayStepButton \"Step\"", output);
+        var replay = ReplayManager.Instance;
+        var paused = (replay.TurnStepIndex, replay.ActionIndex);
+        StartTests.Type("wait 2");
+        Assert.Equal(paused, (replay.TurnStepIndex, replay.ActionIndex));
+        StartTests.Type("click ReplayStepButton", "wait 2");
+        Assert.True((replay.TurnStepIndex, replay.ActionIndex).CompareTo(paused) > 0);
+        Assert.True(replay.TurnStepIndex < steps);
+        StartTests.Type("click ReplayPlayButton", "wait 60");
+        Assert.Equal(steps, replay.TurnStepIndex);
+        Assert.Equal(game.Id, GameHolder.Instance.CurrentGameGuid);
+    }
+}
