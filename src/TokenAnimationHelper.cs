@@ -44,17 +44,7 @@ public class TokenAnimationHelper : zfMonoBehaviourSingleton<TokenAnimationHelpe
         MonoBehaviourSingleton<SoundManager>.Instance.Play("PlaceCoin");
         StartCoroutine(Move(buyerCoin.GetComponent<RectTransform>(), Vector3.one * endScale, center, targetPos, duration, 0f, () =>
         {
-            fromPlayerInfo.Income(cost);
-            MonoBehaviourSingleton<SoundManager>.Instance.Play("CollectCoin");
-            if (buyFromLocal)
-                zfMonoBehaviourSingleton<CommerceController>.Instance.AddCoins(cost);
-            else
-            {
-                Go.to(fromPlayerInfo.transform, duration, new GoTweenConfig().scale(1.2f).setEaseType(GoEaseType.Punch).onComplete((x) =>
-                {
-                    fromPlayerInfo.transform.localScale = Vector3.one;
-                }));
-            }
+            CoinArrived(fromPlayerInfo, buyFromLocal, cost, duration);
             TrashMan.despawn(buyerCoin);
         }));
         // Second sound timed to the shop coin's 0.125s delay below.
@@ -64,17 +54,7 @@ public class TokenAnimationHelper : zfMonoBehaviourSingleton<TokenAnimationHelpe
         });
         StartCoroutine(Move(shopCoin.GetComponent<RectTransform>(), Vector3.one * endScale, center, targetPos, duration, 0.125f, () =>
         {
-            fromPlayerInfo.Income(cost);
-            MonoBehaviourSingleton<SoundManager>.Instance.Play("CollectCoin");
-            if (buyFromLocal)
-                zfMonoBehaviourSingleton<CommerceController>.Instance.AddCoins(cost);
-            else
-            {
-                Go.to(fromPlayerInfo.transform, duration, new GoTweenConfig().scale(1.2f).setEaseType(GoEaseType.Punch).onComplete((x) =>
-                {
-                    fromPlayerInfo.transform.localScale = Vector3.one;
-                }));
-            }
+            CoinArrived(fromPlayerInfo, buyFromLocal, cost, duration);
             TrashMan.despawn(shopCoin);
             // Only the later coin despawns the shared target, because the first coin still needs
             // it until it lands.
@@ -104,17 +84,7 @@ public class TokenAnimationHelper : zfMonoBehaviourSingleton<TokenAnimationHelpe
 
         StartCoroutine(Move(coinToken.GetComponent<RectTransform>(), Vector3.one * endScale, center, targetPos, duration, 0f, () =>
         {
-            playerInfo.Income(gold);
-            MonoBehaviourSingleton<SoundManager>.Instance.Play("CollectCoin");
-            if (isLocal)
-                zfMonoBehaviourSingleton<CommerceController>.Instance.AddCoins(gold);
-            else
-            {
-                Go.to(playerInfo.transform, duration, new GoTweenConfig().scale(1.2f).setEaseType(GoEaseType.Punch).onComplete((x) =>
-                {
-                    playerInfo.transform.localScale = Vector3.one;
-                }));
-            }
+            CoinArrived(playerInfo, isLocal, gold, duration);
             TrashMan.despawn(coinToken);
             TrashMan.despawn(targetRect.gameObject);
             def.Resolve();
@@ -144,17 +114,34 @@ public class TokenAnimationHelper : zfMonoBehaviourSingleton<TokenAnimationHelpe
             if (isLocal)
                 zfMonoBehaviourSingleton<CommerceController>.Instance.AddScore(score);
             else
-            {
-                Go.to(playerInfo.transform, duration, new GoTweenConfig().scale(1.2f).setEaseType(GoEaseType.Punch).onComplete((x) =>
-                {
-                    playerInfo.transform.localScale = Vector3.one;
-                }));
-            }
+                Hop(playerInfo.transform, duration);
             TrashMan.despawn(coinToken);
             TrashMan.despawn(target.gameObject);
             def.Resolve();
         }));
         return def.Promise();
+    }
+
+    /// <summary>
+    /// A coin reaches a player: the gold counts up on the panel and, for the player at the device,
+    /// on the counter; another player's panel hops.
+    /// </summary>
+    private void CoinArrived(PlayerStatsController info, bool isLocal, int gold, float duration)
+    {
+        info.Income(gold);
+        MonoBehaviourSingleton<SoundManager>.Instance.Play("CollectCoin");
+        if (isLocal)
+            zfMonoBehaviourSingleton<CommerceController>.Instance.AddCoins(gold);
+        else
+            Hop(info.transform, duration);
+    }
+
+    private void Hop(Transform panel, float duration)
+    {
+        Go.to(panel, duration, new GoTweenConfig().scale(1.2f).setEaseType(GoEaseType.Punch).onComplete((x) =>
+        {
+            panel.localScale = Vector3.one;
+        }));
     }
 
     /// <summary>

@@ -1,30 +1,14 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
-using Promises;
 
 namespace Assets.Scripts.Commands.Display
 {
     /// <summary>
-    /// Takes a discarded tile out of the player's slots, from the hand where it is on screen.
+    /// A tile that fits nowhere on the board is discarded like any other.
     /// </summary>
-    public class DisplayDiscardUnplacableTileCommand : GameDisplayCommand
+    public class DisplayDiscardUnplacableTileCommand : DisplayDiscardedTileCommand
     {
-        private readonly Guid playerId;
-        private readonly int tileId;
-        public DisplayDiscardUnplacableTileCommand(Guid playerId, int tileId)
+        public DisplayDiscardUnplacableTileCommand(Guid playerId, int tileId) : base(playerId, tileId)
         {
-            this.playerId = playerId;
-            this.tileId = tileId;
-        }
-
-        protected override Promise Show()
-        {
-            zfMonoBehaviourSingleton<DataHolder>.Instance.RemoveTileFromSlot(playerId, tileId);
-            var slots = zfMonoBehaviourSingleton<TileSlotController>.Instance;
-            if (IsActive(playerId) && Enumerable.Range(0, 3).Any(slot => slots.GetTileId(slot) == tileId))
-                return slots.DiscardTile(tileId);
-            return Resolved();
         }
     }
 }
