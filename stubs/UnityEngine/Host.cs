@@ -429,7 +429,9 @@ namespace UnityEngine
             }
             foreach (var b in behaviours.ToList())
                 if (b.started && !b.destroyed && b.isActiveAndEnabled) Call(b, "Update");
-            FrameUpdate?.Invoke();
+            // As in the engine, an exception in an update is logged and the frame goes on.
+            try { FrameUpdate?.Invoke(); }
+            catch (Exception ex) { Debug.LogException(ex); }
             RunInvokes();
             RunCoroutines(false);
             foreach (var b in behaviours.ToList())

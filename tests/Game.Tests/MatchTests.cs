@@ -29,6 +29,9 @@ public class MatchTests
         StartAIGame("Easy AI", "Medium AI");
         var game = Current.Data;
         var output = StartTests.Type("wait 20", "screen");
+        // The labels follow the rules through the display queue; frames run until they have caught up.
+        for (int i = 0; i < 20 && !game.Players.Values.All(p => output.Contains("gold \"" + p.Gold + " gold\"")); i++)
+            output = StartTests.Type("wait 0.5", "screen");
         Assert.True(game.CurrentRoundIndex >= 1);
         Assert.Equal(game.PlayerGuidsSorted[game.CurrentRoundIndex % 2], game.PlayerOrder[0]);
         Assert.All(game.Players.Values, p => Assert.True(p.Statistics.TilesPlaced >= 1));

@@ -103,7 +103,8 @@ public class OnlineTests
         StartTests.Type("click EndTurn", "wait 3");
         var online = Server.FindGame(game.Id).Game;
         // The server's AI seat answers from its own thread; frames run until both sides show it.
-        for (int i = 0; i < 40 && (online.GamePhase != GamePhase.Purchasing || GameHolder.Instance.GetCurrentGameData().Data.GamePhase != GamePhase.Purchasing); i++)
+        for (int i = 0; i < 40 && (online.GamePhase != GamePhase.Purchasing || GameHolder.Instance.GetCurrentGameData().Data.GamePhase != GamePhase.Purchasing
+            || !online.Players[Me].TilePrices.SequenceEqual(GameHolder.Instance.GetCurrentGameData().Data.Players[Me].TilePrices)); i++)
             StartTests.Type("wait 0.5");
         Assert.Equal(GamePhase.Purchasing, online.GamePhase);
         Assert.Equal(online.GamePhase, GameHolder.Instance.GetCurrentGameData().Data.GamePhase);

@@ -17,7 +17,9 @@ public class ReplayTests
         StartTests.Type("click ReplayStepButton", "wait 2");
         Assert.True((replay.TurnStepIndex, replay.ActionIndex).CompareTo(paused) > 0);
         Assert.True(replay.TurnStepIndex < steps);
-        StartTests.Type("click ReplayPlayButton", "wait 60");
+        StartTests.Type("click ReplayPlayButton");
+        for (int i = 0; i < 120 && replay.TurnStepIndex < steps; i++)
+            StartTests.Type("wait 1");
         Assert.Equal(steps, replay.TurnStepIndex);
         Assert.Equal(game.Id, GameHolder.Instance.CurrentGameGuid);
     }

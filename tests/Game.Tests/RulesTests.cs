@@ -68,10 +68,10 @@ public class RulesTests
         Guid a = game.PlayerOrder[0];
         Guid b = game.PlayerOrder[1];
         Assert.Equal(GamePhase.SetPrice, game.GamePhase);
-        Assert.Equal(5, game.Players[a].Gold);
+        Assert.Equal(10, game.Players[a].Gold);
 
         Assert.False(GameLogicController.RequestEndTurn(game, a, mm));
-        Assert.False(GameLogicController.RequestSetPrice(game, a, mm, new List<int> { 3, 3, -1 }));
+        Assert.False(GameLogicController.RequestSetPrice(game, a, mm, new List<int> { 6, 6, -1 }));
         Assert.False(GameLogicController.RequestSetPrice(game, a, mm, new List<int> { 1, 1, 1 }));
         Assert.False(GameLogicController.RequestPurchase(game, a, mm, b, game.Players[b].AvailableTiles[0]));
         Assert.Equal(new[] { -1, -1, -1 }, game.Players[a].TilePrices);
@@ -90,15 +90,15 @@ public class RulesTests
         Assert.False(GameLogicController.RequestPurchase(game, b, mm, a, game.Players[a].AvailableTiles[0]));
         Assert.True(GameLogicController.RequestPurchase(game, a, mm, b, tile));
         Assert.False(GameLogicController.RequestPurchase(game, a, mm, b, game.Players[b].AvailableTiles[0]));
-        Assert.Equal(1, game.Players[a].Gold);
-        Assert.Equal(5, game.Players[b].Gold);
+        Assert.Equal(6, game.Players[a].Gold);
+        Assert.Equal(10, game.Players[b].Gold);
         Assert.True(GameLogicController.RequestEndTurn(game, a, mm));
         Assert.True(GameLogicController.RequestEndTurn(game, b, mm));
 
         Assert.Equal(GamePhase.Construction, game.GamePhase);
         Assert.Equal(3, game.Players[a].TilesToPlace.Count);
-        Assert.Equal(1, game.Players[a].Gold);
-        Assert.Equal(5, game.Players[b].Gold);
+        Assert.Equal(6, game.Players[a].Gold);
+        Assert.Equal(10, game.Players[b].Gold);
         Assert.False(GameLogicController.RequestPlaceTile(game, a, mm, game.Players[a].TilesToPlace[0], 30, 30, 0));
         Assert.False(GameLogicController.RequestEndTurn(game, a, mm));
     }

@@ -73,7 +73,10 @@ public class TutorialTests
         var priced = StartTests.Type("click Commerce/Price3/Minus", "wait 1", "click Commerce/Price1/Plus", "wait 1", "click Commerce/Price2/Plus", "wait 5", "screen");
         Assert.Contains("Text \"Tutorial_216\"", priced);
         output += priced + StartTests.Type("click EndTurn", "wait 6", "screen");
-        output += StartTests.Type(Taps(14));
+        // The computer's two scripted purchases come first; then the player buys from MacLeod's shop.
+        output += StartTests.Type(Taps(7)) + StartTests.Type("drag Shop1/Offer1/Slot/* Slot1", "wait 2", "click EndTurn", "wait 8", "screen");
+        output += StartTests.Type(Taps(7));
+        Assert.All(game.Players.Values, p => Assert.Equal(1, p.Statistics.BoughtTiles));
         Assert.Equal(Enumerable.Range(200, 31).Select(i => "Tutorial_" + i), Dialogs(output).OrderBy(d => d));
         Assert.Contains("Question \"Continue the tutorial?\"", output);
     }

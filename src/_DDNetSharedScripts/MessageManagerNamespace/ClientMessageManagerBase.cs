@@ -16,7 +16,8 @@ namespace _DDNetSharedScripts.MessageManagerNamespace
     /// <summary>
     /// Runs the game's commands in three queues: what is displayed, what the player is asked, and
     /// what is requested from the logic or the server. In each queue a command starts only when
-    /// the one before it has settled.
+    /// the one before it has settled, and no command starts before one queued earlier in another
+    /// queue, so the moves reach the game in the order they came.
     /// </summary>
     public abstract class ClientMessageManagerBase<TGame, TPlayer, TStatistics, TSelf> : zfMonoBehaviourSingleton<TSelf>
         where TGame : IBaseGame<TGame, TPlayer, TStatistics>
@@ -26,8 +27,10 @@ namespace _DDNetSharedScripts.MessageManagerNamespace
     {
         private class CommandQueue
         {
-            private readonly Queue<ICommand> commands = new Queue<ICommand>();
+            private readonly Queue<KeyValuePair<long, ICommand>> commands = new Queue<KeyValuePair<long, ICommand>>();
             private bool running;
+            private static long queued;
+            public CommandQueue[] All;
 
             public bool IsEmpty
             {
@@ -36,7 +39,7 @@ namespace _DDNetSharedScripts.MessageManagerNamespace
 
             public void Add(ICommand command)
             {
-                commands.Enqueue(command);
+                commands.Enqueue(new KeyValuePair<long, ICommand>(queued++, command));
                 if (!running)
                     Next();
             }
@@ -49,13 +52,13 @@ namespace _DDNetSharedScripts.MessageManagerNamespace
 
             private void Next()
             {
-                if (commands.Count == 0)
+                if (commands.Count == 0 || All.Any(q => q.commands.Count > 0 && q.commands.Peek().Key < commands.Peek().Key))
                 {
                     running = false;
                     return;
                 }
                 running = true;
-                var command = commands.Dequeue();
+                var command = commands.Dequeue().Value;
                 try
                 {
                     command.Execute().Done(() => Next()).Fail(e =>
@@ -70,12 +73,20 @@ namespace _DDNetSharedScripts.MessageManagerNamespace
                     Db.LogException(command.GetType().Name + " " + command.MessageAsString(), e);
                     Next();
                 }
+                // The queues this command held back may go on, now that it has started.
+                foreach (var other in All.Where(q => !q.running))
+                    other.Next();
             }
         }
 
         private readonly CommandQueue displayQueue = new CommandQueue();
         private readonly CommandQueue interactionQueue = new CommandQueue();
         private readonly CommandQueue requestQueue = new CommandQueue();
+
+        protected ClientMessageManagerBase()
+        {
+            displayQueue.All = interactionQueue.All = requestQueue.All = new[] { displayQueue, interactionQueue, requestQueue };
+        }
 
         /// <summary>Moves of an online turn, sent together when the turn ends.</summary>
         public List<IddNetSignal> QueuedServerMessages = new List<IddNetSignal>();

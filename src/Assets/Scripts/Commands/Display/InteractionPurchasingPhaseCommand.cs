@@ -24,7 +24,8 @@ namespace Assets.Scripts.Commands.Display
         protected override Promise Show()
         {
             var ai = AIFor(playerId);
-            if (ai != null)
+            // In tutorial step 2 the lesson scripts the computer's purchases.
+            if (ai != null && zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial != 2)
                 ai.DoPurchasePhase(CurrentGame.Data, zfMonoBehaviourSingleton<MessageManager>.Instance, playerId);
             else if (IsActive(playerId))
             {

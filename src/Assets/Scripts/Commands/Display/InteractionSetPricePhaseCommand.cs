@@ -41,6 +41,7 @@ namespace Assets.Scripts.Commands.Display
                     {
                         zfMonoBehaviourSingleton<MessageManager>.Instance.RequestSetPrice(playerId,
                             new List<int> { 2, -1, 2 });
+                        zfMonoBehaviourSingleton<MessageManager>.Instance.RequestEndTurn(playerId);
                     }
                     else
                     {

@@ -11,7 +11,7 @@ using Newtonsoft.Json.Linq;
 namespace ddNet.Logic.IXS.Controller
 {
     /// <summary>
-    /// The rules. A round: income (base income plus the tiles linked to the castle by road), three
+    /// The rules. Each player starts with StartGold. A round: income (base income plus the tiles linked to the castle by road), three
     /// tiles drawn per player, prices set on two (paid as stakes) and the third discarded, one
     /// purchase per player in turn order paid to the seller, who gets the stake back; unbought
     /// tiles are kept by their owner for the stake paid; placement, and the
@@ -22,6 +22,7 @@ namespace ddNet.Logic.IXS.Controller
     public class GameLogicController
     {
         public const int DrawnTiles = 3;
+        public const int StartGold = 5;
 
         private static readonly List<List<int>> SixRounds = new List<List<int>>
         {
@@ -64,7 +65,7 @@ namespace ddNet.Logic.IXS.Controller
             IXSDummyMessageManager none = new IXSDummyMessageManager();
             foreach (PlayerIdNamePic seat in players)
             {
-                Player player = new Player { Id = seat.Id, Name = seat.Name };
+                Player player = new Player { Id = seat.Id, Name = seat.Name, Gold = StartGold };
                 game.Players[seat.Id] = player;
                 game.PlayerGuidsSorted.Add(seat.Id);
                 game.PlayerOrder.Add(seat.Id);
@@ -366,8 +367,9 @@ namespace ddNet.Logic.IXS.Controller
                 EndGame(game, mm);
                 return;
             }
-            game.PlayerOrder.Add(game.PlayerOrder[0]);
-            game.PlayerOrder.RemoveAt(0);
+            // The seat after the one that was current at the round's end starts the next round.
+            int start = (game.PlayerGuidsSorted.IndexOf(game.CurrentPlayer) + 1) % game.PlayerGuidsSorted.Count;
+            game.PlayerOrder = game.PlayerGuidsSorted.Skip(start).Concat(game.PlayerGuidsSorted.Take(start)).ToList();
             game.CurrentRoundIndex++;
             StartRound(game, mm);
         }
