@@ -1,6 +1,5 @@
 using System;
 using ddNet.BaseLogic.ddNetMessaging.Signals;
-using ddNet.Logic.IXS.Model;
 using I2.Loc;
 
 public class IXSSmallProfile : SmallProfileManager
@@ -31,9 +30,6 @@ public class IXSSmallProfile : SmallProfileManager
 
     protected override void GetStatistics()
     {
-        // Stats are cleared first so the previous profile's figures don't stay visible while the
-        // request is pending or after it fails.
-        zfMonoBehaviourSingleton<StatisticsManager<Statistics>>.Instance.Clear();
         MessageManager.GameHub.Statistics(new GuidSignal(ID)).Done(signal =>
         {
             ELOText.text = signal.GameStatistics.CurrentELOScore.ToString();

@@ -1,6 +1,6 @@
 // The scene, as the engine would load it: the game's singletons, one GameObject each named after its
-// class, the canvas with the intro, the menu, the lobby and the match screen, and the saved
-// transitions, queues, prefabs and button wiring that the scene file would hold.
+// class, the canvas with the intro, the menu, the lobby, the profile and the match screen, and the
+// saved transitions, queues, prefabs and button wiring that the scene file would hold.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -60,6 +60,7 @@ public static partial class Scene
         BuildPlatform(canvas);
         BuildTutorial(safeArea, manager);
         BuildOnline(canvas, safeArea, manager);
+        BuildProfile(canvas, safeArea, manager);
         BuildReplay(safeArea);
         BuildIntro(canvas);
 

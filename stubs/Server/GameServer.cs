@@ -44,9 +44,11 @@ namespace Server
         public byte[] PasswordHash;
         public int Elo = 1000;
         public int Played, Won, Lost, PlayedFriendly, WonFriendly, LostFriendly;
+        public int TilesPlaced, GoldEarned, BoughtTiles, LargestAreaBuilt;
         public string MergeKey;
         public string PushId;
         public DateTime LastOnline;
+        /// <summary>Accounts this one has asked or accepted as friends; a friendship stands when each holds the other.</summary>
         public HashSet<Guid> Friends = new HashSet<Guid>();
         public HashSet<Guid> RemovedReplays = new HashSet<Guid>();
         public List<ChatThreadMessage> Notifications = new List<ChatThreadMessage>();
@@ -500,16 +502,23 @@ namespace Server
                     var of = FindAccountLocked(call.Arg<GuidSignal>().Guid) ?? account;
                     return new ddNet.BaseLogic.ddNetMessaging.Signals.Social.FriendsSignal
                     {
-                        Friends = of.Friends.Select(id => accounts[id]).Select(f => new ddNet.BaseLogic.Profile.FriendInfo
+                        Friends = of.Friends.Union(accounts.Values.Where(a => a.Friends.Contains(of.Id)).Select(a => a.Id)).Select(id => accounts[id]).Select(f => new ddNet.BaseLogic.Profile.FriendInfo
                         {
-                            ddNetAccountID = f.Id, DisplayName = f.Name, AcceptedSelf = true, AcceptedOther = true,
+                            ddNetAccountID = f.Id, DisplayName = f.Name, AcceptedSelf = of.Friends.Contains(f.Id), AcceptedOther = f.Friends.Contains(of.Id),
                             GamesInfo = new ddNet.BaseLogic.Profile.GamesInfo { Games = { GamePrefix } },
                         }).ToList(),
                     };
+                case "ddnetsocialhub.friendrequest":
+                case "ddnetsocialhub.acceptfriendrequest":
+                    account.Friends.Add(FindAccountLocked(call.Arg<GuidSignal>().Guid).Id);
+                    return new EmptySignal();
+                case "ddnetsocialhub.rejectfriendrequest":
+                    FindAccountLocked(call.Arg<GuidSignal>().Guid).Friends.Remove(account.Id);
+                    return new EmptySignal();
                 case "ddnetsocialhub.mychatthreadinfoswithfriends":
                     return new ChatThreadWithFriendInfosSignal
                     {
-                        ChatThreadWithFriendInfos = account.Friends.Select(id => new ChatThreadWithFriendInfo { FriendId = id, FriendName = accounts[id].Name }).ToList(),
+                        ChatThreadWithFriendInfos = account.Friends.Where(id => accounts[id].Friends.Contains(account.Id)).Select(id => new ChatThreadWithFriendInfo { FriendId = id, FriendName = accounts[id].Name }).ToList(),
                     };
                 case "ddnetsocialhub.requestnotificationsthreadforuser":
                     var prefix = call.Arg<StringSignal>().String;

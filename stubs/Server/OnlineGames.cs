@@ -189,10 +189,11 @@ namespace Server
                     var of = FindAccountLocked(call.Arg<GuidSignal>().Guid) ?? account;
                     return new StatisticsReplySignal
                     {
-                        GameStatistics = new GameStatisticsBase
+                        GameStatistics = new Statistics
                         {
                             CurrentELOScore = of.Elo, PlayedMatches = of.Played, WonMatches = of.Won, LostMatches = of.Lost,
                             PlayedFriendlyMatches = of.PlayedFriendly, WonFriendlyMatches = of.WonFriendly, LostFriendlyMatches = of.LostFriendly,
+                            TilesPlaced = of.TilesPlaced, GoldEarned = of.GoldEarned, BoughtTiles = of.BoughtTiles, LargestAreaBuilt = of.LargestAreaBuilt,
                         },
                     };
                 case "ddnetgameixshub.chatingame":
@@ -417,7 +418,12 @@ namespace Server
             foreach (var human in online.Humans)
             {
                 var account = accounts[human];
-                var won = game.MetaGameInfos.WinnerId == human && !online.Surrendered.Contains(human);
+                var won = game.MetaGameInfos.WinnerId == human && !game.Players[human].DroppedOut;
+                var figures = game.Players[human].Statistics;
+                account.TilesPlaced += figures.TilesPlaced;
+                account.GoldEarned += figures.GoldEarned;
+                account.BoughtTiles += figures.BoughtTiles;
+                account.LargestAreaBuilt = Math.Max(account.LargestAreaBuilt, figures.LargestAreaBuilt);
                 if (!ranked)
                 {
                     account.PlayedFriendly++;

@@ -51,7 +51,7 @@ public class OnlineTests
     }
 
     /// <summary>A second player on another device: an account signed in over HTTP and connected to the hubs.</summary>
-    private static string OtherDevice(string email)
+    public static string OtherDevice(string email)
     {
         Server.CreateAccount(email, "secret2");
         var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "grant_type", "password" }, { "username", email }, { "password", "secret2" } });
