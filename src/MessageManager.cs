@@ -236,6 +236,16 @@ public class MessageManager : ClientMessageManagerBase<Game, Player, Statistics,
         // A game another player started with this account (an accepted invitation) joins the running games.
         LPManager._.AddListener(typeof(ddNet.BaseLogic.ddNetMessaging.NotifyGameCreatedMessage), (sender, args) =>
             OnlinePlayManagerBase<Game, Player, Statistics>.Instance.MyGamesAPICall(((ddNet.BaseLogic.ddNetMessaging.NotifyGameCreatedMessage)args.Message).GameId));
+        // A ranked game's ELO results come after its last moves, so the end screen they go to is
+        // queued behind them.
+        LPManager._.AddListener(typeof(ddNet.BaseLogic.ddNetMessaging.NotifyEloMatchResultsMessage), (sender, args) =>
+        {
+            var msg = (ddNet.BaseLogic.ddNetMessaging.NotifyEloMatchResultsMessage)args.Message;
+            if (msg.GameId == GameHolderBase<Game, Player, Statistics>._.CurrentGameGuid)
+            {
+                TryDisplay(new DisplayEndOfGameRankingCommand(msg.EloMatchResults, msg.GameId));
+            }
+        });
         // Unlike the move listeners, an AI takeover is acted on only for the game on screen; for a
         // background game it is ignored without logging.
         LPManager._.AddListener(typeof(NotifyAiTakeOverMessage), (sender, args) =>

@@ -60,6 +60,7 @@ public static partial class Scene
         BuildPlatform(canvas);
         BuildTutorial(safeArea, manager);
         BuildOnline(canvas, safeArea, manager);
+        BuildEndGameScreen(canvas);
         BuildIntro(canvas);
 
         manager.Queues.Add(Queue("ToLoadingScreen", Group("LoadingIn", loading, "Enter")));

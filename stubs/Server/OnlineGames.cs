@@ -163,11 +163,9 @@ namespace Server
                     return EndTurn(account, call.Arg<EndTurnSignal>(), call.After);
                 case "ddnetgameixshub.surrendergame":
                     var surrendered = Playing(account, call.Arg<GuidSignal>().Guid, false);
-                    var ok = !surrendered.Surrendered.Contains(account.Id) && Advance(surrendered, account.Id, call.After, mm =>
-                    {
-                        surrendered.Game.Players[account.Id].DroppedOut = true;
-                        return GameLogicController.AITakeOver(surrendered.Game, account.Id, mm);
-                    });
+                    // The game's own surrender rule, as on the client: with one player left the game ends,
+                    // the dropped-out seats ranked last.
+                    var ok = !surrendered.Surrendered.Contains(account.Id) && Advance(surrendered, account.Id, call.After, mm => GameLogicController.Surrender(surrendered.Game, account.Id, mm));
                     if (ok)
                     {
                         surrendered.Surrendered.Add(account.Id);
@@ -346,6 +344,12 @@ namespace Server
             if (online.Game.MetaGameInfos.GameEnded && !online.Scored)
             {
                 Score(online);
+                // A ranked game's results go to its players, whose end screens wait for them.
+                var results = new NotifyEloMatchResultsMessage { GameId = online.Game.Id, EloMatchResults = online.Game.NetworkGameInfos.EloMatchResults };
+                foreach (var human in online.Humans.Where(h => results.EloMatchResults.Count > 0))
+                {
+                    Send(human, new ddNetMessageBase[] { results }, after);
+                }
             }
             return true;
         }
@@ -431,14 +435,24 @@ namespace Server
                 var opponents = ratings.Where(r => r.Key != human).Select(r => r.Value).DefaultIfEmpty(1000).Average();
                 var expected = 1.0 / (1.0 + Math.Pow(10, (opponents - ratings[human]) / 400.0));
                 var change = (int)Math.Round(32 * ((won ? 1 : 0) - expected));
+                game.NetworkGameInfos.EloMatchResults.Add(new ELOMatchResult { AccountId = human, RankingPointsOld = account.Elo, RankingPoints = account.Elo + change, RankName = RankName(account.Elo + change) });
                 account.Elo += change;
-                game.NetworkGameInfos.EloMatchResults.Add(new ELOMatchResult { AccountId = human, RankingPoints = change });
+            }
+            // Seats without an account (the AI) keep their rating.
+            foreach (var seat in game.PlayerGuidsSorted.Where(id => ranked && !online.Humans.Contains(id)))
+            {
+                game.NetworkGameInfos.EloMatchResults.Add(new ELOMatchResult { AccountId = seat, RankingPointsOld = ratings[seat], RankingPoints = ratings[seat], RankName = RankName(ratings[seat]) });
             }
         }
 
         private static string RankName(Account account)
         {
-            return "rank" + Math.Max(0, Math.Min(9, (account.Elo - 800) / 100));
+            return RankName(account.Elo);
+        }
+
+        private static string RankName(int elo)
+        {
+            return "rank" + Math.Max(0, Math.Min(9, (elo - 800) / 100));
         }
 
         // ---- matchmaking and custom games ----

@@ -35,6 +35,9 @@ namespace Assets.Scripts.Commands
             {
                 if(zfMonoBehaviourSingleton<EndGameScreenManager>._ != null)
                 {
+                    // The end screen is filled for the finished game before its ranking.
+                    var game = zfMonoBehaviourSingleton<GameHolderBase<ddNet.Logic.IXS.Model.Game, ddNet.Logic.IXS.Model.Player, ddNet.Logic.IXS.Model.Statistics>>.Instance.Games[gameId].Data;
+                    zfMonoBehaviourSingleton<EndGameScreenManager>.Instance.Init(game.MetaGameInfos.WinnerId, true, game.Players.Values.Any(p => p.DroppedOut));
                     zfMonoBehaviourSingleton<EndGameScreenManager>.Instance.UpdateRanking(eloRanks);
                 }
                 def.Resolve();

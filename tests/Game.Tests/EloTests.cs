@@ -1,0 +1,34 @@
+using System.Linq;
+using Assets.__ddNetVNext.Identity.IdentityManager;
+using ddNet.BaseLogic.Mechanics.ELO_Rating;
+using Xunit;
+
+public class EloTests
+{
+    [Fact]
+    public void ASurrenderedRankedGameShowsTheRatingsOnTheEndScreenAndTheRateUsPromptOpens()
+    {
+        OnlineTests.SignIn("elo@example.org");
+        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click MenuManager.PlayClicked", "wait 1.5", "click IXSMatchmakingManager.JoinQueueClicked");
+        for (int i = 0; i < 40 && (GameHolder.Instance.GetCurrentGameData() == null || !StartTests.Type("screen").Contains("promptText \"Set the prices")); i++)
+            StartTests.Type("wait 1");
+        StartTests.Type("click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton");
+        var online = Scene.Server.FindGame(GameHolder.Instance.CurrentGameGuid);
+        var screen = "";
+        for (int i = 0; i < 30 && !(online.Scored && screen.Contains("NewELO \"" + Mine(online).RankingPoints + "\"")); i++)
+            screen = StartTests.Type("wait 1", "screen");
+        Assert.Equal(1000, Mine(online).RankingPointsOld);
+        Assert.True(Mine(online).RankingPoints < 1000);
+        Assert.Contains("OldELO \"1000\"", screen);
+        Assert.Contains("NewELO \"" + Mine(online).RankingPoints + "\"", screen);
+        Assert.Contains("Rank" + Mine(online).RankName.Substring(4), screen);
+        var prompts = UniRate.Instance.PromptsShown;
+        StartTests.Type("click RateButton");
+        Assert.Equal(prompts + 1, UniRate.Instance.PromptsShown);
+    }
+
+    private static ELOMatchResult Mine(Server.OnlineGame online)
+    {
+        return online.Game.NetworkGameInfos.EloMatchResults.Single(r => r.AccountId == ddNetIdentityManagervNext.Instance.ddNetId);
+    }
+}
