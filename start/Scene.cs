@@ -61,6 +61,7 @@ public static partial class Scene
         BuildTutorial(safeArea, manager);
         BuildOnline(canvas, safeArea, manager);
         BuildEndGameScreen(canvas);
+        BuildReplay(safeArea);
         BuildIntro(canvas);
 
         manager.Queues.Add(Queue("ToLoadingScreen", Group("LoadingIn", loading, "Enter")));

@@ -163,9 +163,11 @@ namespace Server
                     return EndTurn(account, call.Arg<EndTurnSignal>(), call.After);
                 case "ddnetgameixshub.surrendergame":
                     var surrendered = Playing(account, call.Arg<GuidSignal>().Guid, false);
-                    // The game's own surrender rule, as on the client: with one player left the game ends,
-                    // the dropped-out seats ranked last.
-                    var ok = !surrendered.Surrendered.Contains(account.Id) && Advance(surrendered, account.Id, call.After, mm => GameLogicController.Surrender(surrendered.Game, account.Id, mm));
+                    var ok = !surrendered.Surrendered.Contains(account.Id) && Advance(surrendered, account.Id, call.After, mm =>
+                    {
+                        surrendered.Game.Players[account.Id].DroppedOut = true;
+                        return GameLogicController.AITakeOver(surrendered.Game, account.Id, mm);
+                    });
                     if (ok)
                     {
                         surrendered.Surrendered.Add(account.Id);
@@ -421,7 +423,7 @@ namespace Server
             foreach (var human in online.Humans)
             {
                 var account = accounts[human];
-                var won = game.MetaGameInfos.WinnerId == human && !online.Surrendered.Contains(human);
+                var won = game.MetaGameInfos.WinnerId == human && !game.Players[human].DroppedOut;
                 if (!ranked)
                 {
                     account.PlayedFriendly++;

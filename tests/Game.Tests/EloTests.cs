@@ -8,12 +8,9 @@ public class EloTests
     [Fact]
     public void ASurrenderedRankedGameShowsTheRatingsOnTheEndScreenAndTheRateUsPromptOpens()
     {
-        OnlineTests.SignIn("elo@example.org");
-        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click MenuManager.PlayClicked", "wait 1.5", "click IXSMatchmakingManager.JoinQueueClicked");
-        for (int i = 0; i < 40 && (GameHolder.Instance.GetCurrentGameData() == null || !StartTests.Type("screen").Contains("promptText \"Set the prices")); i++)
-            StartTests.Type("wait 1");
+        var online = Scene.Server.FindGame(OnlineTests.RankedGame("elo@example.org").Id);
         StartTests.Type("click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton");
-        var online = Scene.Server.FindGame(GameHolder.Instance.CurrentGameGuid);
+        // The AI plays the surrendered seat on; frames run until the game has ended and its ratings show.
         var screen = "";
         for (int i = 0; i < 30 && !(online.Scored && screen.Contains("NewELO \"" + Mine(online).RankingPoints + "\"")); i++)
             screen = StartTests.Type("wait 1", "screen");
