@@ -10,7 +10,7 @@ public class ServerTimeHolder : zfMonoBehaviourSingleton<ServerTimeHolder>
     {
         if (initialized)
         {
-            time += TimeSpan.FromSeconds(UnityEngine.Time.deltaTime);
+            time += TimeSpan.FromSeconds(UnityEngine.Time.unscaledDeltaTime);
         }
     }
 

@@ -76,6 +76,16 @@ public class OnlineTests
     }
 
     [Fact]
+    public void TheServerClockKeepsRealTimeAtAFasterGameSpeed()
+    {
+        SignIn("tim@example.org");
+        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click OptionsButton", "wait 1.5", "click Speed3");
+        var before = ServerTimeHolder.Instance.Time;
+        StartTests.Type("wait 4", "click Speed1");
+        Assert.InRange((ServerTimeHolder.Instance.Time - before).TotalSeconds, 3.5, 4.5);
+    }
+
+    [Fact]
     public void TheConnectionShowsGreenComesBackAfterADropShowsANoticeAndObeysAForcedLogout()
     {
         SignIn("carl@example.org");
