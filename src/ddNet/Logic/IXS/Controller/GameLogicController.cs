@@ -11,8 +11,9 @@ using Newtonsoft.Json.Linq;
 namespace ddNet.Logic.IXS.Controller
 {
     /// <summary>
-    /// The rules. Each player starts with StartGold. A round: income (base income plus the tiles linked to the castle by road), three
-    /// tiles drawn per player, prices set on two (paid as stakes) and the third discarded, one
+    /// The rules. Each player starts with StartGold. A round: income (base income plus the tiles
+    /// linked to the castle by road), three tiles drawn per player, prices set on two (paid as
+    /// stakes) and the third discarded, one
     /// purchase per player in turn order paid to the seller, who gets the stake back; unbought
     /// tiles are kept by their owner for the stake paid; placement, and the
     /// round's scoring cards; then the first player passes on. After the last round scrolls and
