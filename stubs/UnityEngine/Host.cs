@@ -549,7 +549,7 @@ namespace UnityEngine
             Input.mousePosition = start;
             var data = new PointerEventData(EventSystem.current) { position = start, pointerDrag = from, pointerPress = from };
             data.pointerCurrentRaycast = new RaycastResult { gameObject = from };
-            foreach (var h in from.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
+            Send<IBeginDragHandler>(from, h => h.OnBeginDrag(data));
             // The pointer first moves a step toward the target (sideways where the target is on the
             // same spot, as a finger pulls a card out of a list), then onto the target.
             var end = to == null ? start : ScreenPoint(to);
@@ -561,10 +561,10 @@ namespace UnityEngine
                 data.position = point;
                 data.pointerEnter = to;
                 data.pointerCurrentRaycast = new RaycastResult { gameObject = to };
-                foreach (var h in from.GetComponents<IDragHandler>()) h.OnDrag(data);
+                Send<IDragHandler>(from, h => h.OnDrag(data));
                 // The pointer leaves what it rested on since the last drop.
                 var left = pointerOver == null || pointerOver == to ? null : Handler<IPointerExitHandler>(pointerOver);
-                if (left != null) foreach (var h in left.GetComponents<IPointerExitHandler>()) h.OnPointerExit(data);
+                if (left != null) Send<IPointerExitHandler>(left, h => h.OnPointerExit(data));
                 pointerOver = to;
             }
             if (to != null)
@@ -573,12 +573,22 @@ namespace UnityEngine
                 {
                     var handlers = t.GetComponents<IDropHandler>();
                     if (handlers.Length == 0) continue;
-                    foreach (var h in handlers) h.OnDrop(data);
+                    Send<IDropHandler>(t.gameObject, h => h.OnDrop(data));
                     break;
                 }
             }
-            foreach (var h in from.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
+            Send<IEndDragHandler>(from, h => h.OnEndDrag(data));
             return true;
+        }
+
+        /// <summary>As the engine's event system, a handler that throws is logged and the event goes on.</summary>
+        private static void Send<T>(GameObject g, Action<T> call)
+        {
+            foreach (var h in g.GetComponents<T>())
+            {
+                try { call(h); }
+                catch (Exception ex) { Debug.LogException(ex); }
+            }
         }
 
         public static Vector2 ScreenPoint(GameObject g)
