@@ -126,9 +126,11 @@ public static partial class Scene
         var panel = Child(menu, "Options");
         Slide(panel, false);
         var options = panel.AddComponent<IXSOptionsManager>();
+        var languages = panel.AddComponent<ToggleGroup>();
         foreach (var language in new[] { "English", "German" })
         {
             var toggle = Child<Toggle>(panel, language, language);
+            toggle.group = languages;
             var setLanguage = toggle.gameObject.AddComponent<SetLanguage>();
             setLanguage.Language = language;
             toggle.onValueChanged.AddListener(setLanguage.ApplyLanguage);

@@ -168,17 +168,29 @@ namespace UnityEngine.UI
 
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
 
+        /// <summary>Of the toggles in a group, turning one on turns the others off, and the one on stays on.</summary>
+        public ToggleGroup group { get; set; }
+
         public bool isOn
         {
             get { return on; }
             set
             {
-                if (on == value) return;
+                var others = group == null ? new List<Toggle>() : Host.AllObjects().SelectMany(g => g.GetComponents<Toggle>()).Where(t => t != this && t.group == group && t.on).ToList();
+                if (on == value || !value && group != null && others.Count == 0) return;
                 on = value;
+                if (value)
+                    foreach (var other in others)
+                    {
+                        other.on = false;
+                        other.onValueChanged.Invoke(false);
+                    }
                 onValueChanged.Invoke(value);
             }
         }
     }
+
+    public class ToggleGroup : UIBehaviour { }
 
     public class InputField : Selectable
     {

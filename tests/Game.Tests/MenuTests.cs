@@ -107,4 +107,13 @@ public class MenuTests
         StartTests.Type("click YesButton", "wait 1");
         Assert.True(Application.isQuitting);
     }
+
+    [Fact]
+    public void TheLanguageTogglesAreOneChoice()
+    {
+        StartTests.ToMenu();
+        var output = StartTests.Type("click OptionsButton", "wait 1.5", "click German", "click English", "screen");
+        Assert.Equal("English", I2.Loc.LocalizationManager.CurrentLanguage);
+        Assert.Contains("German \"German\" (off)", output);
+    }
 }
