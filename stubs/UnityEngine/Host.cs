@@ -618,6 +618,14 @@ namespace UnityEngine
             return sb.ToString();
         }
 
+        /// <summary>A layout inset from its parent's edges (smaller than the parent) shows its offsets.</summary>
+        private static string Inset(GameObject g)
+        {
+            var r = (RectTransform)g.transform;
+            if (r.sizeDelta.x >= 0 && r.sizeDelta.y >= 0) return "";
+            return " offsets " + Math.Round(r.offsetMin.x) + "," + Math.Round(r.offsetMin.y) + " " + Math.Round(r.offsetMax.x) + "," + Math.Round(r.offsetMax.y);
+        }
+
         private static bool Shows(GameObject g)
         {
             if (!g.activeInHierarchy) return false;
@@ -645,7 +653,7 @@ namespace UnityEngine
             if (!HasContent(g)) return;
             var label = Label(g);
             var turn = Math.Round(g.transform.localEulerAngles.z) % 360;
-            sb.Append(new string(' ', depth * 2)).Append(g.name).Append(Place(g)).Append(turn == 0 ? "" : " turned " + turn).Append(label.Length > 0 ? " " + label : "").Append('\n');
+            sb.Append(new string(' ', depth * 2)).Append(g.name).Append(Place(g)).Append(turn == 0 ? "" : " turned " + turn).Append(label.Length > 0 ? " " + label : "").Append(Inset(g)).Append('\n');
             foreach (var c in g.transform.children.ToList()) Print(c.gameObject, depth + 1, sb);
         }
     }

@@ -236,9 +236,15 @@ namespace UnityEngine.UI
         public float verticalNormalizedPosition { get; set; } = 1f;
     }
 
+    /// <summary>Scales with the screen size, matching the height: the canvas keeps the reference height and takes the screen's shape.</summary>
     public class CanvasScaler : UIBehaviour
     {
         public Vector2 referenceResolution { get; set; } = new Vector2(1920, 1080);
         public float matchWidthOrHeight { get; set; }
+
+        private void Update()
+        {
+            ((RectTransform)transform).sizeDelta = new Vector2(referenceResolution.y * Screen.width / Screen.height, referenceResolution.y);
+        }
     }
 }

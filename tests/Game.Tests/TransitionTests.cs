@@ -69,7 +69,6 @@ public class TransitionTests
         typeof(AutoMaterialTweener).GetField("instanceTaken", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
         StartTests.Load();
         var canvas = Find("Canvas");
-        ((RectTransform)canvas.transform).sizeDelta = new Vector2(2560, 1080);
         StartTests.Type("resize 2560 1080");
         Assert.Equal(2560f / 1080f - 1.777f, canvas.GetComponent<CanvasScaler>().matchWidthOrHeight, 3);
         Assert.Equal(new Vector2(320, 0), ((RectTransform)Find("Canvas/SafeArea").transform).offsetMin);
