@@ -277,8 +277,10 @@ namespace UnityEngine
         {
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
+            // As the engine does with a prefab's listeners, one whose target is inside the copy calls the copy's.
+            if (v is Delegate d) return d.Target is Object target && map.TryGetValue(target, out var t) ? Delegate.CreateDelegate(d.GetType(), t, d.Method) : v;
             var type = v.GetType();
-            if (type.IsPrimitive || type.IsEnum || v is string || type.IsValueType || v is Delegate) return v;
+            if (type.IsPrimitive || type.IsEnum || v is string || type.IsValueType) return v;
             if (v is Array a)
             {
                 var copy = Array.CreateInstance(type.GetElementType(), a.Length);
@@ -291,7 +293,7 @@ namespace UnityEngine
                 foreach (var item in list) copy.Add(CloneValue(item, map));
                 return copy;
             }
-            if (type.GetCustomAttribute<SerializableAttribute>() != null && !(v is IEnumerable))
+            if ((type.GetCustomAttribute<SerializableAttribute>() != null || v is Events.UnityEventBase) && !(v is IEnumerable))
             {
                 var copy = Activator.CreateInstance(type, true);
                 CopyFields(v, copy, map);

@@ -31,7 +31,7 @@ namespace UnityEngine.Events
 {
     public class UnityEventBase
     {
-        protected readonly List<Delegate> listeners = new List<Delegate>();
+        protected List<Delegate> listeners = new List<Delegate>();
 
         public void RemoveAllListeners() { listeners.Clear(); }
 

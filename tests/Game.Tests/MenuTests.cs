@@ -65,6 +65,14 @@ public class MenuTests
     }
 
     [Fact]
+    public void ATappedPlayerCardTakesOneSeat()
+    {
+        ToLobby();
+        StartTests.Type("click \"Easy AI\"", "wait 1");
+        Assert.Equal(new[] { "Local Player", "Easy AI" }, NewGameManager.Instance.Players.Where(p => p != null).Select(p => p.Name));
+    }
+
+    [Fact]
     public void ACardDroppedBackOnItsOwnSeatStaysThere()
     {
         ToLobby();
