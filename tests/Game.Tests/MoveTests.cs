@@ -108,7 +108,9 @@ public class MoveTests
         Assert.Equal(Game.PlayerGuidsSorted[1], MapController.Instance.ViewPlayer);
         var output = StartTests.Type("click PlayerPanel1/ShowBoard", "wait 1", "click TileBag", "wait 1", "click ScoringCard1/*/Label", "wait 1", "click Slot1/*", "wait 1", "screen");
         Assert.Contains("\"Tile 1\"", output.Substring(output.IndexOf("TileBagInfoController")));
-        Assert.Contains("Rule@0,-50 \"Scoring card " + Game.RoundScorings[0].Id + "\"", output);
+        var rule = I2.Loc.ScriptLocalization.Get("scoringInfo" + Game.RoundScorings[0].Id.ToString("00"));
+        Assert.Contains("Rule@0,-50 \"" + rule + "\"", output);
+        Assert.Contains(" point", rule);
         Assert.Contains("\"Tile " + Me.AvailableTiles[0] + "\"", output.Substring(output.IndexOf("TileViewController")));
         var zoom = MapZoom.Instance.GetZoom();
         StartTests.Type("scroll 1");
