@@ -41,6 +41,12 @@ namespace UnifiedIO
         {
             return System.IO.File.ReadAllText(Paths.Full(path));
         }
+
+        public static void Delete(string path)
+        {
+            if (System.IO.File.Exists(Paths.Full(path)))
+                System.IO.File.Delete(Paths.Full(path));
+        }
     }
 
     internal static class Paths

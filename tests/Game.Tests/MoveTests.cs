@@ -121,10 +121,13 @@ public class MoveTests
     public void SurrenderingAfterTheQuestionEndsTheGameWithThePlayerLastAndTheMenuComesBack()
     {
         StartGame();
-        var output = StartTests.Type("click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton", "wait 5", "screen");
+        var output = StartTests.Type("focus off", "focus on", "click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton", "wait 5", "screen");
         Assert.True(Me.DroppedOut);
         Assert.Contains("2. Local Player  dropped out", output);
         Assert.Contains("PlayButton \"Play\"", StartTests.Type("click GameOver/ExitButton", "wait 5", "screen"));
+        // The ended game is no longer kept to continue, though it was saved while it ran.
+        StartTests.Type("click PlayButton", "wait 1.5", "click MenuManager.ContinueLocalGameClicked", "wait 3");
+        Assert.Null(GameHolder.Instance.GetCurrentGameData());
     }
 
     [Fact]

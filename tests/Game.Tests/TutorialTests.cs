@@ -103,6 +103,8 @@ public class TutorialTests
         var output = StartTests.Type("click ExitTutorialButton", "wait 1", "click YesButton", "wait 8", "screen");
         Assert.Contains("TutorialButton \"Tutorial\"", output);
         Assert.Equal(-1, MainGameScreenManager.Instance.Tutorial);
+        StartTests.Type("click PlayButton", "wait 1.5", "click MenuManager.ContinueLocalGameClicked", "wait 3");
+        Assert.Null(GameHolder.Instance.GetCurrentGameData());
     }
 
     [Fact]
