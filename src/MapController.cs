@@ -800,6 +800,9 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
             yield return 0;
         }
 
+        for (int i = squareCenter.childCount - 1; i >= 0; i--) {
+            TrashMan.despawn(squareCenter.GetChild(i).gameObject);
+        }
         TrashMan.despawn(squareCenter.gameObject);
     }
 

@@ -41,6 +41,8 @@ public class TutorialTests
         Assert.Equal(Enumerable.Range(0, 27).Select(i => "Tutorial_0" + i.ToString("00")), dialogs.OrderBy(d => d));
         Assert.True(dialogs.IndexOf("Tutorial_006") == dialogs.IndexOf("Tutorial_005") + 1, "the zoom advanced the step");
         Assert.Contains("Tile41(Clone)", output);
+        // Step 015 pulses its four tiles alone, without the copies of the pulses before.
+        Assert.Equal(5, output.Split("\nEventSystem\n").First(screen => screen.Contains("Text \"Tutorial_015\"")).Split("(Clone)(Clone)").Length);
         Assert.Contains("Question \"Continue the tutorial?\"", output);
         output = StartTests.Type("click YesButton", "wait 10", "screen");
         Assert.Contains("Text \"Tutorial_100\"", output);
