@@ -842,6 +842,7 @@ class MainGameScreenManager : IMainGameScreenManagerBase<MainGameScreenManager,G
 				case TutorialHelper.Step_Tutorial4_LastStep:
 				// Finishing the last tutorial resets the tutorial state and leaves to the main
 				// menu. The increment at the end of the method still runs after this.
+				PlayerPrefs.SetInt("Tutorial" + Tutorial, 1);
 				Tutorial = -1;
 				TutorialHelper._.SetMatchMaking(true);
 				End_Reason = "objective_completed";

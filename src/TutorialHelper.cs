@@ -188,6 +188,7 @@ public class TutorialHelper : zfMonoBehaviourSingleton<TutorialHelper> {
     /// tutorial from the current index plus one, read before the reset.
     /// </summary>
     public void EndOfTutorial () {
+        PlayerPrefs.SetInt("Tutorial" + MainGameScreenManager.Instance.Tutorial, 1);
         YesNoActionPanelManager.Instance.Init(ScriptLocalization.Get("ContinueTutorial"), // Question to ask the player
             () => {
                 int next = MainGameScreenManager.Instance.Tutorial + 1;

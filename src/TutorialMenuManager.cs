@@ -82,6 +82,7 @@ public class TutorialMenuManager : zfMonoBehaviourSingleton<TutorialMenuManager>
 		});
 	}
 	public void StartTutorial4(){
+        PlayerPrefs.SetInt("Tutorial4", 1);
         // Unlike the others, this does not start a game; it only plays the scoring info's Enter
         // transition.
         scoringInfo.StartTransition("Enter", null);

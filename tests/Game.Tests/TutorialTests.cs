@@ -63,6 +63,8 @@ public class TutorialTests
         output = StartTests.Type("click NoButton", "wait 8", "screen");
         Assert.Contains("TutorialButton \"Tutorial\"", output);
         Assert.Equal(-1, MainGameScreenManager.Instance.Tutorial);
+        StartTests.Type("click TutorialButton", "wait 1.5");
+        Assert.Equal(new UnityEngine.Color(0.5f, 0.5f, 0.5f), TutorialMenuManager.Instance.TutorialImage1.color);
     }
 
     [Fact]
@@ -92,6 +94,7 @@ public class TutorialTests
         output += StartTests.Type(Taps(14));
         Assert.Equal(Enumerable.Range(300, 23).Select(i => "Tutorial_" + i), Dialogs(output).OrderBy(d => d));
         Assert.True(MainGameScreenManager.Instance.TutorialDone);
+        Assert.Equal(1, UnityEngine.PlayerPrefs.GetInt("Tutorial3"));
         Assert.Contains("TutorialButton \"Tutorial\"", output);
     }
 
