@@ -108,7 +108,9 @@ public class MoveTests
         Assert.Equal(Game.PlayerGuidsSorted[1], MapController.Instance.ViewPlayer);
         var output = StartTests.Type("click PlayerPanel1/ShowBoard", "wait 1", "click TileBag", "wait 1", "click ScoringCard1/*/Label", "wait 1", "click Slot1/*", "wait 1", "screen");
         Assert.Contains("\"Tile 1\"", output.Substring(output.IndexOf("TileBagInfoController")));
-        Assert.Contains("Rule@0,-50 \"Scoring card " + Game.RoundScorings[0].Id + "\"", output);
+        var rule = I2.Loc.ScriptLocalization.Get("scoringInfo" + Game.RoundScorings[0].Id.ToString("00"));
+        Assert.Contains("Rule@0,-50 \"" + rule + "\"", output);
+        Assert.Contains(" point", rule);
         Assert.Contains("\"Tile " + Me.AvailableTiles[0] + "\"", output.Substring(output.IndexOf("TileViewController")));
         var zoom = MapZoom.Instance.GetZoom();
         StartTests.Type("scroll 1");
@@ -119,10 +121,13 @@ public class MoveTests
     public void SurrenderingAfterTheQuestionEndsTheGameWithThePlayerLastAndTheMenuComesBack()
     {
         StartGame();
-        var output = StartTests.Type("click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton", "wait 5", "screen");
+        var output = StartTests.Type("focus off", "focus on", "click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton", "wait 5", "screen");
         Assert.True(Me.DroppedOut);
         Assert.Contains("2. Local Player  dropped out", output);
         Assert.Contains("PlayButton \"Play\"", StartTests.Type("click GameOver/ExitButton", "wait 5", "screen"));
+        // The ended game is no longer kept to continue, though it was saved while it ran.
+        StartTests.Type("click PlayButton", "wait 1.5", "click MenuManager.ContinueLocalGameClicked", "wait 3");
+        Assert.Null(GameHolder.Instance.GetCurrentGameData());
     }
 
     [Fact]

@@ -41,6 +41,8 @@ public class TutorialTests
         Assert.Equal(Enumerable.Range(0, 27).Select(i => "Tutorial_0" + i.ToString("00")), dialogs.OrderBy(d => d));
         Assert.True(dialogs.IndexOf("Tutorial_006") == dialogs.IndexOf("Tutorial_005") + 1, "the zoom advanced the step");
         Assert.Contains("Tile41(Clone)", output);
+        // Step 015 pulses its four tiles alone, without the copies of the pulses before.
+        Assert.Equal(5, output.Split("\nEventSystem\n").First(screen => screen.Contains("Text \"Tutorial_015\"")).Split("(Clone)(Clone)").Length);
         Assert.Contains("Question \"Continue the tutorial?\"", output);
         output = StartTests.Type("click YesButton", "wait 10", "screen");
         Assert.Contains("Text \"Tutorial_100\"", output);
@@ -61,6 +63,8 @@ public class TutorialTests
         output = StartTests.Type("click NoButton", "wait 8", "screen");
         Assert.Contains("TutorialButton \"Tutorial\"", output);
         Assert.Equal(-1, MainGameScreenManager.Instance.Tutorial);
+        StartTests.Type("click TutorialButton", "wait 1.5");
+        Assert.Equal(new UnityEngine.Color(0.5f, 0.5f, 0.5f), TutorialMenuManager.Instance.TutorialImage1.color);
     }
 
     [Fact]
@@ -90,6 +94,7 @@ public class TutorialTests
         output += StartTests.Type(Taps(14));
         Assert.Equal(Enumerable.Range(300, 23).Select(i => "Tutorial_" + i), Dialogs(output).OrderBy(d => d));
         Assert.True(MainGameScreenManager.Instance.TutorialDone);
+        Assert.Equal(1, UnityEngine.PlayerPrefs.GetInt("Tutorial3"));
         Assert.Contains("TutorialButton \"Tutorial\"", output);
     }
 
@@ -103,6 +108,8 @@ public class TutorialTests
         var output = StartTests.Type("click ExitTutorialButton", "wait 1", "click YesButton", "wait 8", "screen");
         Assert.Contains("TutorialButton \"Tutorial\"", output);
         Assert.Equal(-1, MainGameScreenManager.Instance.Tutorial);
+        StartTests.Type("click PlayButton", "wait 1.5", "click MenuManager.ContinueLocalGameClicked", "wait 3");
+        Assert.Null(GameHolder.Instance.GetCurrentGameData());
     }
 
     [Fact]
