@@ -306,13 +306,13 @@ public class EndGameScreenManager : zfMonoBehaviourSingleton<EndGameScreenManage
 		
 		
 		endButton.onClick.AddListener(() => {
+			zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ToMainMenuClicked();
 			if (game.Data.MetaGameInfos.GameType == GameType.EloMatch || game.Data.MetaGameInfos.GameType == GameType.Ranked) {
 				MessageManager.GameHub.ArchiveGame(new GuidSignal(game.Data.Id));
 				
 				GameHolder.Instance.Games.Remove(game.Data.Id);
 				
 			}
-			zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ToMainMenuClicked();
 		});
 		
 		// Runs after the archive handler, in listener order, and removes the replay unless the

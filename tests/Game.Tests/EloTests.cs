@@ -22,6 +22,7 @@ public class EloTests
         var prompts = UniRate.Instance.PromptsShown;
         StartTests.Type("click RateButton");
         Assert.Equal(prompts + 1, UniRate.Instance.PromptsShown);
+        Assert.Contains("PlayButton \"Play\"", StartTests.Type("click EndGameScreen/EndButton", "wait 4", "screen"));
     }
 
     private static ELOMatchResult Mine(Server.OnlineGame online)
