@@ -186,6 +186,21 @@ public class OnlineTests
     }
 
     [Fact]
+    public void AnotherAccountSignedInAfterASignOutOpensTheSharedGameAtItsOwnSeat()
+    {
+        SignIn("ole@example.org");
+        var friend = OtherDevice("pia@example.org");
+        var pia = Server.FindAccount("pia@example.org").Id;
+        var seats = new List<PlayerIdNamePic> { new PlayerIdNamePic { Id = pia, Name = "pia" }, new PlayerIdNamePic { Id = Me, Name = "ole" } };
+        var id = (Guid)((JToken)Server.Invoke(friend, "ddNetGameIXSHub", "CustomGame", new[] { JToken.FromObject(new CustomGameSignal { Players = seats }) }))["Guid"];
+        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click RunningButton", "wait 3", "click AcceptButton", "wait 3", "click RunningGame(Clone)", "wait 6",
+            "click SignOutButton", "wait 2", "click connect", "wait 1", "type Email pia@example.org", "type Password secret2", "click LoginButton", "wait 3",
+            "click RunningButton", "wait 4", "click RunningGame(Clone)", "wait 6");
+        Assert.Equal(id, GameHolder.Instance.CurrentGameGuid);
+        Assert.Equal(new[] { pia }, GameHolder.Instance.GetCurrentGameData().LocalPlayers);
+    }
+
+    [Fact]
     public void ALeftQueueFindsNoMatchAndAFriendsAcceptanceStartsTheCustomGame()
     {
         SignIn("kai@example.org");

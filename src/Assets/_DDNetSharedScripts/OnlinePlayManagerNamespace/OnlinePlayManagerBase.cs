@@ -99,7 +99,8 @@ namespace Assets._DDNetSharedScripts.OnlinePlayManagerNamespace
             foreach (var game in games.Concat(aiNotJoinedGames))
             {
                 if (!holder.Games.ContainsKey(game.Id))
-                    holder.Games[game.Id] = new GameData<T, Q, R> { LocalPlayers = new List<Guid> { me }, AiPlayers = new List<Guid>() };
+                    holder.Games[game.Id] = new GameData<T, Q, R> { AiPlayers = new List<Guid>() };
+                holder.Games[game.Id].LocalPlayers = new List<Guid> { me };
                 holder.Games[game.Id].Data = game;
             }
 

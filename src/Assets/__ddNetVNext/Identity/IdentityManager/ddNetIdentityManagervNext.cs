@@ -3,6 +3,7 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
     using ddNet.Logic.Base.Identity;
     using Promises;
     using System;
+    using System.Linq;
     using Newtonsoft.Json;
     using UnityEngine;
     using Assets.__ddNetVNext.Token;
@@ -659,6 +660,11 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
             Password = null;
             ClearPlayerPrefData();
             zfMonoBehaviourSingleton<AccountInformationHolder>.Instance.Id = Guid.Empty;
+            // The held online games are this account's, the one on screen too; the next account loads its own.
+            if (GameHolder.Instance.GetCurrentGameData() != null && !GameHolder.Instance.GetCurrentGameData().IsLocal)
+                MainGameScreenManager.Instance.ToMainMenuClicked();
+            foreach (var id in GameHolder.Instance.Games.Where(g => !g.Value.IsLocal).Select(g => g.Key).ToList())
+                GameHolder.Instance.Games.Remove(id);
             zfMonoBehaviourSingleton<SRManager>._.Logout();
         }
 
