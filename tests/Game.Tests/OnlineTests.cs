@@ -201,6 +201,21 @@ public class OnlineTests
     }
 
     [Fact]
+    public void MyGameHandedToTheAIShowsItsSeatsRoundAndTime()
+    {
+        SignIn("rik@example.org");
+        var friend = OtherDevice("sue@example.org");
+        var seats = new List<PlayerIdNamePic> { new PlayerIdNamePic { Id = Server.FindAccount("sue@example.org").Id, Name = "sue" }, new PlayerIdNamePic { Id = Me, Name = "rik" } };
+        Server.Invoke(friend, "ddNetGameIXSHub", "CustomGame", new[] { JToken.FromObject(new CustomGameSignal { Players = seats }) });
+        var output = StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click RunningButton", "wait 3", "click AcceptButton", "wait 3",
+            "click RunningGame(Clone)/SurrenderButton", "wait 1", "click YesButton", "wait 4", "screen");
+        Assert.Contains("Gametype \"" + Term("SIMPLE_AI") + "\"", output);
+        Assert.Contains("Turn \"1 / ", output);
+        Assert.Contains("TimeLeft \"" + Term("Time Left") + " ", output);
+        Assert.DoesNotContain("KeyNotFoundException", output);
+    }
+
+    [Fact]
     public void ALeftQueueFindsNoMatchAndAFriendsAcceptanceStartsTheCustomGame()
     {
         SignIn("kai@example.org");

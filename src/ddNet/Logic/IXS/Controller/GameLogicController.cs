@@ -70,6 +70,7 @@ namespace ddNet.Logic.IXS.Controller
                 game.Players[seat.Id] = player;
                 game.PlayerGuidsSorted.Add(seat.Id);
                 game.PlayerOrder.Add(seat.Id);
+                game.MetaGameInfos.PlayerDueTimes[seat.Id] = game.MetaGameInfos.GameStartDate + game.MetaGameInfos.TimeForTurn;
                 TileController.PlaceTile(game, player, startTiles[game.PlayerOrder.Count - 1], TileController.Centre, TileController.Centre, 0, none);
                 player.Statistics.TilesPlaced = 0;
             }
