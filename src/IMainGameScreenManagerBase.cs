@@ -450,7 +450,7 @@ public abstract partial class IMainGameScreenManagerBase<T, TGame, TPlayer, TSta
                 var showAcceptRejectFriend = !showfriendbutton && info != null && !info.AcceptedSelf;
                 zfMonoBehaviourSingleton<zfTransitionQueueManager>.Instance.Play("EnterSmallProfile", () =>
                 {
-                    zfMonoBehaviourSingleton<SmallProfileManager>.Instance.Init(false, false, player.Id, player.Name, player.ImageUrl, isown, showfriendbutton, showAcceptRejectFriend);
+                    zfMonoBehaviourSingleton<SmallProfileManager>.Instance.Init(player.IsAI, false, player.Id, player.Name, player.ImageUrl, isown, showfriendbutton, showAcceptRejectFriend);
                 });
             });
         }

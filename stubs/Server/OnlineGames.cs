@@ -181,12 +181,12 @@ namespace Server
                 case "ddnetgameixshub.customgame":
                     return new GuidSignal(CustomGame(account, call.Arg<CustomGameSignal>(), call.After));
                 case "ddnetgameixshub.ranking":
-                    var ranked = FindAccountLocked(call.Arg<GuidSignal>().Guid) ?? account;
+                    var ranked = FindAccountLocked(call.Arg<GuidSignal>().Guid) ?? new Account();
                     return new RankingReplySignal { RankingInfo = new RankingInfo { MyRankName = RankName(ranked), MyRankingPoints = ranked.Elo } };
                 case "ddnetgameixshub.rankname":
                     return new RankNameReplySignal { RankName = RankName(account) };
                 case "ddnetgameixshub.statistics":
-                    var of = FindAccountLocked(call.Arg<GuidSignal>().Guid) ?? account;
+                    var of = FindAccountLocked(call.Arg<GuidSignal>().Guid) ?? new Account();
                     return new StatisticsReplySignal
                     {
                         GameStatistics = new Statistics
