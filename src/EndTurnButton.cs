@@ -17,6 +17,7 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton>
 	bool purchase;
 	Guid otherPlayer;
 	int purchaseTileID;
+	bool activated;
 	
 	
 	/// <summary>
@@ -65,6 +66,7 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton>
 			MonoBehaviourSingleton<SoundManager>.Instance.Play("Toggle");
 		}
 		Active = true;
+		activated = true;
 		button.interactable = true;
 		currentPlayer = playerId;
 		// Each activation starts another Pulse; while Active stays true these loops run side by
@@ -103,6 +105,7 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton>
 			return;
 		}
 		
+		activated = false;
 		CommerceController.Instance.SetActiveMarker(false);
 		MonoBehaviourSingleton<SoundManager>.Instance.Play("EndTurnButton");
 		
@@ -214,8 +217,12 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton>
 			}
 		}
 
-		// Runs even when construction is not confirmed, so the button must be activated again.
-		Deactivate();
+		// Runs even when construction is not confirmed, so the button must be activated again. A
+		// request runs inside the click, and a next turn it has already activated keeps the button.
+		if (!activated)
+		{
+			Deactivate();
+		}
 	}
 	
 	
@@ -225,12 +232,12 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton>
 	public void RemoteBuy()
 	{
 		purchase = false;
+		// Before the requests, which may already activate the next turn.
+		Deactivate();
 		MessageManager.Instance.RequestPurchase( currentPlayer, otherPlayer, purchaseTileID );
 		
 		MonoBehaviourSingleton<SoundManager>.Instance.Play("TurnEnd");
 		MessageManager.Instance.RequestEndTurn( currentPlayer );
-			
-		Deactivate();
 	}
 	
 	

@@ -56,6 +56,22 @@ public class MoveTests
         Assert.Equal(earned + price, seller.Statistics.GoldEarned);
     }
 
+    [Fact]
+    public void OnASharedDeviceEachBuyerSeesHisOwnHandAndEndsHisTurn()
+    {
+        MenuTests.ToLobby();
+        StartTests.Type("drag \"Local Player\" Seat2", "wait 1", "drag \"Easy AI\" Seat3", "wait 1", "click ScoringSelectionController.Continue", "wait 1",
+            "click MenuManager.StartGameClicked", "wait 10", "click EndTurnButton.EndTurn", "wait 3", "click HotSeatBlend", "wait 1", "click EndTurnButton.EndTurn", "wait 5");
+        for (int buyer = 0; buyer < 2; buyer++)
+        {
+            StartTests.Type("click HotSeatBlend", "wait 2");
+            var hand = Enumerable.Range(0, 3).Select(TileSlotController.Instance.GetTileId).Where(id => id >= 0).OrderBy(id => id);
+            Assert.Equal(Game.Players[Game.CurrentPlayer].AvailableTiles.OrderBy(id => id), hand);
+            StartTests.Type("click EndTurnButton.EndTurn", "wait 5");
+        }
+        Assert.Equal(GamePhase.Construction, Game.GamePhase);
+    }
+
     /// <summary>The drop cell at board cell x, y, as the screen shows it.</summary>
     private static string Cell(int x, int y)
     {

@@ -25,6 +25,8 @@ namespace Assets.Scripts.Commands.Display
 
         protected override Promise Show()
         {
+            // The sold tile leaves the seller's hand, as a later respawn of it shows.
+            zfMonoBehaviourSingleton<DataHolder>.Instance.RemoveTileFromSlot(fromplayerId, pieceId);
             var shops = zfMonoBehaviourSingleton<PlayerShopController>.Instance;
             var active = zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer;
             bool onScreen = active == buyingplayerId || active == fromplayerId;

@@ -8,8 +8,8 @@ namespace Assets.Scripts.Commands.Display
 {
     /// <summary>
     /// Asks a player to buy a tile from another player's shop: an AI seat decides through its AI, the
-    /// active local player gets the priced shops, whose tiles drag into a free slot, and the end-turn
-    /// button.
+    /// active local player gets his board and hand, the priced shops, whose tiles drag into a free
+    /// slot, and the end-turn button.
     /// </summary>
     public class InteractionPurchasingPhaseCommand : GameDisplayCommand
     {
@@ -43,7 +43,11 @@ namespace Assets.Scripts.Commands.Display
                             offer.Slot.GetChild(0).GetComponent<TileDragController>().SetupPurchase(offer.TileIndex, sellerId, GameLogicController.CanBuy(game, playerId, sellerId, offer.TileIndex), offer);
                     }));
                 }
-                zfMonoBehaviourSingleton<TileSlotController>.Instance.SetupPurchase();
+                // The buyer's own board, coins and hand, which on a shared device another may have left.
+                zfMonoBehaviourSingleton<MapController>.Instance.SwitchAnimation(game.Players[playerId], "purchase");
+                zfMonoBehaviourSingleton<CommerceController>.Instance.UpdateData(game.Players[playerId]);
+                zfMonoBehaviourSingleton<TileSlotController>.Instance.SpawnTiles(game.Players[playerId], true).Done(() =>
+                    zfMonoBehaviourSingleton<TileSlotController>.Instance.SetupPurchase());
                 zfMonoBehaviourSingleton<ActionPromptController>.Instance.ShowActionPrompt(ddNet.Logic.IXS.Model.GamePhase.Purchasing);
                 zfMonoBehaviourSingleton<TurnOrderController>.Instance.SetInteraction(true);
                 zfMonoBehaviourSingleton<EndTurnButton>.Instance.Activate(playerId);
