@@ -142,6 +142,16 @@ public class MoveTests
     }
 
     [Fact]
+    public void AfterASurrenderBesideTwoComputersTheSeatsTilesShowOnItsBoard()
+    {
+        MenuTests.ToLobby();
+        StartTests.Type("drag \"Easy AI\" Seat2", "wait 1", "drag \"Medium AI\" Seat3", "wait 1", "click ScoringSelectionController.Continue", "wait 1",
+            "click MenuManager.StartGameClicked", "wait 10", "click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton", "wait 40");
+        Assert.True(Game.CurrentRoundIndex >= 2);
+        Assert.True(Me.Tiles.Count(id => id != Player.NoTile && UnityEngine.Host.FindByPath("TileHolder/Tile" + id + "(Clone)", false) != null) >= 2);
+    }
+
+    [Fact]
     public void ALocalGameSavedWhenTheAppLosesFocusOpensAgainWhereItWas()
     {
         StartGame();

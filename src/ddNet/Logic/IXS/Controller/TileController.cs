@@ -117,6 +117,9 @@ namespace ddNet.Logic.IXS.Controller
             player.TilesToPlace.Remove(tileId);
             game.UnplacedTiles.Remove(tileId);
             player.Statistics.TilesPlaced++;
+            // The board's regions hold the tile before it is shown, which may be at once.
+            HashSet<int> completeBefore = new HashSet<int>(player.Regions.Values.Where(r => r.OpenEdges == 0).Select(r => r.Id));
+            RebuildRegions(game, player);
             mm.DisplayPlacedTile(player.Id, tileId, x, y, orientation);
 
             if (tile.Objects.Count > 0)
@@ -128,8 +131,6 @@ namespace ddNet.Logic.IXS.Controller
                 mm.DisplayAddedLandscapeObjects(player.Id, tile.Objects.Select(item => (int)item.Type).ToList());
             }
 
-            HashSet<int> completeBefore = new HashSet<int>(player.Regions.Values.Where(r => r.OpenEdges == 0).Select(r => r.Id));
-            RebuildRegions(game, player);
             foreach (Region region in player.Regions.Values)
             {
                 if (region.OpenEdges == 0 && !completeBefore.Contains(region.Id) && region.TileIds.Contains(tileId))
