@@ -22,6 +22,11 @@ public class DisplayStartGameCommand : DisplayStartGameCommandBase<Game, Player,
 
         // Fails with a cast exception unless additionalGameData is an IXSAdditionalData.
         var gameData = GameLogicController.CreateNewGame(gameType, gameId, turntimeminutes, PlayerIdNamePics, data.Wanderer, data.ScoringTiles, data.AsyncAIPriceing, data.AsyncAIConstruction);
+        // The AI seats are AI seats in the game too, played by this client's AIs, not the rules.
+        foreach (var ai in aiplayers)
+        {
+            gameData.Players[ai].IsAI = gameData.Players[ai].ClientAI = true;
+        }
         
         // The AI and local player lists start empty here.
         return new GameData<Game, Player, Statistics>()

@@ -126,6 +126,7 @@ public class PlatformTests
             events.Select(e => System.Text.RegularExpressions.Regex.Match(e, "\"event_type\":\"(\\w+)\"").Groups[1].Value));
         Assert.Contains("\"mode\":\"Local\",\"map_id\":\"not_applicable\",\"activated_dlc\":\"null\"", events[1]);
         Assert.Contains("\"launch_method\":\"create\"", events[1]);
+        Assert.Contains("\"player_count_human\":\"0\",\"player_count_ai\":\"2\"", events[1]);
         Assert.Contains("resume", events[2]);
         Assert.Contains("\"end_reason\":", events[3]);
     }

@@ -18,7 +18,8 @@ namespace ddNet.Logic.IXS.Controller
     /// tiles are kept by their owner for the stake paid; placement, and the
     /// round's scoring cards; then the first player passes on. After the last round scrolls and
     /// gold (a point per 5) score. A request that the rules do not allow is refused (false) and
-    /// changes nothing. Seats with Player.IsAI are played by the rules themselves.
+    /// changes nothing. Seats with Player.IsAI are played by the rules themselves, but for those
+    /// that the client's own AI plays (Player.ClientAI).
     /// </summary>
     public class GameLogicController
     {
@@ -439,7 +440,7 @@ namespace ddNet.Logic.IXS.Controller
         private static void RunAIs(Game game, IIXSMessageManager mm)
         {
             Guid next;
-            while ((next = game.AwaitingInputFromPlayers.FirstOrDefault(id => game.Players[id].IsAI)) != Guid.Empty && PlayForAI(game, next, mm))
+            while ((next = game.AwaitingInputFromPlayers.FirstOrDefault(id => game.Players[id].IsAI && !game.Players[id].ClientAI)) != Guid.Empty && PlayForAI(game, next, mm))
             {
             }
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ddNet.BaseLogic.BaseModel;
+using Newtonsoft.Json;
 
 namespace ddNet.Logic.IXS.Model
 {
@@ -13,6 +14,9 @@ namespace ddNet.Logic.IXS.Model
         public string Name { get; set; }
         public string ImageUrl { get; set; }
         public bool IsAI { get; set; }
+        /// <summary>An AI seat that the client's own AI plays, not the rules (a local game's); not saved.</summary>
+        [JsonIgnore]
+        public bool ClientAI { get; set; }
         public bool DroppedOut { get; set; }
 
         public int Score { get; set; }
