@@ -83,6 +83,8 @@ class MainGameScreenManager : IMainGameScreenManagerBase<MainGameScreenManager,G
 		ActionPromptController.Instance.HideActionPrompt();
 		ScoringController.Instance.Setup();
 		TurnOrderController.Instance.Setup();
+		// A spectator may look at every board.
+		TurnOrderController.Instance.SetInteraction(game.LocalPlayers.Count == 0);
 		ScoringHistoryController.Instance.Setup();
 		CommerceController.Instance.Hide();
 		ScrollInfoController.Instance.HideInfo();
@@ -157,6 +159,10 @@ class MainGameScreenManager : IMainGameScreenManagerBase<MainGameScreenManager,G
 				}
 			});
 		} else {
+			// A spectator is shown the start player's board, which no turn of his shows.
+			if (game.LocalPlayers.Count == 0) {
+				MapController._.SwitchAnimation(game.Data.Players[ActiveLocalPlayer], "spectate");
+			}
 			def.Resolve();
 		}
 		// Input is unblocked synchronously, before a reload has finished resolving.

@@ -37,6 +37,10 @@ public class MatchTests
         Assert.All(game.Players.Values, p => Assert.True(p.Statistics.TilesPlaced >= 1));
         foreach (var player in game.Players.Values)
             Assert.Contains("gold \"" + player.Gold + " gold\"", output);
+        // Spectating, the first player's board is shown and another's is a tap away.
+        Assert.Equal(game.PlayerGuidsSorted[0], MapController.Instance.ViewPlayer);
+        StartTests.Type("click PlayerPanel2/ShowBoard", "wait 2");
+        Assert.Equal(game.PlayerGuidsSorted[1], MapController.Instance.ViewPlayer);
     }
 
     [Fact]
