@@ -77,7 +77,8 @@ namespace Assets.Scripts.Commands.Display
                     }
                     def.Resolve();
                 }
-                else if (playerId == zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer)
+                // A seat the computer took over is not asked on screen: the rules price it.
+                else if (playerId == zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer && !data.Data.Players[playerId].IsAI)
                 {
                     zfMonoBehaviourSingleton<TurnOrderController>.Instance.UpdateInfos();
                     zfMonoBehaviourSingleton<PlayerShopController>.Instance.UpdateShops(false);
