@@ -56,6 +56,22 @@ public class MoveTests
         Assert.Equal(earned + price, seller.Statistics.GoldEarned);
     }
 
+    [Fact]
+    public void OnASharedDeviceEachBuyerSeesHisOwnHandAndEndsHisTurn()
+    {
+        MenuTests.ToLobby();
+        StartTests.Type("drag \"Local Player\" Seat2", "wait 1", "drag \"Easy AI\" Seat3", "wait 1", "click ScoringSelectionController.Continue", "wait 1",
+            "click MenuManager.StartGameClicked", "wait 10", "click EndTurnButton.EndTurn", "wait 3", "click HotSeatBlend", "wait 1", "click EndTurnButton.EndTurn", "wait 5");
+        for (int buyer = 0; buyer < 2; buyer++)
+        {
+            StartTests.Type("click HotSeatBlend", "wait 2");
+            var hand = Enumerable.Range(0, 3).Select(TileSlotController.Instance.GetTileId).Where(id => id >= 0).OrderBy(id => id);
+            Assert.Equal(Game.Players[Game.CurrentPlayer].AvailableTiles.OrderBy(id => id), hand);
+            StartTests.Type("click EndTurnButton.EndTurn", "wait 5");
+        }
+        Assert.Equal(GamePhase.Construction, Game.GamePhase);
+    }
+
     /// <summary>The drop cell at board cell x, y, as the screen shows it.</summary>
     private static string Cell(int x, int y)
     {
@@ -128,6 +144,16 @@ public class MoveTests
         // The ended game is no longer kept to continue, though it was saved while it ran.
         StartTests.Type("click PlayButton", "wait 1.5", "click MenuManager.ContinueLocalGameClicked", "wait 3");
         Assert.Null(GameHolder.Instance.GetCurrentGameData());
+    }
+
+    [Fact]
+    public void AfterASurrenderBesideTwoComputersTheSeatsTilesShowOnItsBoard()
+    {
+        MenuTests.ToLobby();
+        StartTests.Type("drag \"Easy AI\" Seat2", "wait 1", "drag \"Medium AI\" Seat3", "wait 1", "click ScoringSelectionController.Continue", "wait 1",
+            "click MenuManager.StartGameClicked", "wait 10", "click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton", "wait 40");
+        Assert.True(Game.CurrentRoundIndex >= 2);
+        Assert.True(Me.Tiles.Count(id => id != Player.NoTile && UnityEngine.Host.FindByPath("TileHolder/Tile" + id + "(Clone)", false) != null) >= 2);
     }
 
     [Fact]
