@@ -7,10 +7,10 @@ using UnityEngine.UI;
 
 public static partial class Scene
 {
-    private static void BuildEndGameScreen(GameObject canvas)
+    private static zfUGUITweener BuildEndGameScreen(GameObject canvas)
     {
         var panel = Child(canvas, "EndGameScreen");
-        Slide(panel, false, 1920f);
+        var slide = Slide(panel, false, 1920f);
         var screen = panel.AddComponent<EndGameScreenManager>();
         var fields = typeof(EndGameScreenManager).GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
         foreach (var field in fields.Where(f => f.FieldType == typeof(Text)))
@@ -25,5 +25,6 @@ public static partial class Scene
         Set(screen, "ShowBoardButton", Button(panel, "ShowBoardButton", "Show board", screen.ShowBoardClicked));
         Set(screen, "HideBoardButton", Button(panel, "HideBoardButton", "Hide board", screen.HideBoardClicked));
         Set(screen, "ReplayToggle", Child<Toggle>(panel, "ReplayToggle", "Keep replay"));
+        return slide;
     }
 }

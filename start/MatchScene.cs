@@ -136,7 +136,11 @@ public static partial class Scene
         var hotSeat = Child<HotSeatBlend>(match, "HotSeatBlend");
         hotSeat.gameObject.AddComponent<Button>().onClick.AddListener(hotSeat.BlendClicked);
         var gameOver = Child<GameOverScreen>(match, "GameOver");
-        Button(gameOver.gameObject, "ExitButton", "To the menu", gameOver.ExitClicked);
+        var gameOverPanel = Child(gameOver.gameObject, "Panel");
+        Set(gameOver, "panel", gameOverPanel);
+        Set(gameOver, "title", Child<Text>(gameOverPanel, "title"));
+        Set(gameOver, "ranking", Child<Text>(gameOverPanel, "ranking"));
+        Button(gameOverPanel, "ExitButton", "To the menu", gameOver.ExitClicked);
         var bagPanel = Child<CanvasGroup>(match, "TileBagInfoController");
         bagPanel.alpha = 0f;
         var bag = bagPanel.gameObject.AddComponent<TileBagInfoController>();

@@ -61,11 +61,11 @@ public static partial class Scene
         BuildTutorial(safeArea, manager);
         BuildOnline(canvas, safeArea, manager);
         BuildProfile(canvas, safeArea, manager);
-        BuildEndGameScreen(canvas);
+        var endGame = BuildEndGameScreen(canvas);
         BuildReplay(safeArea);
         BuildIntro(canvas);
 
-        manager.Queues.Add(Queue("ToLoadingScreen", Group("LoadingIn", loading, "Enter")));
+        manager.Queues.Add(Queue("ToLoadingScreen", Group("LoadingIn", loading, "Enter", endGame, "Exit")));
         manager.Queues.Add(Queue("PlayStart", Group("LoadingOut", loading, "Exit"), Group("MatchIn", match, "Enter")));
 
         var materials = Root("Materials");

@@ -22,6 +22,7 @@ public class EloTests
         var prompts = UniRate.Instance.PromptsShown;
         StartTests.Type("click RateButton");
         Assert.Equal(prompts + 1, UniRate.Instance.PromptsShown);
+        Assert.DoesNotContain("EndGameScreen", StartTests.Type("click MenuButton", "wait 1", "click ToMainMenuButton", "wait 4", "screen"));
     }
 
     private static ELOMatchResult Mine(Server.OnlineGame online)

@@ -35,6 +35,7 @@ public class MatchTests
         Assert.True(game.CurrentRoundIndex >= 1);
         Assert.Equal(game.PlayerGuidsSorted[game.CurrentRoundIndex % 2], game.PlayerOrder[0]);
         Assert.All(game.Players.Values, p => Assert.True(p.Statistics.TilesPlaced >= 1));
+        Assert.DoesNotContain("\"To the menu\"", output);
         foreach (var player in game.Players.Values)
             Assert.Contains("gold \"" + player.Gold + " gold\"", output);
     }
