@@ -220,7 +220,7 @@ public static partial class Scene
         for (int i = 0; i < ai.AIPrefabs.Length; i++)
         {
             ai.AIPrefabs[i] = Prefab("AI" + i, null);
-            ai.AIPrefabs[i].AddComponent<IXSAIObject>().Level = Math.Min(i, 1);
+            ai.AIPrefabs[i].AddComponent<IXSAIObject>().Level = Math.Min(i, 2);
         }
     }
 

@@ -1,5 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using Assets.Scripts.AIBehaveRuntime;
+using ddNet.BaseLogic.BaseModel;
+using ddNet.BaseLogic.MatchMaking;
+using ddNet.Logic.IXS.AI;
 using ddNet.Logic.IXS.Controller;
 using ddNet.Logic.IXS.Model;
 using Newtonsoft.Json;
@@ -38,6 +43,27 @@ public class MatchTests
         Assert.DoesNotContain("\"To the menu\"", output);
         foreach (var player in game.Players.Values)
             Assert.Contains("gold \"" + player.Gold + " gold\"", output);
+    }
+
+    [Fact]
+    public void TheHardAIPlacesForMoreOfTheScoringCardsPointsThanTheMediumAI()
+    {
+        StartTests.Load();
+        var ais = AIHolder.Instance.AIPrefabs.Skip(1).Take(2).Select(p => p.GetComponent<IXSAIObject>()).ToList();
+        ais.ForEach(ai => ai.Init(0));
+        var seats = new[] { "a", "b" }.Select(name => new PlayerIdNamePic { Id = Guid.NewGuid(), Name = name }).ToList();
+        var game = GameLogicController.CreateNewGame(GameType.Local, Guid.NewGuid(), 60, seats, false, new List<int> { 14, 4, 5, 9 }, 5, false, false, false);
+        game.Players[seats[0].Id].TilesToPlace.AddRange(game.UnplacedTiles);
+        var points = ais.Select(ai => game.UnplacedTiles.Take(30).Sum(tile =>
+        {
+            var copy = JsonConvert.DeserializeObject<Game>(JsonConvert.SerializeObject(game));
+            var player = copy.Players[seats[0].Id];
+            var place = ((SimpleAI)ai.AI).ChoosePlacement(copy, player, tile);
+            if (place != null)
+                TileController.PlaceTile(copy, player, tile, place[0], place[1], place[2], new IXSDummyMessageManager());
+            return copy.RoundScorings.Sum(card => ActionController.ScoreCard(card.Id, player, copy, null));
+        })).ToList();
+        Assert.True(points[1] > points[0]);
     }
 
     [Fact]

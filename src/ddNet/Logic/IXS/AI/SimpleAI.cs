@@ -10,7 +10,9 @@ namespace ddNet.Logic.IXS.AI
     /// <summary>
     /// The computer player. Level 0 (easy) decides at random among legal moves; level 1 (medium)
     /// values tiles by their icons, scroll and roads, prices and buys by that value and places
-    /// tiles where they touch the most tiles and link to the castle.
+    /// tiles where they touch the most tiles and link to the castle; level 2 (hard) plays as medium
+    /// and adds to each place's worth the points that the scorings still to come give the board
+    /// with the tile there.
     /// </summary>
     public class SimpleAI : IIXSAI
     {
@@ -124,9 +126,10 @@ namespace ddNet.Logic.IXS.AI
                 return legal[RandomFor(game, player).Next(legal.Count)];
             }
             LandscapeTile tile = game.LandscapeTiles[tileId];
+            string copy = Level < 2 ? null : JsonConvert.SerializeObject(game);
             return legal.OrderByDescending(place =>
             {
-                int worth = 0;
+                int worth = copy == null ? 0 : CardPoints(JsonConvert.DeserializeObject<Game>(copy), player.Id, tileId, place);
                 int oldOrientation = tile.Orientation;
                 tile.Orientation = place[2];
                 for (int side = 0; side < 4; side++)
@@ -144,6 +147,14 @@ namespace ddNet.Logic.IXS.AI
                 tile.Orientation = oldOrientation;
                 return worth * 100 - Math.Abs(place[0] - TileController.Centre) - Math.Abs(place[1] - TileController.Centre);
             }).First();
+        }
+
+        /// <summary>What the scorings still to come give the player with the tile placed there, on a copy of the game.</summary>
+        private static int CardPoints(Game game, Guid playerId, int tileId, int[] place)
+        {
+            Player player = game.Players[playerId];
+            TileController.PlaceTile(game, player, tileId, place[0], place[1], place[2], new IXSDummyMessageManager());
+            return game.Rounds.Skip(game.CurrentRoundIndex).SelectMany(round => round).Sum(card => ActionController.ScoreCard(game.RoundScorings[card].Id, player, game, null));
         }
 
         private static int Value(LandscapeTile tile)
