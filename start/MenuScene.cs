@@ -52,7 +52,7 @@ public static partial class Scene
 
         queues.Queues.Add(Queue("EnterMenu", Group("MainIn", mainSlide, "Enter")));
         queues.Queues.Add(Queue("MenuToPlay", Group("MainOut", mainSlide, "Exit"), Group("PlayIn", playSlide, "Enter")));
-        queues.Queues.Add(Queue("MenuToLocal", Group("PlayOut", playSlide, "Exit"), Group("LobbyIn", lobbySlide, "Enter")));
+        queues.Queues.Add(Queue("MenuToLocal", Group("PlayOut", playSlide, "Exit"), Group("LobbyIn", lobbySlide, "Enter", lobby.transform.Find("CustomPanel").GetComponent<zfUGUITweener>(), "Enter", lobby.transform.Find("PlayPanel").GetComponent<zfUGUITweener>(), "Exit")));
         queues.Queues.Add(Queue("MenuToOptions", Group("MainOut", mainSlide, "Exit"), Group("OptionsIn", options.GetComponent<zfUGUITweener>(), "Enter")));
         queues.Queues.Add(Queue("OptionsToMenu", Group("OptionsOut", options.GetComponent<zfUGUITweener>(), "Exit"), Group("MainIn", mainSlide, "Enter")));
         queues.Queues.Add(Queue("ExitSideBars", Group("ScreensOut", loading, "Exit", match, "Exit", playSlide, "Exit", lobbySlide, "Exit"), Group("MenuIn", menuFade, "Enter")));
@@ -78,12 +78,13 @@ public static partial class Scene
 
         var scoring = lobby.AddComponent<ScoringSelectionController>();
         Set(scoring, "manager", newGame);
+        var custom = Child(lobby, "CustomPanel");
         var slots = new RectTransform[4];
         var markers = new RectTransform[4];
         for (int i = 0; i < 4; i++)
         {
             int slot = i;
-            slots[i] = (RectTransform)Button(lobby, "ScoringSlot" + (i + 1), "Scoring card " + (i + 1), () => scoring.SelectSlot(slot)).transform;
+            slots[i] = (RectTransform)Button(custom, "ScoringSlot" + (i + 1), "Scoring card " + (i + 1), () => scoring.SelectSlot(slot)).transform;
             markers[i] = (RectTransform)Child(slots[i].gameObject, "Marker").transform;
         }
         Set(scoring, "scoreSlots", slots);
@@ -99,7 +100,6 @@ public static partial class Scene
             Button(list, "Scoring" + i, "Scoring card " + i, () => scoring.SelectScoring(id)).gameObject.AddComponent<Image>();
         }
         Button(selection, "CloseButton", "Close", scoring.Close);
-        var custom = Child(lobby, "CustomPanel");
         Set(scoring, "customTween", Slide(custom, true));
         Button(custom, "ContinueButton", "Continue", scoring.Continue);
         var start = Child(lobby, "PlayPanel");

@@ -57,8 +57,10 @@ public class MenuTests
     public void TheChosenScoringCardsAreTheGamesCards()
     {
         ToLobby();
-        StartTests.Type("click ScoringSlot1", "wait 1", "click Scoring12", "click ScoringSlot2", "click Scoring3", "click Scoring12", "click CloseButton", "wait 1",
-            "drag \"Easy AI\" Seat2", "wait 1", "click ScoringSelectionController.Continue", "wait 1", "click MenuManager.StartGameClicked", "wait 2");
+        var output = StartTests.Type("click ScoringSlot1", "wait 1", "click Scoring12", "click ScoringSlot2", "click Scoring3", "click Scoring12", "click CloseButton", "wait 1",
+            "drag \"Easy AI\" Seat2", "wait 1", "click ScoringSelectionController.Continue", "wait 1", "click ScoringSlot1", "click MenuManager.StartGameClicked", "wait 2");
+        // After Continue the cards are fixed: the slots have gone with the panel.
+        Assert.Contains("nothing clickable: ScoringSlot1", output);
         var cards = CurrentGame.Data.RoundScorings.Select(card => card.Id).ToList();
         Assert.Equal(new[] { 12, 3 }, cards.Take(2));
         Assert.Equal(4, cards.Distinct().Count());
