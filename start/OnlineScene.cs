@@ -23,7 +23,7 @@ public static partial class Scene
         online.OpenGamesText = Child<Text>(main, "OpenGames");
         Button(running, "BackButton", "Back", () => queues.Play("RunningToMenu"));
         Button(main, "RunningButton", "Running games", menu.RunningClicked);
-        queues.Queues.Add(Queue("MenuToRunning", Group("MainOut", mainSlide, "Exit"), Group("RunningIn", runningSlide, "Enter")));
+        queues.Queues.Add(Queue("MenuToRunning", Group("MainOut", mainSlide, "Exit", menuObject.transform.Find("Lobby").GetComponent<zfUGUITweener>(), "Exit"), Group("RunningIn", runningSlide, "Enter")));
         queues.Queues.Add(Queue("RunningToMenu", Group("RunningOut", runningSlide, "Exit"), Group("MainIn", mainSlide, "Enter")));
         var back = queues.Queues.Find(q => q.Name == "ExitSideBars").TransitionGroups[0];
         back.TransitionGroupMembers.Add(new zfTransitionGroupMember { Tweener = runningSlide, TransitionName = "Exit", ObjectName = running.name });

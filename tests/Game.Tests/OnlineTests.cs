@@ -205,6 +205,7 @@ public class OnlineTests
         Assert.Equal(new[] { Me, lea.Id }, Server.FindGame(id).Game.PlayerGuidsSorted);
         Assert.Contains("Gametype \"" + Term("OnlineInvite") + "\"", output);
         Assert.Contains("playerName \"lea\"", output);
+        Assert.DoesNotContain("StartButton", output);
     }
 
     [Fact]
