@@ -22,7 +22,9 @@ public class EloTests
         var prompts = UniRate.Instance.PromptsShown;
         StartTests.Type("click RateButton");
         Assert.Equal(prompts + 1, UniRate.Instance.PromptsShown);
-        Assert.Contains("PlayButton \"Play\"", StartTests.Type("click EndGameScreen/EndButton", "wait 4", "screen"));
+        var menu = StartTests.Type("click EndGameScreen/EndButton", "wait 4", "screen");
+        Assert.Contains("PlayButton \"Play\"", menu);
+        Assert.DoesNotContain("EndGameScreen", menu);
     }
 
     private static ELOMatchResult Mine(Server.OnlineGame online)
