@@ -35,9 +35,14 @@ public class GameOverScreen : zfMonoBehaviourSingleton<GameOverScreen>
         SoundManager.Instance.Play("Win");
     }
 
-    public void ExitClicked()
+    public void Hide()
     {
         panel.SetActive(false);
+    }
+
+    public void ExitClicked()
+    {
+        Hide();
         MainGameScreenManager.Instance.ToMainMenuClicked();
     }
 }

@@ -87,6 +87,7 @@ class MainGameScreenManager : IMainGameScreenManagerBase<MainGameScreenManager,G
 		TurnOrderController.Instance.SetInteraction(game.LocalPlayers.Count == 0);
 		ScoringHistoryController.Instance.Setup();
 		CommerceController.Instance.Hide();
+		GameOverScreen.Instance.Hide();
 		ScrollInfoController.Instance.HideInfo();
 		KrakenController.Instance.Setup();
 		

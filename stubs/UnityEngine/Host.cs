@@ -471,8 +471,10 @@ namespace UnityEngine
                 return AllObjects().Where(g => (includeInactive || g.activeInHierarchy) && Matches(g, path.Substring(0, hash).Trim('/').Split('/'))).Skip(nth - 1).FirstOrDefault();
             var parts = path.Trim('/').Split('/');
             var all = AllObjects().Where(g => includeInactive || g.activeInHierarchy).ToList();
+            // A text is looked for first where the screen shows it, then anywhere.
+            var texts = all.Where(g => g.components.OfType<Text>().Any(t => t.text == path)).ToList();
             return all.FirstOrDefault(g => Matches(g, parts))
-                ?? all.FirstOrDefault(g => g.components.OfType<Text>().Any(t => t.text == path))
+                ?? texts.FirstOrDefault(g => { for (var t = g.transform; t != null; t = t.parent) if (!Shows(t.gameObject)) return false; return true; }) ?? texts.FirstOrDefault()
                 ?? (includeInactive ? null : AllObjects().FirstOrDefault(g => Matches(g, parts)));
         }
 
