@@ -142,4 +142,27 @@ public class RulesTests
         Assert.True(GameLogicController.EndPhase(copy, new IXSDummyMessageManager()));
         Assert.Equal(GamePhase.Purchasing, copy.GamePhase);
     }
+
+    [Fact]
+    public void APlacementAtMinusOneDiscardsAHeldTileThatFitsNowhere()
+    {
+        Game game = NewGame(2, 10, false);
+        IXSDummyMessageManager mm = new IXSDummyMessageManager();
+        new GameLogicController().StartGame(game, mm);
+        foreach (Guid id in game.PlayerOrder.ToList())
+        {
+            Assert.True(GameLogicController.RequestSetPrice(game, id, mm, new List<int> { 1, 1, -1 }) && GameLogicController.RequestEndTurn(game, id, mm));
+        }
+        foreach (Guid id in game.PlayerOrder.ToList())
+        {
+            Assert.True(GameLogicController.RequestEndTurn(game, id, mm));
+        }
+        Player player = game.Players[game.PlayerOrder[0]];
+        int fits = player.TilesToPlace.Single(id => TileController.LegalPlacements(game, player, id).Count > 0);
+        int nowhere = player.TilesToPlace.Single(id => id != fits);
+
+        Assert.False(GameLogicController.RequestPlaceTile(game, player.Id, mm, fits, -1, -1, 0));
+        Assert.True(GameLogicController.RequestPlaceTile(game, player.Id, mm, nowhere, -1, -1, 0));
+        Assert.Equal(new[] { fits }, player.TilesToPlace);
+    }
 }

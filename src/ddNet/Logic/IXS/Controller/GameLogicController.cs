@@ -155,17 +155,27 @@ namespace ddNet.Logic.IXS.Controller
             return slot >= 0 && seller.TilePrices[slot] > 0 && buyer.Gold >= seller.TilePrices[slot];
         }
 
+        /// <summary>Places a held tile where it fits; at (-1, -1) a held tile that fits nowhere on the board is discarded.</summary>
         public static bool RequestPlaceTile(Game game, Guid playerId, IIXSMessageManager mm, int tileId, int x, int y, int orientation)
         {
             Player player;
+            bool discard = x == -1 && y == -1;
             if (!Awaits(game, playerId, GamePhase.Construction, out player) || tileId < 0 || tileId >= game.LandscapeTiles.Count
-                || !TileController.CanPlace(game, player, tileId, x, y, orientation))
+                || !(discard ? player.TilesToPlace.Contains(tileId) && TileController.LegalPlacements(game, player, tileId).Count == 0 : TileController.CanPlace(game, player, tileId, x, y, orientation)))
             {
                 return false;
             }
             game.PreviousState = Snapshot(game);
             player.TilePlacementOrders.RemoveAll(order => order.Value == tileId);
-            TileController.PlaceTile(game, player, tileId, x, y, orientation, mm);
+            if (discard)
+            {
+                player.TilesToPlace.Remove(tileId);
+                mm.DisplayDiscardUnplacableTile(playerId, tileId);
+            }
+            else
+            {
+                TileController.PlaceTile(game, player, tileId, x, y, orientation, mm);
+            }
             if (player.TilesToPlace.Count == 0)
             {
                 mm.InteractionEndTurn(playerId);
