@@ -50,13 +50,20 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerExitHandl
     {
         var game = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data;
         var player = game.Players[MainGameScreenManager.Instance.ActiveLocalPlayer];
+        // The rules see the board with the other tiles snapped this turn in their cells.
+        var board = new Player { Tiles = (byte[])player.Tiles.Clone() };
+        foreach (var order in player.TilePlacementOrders)
+        {
+            if (order.Value != tile.TileID)
+                board.Tiles[order.Key] = order.Value;
+        }
         // Board coordinates: the centre is (18, 18) and y grows downward (see MapController).
         int x = (int)tilePosition.x + 18;
         int y = (int)tilePosition.y * -1 + 18;
         legalOrientations.Clear();
         for (int orientation = 0; orientation < 4; orientation++)
         {
-            if (TileController.Fits(game, player, tile.TileID, x, y, orientation))
+            if (TileController.Fits(game, board, tile.TileID, x, y, orientation))
                 legalOrientations.Add(orientation);
         }
         return legalOrientations.Count > 0;
@@ -82,7 +89,10 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerExitHandl
     public void OnDrop(PointerEventData eventData)
     {
         var tile = TileDragController.draggedObject;
-        if (tile == null || held == tile || !SetLegalOrientations(tile))
+        var game = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData().Data;
+        // The board takes only the player's own hand tile being dragged, never a shop tile.
+        if (tile == null || held == tile || tile.DragState != DragState.Dragging || game.GamePhase == GamePhase.Purchasing
+            || tile.PlayerID != MainGameScreenManager.Instance.ActiveLocalPlayer || !SetLegalOrientations(tile))
             return;
         TileDropController previous;
         if (snapped.TryGetValue(tile, out previous) && previous != null)

@@ -100,6 +100,37 @@ public class MoveTests
         Assert.Contains((byte)tile, Me.Tiles);
     }
 
+    /// <summary>A copy of the game with the player's tile placed at the cell in the given orientation.</summary>
+    private static Game Placed(int tile, int[] place)
+    {
+        var copy = Newtonsoft.Json.JsonConvert.DeserializeObject<Game>(Newtonsoft.Json.JsonConvert.SerializeObject(Game));
+        TileController.PlaceTile(copy, copy.Players[Me.Id], tile, place[0], place[1], place[2], new IXSDummyMessageManager());
+        return copy;
+    }
+
+    [Fact]
+    public void ACellHoldingASnappedTileTakesNoOtherAndACellBesideItTakesATileThatFitsThere()
+    {
+        StartGame();
+        StartTests.Type("click EndTurnButton.EndTurn");
+        WaitForTurn(GamePhase.Purchasing);
+        StartTests.Type("wait 2", "drag Shop2/Offer1/Slot/* Slot1", "wait 2", "click EndTurnButton.EndTurn");
+        WaitForTurn(GamePhase.Construction);
+        // Two tiles that fit the same cell (the first in its first legal orientation), the second also beside the first.
+        var plan = (from a in Me.TilesToPlace from b in Me.TilesToPlace where a != b
+                    from l in TileController.LegalPlacements(Game, Me, a).GroupBy(l => l[0] * 100 + l[1]).Select(g => g.First())
+                    where TileController.LegalPlacements(Game, Me, b).Any(m => m[0] == l[0] && m[1] == l[1])
+                    let board = Placed(a, l)
+                    from m in TileController.LegalPlacements(board, board.Players[Me.Id], b)
+                    where Math.Abs(m[0] - 18) + Math.Abs(m[1] - 18) == 2
+                    select new { a, b, l, m }).First();
+        StartTests.Type("drag \"Tile " + plan.a + "\" " + Cell(plan.l[0], plan.l[1]), "wait 2", "drag \"Tile " + plan.b + "\" " + Cell(plan.l[0], plan.l[1]), "wait 2");
+        Assert.StartsWith("Slot", TileObject(plan.b).parent.name);
+        StartTests.Type("drag \"Tile " + plan.b + "\" " + Cell(plan.m[0], plan.m[1]), "wait 2", "click EndTurnButton.EndTurn", "wait 3");
+        Assert.Equal((byte)plan.a, Me.Tiles[plan.l[1] * Player.BoardSize + plan.l[0]]);
+        Assert.Equal((byte)plan.b, Me.Tiles[plan.m[1] * Player.BoardSize + plan.m[0]]);
+    }
+
     [Fact]
     public void AnotherBoardTheTileBagAScoringCardsPointsAndAnEnlargedTileShowAndTheWheelZoomsAfterADrag()
     {

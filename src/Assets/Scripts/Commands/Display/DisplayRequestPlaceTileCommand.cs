@@ -26,7 +26,12 @@ namespace Assets.Scripts.Commands.Display
 
         protected override Promise Show()
         {
-            GameLogicController.RequestPlaceTile(CurrentGame.Data, playerId, zfMonoBehaviourSingleton<MessageManager>.Instance, tileId, xPos, yPos, orientation);
+            // A placement that the rules refuse leaves the tile in the hand.
+            if (!GameLogicController.RequestPlaceTile(CurrentGame.Data, playerId, zfMonoBehaviourSingleton<MessageManager>.Instance, tileId, xPos, yPos, orientation) && xPos >= 0 && IsActive(playerId))
+            {
+                zfMonoBehaviourSingleton<DataHolder>.Instance.AddTileToSlots(playerId, tileId);
+                zfMonoBehaviourSingleton<TileSlotController>.Instance.GetTile(tileId).GetComponent<TileDragController>().ReturnTile();
+            }
             return Resolved();
         }
     }
