@@ -50,6 +50,9 @@ public class MoveTests
         var offered = seller.AvailableTiles.ToList();
         var price = seller.TilePrices[0];
         var earned = seller.Statistics.GoldEarned;
+        // A shop tile dropped on the board stays in the shop.
+        StartTests.Type("wait 2", "drag Shop2/Offer1/Slot/* " + Cell(19, 18), "wait 2");
+        Assert.Equal("Slot", TileObject(offered[0]).parent.name);
         // Unchanged counters price the second and third tile; the first, discarded, left its slot free.
         StartTests.Type("wait 2", "drag Shop2/Offer1/Slot/* Slot1", "wait 2", "click EndTurnButton.EndTurn", "wait 3");
         Assert.Contains(offered[0], Me.TilesToPlace);
