@@ -223,9 +223,14 @@ public class MessageManager : ClientMessageManagerBase<Game, Player, Statistics,
             {
                 _DDNetLibs.Db.Log("Message Received for game that does not exist on client", null);
             }
-            else if (msg.GameId == GameHolderBase<Game, Player, Statistics>._.CurrentGameGuid)
+            else if (msg.GameId == GameHolderBase<Game, Player, Statistics>._.CurrentGameGuid && args.Priority)
             {
                 DisplayRequestEndTurn(msg.PlayerId, args.Priority);
+            }
+            else if (msg.GameId == GameHolderBase<Game, Player, Statistics>._.CurrentGameGuid)
+            {
+                // Behind the server's moves before it in their queue, so it does not start while the last of them is still in the rules.
+                TryInteraction(new DisplayRequestEndTurnCommand(msg.PlayerId));
             }
             else
             {
@@ -243,7 +248,7 @@ public class MessageManager : ClientMessageManagerBase<Game, Player, Statistics,
             var msg = (ddNet.BaseLogic.ddNetMessaging.NotifyEloMatchResultsMessage)args.Message;
             if (msg.GameId == GameHolderBase<Game, Player, Statistics>._.CurrentGameGuid)
             {
-                TryDisplay(new DisplayEndOfGameRankingCommand(msg.EloMatchResults, msg.GameId));
+                TryInteraction(new DisplayEndOfGameRankingCommand(msg.EloMatchResults, msg.GameId));
             }
         });
         // Unlike the move listeners, an AI takeover is acted on only for the game on screen; for a
@@ -503,5 +508,4 @@ public class MessageManager : ClientMessageManagerBase<Game, Player, Statistics,
     public void DisplayAIThinking(string message)
     {
     }
-
 }

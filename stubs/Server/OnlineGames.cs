@@ -339,20 +339,21 @@ namespace Server
                 online.Game = JsonHelper.Deserialize<Game>(before);
                 return false;
             }
-            foreach (var human in online.Humans)
-            {
-                Send(human, recorder.Moves.Where(m => Actor(m) != human || actor != human), after);
-            }
             UpdateDueTimes(online);
             if (online.Game.MetaGameInfos.GameEnded && !online.Scored)
             {
                 Score(online);
-                // A ranked game's results go to its players, whose end screens wait for them.
+                // A ranked game's results go to its players after its last moves, in their batch, as their end screens wait for them.
                 var results = new NotifyEloMatchResultsMessage { GameId = online.Game.Id, EloMatchResults = online.Game.NetworkGameInfos.EloMatchResults };
-                foreach (var human in online.Humans.Where(h => results.EloMatchResults.Count > 0))
+                if (results.EloMatchResults.Count > 0)
                 {
-                    Send(human, new ddNetMessageBase[] { results }, after);
+                    recorder.Moves.Add(results);
                 }
+            }
+            foreach (var human in online.Humans)
+            {
+                // A player's own moves are not sent back to him; the AI's moves for his seat after he surrendered are.
+                Send(human, recorder.Moves.Where(m => Actor(m) != human || actor != human || (online.Game.Players[human].DroppedOut && !(m is NotifyAiTakeOverMessage))), after);
             }
             return true;
         }

@@ -19,6 +19,13 @@ public class EloTests
         Assert.Contains("OldELO \"1000\"", screen);
         Assert.Contains("NewELO \"" + Mine(online).RankingPoints + "\"", screen);
         Assert.Contains("Rank" + Mine(online).RankName.Substring(4), screen);
+        // The end screen shows the game as the AI played it on: its scores, the other seat the winner.
+        var me = online.Game.Players[ddNetIdentityManagervNext.Instance.ddNetId];
+        var other = online.Game.Players.Values.Single(p => p != me);
+        Assert.Equal(other.Id, online.Game.MetaGameInfos.WinnerId);
+        Assert.Contains("titleText \"" + me.Name + " surrendered.\"", screen);
+        Assert.Contains("TotalScore \"" + me.Score + "\"", screen);
+        Assert.Contains("TotalScore \"" + other.Score + "\"", screen);
         var prompts = UniRate.Instance.PromptsShown;
         StartTests.Type("click RateButton");
         Assert.Equal(prompts + 1, UniRate.Instance.PromptsShown);

@@ -7,6 +7,9 @@ public class ReplayTests
     {
         var game = OnlineTests.RankedGame("rita@example.org");
         StartTests.Type("click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton", "wait 5");
+        // The match screen shows the AI playing the surrendered seat to the end first.
+        for (int i = 0; i < 60 && !MessageManager.Instance.AreQueuesEmpty(); i++)
+            StartTests.Type("wait 1");
         var steps = Scene.Server.FindGame(game.Id).Game.TurnSteps.Count;
         var output = StartTests.Type("menu GameDownloader \"ShowReplay\" GameId=" + game.Id, "wait 8", "click ReplayPauseButton", "wait 2", "screen");
         Assert.Contains("ReplayStepButton \"Step\"", output);

@@ -22,6 +22,13 @@ namespace Assets.Scripts.Bridges
 
         public static void Surrender(Game game, Guid playerId, MessageManager messageManager)
         {
+            // Online the seat only drops out here: the server's AI plays it on, its moves coming as the other seats' do.
+            if (!GameHolderBase<Game, Player, Statistics>.Instance.Games[game.Id].IsLocal)
+            {
+                game.Players[playerId].DroppedOut = true;
+                GameHolderBase<Game, Player, Statistics>.Instance.Games[game.Id].LocalPlayers.Remove(playerId);
+                return;
+            }
             GameLogicController.Surrender(game, playerId, messageManager);
         }
     }

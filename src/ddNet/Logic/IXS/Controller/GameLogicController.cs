@@ -399,7 +399,7 @@ namespace ddNet.Logic.IXS.Controller
                 player.Score += player.Gold / 5;
                 mm.DisplayGoldToScoreEndgame(playerId, player.Gold / 5);
             }
-            List<Guid> ranking = game.PlayerGuidsSorted.OrderByDescending(id => game.Players[id].Score).ThenByDescending(id => game.Players[id].Gold).ToList();
+            List<Guid> ranking = game.PlayerGuidsSorted.OrderBy(id => game.Players[id].DroppedOut).ThenByDescending(id => game.Players[id].Score).ThenByDescending(id => game.Players[id].Gold).ToList();
             game.AwaitingInputFromPlayers.Clear();
             game.MetaGameInfos.GameEnded = true;
             game.MetaGameInfos.WinnerId = ranking[0];
