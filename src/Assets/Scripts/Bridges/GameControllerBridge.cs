@@ -26,7 +26,6 @@ namespace Assets.Scripts.Bridges
             if (!GameHolderBase<Game, Player, Statistics>.Instance.Games[game.Id].IsLocal)
             {
                 game.Players[playerId].DroppedOut = true;
-                GameHolderBase<Game, Player, Statistics>.Instance.Games[game.Id].LocalPlayers.Remove(playerId);
                 return;
             }
             GameLogicController.Surrender(game, playerId, messageManager);

@@ -38,11 +38,11 @@ namespace Assets.Scripts.Commands.Display
 
         /// <summary>
         /// True for the seat on screen when a person plays it here; its hand and coins are on the
-        /// commerce panel. A seat the computer plays, even on screen, shows only in the sidebar.
+        /// commerce panel. A seat the computer plays, even on screen (one that dropped out too), shows only in the sidebar.
         /// </summary>
         protected static bool IsActive(Guid playerId)
         {
-            return zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer == playerId && CurrentGame.LocalPlayers.Contains(playerId);
+            return zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer == playerId && CurrentGame.LocalPlayers.Contains(playerId) && !CurrentGame.Data.Players[playerId].DroppedOut;
         }
 
         /// <summary>
