@@ -508,4 +508,9 @@ public class MessageManager : ClientMessageManagerBase<Game, Player, Statistics,
     public void DisplayAIThinking(string message)
     {
     }
+
+    public IIXSAchievementsManager Achievements
+    {
+        get { return zfMonoBehaviourSingleton<AchievementsManager>.Instance; }
+    }
 }

@@ -54,7 +54,8 @@ namespace Server
         public List<ChatThreadMessage> Notifications = new List<ChatThreadMessage>();
         public Dictionary<string, string> Settings = new Dictionary<string, string>();
         public HashSet<string> PaidProducts = new HashSet<string>();
-        public Dictionary<string, HashSet<string>> Achievements = new Dictionary<string, HashSet<string>>();
+        /// <summary>Each game's achievements by name: unlocked, or (false) only triggered by the rules for the client to show.</summary>
+        public Dictionary<string, Dictionary<string, bool>> Achievements = new Dictionary<string, Dictionary<string, bool>>();
         /// <summary>Feed messages sent but not confirmed yet, in order.</summary>
         public List<JObject> Feed = new List<JObject>();
     }
@@ -540,7 +541,7 @@ namespace Server
                     {
                         AchievementInfo = new
                         {
-                            TriggeredAchievements = account.Achievements.ToDictionary(a => a.Key, a => a.Value.ToDictionary(n => n, n => new { Unlocked = true })),
+                            TriggeredAchievements = account.Achievements.ToDictionary(a => a.Key, a => a.Value.ToDictionary(n => n.Key, n => new { Unlocked = n.Value })),
                         },
                     };
                 case "ddnetiaphub.executeiap":
@@ -572,18 +573,18 @@ namespace Server
             return accounts.TryGetValue(id, out account) ? account : null;
         }
 
-        /// <summary>An account earned an achievement in a game (a test's or the rules' report).</summary>
+        /// <summary>An account unlocked an achievement in a game (a test's report).</summary>
         public void UnlockAchievement(Guid accountId, string gamePrefix, string name)
         {
             lock (sync)
             {
-                HashSet<string> names;
+                Dictionary<string, bool> names;
                 var account = accounts[accountId];
                 if (!account.Achievements.TryGetValue(gamePrefix, out names))
                 {
-                    account.Achievements[gamePrefix] = names = new HashSet<string>();
+                    account.Achievements[gamePrefix] = names = new Dictionary<string, bool>();
                 }
-                names.Add(name);
+                names[name] = true;
             }
         }
 

@@ -54,6 +54,8 @@ namespace Server
 
         public List<ddNetMessageBase> Moves { get; } = new List<ddNetMessageBase>();
 
+        public new IIXSAchievementsManager Achievements { get; set; }
+
         private void Add(ddNetMessageBase move)
         {
             var last = game.TurnSteps.LastOrDefault();
@@ -91,7 +93,7 @@ namespace Server
         }
     }
 
-    public partial class GameServer
+    public partial class GameServer : IIXSAchievementsManager
     {
         public const string GamePrefix = "ixs";
 
@@ -323,7 +325,7 @@ namespace Server
         private bool Advance(OnlineGame online, Guid actor, List<Action> after, Func<MoveRecorder, bool> change)
         {
             var before = JsonHelper.Serialize(online.Game);
-            var recorder = new MoveRecorder(online.Game);
+            var recorder = new MoveRecorder(online.Game) { Achievements = this };
             bool ok;
             try
             {
@@ -356,6 +358,26 @@ namespace Server
                 Send(human, recorder.Moves.Where(m => Actor(m) != human || actor != human || (online.Game.Players[human].DroppedOut && !(m is NotifyAiTakeOverMessage))), after);
             }
             return true;
+        }
+
+        // What the rules report a player earning is triggered in the account's list; a seat without an account earns nothing.
+        void IIXSAchievementsManager.UnlockNoob(Guid userid) { Earned(userid, "Noob"); }
+        void IIXSAchievementsManager.UnlockDavidGoliath(Guid userid) { Earned(userid, "DavidGoliath"); }
+        void IIXSAchievementsManager.UnlockClanLegend(Guid userid) { Earned(userid, "ClanLegend"); }
+        void IIXSAchievementsManager.UnlockChieftain(Guid userid) { Earned(userid, "Chieftain"); }
+        void IIXSAchievementsManager.UnlockLandlord(Guid userid) { Earned(userid, "Landlord"); }
+
+        private void Earned(Guid accountId, string name)
+        {
+            var account = FindAccountLocked(accountId);
+            if (account != null)
+            {
+                if (!account.Achievements.ContainsKey(GamePrefix))
+                {
+                    account.Achievements[GamePrefix] = new Dictionary<string, bool>();
+                }
+                account.Achievements[GamePrefix].TryAdd(name, false);
+            }
         }
 
         private static Guid Actor(ddNetMessageBase move)

@@ -66,6 +66,21 @@ public class PlatformTests
     }
 
     [Fact]
+    public void AnOnlineGameLostReportsNoobWhichIsShownOnTheWayToTheMenu()
+    {
+        var game = OnlineTests.RankedGame(Guid.NewGuid().ToString("N") + "@players.example");
+        // The player surrenders; the AI plays the seat on to the game's end, which the player has lost.
+        StartTests.Type("click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton");
+        for (int i = 0; i < 60 && !(game.MetaGameInfos.GameEnded && MessageManager.Instance.AreQueuesEmpty()); i++)
+            StartTests.Type("wait 1");
+        var output = StartTests.Type("click MenuButton", "wait 1", "click ToMainMenuButton", "wait 6", "screen");
+        Assert.Contains("Notification: " + string.Format(I2.Loc.ScriptLocalization.Get("NotificationAchievement"), I2.Loc.ScriptLocalization.Get("Noob")), output);
+        Assert.Contains("Noob \"Noob\"", output);
+        Assert.Contains("GOOGLE_PLAY_ACHIEVEMENT_ID_NOOB", PlayGamesPlatform.Instance.UnlockedAchievements);
+        Assert.Contains("Noob", Scene.Server.FindAccount(Me).Achievements["ixs"].Keys);
+    }
+
+    [Fact]
     public void AnAchievementTheServerListsAsUnlockedIsNotQueuedAgain()
     {
         SignIn();

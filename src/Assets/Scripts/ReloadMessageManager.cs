@@ -173,5 +173,7 @@ namespace Assets.Scripts
 
 		public void DisplayAIThinking(string message) {
 		}
+
+		public IIXSAchievementsManager Achievements { get { return null; } }
 	}
 }

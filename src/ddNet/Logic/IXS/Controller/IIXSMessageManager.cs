@@ -58,5 +58,8 @@ namespace ddNet.Logic.IXS.Controller
         void DisplayAITakeOver(Guid userId);
         void RequestUndo();
         void DisplayAIThinking(string message);
+
+        /// <summary>Where the rules report the achievements earned when a game ends; null for none.</summary>
+        IIXSAchievementsManager Achievements { get; }
     }
 }

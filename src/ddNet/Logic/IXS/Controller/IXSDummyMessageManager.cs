@@ -53,5 +53,6 @@ namespace ddNet.Logic.IXS.Controller
         public void DisplayAITakeOver(Guid userId) { }
         public void RequestUndo() { }
         public void DisplayAIThinking(string message) { }
+        public IIXSAchievementsManager Achievements { get { return null; } }
     }
 }
