@@ -54,6 +54,8 @@ namespace Server
 
         public List<ddNetMessageBase> Moves { get; } = new List<ddNetMessageBase>();
 
+        public new IIXSAchievementsManager Achievements { get; set; }
+
         private void Add(ddNetMessageBase move)
         {
             var last = game.TurnSteps.LastOrDefault();
@@ -91,7 +93,7 @@ namespace Server
         }
     }
 
-    public partial class GameServer
+    public partial class GameServer : IIXSAchievementsManager
     {
         public const string GamePrefix = "ixs";
 
@@ -323,7 +325,7 @@ namespace Server
         private bool Advance(OnlineGame online, Guid actor, List<Action> after, Func<MoveRecorder, bool> change)
         {
             var before = JsonHelper.Serialize(online.Game);
-            var recorder = new MoveRecorder(online.Game);
+            var recorder = new MoveRecorder(online.Game) { Achievements = this };
             bool ok;
             try
             {
@@ -339,22 +341,43 @@ namespace Server
                 online.Game = JsonHelper.Deserialize<Game>(before);
                 return false;
             }
-            foreach (var human in online.Humans)
-            {
-                Send(human, recorder.Moves.Where(m => Actor(m) != human || actor != human), after);
-            }
             UpdateDueTimes(online);
             if (online.Game.MetaGameInfos.GameEnded && !online.Scored)
             {
                 Score(online);
-                // A ranked game's results go to its players, whose end screens wait for them.
+                // A ranked game's results go to its players after its last moves, in their batch, as their end screens wait for them.
                 var results = new NotifyEloMatchResultsMessage { GameId = online.Game.Id, EloMatchResults = online.Game.NetworkGameInfos.EloMatchResults };
-                foreach (var human in online.Humans.Where(h => results.EloMatchResults.Count > 0))
+                if (results.EloMatchResults.Count > 0)
                 {
-                    Send(human, new ddNetMessageBase[] { results }, after);
+                    recorder.Moves.Add(results);
                 }
             }
+            foreach (var human in online.Humans)
+            {
+                // A player's own moves are not sent back to him; the AI's moves for his seat after he surrendered are.
+                Send(human, recorder.Moves.Where(m => Actor(m) != human || actor != human || (online.Game.Players[human].DroppedOut && !(m is NotifyAiTakeOverMessage))), after);
+            }
             return true;
+        }
+
+        // What the rules report a player earning is triggered in the account's list; a seat without an account earns nothing.
+        void IIXSAchievementsManager.UnlockNoob(Guid userid) { Earned(userid, "Noob"); }
+        void IIXSAchievementsManager.UnlockDavidGoliath(Guid userid) { Earned(userid, "DavidGoliath"); }
+        void IIXSAchievementsManager.UnlockClanLegend(Guid userid) { Earned(userid, "ClanLegend"); }
+        void IIXSAchievementsManager.UnlockChieftain(Guid userid) { Earned(userid, "Chieftain"); }
+        void IIXSAchievementsManager.UnlockLandlord(Guid userid) { Earned(userid, "Landlord"); }
+
+        private void Earned(Guid accountId, string name)
+        {
+            var account = FindAccountLocked(accountId);
+            if (account != null)
+            {
+                if (!account.Achievements.ContainsKey(GamePrefix))
+                {
+                    account.Achievements[GamePrefix] = new Dictionary<string, bool>();
+                }
+                account.Achievements[GamePrefix].TryAdd(name, false);
+            }
         }
 
         private static Guid Actor(ddNetMessageBase move)

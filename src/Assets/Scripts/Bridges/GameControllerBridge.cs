@@ -22,6 +22,12 @@ namespace Assets.Scripts.Bridges
 
         public static void Surrender(Game game, Guid playerId, MessageManager messageManager)
         {
+            // Online the seat only drops out here: the server's AI plays it on, its moves coming as the other seats' do.
+            if (!GameHolderBase<Game, Player, Statistics>.Instance.Games[game.Id].IsLocal)
+            {
+                game.Players[playerId].DroppedOut = true;
+                return;
+            }
             GameLogicController.Surrender(game, playerId, messageManager);
         }
     }

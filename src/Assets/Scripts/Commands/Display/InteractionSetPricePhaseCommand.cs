@@ -77,8 +77,8 @@ namespace Assets.Scripts.Commands.Display
                     }
                     def.Resolve();
                 }
-                // A seat the computer took over is not asked on screen: the rules price it.
-                else if (playerId == zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer && !data.Data.Players[playerId].IsAI)
+                // A seat the computer took over, or that dropped out, is not asked on screen: the rules price it.
+                else if (playerId == zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer && !data.Data.Players[playerId].IsAI && !data.Data.Players[playerId].DroppedOut)
                 {
                     zfMonoBehaviourSingleton<TurnOrderController>.Instance.UpdateInfos();
                     zfMonoBehaviourSingleton<PlayerShopController>.Instance.UpdateShops(false);
