@@ -17,7 +17,8 @@ namespace _DDNetSharedScripts.MessageManagerNamespace
     /// Runs the game's commands in three queues: what is displayed, what the player is asked, and
     /// what is requested from the logic or the server. In each queue a command starts only when
     /// the one before it has settled, and no command starts before one queued earlier in another
-    /// queue, so the moves reach the game in the order they came.
+    /// queue, so the moves reach the game in the order they came. What a move (an interaction)
+    /// queues while it runs, its displays, counts as queued right after it, before the next move.
     /// </summary>
     public abstract class ClientMessageManagerBase<TGame, TPlayer, TStatistics, TSelf> : zfMonoBehaviourSingleton<TSelf>
         where TGame : IBaseGame<TGame, TPlayer, TStatistics>
@@ -27,10 +28,13 @@ namespace _DDNetSharedScripts.MessageManagerNamespace
     {
         private class CommandQueue
         {
-            private readonly Queue<KeyValuePair<long, ICommand>> commands = new Queue<KeyValuePair<long, ICommand>>();
+            private readonly Queue<KeyValuePair<double, ICommand>> commands = new Queue<KeyValuePair<double, ICommand>>();
             private bool running;
             private static long queued;
+            private static double? move;
+            private static int moveDisplays;
             public CommandQueue[] All;
+            public bool Moves;
 
             public bool IsEmpty
             {
@@ -39,7 +43,7 @@ namespace _DDNetSharedScripts.MessageManagerNamespace
 
             public void Add(ICommand command)
             {
-                commands.Enqueue(new KeyValuePair<long, ICommand>(queued++, command));
+                commands.Enqueue(new KeyValuePair<double, ICommand>(move.HasValue ? move.Value + ++moveDisplays * 1e-9 : queued++, command));
                 if (!running)
                     Next();
             }
@@ -58,6 +62,8 @@ namespace _DDNetSharedScripts.MessageManagerNamespace
                     return;
                 }
                 running = true;
+                var outer = move;
+                move = Moves ? commands.Peek().Key : move;
                 var command = commands.Dequeue().Value;
                 try
                 {
@@ -73,6 +79,7 @@ namespace _DDNetSharedScripts.MessageManagerNamespace
                     Db.LogException(command.GetType().Name + " " + command.MessageAsString(), e);
                     Next();
                 }
+                move = outer;
                 // The queues this command held back may go on, now that it has started.
                 foreach (var other in All.Where(q => !q.running))
                     other.Next();
@@ -86,6 +93,7 @@ namespace _DDNetSharedScripts.MessageManagerNamespace
         protected ClientMessageManagerBase()
         {
             displayQueue.All = interactionQueue.All = requestQueue.All = new[] { displayQueue, interactionQueue, requestQueue };
+            interactionQueue.Moves = true;
         }
 
         /// <summary>Moves of an online turn, sent together when the turn ends.</summary>
