@@ -298,6 +298,8 @@ namespace Server
             foreach (var player in game.Players.Values)
             {
                 player.IsAI = !online.Humans.Contains(player.Id);
+                // The setup tells the clients the AI's seats, whose moves their copies only replay; marked after the game here was made, whose rules play them.
+                setup.SortedPlayerNamePairs.First(s => s.Id == player.Id).IsAI = player.IsAI;
             }
             game.NetworkGameInfos = new NetworkGameInfos { Version = 1, PlayerIds = game.PlayerGuidsSorted.ToList(), AdditionalGameData = setup };
             games[game.Id] = online;

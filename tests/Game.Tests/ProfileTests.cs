@@ -62,8 +62,10 @@ public class ProfileTests
         Assert.Contains("WonMatches \"5\"", WaitFor("WonMatches \"5\"", "click MenuButton", "wait 1", "click ToMainMenuButton", "wait 3", "click ProfileButton"));
         // A tapped notification opens the game over the profile screen; a small profile is looked at there, then the menu again.
         Assert.Contains("  SmallProfile\n", WaitFor("  SmallProfile\n", "push " + game.Id, "wait 6", "click sami"));
-        // The AI seat has its own plain figures, not the viewer's.
-        Assert.Contains("GamesWon \"0\"", WaitFor("GamesWon \"0\"", "click SmallProfile/CloseButton", "wait 1", "click \"Medium AI\""));
+        // The AI seat is the AI's: no account's figures, no friend request.
+        var ai = WaitFor("GamesWon \"-\"", "click SmallProfile/CloseButton", "wait 1", "click \"Medium AI\"");
+        Assert.Contains("GamesWon \"-\"", ai);
+        Assert.DoesNotContain("FriendButton", ai);
         var screen = StartTests.Type("click SmallProfile/CloseButton", "wait 1", "click MenuButton", "wait 1", "click ToMainMenuButton", "wait 3", "screen");
         Assert.Contains("WonMatches \"5\"", screen);
     }

@@ -44,7 +44,8 @@ namespace ddNet.Logic.IXS.Controller
         /// <summary>
         /// A new game with the players seated in the given order, the four scoring cards, a castle
         /// tile on each board and the tile bag shuffled by randomSeed. It waits in MatchterStarts
-        /// for StartGame.
+        /// for StartGame. A seat the setup marks as the server's AI is an AI seat whose moves come
+        /// from the server (ClientAI).
         /// </summary>
         public static Game CreateNewGame(GameType gameType, Guid gameId, int turnTimeInMinutes, List<PlayerIdNamePic> players, bool wanderer, List<int> scoringTiles, int randomSeed, bool asyncAIPricing, bool asyncAIConstruction, bool queueMessages)
         {
@@ -67,7 +68,7 @@ namespace ddNet.Logic.IXS.Controller
             IXSDummyMessageManager none = new IXSDummyMessageManager();
             foreach (PlayerIdNamePic seat in players)
             {
-                Player player = new Player { Id = seat.Id, Name = seat.Name, Gold = StartGold };
+                Player player = new Player { Id = seat.Id, Name = seat.Name, Gold = StartGold, IsAI = seat.IsAI, ClientAI = seat.IsAI };
                 game.Players[seat.Id] = player;
                 game.PlayerGuidsSorted.Add(seat.Id);
                 game.PlayerOrder.Add(seat.Id);

@@ -14,7 +14,7 @@ namespace ddNet.Logic.IXS.Model
         public string Name { get; set; }
         public string ImageUrl { get; set; }
         public bool IsAI { get; set; }
-        /// <summary>An AI seat that the client's own AI plays, not the rules (a local game's); not saved.</summary>
+        /// <summary>An AI seat that the client's own AI plays, not the rules (a local game's), or whose moves come from the server (an online game's); not saved.</summary>
         [JsonIgnore]
         public bool ClientAI { get; set; }
         public bool DroppedOut { get; set; }
