@@ -578,14 +578,18 @@ namespace Server
         {
             lock (sync)
             {
-                Dictionary<string, bool> names;
-                var account = accounts[accountId];
-                if (!account.Achievements.TryGetValue(gamePrefix, out names))
-                {
-                    account.Achievements[gamePrefix] = names = new Dictionary<string, bool>();
-                }
-                names[name] = true;
+                AchievementsOf(accounts[accountId], gamePrefix)[name] = true;
             }
+        }
+
+        private static Dictionary<string, bool> AchievementsOf(Account account, string gamePrefix)
+        {
+            Dictionary<string, bool> names;
+            if (!account.Achievements.TryGetValue(gamePrefix, out names))
+            {
+                account.Achievements[gamePrefix] = names = new Dictionary<string, bool>();
+            }
+            return names;
         }
 
         // ---- the message feed ----

@@ -374,11 +374,7 @@ namespace Server
             var account = FindAccountLocked(accountId);
             if (account != null)
             {
-                if (!account.Achievements.ContainsKey(GamePrefix))
-                {
-                    account.Achievements[GamePrefix] = new Dictionary<string, bool>();
-                }
-                account.Achievements[GamePrefix].TryAdd(name, false);
+                AchievementsOf(account, GamePrefix).TryAdd(name, false);
             }
         }
 

@@ -61,6 +61,13 @@ public class OnlineTests
         return connection;
     }
 
+    /// <summary>The friend on the other device invites this account to a game of the two; its id.</summary>
+    private static Guid Invite(string friend, string friendName, string myName)
+    {
+        var seats = new List<PlayerIdNamePic> { new PlayerIdNamePic { Id = Server.FindAccount(friendName + "@example.org").Id, Name = friendName }, new PlayerIdNamePic { Id = Me, Name = myName } };
+        return (Guid)((JToken)Server.Invoke(friend, "ddNetGameIXSHub", "CustomGame", new[] { JToken.FromObject(new CustomGameSignal { Players = seats }) }))["Guid"];
+    }
+
     [Fact]
     public void AWrongPasswordIsRefusedAndTheRightOneGivesAValidToken()
     {
@@ -141,8 +148,7 @@ public class OnlineTests
     {
         var game = RankedGame("finn@example.org");
         var friend = OtherDevice("gina@example.org");
-        var seats = new[] { new PlayerIdNamePic { Id = Server.FindAccount("gina@example.org").Id, Name = "gina" }, new PlayerIdNamePic { Id = Me, Name = "finn" } };
-        var invited = (Guid)((JToken)Server.Invoke(friend, "ddNetGameIXSHub", "CustomGame", new[] { JToken.FromObject(new CustomGameSignal { Players = seats.ToList() }) }))["Guid"];
+        var invited = Invite(friend, "gina", "finn");
         var output = StartTests.Type("click MenuButton", "wait 1", "click ToRunningGamesButton", "wait 4", "screen");
         Assert.Contains("ActionPending \"" + Term("Invited") + "\"", output);
         Assert.Contains("ActionPending \"" + Term("Waiting for Action") + "\"", output);
@@ -164,8 +170,7 @@ public class OnlineTests
         SignIn("ida@example.org");
         var friend = OtherDevice("jan@example.org");
         var opponent = Server.FindAccount("jan@example.org").Id;
-        var seats = new List<PlayerIdNamePic> { new PlayerIdNamePic { Id = opponent, Name = "jan" }, new PlayerIdNamePic { Id = Me, Name = "ida" } };
-        var id = (Guid)((JToken)Server.Invoke(friend, "ddNetGameIXSHub", "CustomGame", new[] { JToken.FromObject(new CustomGameSignal { Players = seats }) }))["Guid"];
+        var id = Invite(friend, "jan", "ida");
         StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click RunningButton", "wait 3", "click AcceptButton", "wait 3", "click RunningGame(Clone)", "wait 6", "click EndTurn", "wait 3");
         var clock = Server.Clock;
         Server.Clock = () => clock().AddDays(2);
@@ -191,8 +196,7 @@ public class OnlineTests
         SignIn("ole@example.org");
         var friend = OtherDevice("pia@example.org");
         var pia = Server.FindAccount("pia@example.org").Id;
-        var seats = new List<PlayerIdNamePic> { new PlayerIdNamePic { Id = pia, Name = "pia" }, new PlayerIdNamePic { Id = Me, Name = "ole" } };
-        var id = (Guid)((JToken)Server.Invoke(friend, "ddNetGameIXSHub", "CustomGame", new[] { JToken.FromObject(new CustomGameSignal { Players = seats }) }))["Guid"];
+        var id = Invite(friend, "pia", "ole");
         StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click RunningButton", "wait 3", "click AcceptButton", "wait 3", "click RunningGame(Clone)", "wait 6",
             "click SignOutButton", "wait 2", "click connect", "wait 1", "type Email pia@example.org", "type Password secret2", "click LoginButton", "wait 3",
             "click RunningButton", "wait 4", "click RunningGame(Clone)", "wait 6");
@@ -205,8 +209,7 @@ public class OnlineTests
     {
         SignIn("rik@example.org");
         var friend = OtherDevice("sue@example.org");
-        var seats = new List<PlayerIdNamePic> { new PlayerIdNamePic { Id = Server.FindAccount("sue@example.org").Id, Name = "sue" }, new PlayerIdNamePic { Id = Me, Name = "rik" } };
-        Server.Invoke(friend, "ddNetGameIXSHub", "CustomGame", new[] { JToken.FromObject(new CustomGameSignal { Players = seats }) });
+        Invite(friend, "sue", "rik");
         var output = StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click RunningButton", "wait 3", "click AcceptButton", "wait 3",
             "click RunningGame(Clone)/SurrenderButton", "wait 1", "click YesButton", "wait 4", "screen");
         Assert.Contains("Gametype \"" + Term("SIMPLE_AI") + "\"", output);
@@ -243,8 +246,7 @@ public class OnlineTests
     {
         SignIn("max@example.org");
         var friend = OtherDevice("nia@example.org");
-        var seats = new List<PlayerIdNamePic> { new PlayerIdNamePic { Id = Server.FindAccount("nia@example.org").Id, Name = "nia" }, new PlayerIdNamePic { Id = Me, Name = "max" } };
-        var id = (Guid)((JToken)Server.Invoke(friend, "ddNetGameIXSHub", "CustomGame", new[] { JToken.FromObject(new CustomGameSignal { Players = seats }) }))["Guid"];
+        var id = Invite(friend, "nia", "max");
         StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click RunningButton", "wait 3", "click AcceptButton", "wait 5");
         Server.Invoke(friend, "ddNetGameIXSHub", "ChatInGame", new[] { JToken.FromObject(new ChatInGameSignal { GameId = id, Message = "Good luck!" }) });
         var output = StartTests.Type("click RunningGame(Clone)", "wait 6", "click ChatButton", "wait 1", "type ChatInput \"Thanks, you too\"", "click SendButton", "wait 1", "screen");

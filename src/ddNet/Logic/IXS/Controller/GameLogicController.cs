@@ -418,28 +418,31 @@ namespace ddNet.Logic.IXS.Controller
             game.MetaGameInfos.WinnerId = ranking[0];
             // Noob: a game lost; Chieftain: a game won; David and Goliath: a win with fewer tiles placed than an opponent;
             // Clan Legend: a win over four opponents; Landlord: more tiles placed than every opponent, without dropping out.
-            foreach (Player player in game.Players.Values.Where(p => mm.Achievements != null))
+            if (mm.Achievements != null)
             {
-                List<int> others = game.Players.Values.Where(p => p != player).Select(p => p.Statistics.TilesPlaced).ToList();
-                if (player.Id != game.MetaGameInfos.WinnerId)
+                foreach (Player player in game.Players.Values)
                 {
-                    mm.Achievements.UnlockNoob(player.Id);
-                }
-                else
-                {
-                    mm.Achievements.UnlockChieftain(player.Id);
-                }
-                if (player.Id == game.MetaGameInfos.WinnerId && others.Any(tiles => tiles > player.Statistics.TilesPlaced))
-                {
-                    mm.Achievements.UnlockDavidGoliath(player.Id);
-                }
-                if (player.Id == game.MetaGameInfos.WinnerId && others.Count >= 4)
-                {
-                    mm.Achievements.UnlockClanLegend(player.Id);
-                }
-                if (!player.DroppedOut && others.All(tiles => tiles < player.Statistics.TilesPlaced))
-                {
-                    mm.Achievements.UnlockLandlord(player.Id);
+                    List<int> others = game.Players.Values.Where(p => p != player).Select(p => p.Statistics.TilesPlaced).ToList();
+                    if (player.Id != game.MetaGameInfos.WinnerId)
+                    {
+                        mm.Achievements.UnlockNoob(player.Id);
+                    }
+                    else
+                    {
+                        mm.Achievements.UnlockChieftain(player.Id);
+                    }
+                    if (player.Id == game.MetaGameInfos.WinnerId && others.Any(tiles => tiles > player.Statistics.TilesPlaced))
+                    {
+                        mm.Achievements.UnlockDavidGoliath(player.Id);
+                    }
+                    if (player.Id == game.MetaGameInfos.WinnerId && others.Count >= 4)
+                    {
+                        mm.Achievements.UnlockClanLegend(player.Id);
+                    }
+                    if (!player.DroppedOut && others.All(tiles => tiles < player.Statistics.TilesPlaced))
+                    {
+                        mm.Achievements.UnlockLandlord(player.Id);
+                    }
                 }
             }
             mm.DisplayVictory(ranking);
