@@ -263,6 +263,8 @@ public class MessageManager : ClientMessageManagerBase<Game, Player, Statistics,
                     // Set before AITakeOver runs, so any end-of-game display triggered by it sees
                     // the time-up reason.
                     MainGameScreenManager.Instance.End_Reason = "time_up";
+                    // The seat is out of the game, surrendered or out of time, as on the server.
+                    GameHolderBase<Game, Player, Statistics>._.Games[msg.GameId].Data.Players[msg.PlayerId].DroppedOut = true;
 
                     // Passes this manager, not a dummy, so the takeover shows on screen.
                     GameLogicController.AITakeOver(GameHolderBase<Game, Player, Statistics>._.Games[msg.GameId].Data, msg.PlayerId, this);

@@ -426,11 +426,11 @@ namespace Server
             online.Awaited = new HashSet<Guid>(game.AwaitingInputFromPlayers);
         }
 
-        /// <summary>Every awaited player whose time is up is taken over by the AI.</summary>
+        /// <summary>Every awaited player whose time is up drops out, as the victory is claimed over him, and is taken over by the AI.</summary>
         private GameCommandReplySignal EndBecauseOfDueTime(OnlineGame online, List<Action> after)
         {
             var late = online.Game.MetaGameInfos.PlayerDueTimes.Where(d => d.Value < Now && online.Game.AwaitingInputFromPlayers.Contains(d.Key)).Select(d => d.Key).ToList();
-            var ok = late.Count > 0 && Advance(online, Guid.Empty, after, mm => late.All(id => GameLogicController.AITakeOver(online.Game, id, mm)));
+            var ok = late.Count > 0 && Advance(online, Guid.Empty, after, mm => late.All(id => (online.Game.Players[id].DroppedOut = true) && GameLogicController.AITakeOver(online.Game, id, mm)));
             return new GameCommandReplySignal { GameId = online.Game.Id, Success = ok, Error = ok ? null : "no player is out of time" };
         }
 

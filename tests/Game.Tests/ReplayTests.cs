@@ -25,5 +25,7 @@ public class ReplayTests
             StartTests.Type("wait 1");
         Assert.Equal(steps, replay.TurnStepIndex);
         Assert.Equal(game.Id, GameHolder.Instance.CurrentGameGuid);
+        // The replay drops the surrendered seat out, as the server did.
+        Assert.True(GameHolder.Instance.GetCurrentGameData().Data.Players[Assets.__ddNetVNext.Identity.IdentityManager.ddNetIdentityManagervNext.Instance.ddNetId].DroppedOut);
     }
 }

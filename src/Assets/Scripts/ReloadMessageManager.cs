@@ -160,10 +160,12 @@ namespace Assets.Scripts
 
 		/// <summary>
 		/// AI takeover is replayed as a state change through the logic controller rather than only
-		/// shown, so later replayed moves by that player see the AI in control.
+		/// shown, so later replayed moves by that player see the AI in control; the seat is out of
+		/// the game, surrendered or out of time, as on the server.
 		/// </summary>
 		public void DisplayAITakeOver(Guid userId)
 		{
+			Game.Players[userId].DroppedOut = true;
 			GameLogicController.AITakeOver(Game, userId, this);
 		}
 		public void RequestUndo()
