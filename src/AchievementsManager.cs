@@ -68,6 +68,12 @@ public class AchievementsManager : zfMonoBehaviourSingleton<AchievementsManager>
 
 	private Queue<string> achievementsToUnlock = new Queue<string>();
 
+	/// <summary>Forgets the account's list and clears the panel; the next account's list is fetched on its first unlock.</summary>
+	public void Logout() {
+		achievements = null;
+		Assets.Scripts.UIScripts.AchievementsDisplayManager.Instance.Clear();
+	}
+
 	/// <summary>
 	/// Only enqueues the name. Nothing is shown or sent until UnlockQueuedAchievements runs. Names
 	/// already marked Unlocked are dropped.

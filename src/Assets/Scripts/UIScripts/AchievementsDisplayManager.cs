@@ -15,6 +15,12 @@ namespace Assets.Scripts.UIScripts
             return earned.Contains(name);
         }
 
+        public void Clear()
+        {
+            foreach (var name in new List<string>(earned))
+                SetAchievementIcon(false, name);
+        }
+
         public void SetAchievementIcon(bool isEarned, string name)
         {
             if (isEarned)

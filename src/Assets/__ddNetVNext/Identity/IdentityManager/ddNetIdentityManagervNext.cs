@@ -665,6 +665,10 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
                 MainGameScreenManager.Instance.ToMainMenuClicked();
             foreach (var id in GameHolder.Instance.Games.Where(g => !g.Value.IsLocal).Select(g => g.Key).ToList())
                 GameHolder.Instance.Games.Remove(id);
+            // So are the running games on screen and the achievements; the next account's are loaded when asked for.
+            if (IXSOnlinePlayManager.Instance.RunningGamesContainer.gameObject.activeInHierarchy)
+                zfTransitionQueueManager.Instance.Play("RunningToMenu");
+            zfMonoBehaviourSingleton<AchievementsManager>.Instance.Logout();
             zfMonoBehaviourSingleton<SRManager>._.Logout();
         }
 
