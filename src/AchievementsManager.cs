@@ -68,9 +68,10 @@ public class AchievementsManager : zfMonoBehaviourSingleton<AchievementsManager>
 
 	private Queue<string> achievementsToUnlock = new Queue<string>();
 
-	/// <summary>Forgets the account's list and clears the panel; the next account's list is fetched on its first unlock.</summary>
+	/// <summary>Forgets the account's list, its queued names and the panel; the next account's list is fetched on its first unlock.</summary>
 	public void Logout() {
 		achievements = null;
+		achievementsToUnlock.Clear();
 		Assets.Scripts.UIScripts.AchievementsDisplayManager.Instance.Clear();
 	}
 
