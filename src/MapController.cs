@@ -652,6 +652,9 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
             });
             Run.After(duration + 0.25f, delegate() {
                 Db.Log("Despawn");
+                for (int i = squareCenter.childCount - 1; i >= 0; i--) {
+                    TrashMan.despawn(squareCenter.GetChild(i).gameObject);
+                }
                 TrashMan.despawn(squareCenter.gameObject);
                 SetScroll(true);
                 def.Resolve();
@@ -719,6 +722,9 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
                 MapZoom.Instance.ZoomOut(false);
                 Run.After(duration, delegate() {
                     Db.Log("Despawn");
+                    for (int i = squareCenter.childCount - 1; i >= 0; i--) {
+                        TrashMan.despawn(squareCenter.GetChild(i).gameObject);
+                    }
                     TrashMan.despawn(squareCenter.gameObject);
                     SetScroll(true);
                     def.Resolve();
