@@ -163,6 +163,9 @@ public static partial class Scene
         Set(overlays, "introText", Child<Text>(intro.gameObject, "Players"));
         foreach (var type in new[] { typeof(TileViewController), typeof(TileAnimationHelper), typeof(TokenAnimationHelper), typeof(ActionPromptController), typeof(InputBlock), typeof(KrakenController), typeof(HelpLayer), typeof(ScoringHistoryController), typeof(ScoresManager) })
             Child(match, type.Name).AddComponent(type);
+        // The prompt's group holds its text, so hiding the prompt hides the text.
+        var prompt = match.GetComponentInChildren<ActionPromptController>(true);
+        Set(prompt, "prompt", prompt.gameObject.AddComponent<CanvasGroup>());
 
         BuildPrefabs();
         return matchFade;

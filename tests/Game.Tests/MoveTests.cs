@@ -188,6 +188,9 @@ public class MoveTests
             "click MenuManager.StartGameClicked", "wait 10", "click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton", "wait 40");
         Assert.True(Game.CurrentRoundIndex >= 2);
         Assert.True(Me.Tiles.Count(id => id != Player.NoTile && UnityEngine.Host.FindByPath("TileHolder/Tile" + id + "(Clone)", false) != null) >= 2);
+        // The seat's hand and prompt went with the surrender.
+        Assert.DoesNotContain("promptText", StartTests.Type("screen"));
+        Assert.Null(UnityEngine.Host.FindByPath("Slot1/*", false));
     }
 
     [Fact]

@@ -31,6 +31,12 @@ namespace Assets.Scripts.Commands.Displays
                 // left to the bridge.
                 if (zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.Games.ContainsKey(gameId)) 
                     GameControllerBridge.Surrender(zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.Games[gameId].Data, surrenderid, zfMonoBehaviourSingleton<MessageManager>.Instance);
+                // The seat on screen is no longer played from here: its hand and prompt go.
+                if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer == surrenderid)
+                {
+                    zfMonoBehaviourSingleton<ActionPromptController>.Instance.HideActionPrompt();
+                    zfMonoBehaviourSingleton<TileSlotController>.Instance.Clear();
+                }
                 
                 def.Resolve();
             }
