@@ -20,6 +20,9 @@ namespace UnityEngine
         /// <summary>How far the pointer moves sideways when a drag starts.</summary>
         public const float DragStep = 100f;
 
+        /// <summary>How long a finger's drag rests between its steps, while frames run.</summary>
+        public const float DragStepTime = 0.1f;
+
         internal static readonly List<GameObject> roots = new List<GameObject>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
         internal static readonly List<Invocation> invokes = new List<Invocation>();
@@ -542,7 +545,7 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>A drag from one object onto another: begin, drag, drop, end, as the event system sends them.</summary>
+        /// <summary>A drag from one object onto another: begin, drag, drop, end, as the event system sends them, with frames between.</summary>
         private static GameObject pointerOver;
 
         public static bool Drag(GameObject from, GameObject to)
@@ -560,6 +563,7 @@ namespace UnityEngine
             var step = (end - start).magnitude < 1f ? new Vector2(DragStep, 0) : (end - start) * (DragStep / (end - start).magnitude);
             foreach (var point in new[] { start + step, end })
             {
+                Run(DragStepTime);
                 Input.mousePosition = point;
                 data.delta = point - data.position;
                 data.position = point;
@@ -571,6 +575,7 @@ namespace UnityEngine
                 if (left != null) Send<IPointerExitHandler>(left, h => h.OnPointerExit(data));
                 pointerOver = to;
             }
+            Run(DragStepTime);
             if (to != null)
             {
                 for (var t = to.transform; t != null; t = t.parent)

@@ -103,6 +103,8 @@ public class MoveTests
         var tile = Me.TilesToPlace[0];
         var place = TileController.LegalPlacements(Game, Me, tile).GroupBy(l => l[0] * 100 + l[1]).OrderByDescending(g => g.Count()).First().ToList();
         StartTests.Type("drag \"Tile " + tile + "\" " + Cell(place[0][0], place[0][1]), "wait 2");
+        // Dragged straight from its slot, the tile is drawn where it snapped.
+        Assert.True((UnityEngine.Host.ScreenPoint(TileObject(tile).gameObject) - UnityEngine.Host.ScreenPoint(UnityEngine.Host.FindByPath(Cell(place[0][0], place[0][1]), false))).magnitude < 1);
         var dragger = TileObject(tile).GetComponent<TileDragController>();
         Assert.False(TileObject(tile).parent.name.StartsWith("Slot"));
         var turned = dragger.GetOrientation();
