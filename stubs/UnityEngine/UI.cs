@@ -236,7 +236,7 @@ namespace UnityEngine.UI
         public float verticalNormalizedPosition { get; set; } = 1f;
     }
 
-    /// <summary>Scales with the screen size, matching the height: the canvas keeps the reference height and takes the screen's shape.</summary>
+    /// <summary>Scales with the screen size: the scale factor lies between the width and height ratios by matchWidthOrHeight, in log space, and the canvas takes the screen's size over it.</summary>
     public class CanvasScaler : UIBehaviour
     {
         public Vector2 referenceResolution { get; set; } = new Vector2(1920, 1080);
@@ -244,7 +244,8 @@ namespace UnityEngine.UI
 
         private void Update()
         {
-            ((RectTransform)transform).sizeDelta = new Vector2(referenceResolution.y * Screen.width / Screen.height, referenceResolution.y);
+            var scale = (float)Math.Pow(2, Mathf.Lerp((float)Math.Log(Screen.width / referenceResolution.x, 2), (float)Math.Log(Screen.height / referenceResolution.y, 2), matchWidthOrHeight));
+            ((RectTransform)transform).sizeDelta = new Vector2(Screen.width / scale, Screen.height / scale);
         }
     }
 }

@@ -20,7 +20,7 @@ public class PlatformTests
     }
 
     /// <summary>Runs frames until the condition holds, giving the HTTP replies real time to come (at most 20 s).</summary>
-    private static void Until(Func<bool> done)
+    internal static void Until(Func<bool> done)
     {
         for (var end = DateTime.UtcNow.AddSeconds(20); !done() && DateTime.UtcNow < end; System.Threading.Thread.Sleep(10))
             StartTests.Type("wait 0.1");

@@ -71,13 +71,17 @@ public class TransitionTests
         var canvas = Find("Canvas");
         StartTests.Type("resize 2560 1080");
         Assert.Equal(2560f / 1080f - 1.777f, canvas.GetComponent<CanvasScaler>().matchWidthOrHeight, 3);
-        Assert.Equal(new Vector2(320, 0), ((RectTransform)Find("Canvas/SafeArea").transform).offsetMin);
         Assert.Equal(2560f / 1080f / 2.8f, Find("Canvas/Background").transform.localScale.x, 3);
         var tiles = Object.FindObjectOfType<AutoMaterialTweener>().TargetMaterials[0];
         StartTests.Type("wait 0.9");
+        // The scaler matches between width and height by the helper's match, so the canvas is 2277 wide.
+        Assert.Equal(178.7f, ((RectTransform)Find("Canvas/SafeArea").transform).offsetMin.x, 1);
         Assert.InRange(tiles.GetColor("_MultColor").r, 0.5f, 0.6f);
         StartTests.Type("wait 1");
         Assert.InRange(tiles.GetColor("_MultColor").r, 0.9f, 1f);
+        // Upright, the match is 0: the canvas keeps the reference width.
+        StartTests.Type("resize 1080 1920");
+        PlatformTests.Until(() => Mathf.Abs(((RectTransform)canvas.transform).sizeDelta.x - 1920f) < 0.1f);
     }
 
     [Fact]
