@@ -103,6 +103,8 @@ public class MoveTests
         var tile = Me.TilesToPlace[0];
         var place = TileController.LegalPlacements(Game, Me, tile).GroupBy(l => l[0] * 100 + l[1]).OrderByDescending(g => g.Count()).First().ToList();
         StartTests.Type("drag \"Tile " + tile + "\" " + Cell(place[0][0], place[0][1]), "wait 2");
+        // Dragged straight from its slot, the tile is drawn where it snapped.
+        Assert.True((UnityEngine.Host.ScreenPoint(TileObject(tile).gameObject) - UnityEngine.Host.ScreenPoint(UnityEngine.Host.FindByPath(Cell(place[0][0], place[0][1]), false))).magnitude < 1);
         var dragger = TileObject(tile).GetComponent<TileDragController>();
         Assert.False(TileObject(tile).parent.name.StartsWith("Slot"));
         var turned = dragger.GetOrientation();
@@ -188,6 +190,9 @@ public class MoveTests
             "click MenuManager.StartGameClicked", "wait 10", "click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton", "wait 40");
         Assert.True(Game.CurrentRoundIndex >= 2);
         Assert.True(Me.Tiles.Count(id => id != Player.NoTile && UnityEngine.Host.FindByPath("TileHolder/Tile" + id + "(Clone)", false) != null) >= 2);
+        // The seat's hand and prompt went with the surrender.
+        Assert.DoesNotContain("promptText", StartTests.Type("screen"));
+        Assert.Null(UnityEngine.Host.FindByPath("Slot1/*", false));
     }
 
     [Fact]
