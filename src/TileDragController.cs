@@ -180,10 +180,11 @@ public class TileDragController : MonoBehaviour, IBeginDragHandler, IDragHandler
 			setOrientation = -1;
 		}
 
-		// The temporary tile is rebuilt after each turn so its slot data follows the new
-		// orientation.
+		// The temporary tile is rebuilt after each turn so its slot data, the discard list and the
+		// end turn button follow the new orientation.
 		if(snapDrop != null) {
 			zfMonoBehaviourSingleton<MapController>.Instance.SetupTemporaryTile(gameObject, snapDrop.tilePosition, snapDrop);
+			TileSlotController.Instance.SetCurrentTile(gameObject, snapDrop);
 		}
 
 		Run.After(0.1f, () => UpdateIcons(false));
