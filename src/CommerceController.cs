@@ -634,9 +634,10 @@ public class CommerceController : zfMonoBehaviourSingleton<CommerceController>
 		SetupCoins(lastCoins - price);
 		
 		// Resolves once the token reaches the target, before the follow-up punch scale ends.
+		Transform token = shopPreviewToken.transform;
 		Go.to(shopPreviewToken.transform, 0.125f, new GoTweenConfig().scale( 0.75f ).position(shopPreviewTarget.position).onComplete( x => 
 		{
-			Go.to(shopPreviewToken.transform, ParameterHolder.Instance.GUIMovementDuration * 0.5f, new GoTweenConfig().scale( 0.85f ).setEaseType(GoEaseType.Punch));
+			Go.to(token, ParameterHolder.Instance.GUIMovementDuration * 0.5f, new GoTweenConfig().scale( 0.85f ).setEaseType(GoEaseType.Punch));
 			deferred.Resolve();
 		}));
 		
@@ -662,9 +663,8 @@ public class CommerceController : zfMonoBehaviourSingleton<CommerceController>
 		{
 			deferred.Resolve();
 			SetupCoins(lastCoins + previewPrice);
-			// The field still points at the despawned object, so Clear or a second hide may
-			// despawn it again.
 			TrashMan.despawn( shopPreviewToken );
+			shopPreviewToken = null;
 		}
 
 		return deferred.Promise();
