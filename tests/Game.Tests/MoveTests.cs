@@ -59,18 +59,43 @@ public class MoveTests
         Assert.Equal(earned + price, seller.Statistics.GoldEarned);
     }
 
-    [Fact]
-    public void OnASharedDeviceEachBuyerSeesHisOwnHandAndEndsHisTurn()
+    /// <summary>Two seats on this device and an Easy AI, up to the second seat's end of pricing.</summary>
+    private static void HotSeatGame()
     {
         MenuTests.ToLobby();
         StartTests.Type("drag \"Local Player\" Seat2", "wait 1", "drag \"Easy AI\" Seat3", "wait 1", "click ScoringSelectionController.Continue", "wait 1",
-            "click MenuManager.StartGameClicked", "wait 10", "click EndTurnButton.EndTurn", "wait 3", "click HotSeatBlend", "wait 1", "click EndTurnButton.EndTurn", "wait 5");
+            "click MenuManager.StartGameClicked", "wait 10", "click EndTurnButton.EndTurn", "wait 3", "click HotSeatBlend", "wait 1", "click EndTurnButton.EndTurn");
+    }
+
+    /// <summary>Whether the hand shown is the current player's tiles on offer.</summary>
+    private static bool BuyersHandShown()
+    {
+        var hand = Enumerable.Range(0, 3).Select(TileSlotController.Instance.GetTileId).Where(id => id >= 0).OrderBy(id => id);
+        return Game.Players[Game.CurrentPlayer].AvailableTiles.OrderBy(id => id).SequenceEqual(hand);
+    }
+
+    [Fact]
+    public void OnASharedDeviceEachBuyerSeesHisOwnHandAndEndsHisTurn()
+    {
+        HotSeatGame();
+        StartTests.Type("wait 5");
         for (int buyer = 0; buyer < 2; buyer++)
         {
             StartTests.Type("click HotSeatBlend", "wait 2");
-            var hand = Enumerable.Range(0, 3).Select(TileSlotController.Instance.GetTileId).Where(id => id >= 0).OrderBy(id => id);
-            Assert.Equal(Game.Players[Game.CurrentPlayer].AvailableTiles.OrderBy(id => id), hand);
+            Assert.True(BuyersHandShown());
             StartTests.Type("click EndTurnButton.EndTurn", "wait 5");
+        }
+        Assert.Equal(GamePhase.Construction, Game.GamePhase);
+    }
+
+    [Fact]
+    public void EndTurnPressedEveryFrameComesOnForEachBuyerOnlyWithHisHand()
+    {
+        HotSeatGame();
+        for (int i = 0; i < 300 && Game.GamePhase != GamePhase.Construction; i++)
+        {
+            Assert.True(Game.GamePhase != GamePhase.Purchasing || !EndTurnButton.Instance.Active || BuyersHandShown());
+            StartTests.Type("click EndTurnButton.EndTurn");
         }
         Assert.Equal(GamePhase.Construction, Game.GamePhase);
     }

@@ -46,11 +46,14 @@ namespace Assets.Scripts.Commands.Display
                 // The buyer's own board, coins and hand, which on a shared device another may have left.
                 zfMonoBehaviourSingleton<MapController>.Instance.SwitchAnimation(game.Players[playerId], "purchase");
                 zfMonoBehaviourSingleton<CommerceController>.Instance.UpdateData(game.Players[playerId]);
+                // End turn comes on once the hand is there, as a purchase takes its tiles from it.
                 zfMonoBehaviourSingleton<TileSlotController>.Instance.SpawnTiles(game.Players[playerId], true).Done(() =>
-                    zfMonoBehaviourSingleton<TileSlotController>.Instance.SetupPurchase());
+                {
+                    zfMonoBehaviourSingleton<TileSlotController>.Instance.SetupPurchase();
+                    zfMonoBehaviourSingleton<EndTurnButton>.Instance.Activate(playerId);
+                });
                 zfMonoBehaviourSingleton<ActionPromptController>.Instance.ShowActionPrompt(ddNet.Logic.IXS.Model.GamePhase.Purchasing);
                 zfMonoBehaviourSingleton<TurnOrderController>.Instance.SetInteraction(true);
-                zfMonoBehaviourSingleton<EndTurnButton>.Instance.Activate(playerId);
             }
             return Resolved();
         }
