@@ -144,6 +144,33 @@ public class MoveTests
         Assert.Contains((byte)tile, Me.Tiles);
     }
 
+    [Fact]
+    public void ATileTurnedAsItSnapsLeavesTheTileThatFitsNoMoreToBeDiscardedWithTheEndTurn()
+    {
+        StartGame();
+        StartTests.Type("click EndTurnButton.EndTurn");
+        WaitForTurn(GamePhase.Purchasing);
+        StartTests.Type("click EndTurnButton.EndTurn");
+        WaitForTurn(GamePhase.Construction);
+        // A hand of a tile that fits beside the castle only turned, and one that would fit only beside it unturned.
+        Func<Game, int, bool> fitsSomewhere = (board, b) => Enumerable.Range(15, 7).Any(x => Enumerable.Range(15, 7).Any(y => Enumerable.Range(0, 4).Any(r => TileController.Fits(board, board.Players[Me.Id], b, x, y, r))));
+        var plan = (from a in Game.UnplacedTiles from c in new[] { new[] { 19, 18 }, new[] { 17, 18 }, new[] { 18, 17 }, new[] { 18, 19 } }
+                    let legal = Enumerable.Range(0, 4).Where(o => TileController.Fits(Game, Me, a, c[0], c[1], o)).ToList()
+                    where legal.Count > 0 && legal[0] > 0
+                    let unturned = Placed(a, new[] { c[0], c[1], 0 })
+                    let turned = Placed(a, new[] { c[0], c[1], legal[0] })
+                    from b in Game.UnplacedTiles
+                    where b != a && fitsSomewhere(unturned, b) && !fitsSomewhere(turned, b)
+                    select new { a, b, c }).First();
+        // The game, saved with that hand, opens again from the menu.
+        Me.TilesToPlace = new System.Collections.Generic.List<int> { plan.a, plan.b };
+        StartTests.Type("focus off", "click MenuButton", "wait 1", "click ToMainMenuButton", "wait 5", "click PlayButton", "wait 1.5", "click MenuManager.ContinueLocalGameClicked", "wait 5");
+        WaitForTurn(GamePhase.Construction);
+        StartTests.Type("drag \"Tile " + plan.a + "\" " + Cell(plan.c[0], plan.c[1]), "wait 2", "click EndTurnButton.EndTurn", "wait 3");
+        Assert.Equal((byte)plan.a, Me.Tiles[plan.c[1] * Player.BoardSize + plan.c[0]]);
+        Assert.DoesNotContain(plan.b, Me.TilesToPlace);
+    }
+
     /// <summary>A copy of the game with the player's tile placed at the cell in the given orientation.</summary>
     private static Game Placed(int tile, int[] place)
     {
