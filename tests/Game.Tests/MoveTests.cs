@@ -59,18 +59,43 @@ public class MoveTests
         Assert.Equal(earned + price, seller.Statistics.GoldEarned);
     }
 
-    [Fact]
-    public void OnASharedDeviceEachBuyerSeesHisOwnHandAndEndsHisTurn()
+    /// <summary>Two seats on this device and an Easy AI, up to the second seat's end of pricing.</summary>
+    private static void HotSeatGame()
     {
         MenuTests.ToLobby();
         StartTests.Type("drag \"Local Player\" Seat2", "wait 1", "drag \"Easy AI\" Seat3", "wait 1", "click ScoringSelectionController.Continue", "wait 1",
-            "click MenuManager.StartGameClicked", "wait 10", "click EndTurnButton.EndTurn", "wait 3", "click HotSeatBlend", "wait 1", "click EndTurnButton.EndTurn", "wait 5");
+            "click MenuManager.StartGameClicked", "wait 10", "click EndTurnButton.EndTurn", "wait 3", "click HotSeatBlend", "wait 1", "click EndTurnButton.EndTurn");
+    }
+
+    /// <summary>Whether the hand shown is the current player's tiles on offer.</summary>
+    private static bool BuyersHandShown()
+    {
+        var hand = Enumerable.Range(0, 3).Select(TileSlotController.Instance.GetTileId).Where(id => id >= 0).OrderBy(id => id);
+        return Game.Players[Game.CurrentPlayer].AvailableTiles.OrderBy(id => id).SequenceEqual(hand);
+    }
+
+    [Fact]
+    public void OnASharedDeviceEachBuyerSeesHisOwnHandAndEndsHisTurn()
+    {
+        HotSeatGame();
+        StartTests.Type("wait 5");
         for (int buyer = 0; buyer < 2; buyer++)
         {
             StartTests.Type("click HotSeatBlend", "wait 2");
-            var hand = Enumerable.Range(0, 3).Select(TileSlotController.Instance.GetTileId).Where(id => id >= 0).OrderBy(id => id);
-            Assert.Equal(Game.Players[Game.CurrentPlayer].AvailableTiles.OrderBy(id => id), hand);
+            Assert.True(BuyersHandShown());
             StartTests.Type("click EndTurnButton.EndTurn", "wait 5");
+        }
+        Assert.Equal(GamePhase.Construction, Game.GamePhase);
+    }
+
+    [Fact]
+    public void EndTurnPressedEveryFrameComesOnForEachBuyerOnlyWithHisHand()
+    {
+        HotSeatGame();
+        for (int i = 0; i < 300 && Game.GamePhase != GamePhase.Construction; i++)
+        {
+            Assert.True(Game.GamePhase != GamePhase.Purchasing || !EndTurnButton.Instance.Active || BuyersHandShown());
+            StartTests.Type("click EndTurnButton.EndTurn");
         }
         Assert.Equal(GamePhase.Construction, Game.GamePhase);
     }
@@ -119,6 +144,33 @@ public class MoveTests
         Assert.True(MapZoom.Instance.GetZoom() > zoom);
         StartTests.Type("drag \"Tile " + tile + "\" " + Cell(place[0][0], place[0][1]), "wait 2", "click EndTurnButton.EndTurn", "wait 3");
         Assert.Contains((byte)tile, Me.Tiles);
+    }
+
+    [Fact]
+    public void ATileTurnedAsItSnapsLeavesTheTileThatFitsNoMoreToBeDiscardedWithTheEndTurn()
+    {
+        StartGame();
+        StartTests.Type("click EndTurnButton.EndTurn");
+        WaitForTurn(GamePhase.Purchasing);
+        StartTests.Type("click EndTurnButton.EndTurn");
+        WaitForTurn(GamePhase.Construction);
+        // A hand of a tile that fits beside the castle only turned, and one that would fit only beside it unturned.
+        Func<Game, int, bool> fitsSomewhere = (board, b) => Enumerable.Range(15, 7).Any(x => Enumerable.Range(15, 7).Any(y => Enumerable.Range(0, 4).Any(r => TileController.Fits(board, board.Players[Me.Id], b, x, y, r))));
+        var plan = (from a in Game.UnplacedTiles from c in new[] { new[] { 19, 18 }, new[] { 17, 18 }, new[] { 18, 17 }, new[] { 18, 19 } }
+                    let legal = Enumerable.Range(0, 4).Where(o => TileController.Fits(Game, Me, a, c[0], c[1], o)).ToList()
+                    where legal.Count > 0 && legal[0] > 0
+                    let unturned = Placed(a, new[] { c[0], c[1], 0 })
+                    let turned = Placed(a, new[] { c[0], c[1], legal[0] })
+                    from b in Game.UnplacedTiles
+                    where b != a && fitsSomewhere(unturned, b) && !fitsSomewhere(turned, b)
+                    select new { a, b, c }).First();
+        // The game, saved with that hand, opens again from the menu.
+        Me.TilesToPlace = new System.Collections.Generic.List<int> { plan.a, plan.b };
+        StartTests.Type("focus off", "click MenuButton", "wait 1", "click ToMainMenuButton", "wait 5", "click PlayButton", "wait 1.5", "click MenuManager.ContinueLocalGameClicked", "wait 5");
+        WaitForTurn(GamePhase.Construction);
+        StartTests.Type("drag \"Tile " + plan.a + "\" " + Cell(plan.c[0], plan.c[1]), "wait 2", "click EndTurnButton.EndTurn", "wait 3");
+        Assert.Equal((byte)plan.a, Me.Tiles[plan.c[1] * Player.BoardSize + plan.c[0]]);
+        Assert.DoesNotContain(plan.b, Me.TilesToPlace);
     }
 
     /// <summary>A copy of the game with the player's tile placed at the cell in the given orientation.</summary>
