@@ -12,8 +12,7 @@ public class EloTests
         StartTests.Type("click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton");
         // The AI plays the surrendered seat on; frames run until the game has ended and its ratings show.
         var screen = "";
-        for (int i = 0; i < 90 && !(online.Scored && screen.Contains("NewELO \"" + Mine(online).RankingPoints + "\"")); i++)
-            screen = StartTests.Type("wait 1", "screen");
+        PlatformTests.Until(() => online.Scored && (screen = StartTests.Type("screen")).Contains("NewELO \"" + Mine(online).RankingPoints + "\""));
         Assert.Equal(1000, Mine(online).RankingPointsOld);
         Assert.True(Mine(online).RankingPoints < 1000);
         Assert.Contains("OldELO \"1000\"", screen);

@@ -39,14 +39,17 @@ public class OnlineTests
     public static string SignIn(string email)
     {
         StartTests.ToMenu();
-        return StartTests.Type("click RunningButton", "wait 1", "type Email " + email, "type Password secret1", "click RegisterButton", "wait 3");
+        var output = StartTests.Type("click RunningButton", "wait 1", "type Email " + email, "type Password secret1", "click RegisterButton");
+        PlatformTests.Until(() => SRManager.Instance.IsOnline);
+        return output;
     }
 
     /// <summary>Signs in, joins the ranked queue and waits until an AI opponent fills the other seat and the game shows.</summary>
     public static Game RankedGame(string email)
     {
         SignIn(email);
-        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click MenuManager.PlayClicked", "wait 1.5", "click IXSMatchmakingManager.JoinQueueClicked", "wait 17");
+        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click MenuManager.PlayClicked", "wait 1.5", "click IXSMatchmakingManager.JoinQueueClicked");
+        PlatformTests.Until(() => GameHolder.Instance.GetCurrentGameData() != null && StartTests.Type("screen").Contains("promptText"));
         return GameHolder.Instance.GetCurrentGameData().Data;
     }
 
@@ -68,15 +71,34 @@ public class OnlineTests
         return (Guid)((JToken)Server.Invoke(friend, "ddNetGameIXSHub", "CustomGame", new[] { JToken.FromObject(new CustomGameSignal { Players = seats }) }))["Guid"];
     }
 
+    /// <summary>From the running games after signing in: back to the menu, the running games again, the invitation accepted once it shows; waits for the game's row.</summary>
+    private static void Accept(Guid id)
+    {
+        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click RunningButton");
+        PlatformTests.Until(() => StartTests.Type("screen").Contains("AcceptButton"));
+        StartTests.Type("click AcceptButton");
+        PlatformTests.Until(() => IXSOnlinePlayManager.Instance.Rows.Any(r => r.Game != null && r.Game.Id == id));
+    }
+
+    /// <summary>Taps the running game's row once it shows and waits until its match shows a prompt and takes input.</summary>
+    private static void Open(Guid id)
+    {
+        PlatformTests.Until(() => StartTests.Type("screen").Contains("RunningGame(Clone)"));
+        StartTests.Type("click RunningGame(Clone)");
+        PlatformTests.Until(() => GameHolder.Instance.CurrentGameGuid == id && StartTests.Type("screen").Contains("promptText")
+            && TurnOrderController.Instance.InteractionAllowed && MessageManager.Instance.AreQueuesEmpty());
+    }
+
     [Fact]
     public void AWrongPasswordIsRefusedAndTheRightOneGivesAValidToken()
     {
         var account = Server.CreateAccount("bea@example.org", "right1");
         StartTests.ToMenu();
-        var output = StartTests.Type("click RunningButton", "wait 1", "type Email bea@example.org", "type Password wrong1", "click LoginButton", "wait 3", "screen");
+        StartTests.Type("click RunningButton", "wait 1", "type Email bea@example.org", "type Password wrong1", "click LoginButton");
+        PlatformTests.Until(() => StartTests.Type("screen").Contains("MessageText \"The user name or password is incorrect.\""));
         Assert.Equal(Guid.Empty, Me);
-        Assert.Contains("MessageText \"The user name or password is incorrect.\"", output);
-        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click RunningButton", "wait 1", "type Email bea@example.org", "type Password right1", "click LoginButton", "wait 3");
+        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click RunningButton", "wait 1", "type Email bea@example.org", "type Password right1", "click LoginButton");
+        PlatformTests.Until(() => Me != Guid.Empty);
         Assert.Equal(account.Id, Me);
         Assert.True(ddNetIdentityManagervNext.Instance.CheckCurrentBearerTokenValid());
         Assert.Same(account, Server.Authenticate(ddNetIdentityManagervNext.Instance.CurrentTokenInfo.AccessToken));
@@ -101,15 +123,13 @@ public class OnlineTests
         Server.DropConnections(Me);
         StartTests.Type("wait 1");
         Assert.Equal(Color.yellow, light.color);
-        StartTests.Type("wait 5");
-        Assert.Equal(Color.green, light.color);
+        PlatformTests.Until(() => light.color == Color.green);
         Assert.True(Server.IsConnected(Me));
         Server.GlobalNotification("The servers restart at noon");
-        Assert.Contains("MessageText \"The servers restart at noon\"", StartTests.Type("wait 1", "screen"));
+        PlatformTests.Until(() => StartTests.Type("screen").Contains("MessageText \"The servers restart at noon\""));
         Server.ForceLogout(Me);
-        StartTests.Type("wait 1");
+        PlatformTests.Until(() => StartTests.Type("screen").Contains("StudioLogo \"Studio\""));
         Assert.False(PlayerPrefs.HasKey("vnext_credtoken"));
-        Assert.Contains("StudioLogo \"Studio\"", StartTests.Type("screen"));
     }
 
     [Fact]
@@ -120,9 +140,8 @@ public class OnlineTests
         StartTests.Type("click EndTurn", "wait 3");
         var online = Server.FindGame(game.Id).Game;
         // The server's AI seat answers from its own thread; frames run until both sides show it.
-        for (int i = 0; i < 40 && (online.GamePhase != GamePhase.Purchasing || GameHolder.Instance.GetCurrentGameData().Data.GamePhase != GamePhase.Purchasing
-            || !online.Players[Me].TilePrices.SequenceEqual(GameHolder.Instance.GetCurrentGameData().Data.Players[Me].TilePrices)); i++)
-            StartTests.Type("wait 0.5");
+        PlatformTests.Until(() => online.GamePhase == GamePhase.Purchasing && GameHolder.Instance.GetCurrentGameData().Data.GamePhase == GamePhase.Purchasing
+            && online.Players[Me].TilePrices.SequenceEqual(GameHolder.Instance.GetCurrentGameData().Data.Players[Me].TilePrices));
         Assert.Equal(GamePhase.Purchasing, online.GamePhase);
         Assert.Equal(online.GamePhase, GameHolder.Instance.GetCurrentGameData().Data.GamePhase);
         Assert.Equal(online.Players[Me].TilePrices, GameHolder.Instance.GetCurrentGameData().Data.Players[Me].TilePrices);
@@ -138,8 +157,7 @@ public class OnlineTests
         bool refused = false;
         MessageManager.GameHub.EndTurn(new EndTurnSignal { GameId = game.Id, Signals = new List<IddNetSignal> { new RequestSetPriceSignal { Prices = new List<int> { 9, 9, 9 } } } })
             .Fail(() => refused = true);
-        StartTests.Type("wait 1");
-        Assert.True(refused);
+        PlatformTests.Until(() => refused);
         Assert.Equal(before, JsonConvert.SerializeObject(Server.FindGame(game.Id).Game));
     }
 
@@ -149,19 +167,19 @@ public class OnlineTests
         var game = RankedGame("finn@example.org");
         var friend = OtherDevice("gina@example.org");
         var invited = Invite(friend, "gina", "finn");
-        var output = StartTests.Type("click MenuButton", "wait 1", "click ToRunningGamesButton", "wait 4", "screen");
-        Assert.Contains("ActionPending \"" + Term("Invited") + "\"", output);
+        StartTests.Type("click MenuButton", "wait 1", "click ToRunningGamesButton");
+        PlatformTests.Until(() => StartTests.Type("screen").Contains("ActionPending \"" + Term("Invited") + "\""));
+        var output = StartTests.Type("screen");
         Assert.Contains("ActionPending \"" + Term("Waiting for Action") + "\"", output);
         Assert.Contains("Turn \"1 / " + game.Rounds.Count + "\"", output);
         Assert.Contains("TimeLeft \"" + Term("Time Left") + " 23:59:", output);
-        StartTests.Type("click AcceptButton", "wait 3");
+        StartTests.Type("click AcceptButton");
+        PlatformTests.Until(() => IXSOnlinePlayManager.Instance.Rows.Count(r => r.Game != null) == 2);
         Assert.True(Server.FindGame(invited).Started);
-        Assert.Equal(2, IXSOnlinePlayManager.Instance.Rows.Count(r => r.Game != null));
         Host.Click(IXSOnlinePlayManager.Instance.Rows.Single(r => r.Game != null && r.Game.Id == game.Id).gameObject);
-        output = StartTests.Type("wait 6", "screen");
-        Assert.Contains("GoToNextGameManager\n  title \"gina\"", output);
-        StartTests.Type("click GoToNextGameManager", "wait 6");
-        Assert.Equal(invited, GameHolder.Instance.CurrentGameGuid);
+        PlatformTests.Until(() => StartTests.Type("screen").Contains("GoToNextGameManager\n  title \"gina\""));
+        StartTests.Type("click GoToNextGameManager");
+        PlatformTests.Until(() => GameHolder.Instance.CurrentGameGuid == invited);
     }
 
     [Fact]
@@ -171,14 +189,18 @@ public class OnlineTests
         var friend = OtherDevice("jan@example.org");
         var opponent = Server.FindAccount("jan@example.org").Id;
         var id = Invite(friend, "jan", "ida");
-        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click RunningButton", "wait 3", "click AcceptButton", "wait 3", "click RunningGame(Clone)", "wait 6", "click EndTurn", "wait 3");
+        Accept(id);
+        Open(id);
+        StartTests.Type("click EndTurn");
+        PlatformTests.Until(() => Server.FindGame(id).Game.TurnSteps.SelectMany(s => s.Actions).Any(m => m is NotifyEndTurnMessage end && end.PlayerId == Me));
         var clock = Server.Clock;
         Server.Clock = () => clock().AddDays(2);
         try
         {
-            var output = StartTests.Type("click MenuButton", "wait 1", "click ToRunningGamesButton", "wait 4", "screen");
-            Assert.Contains("TimeLeft \"" + Term("Out of Time") + "\"", output);
-            StartTests.Type("click VictoryButton", "wait 3");
+            StartTests.Type("click MenuButton", "wait 1", "click ToRunningGamesButton");
+            PlatformTests.Until(() => StartTests.Type("screen").Contains("TimeLeft \"" + Term("Out of Time") + "\""));
+            StartTests.Type("click VictoryButton");
+            PlatformTests.Until(() => Server.FindGame(id).Game.Players[opponent].IsAI);
         }
         finally
         {
@@ -197,10 +219,12 @@ public class OnlineTests
         var friend = OtherDevice("pia@example.org");
         var pia = Server.FindAccount("pia@example.org").Id;
         var id = Invite(friend, "pia", "ole");
-        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click RunningButton", "wait 3", "click AcceptButton", "wait 3", "click RunningGame(Clone)", "wait 6",
-            "click SignOutButton", "wait 2", "click connect", "wait 1", "type Email pia@example.org", "type Password secret2", "click LoginButton", "wait 3",
-            "click RunningButton", "wait 4", "click RunningGame(Clone)", "wait 6");
-        Assert.Equal(id, GameHolder.Instance.CurrentGameGuid);
+        Accept(id);
+        Open(id);
+        StartTests.Type("click SignOutButton", "wait 2", "click connect", "wait 1", "type Email pia@example.org", "type Password secret2", "click LoginButton");
+        PlatformTests.Until(() => Me == pia && SRManager.Instance.IsOnline);
+        StartTests.Type("click RunningButton");
+        Open(id);
         Assert.Equal(new[] { pia }, GameHolder.Instance.GetCurrentGameData().LocalPlayers);
     }
 
@@ -209,9 +233,10 @@ public class OnlineTests
     {
         SignIn("rik@example.org");
         var friend = OtherDevice("sue@example.org");
-        Invite(friend, "sue", "rik");
-        var output = StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click RunningButton", "wait 3", "click AcceptButton", "wait 3",
-            "click RunningGame(Clone)/SurrenderButton", "wait 1", "click YesButton", "wait 4", "screen");
+        Accept(Invite(friend, "sue", "rik"));
+        StartTests.Type("click RunningGame(Clone)/SurrenderButton", "wait 1", "click YesButton");
+        PlatformTests.Until(() => StartTests.Type("screen").Contains("Gametype \"" + Term("SIMPLE_AI") + "\""));
+        var output = StartTests.Type("screen");
         Assert.Contains("Gametype \"" + Term("SIMPLE_AI") + "\"", output);
         Assert.Contains("Turn \"1 / ", output);
         Assert.Contains("TimeLeft \"" + Term("Time Left") + " ", output);
@@ -230,11 +255,13 @@ public class OnlineTests
         StartTests.Type("click IXSNewGameManager.CustomClicked", "wait 1");
         var gate = ParentalLockManager.Instance;
         StartTests.Type("type Answer " + (int.Parse(gate.LeftDigit.text) + int.Parse(gate.RightDigit.text)), "click PassButton", "wait 2",
-            "drag lea Seat2", "wait 1", "click ScoringSelectionController.Continue", "wait 1", "click MenuManager.StartGameClicked", "wait 3");
+            "drag lea Seat2", "wait 1", "click ScoringSelectionController.Continue", "wait 1", "click MenuManager.StartGameClicked");
+        PlatformTests.Until(() => lea.Notifications.Count == 1);
         var id = Guid.Parse(lea.Notifications.Single().Message);
         Assert.False(Server.FindGame(id).Started);
         Server.Invoke(friend, "ddNetGameIXSHub", "CustomGameReply", new[] { JToken.FromObject(new CustomGameReplySignal { GameId = id, Accept = true }) });
-        var output = StartTests.Type("wait 3", "screen");
+        PlatformTests.Until(() => StartTests.Type("screen").Contains("Gametype \"" + Term("OnlineInvite") + "\""));
+        var output = StartTests.Type("screen");
         Assert.Equal(new[] { Me, lea.Id }, Server.FindGame(id).Game.PlayerGuidsSorted);
         Assert.Contains("Gametype \"" + Term("OnlineInvite") + "\"", output);
         Assert.Contains("playerName \"lea\"", output);
@@ -247,10 +274,11 @@ public class OnlineTests
         SignIn("max@example.org");
         var friend = OtherDevice("nia@example.org");
         var id = Invite(friend, "nia", "max");
-        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click RunningButton", "wait 3", "click AcceptButton", "wait 5");
+        Accept(id);
         Server.Invoke(friend, "ddNetGameIXSHub", "ChatInGame", new[] { JToken.FromObject(new ChatInGameSignal { GameId = id, Message = "Good luck!" }) });
-        var output = StartTests.Type("click RunningGame(Clone)", "wait 6", "click ChatButton", "wait 1", "type ChatInput \"Thanks, you too\"", "click SendButton", "wait 1", "screen");
-        Assert.Contains("messages \"nia: Good luck! max: Thanks, you too\"", output);
+        Open(id);
+        StartTests.Type("click ChatButton", "wait 1", "type ChatInput \"Thanks, you too\"", "click SendButton");
+        PlatformTests.Until(() => StartTests.Type("screen").Contains("messages \"nia: Good luck! max: Thanks, you too\""));
         Assert.Equal(new[] { "Good luck!", "Thanks, you too" }, Server.FindGame(id).Chat.Select(m => m.Message));
     }
 
@@ -258,13 +286,12 @@ public class OnlineTests
     public void ARunningGameOpensAgainWhereItStoodAndCanBeSurrenderedOnline()
     {
         var game = RankedGame("hugo@example.org");
-        StartTests.Type("click EndTurn", "wait 3", "click MenuButton", "wait 1", "click ToRunningGamesButton", "wait 4");
-        var output = StartTests.Type("click RunningGame(Clone)", "wait 6", "screen");
-        Assert.Contains("promptText \"Purchasing\"", output);
-        Assert.Equal(game.Id, GameHolder.Instance.CurrentGameGuid);
-        StartTests.Type("click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton", "wait 3");
+        StartTests.Type("click EndTurn", "wait 3", "click MenuButton", "wait 1", "click ToRunningGamesButton");
+        Open(game.Id);
+        Assert.Contains("promptText \"Purchasing\"", StartTests.Type("screen"));
+        StartTests.Type("click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton");
         var online = Server.FindGame(game.Id);
-        Assert.Contains(Me, online.Surrendered);
+        PlatformTests.Until(() => online.Surrendered.Contains(Me));
         Assert.True(online.Game.Players[Me].DroppedOut);
     }
 }

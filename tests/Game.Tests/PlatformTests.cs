@@ -19,10 +19,10 @@ public class PlatformTests
         return email;
     }
 
-    /// <summary>Runs frames until the condition holds, giving the HTTP replies real time to come (at most 20 s).</summary>
-    private static void Until(Func<bool> done)
+    /// <summary>Runs frames until the condition holds, giving the hub and HTTP replies real time to come (at most three minutes).</summary>
+    public static void Until(Func<bool> done)
     {
-        for (var end = DateTime.UtcNow.AddSeconds(20); !done() && DateTime.UtcNow < end; System.Threading.Thread.Sleep(10))
+        for (var end = DateTime.UtcNow.AddSeconds(180); !done() && DateTime.UtcNow < end; System.Threading.Thread.Sleep(10))
             StartTests.Type("wait 0.1");
         Assert.True(done());
     }
@@ -71,13 +71,12 @@ public class PlatformTests
         var game = OnlineTests.RankedGame(Guid.NewGuid().ToString("N") + "@players.example");
         // The player surrenders; the AI plays the seat on to the game's end, which the player has lost.
         StartTests.Type("click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton");
-        for (int i = 0; i < 60 && !(game.MetaGameInfos.GameEnded && MessageManager.Instance.AreQueuesEmpty()); i++)
-            StartTests.Type("wait 1");
+        Until(() => game.MetaGameInfos.GameEnded && MessageManager.Instance.AreQueuesEmpty());
         var output = StartTests.Type("click MenuButton", "wait 1", "click ToMainMenuButton", "wait 6", "screen");
         Assert.Contains("Notification: " + string.Format(I2.Loc.ScriptLocalization.Get("NotificationAchievement"), I2.Loc.ScriptLocalization.Get("Noob")), output);
         Assert.Contains("Noob \"Noob\"", output);
         Assert.Contains("GOOGLE_PLAY_ACHIEVEMENT_ID_NOOB", PlayGamesPlatform.Instance.UnlockedAchievements);
-        Assert.Contains("Noob", Scene.Server.FindAccount(Me).Achievements["ixs"].Keys);
+        Until(() => Scene.Server.FindAccount(Me).Achievements.TryGetValue("ixs", out var names) && names.ContainsKey("Noob"));
     }
 
     [Fact]
@@ -153,8 +152,8 @@ public class PlatformTests
         Assert.Contains("PlayButton \"Play\"", StartTests.Type("wait 1", "push", "wait 3", "screen"));
         SignIn();
         var game = OnlineGame();
-        StartTests.Type("push " + game, "wait 5");
-        Assert.Equal(game, GameHolder.Instance.CurrentGameGuid);
+        StartTests.Type("push " + game);
+        Until(() => GameHolder.Instance.CurrentGameGuid == game);
     }
 
     [Fact]
@@ -196,8 +195,8 @@ public class PlatformTests
         var report = StartTests.Type("click \"Report Bug\"", "wait 1", "screen");
         Assert.Contains("Info \"Connection: " + SRManager.Instance.ConnectionId + " Version: 1.0.0 Build: debug\"", report);
         var game = OnlineGame();
-        StartTests.Type("menu GameDownloader DownloadGame GameId=" + game, "wait 5");
-        Assert.Equal(ddNet.BaseLogic.BaseModel.GameType.Debug, GameHolder.Instance.Games[game].Data.MetaGameInfos.GameType);
+        StartTests.Type("menu GameDownloader DownloadGame GameId=" + game);
+        Until(() => GameHolder.Instance.Games.ContainsKey(game) && GameHolder.Instance.Games[game].Data.MetaGameInfos.GameType == ddNet.BaseLogic.BaseModel.GameType.Debug);
     }
 
     [Fact]

@@ -12,13 +12,12 @@ public class ProfileTests
         get { return Scene.Server; }
     }
 
-    /// <summary>Types the lines, then runs frames a second at a time until the screen shows the text; returns the screen.</summary>
+    /// <summary>Types the lines, then runs frames until the screen shows the text; returns the screen.</summary>
     private static string WaitFor(string text, params string[] lines)
     {
         StartTests.Type(lines);
-        var screen = StartTests.Type("screen");
-        for (int i = 0; i < 20 && !screen.Contains(text); i++)
-            screen = StartTests.Type("wait 1", "screen");
+        var screen = "";
+        PlatformTests.Until(() => (screen = StartTests.Type("screen")).Contains(text));
         return screen;
     }
 

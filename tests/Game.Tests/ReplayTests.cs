@@ -6,14 +6,15 @@ public class ReplayTests
     public void AFinishedGamePlaysBackPausesTakesOneStepAndGoesOnToItsEnd()
     {
         var game = OnlineTests.RankedGame("rita@example.org");
-        StartTests.Type("click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton", "wait 5");
+        StartTests.Type("click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton");
         // The match screen shows the AI playing the surrendered seat to the end first.
-        for (int i = 0; i < 60 && !MessageManager.Instance.AreQueuesEmpty(); i++)
-            StartTests.Type("wait 1");
+        PlatformTests.Until(() => game.MetaGameInfos.GameEnded && MessageManager.Instance.AreQueuesEmpty());
         var steps = Scene.Server.FindGame(game.Id).Game.TurnSteps.Count;
-        var output = StartTests.Type("menu GameDownloader \"ShowReplay\" GameId=" + game.Id, "wait 8", "click ReplayPauseButton", "wait 2", "screen");
-        Assert.Contains("ReplayStepButton \"Step\"", output);
         var replay = ReplayManager.Instance;
+        StartTests.Type("menu GameDownloader \"ShowReplay\" GameId=" + game.Id);
+        PlatformTests.Until(() => replay.Playing && replay.TurnStepIndex > 0);
+        var output = StartTests.Type("click ReplayPauseButton", "wait 2", "screen");
+        Assert.Contains("ReplayStepButton \"Step\"", output);
         var paused = (replay.TurnStepIndex, replay.ActionIndex);
         StartTests.Type("wait 2");
         Assert.Equal(paused, (replay.TurnStepIndex, replay.ActionIndex));
