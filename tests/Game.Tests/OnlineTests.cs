@@ -49,7 +49,8 @@ public class OnlineTests
     {
         SignIn(email);
         StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click MenuManager.PlayClicked", "wait 1.5", "click IXSMatchmakingManager.JoinQueueClicked");
-        PlatformTests.Until(() => GameHolder.Instance.GetCurrentGameData() != null && StartTests.Type("screen").Contains("promptText"));
+        // The AI's priced turn comes from the server as well: the game is there once the AI's seat is ready too.
+        PlatformTests.Until(() => GameHolder.Instance.GetCurrentGameData() != null && GameHolder.Instance.GetCurrentGameData().Data.AwaitingInputFromPlayers.All(id => id == Me) && Ready());
         return GameHolder.Instance.GetCurrentGameData().Data;
     }
 
@@ -85,8 +86,13 @@ public class OnlineTests
     {
         PlatformTests.Until(() => StartTests.Type("screen").Contains("RunningGame(Clone)"));
         StartTests.Type("click RunningGame(Clone)");
-        PlatformTests.Until(() => GameHolder.Instance.CurrentGameGuid == id && StartTests.Type("screen").Contains("promptText")
-            && TurnOrderController.Instance.InteractionAllowed && MessageManager.Instance.AreQueuesEmpty());
+        PlatformTests.Until(() => GameHolder.Instance.CurrentGameGuid == id && Ready());
+    }
+
+    /// <summary>The match shows a prompt, takes input and has nothing queued to show.</summary>
+    private static bool Ready()
+    {
+        return StartTests.Type("screen").Contains("promptText") && TurnOrderController.Instance.InteractionAllowed && MessageManager.Instance.AreQueuesEmpty();
     }
 
     [Fact]
