@@ -635,7 +635,7 @@ public class CommerceController : zfMonoBehaviourSingleton<CommerceController>
 		
 		// Resolves once the token reaches the target, before the follow-up punch scale ends.
 		Transform token = shopPreviewToken.transform;
-		Go.to(shopPreviewToken.transform, 0.125f, new GoTweenConfig().scale( 0.75f ).position(shopPreviewTarget.position).onComplete( x => 
+		Go.to(token, 0.125f, new GoTweenConfig().scale( 0.75f ).position(shopPreviewTarget.position).onComplete( x => 
 		{
 			Go.to(token, ParameterHolder.Instance.GUIMovementDuration * 0.5f, new GoTweenConfig().scale( 0.85f ).setEaseType(GoEaseType.Punch));
 			deferred.Resolve();

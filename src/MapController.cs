@@ -652,10 +652,7 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
             });
             Run.After(duration + 0.25f, delegate() {
                 Db.Log("Despawn");
-                for (int i = squareCenter.childCount - 1; i >= 0; i--) {
-                    TrashMan.despawn(squareCenter.GetChild(i).gameObject);
-                }
-                TrashMan.despawn(squareCenter.gameObject);
+                DespawnWithCopies(squareCenter);
                 SetScroll(true);
                 def.Resolve();
             });
@@ -722,10 +719,7 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
                 MapZoom.Instance.ZoomOut(false);
                 Run.After(duration, delegate() {
                     Db.Log("Despawn");
-                    for (int i = squareCenter.childCount - 1; i >= 0; i--) {
-                        TrashMan.despawn(squareCenter.GetChild(i).gameObject);
-                    }
-                    TrashMan.despawn(squareCenter.gameObject);
+                    DespawnWithCopies(squareCenter);
                     SetScroll(true);
                     def.Resolve();
                 });
@@ -806,10 +800,15 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
             yield return 0;
         }
 
-        for (int i = squareCenter.childCount - 1; i >= 0; i--) {
-            TrashMan.despawn(squareCenter.GetChild(i).gameObject);
+        DespawnWithCopies(squareCenter);
+    }
+
+    /// <summary>Despawns a pooled holder together with the tile copies in it, so its next use starts empty.</summary>
+    private void DespawnWithCopies(Transform holder) {
+        for (int i = holder.childCount - 1; i >= 0; i--) {
+            TrashMan.despawn(holder.GetChild(i).gameObject);
         }
-        TrashMan.despawn(squareCenter.gameObject);
+        TrashMan.despawn(holder.gameObject);
     }
 
     public void StartIconPulse(Guid PlayerId, int zoomTile, List<LandscapeObjectType> ressourceTypes, bool pulseScrolls) { StartCoroutine(PulseAllIcons(PlayerId, zoomTile, ressourceTypes, pulseScrolls)); }
