@@ -300,4 +300,17 @@ public class OnlineTests
         PlatformTests.Until(() => online.Surrendered.Contains(Me));
         Assert.True(online.Game.Players[Me].DroppedOut);
     }
+
+    [Fact]
+    public void SigningOutWhileASurrenderedGamesMovesStillPlayLeavesItWithNoErrorAndNoBadge()
+    {
+        RankedGame("ivo@example.org");
+        Invite(OtherDevice("jon@example.org"), "jon", "ivo");
+        StartTests.Type("click EndTurn", "wait 3", "click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton");
+        PlatformTests.Until(() => IXSOnlinePlayManager.Instance.OpenGamesText.gameObject.activeSelf && !MessageManager.Instance.AreQueuesEmpty());
+        var output = StartTests.Type("click SignOutButton");
+        PlatformTests.Until(() => (output += StartTests.Type("wait 0.1")) != null && MessageManager.Instance.AreQueuesEmpty() && GameHolder.Instance.CurrentGameGuid == Guid.Empty);
+        Assert.DoesNotContain("Exception", output);
+        Assert.False(IXSOnlinePlayManager.Instance.OpenGamesText.gameObject.activeSelf);
+    }
 }
