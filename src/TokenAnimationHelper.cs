@@ -1,3 +1,4 @@
+using Assets.Scripts.Commands.Display;
 using ddNet.Logic.IXS.Model;
 using Promises;
 using System;
@@ -22,8 +23,8 @@ public class TokenAnimationHelper : zfMonoBehaviourSingleton<TokenAnimationHelpe
     public Promise BuyTile(Guid buyingplayerId, Guid fromplayerId, int pieceId, int cost)
     {
         var def = new Deferred();
-        var fromLocalPlayer = buyingplayerId == zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer;
-        var buyFromLocal = fromplayerId == zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer;
+        var fromLocalPlayer = GameDisplayCommand.IsActive(buyingplayerId);
+        var buyFromLocal = GameDisplayCommand.IsActive(fromplayerId);
         var buyerCoin = fromLocalPlayer ? zfMonoBehaviourSingleton<CommerceController>.Instance.GetShopPreview() : zfMonoBehaviourSingleton<TurnOrderController>.Instance.GetPlayerInfo(buyingplayerId).GetCoinToken();
         var shopCoin = buyFromLocal ? zfMonoBehaviourSingleton<CommerceController>.Instance.GetPricingCoin(pieceId) : zfMonoBehaviourSingleton<PlayerShopController>.Instance.GetPlayerShop(fromplayerId).GetTileShop(pieceId).GetCoin();
         buyerCoin.transform.SetParent(transform);
@@ -70,7 +71,7 @@ public class TokenAnimationHelper : zfMonoBehaviourSingleton<TokenAnimationHelpe
     {
         var def = new Deferred();
         MonoBehaviourSingleton<SoundManager>.Instance.Play("PlaceCoin");
-        var isLocal = zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer == gainingPlayer;
+        var isLocal = GameDisplayCommand.IsActive(gainingPlayer);
         var playerInfo = zfMonoBehaviourSingleton<TurnOrderController>.Instance.GetPlayerInfo(gainingPlayer);
         coinToken.transform.SetParent(transform);
         Transform target = isLocal ? zfMonoBehaviourSingleton<CommerceController>.Instance.GetCoinVisual() : playerInfo.GetCoinTarget();
@@ -95,7 +96,7 @@ public class TokenAnimationHelper : zfMonoBehaviourSingleton<TokenAnimationHelpe
     public Promise GainScore(Guid gainingPlayer, int score, GameObject coinToken)
     {
         var def = new Deferred();
-        var isLocal = zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer == gainingPlayer;
+        var isLocal = GameDisplayCommand.IsActive(gainingPlayer);
         var playerInfo = zfMonoBehaviourSingleton<TurnOrderController>.Instance.GetPlayerInfo(gainingPlayer);
         // The score target anchors to the local score visual or to the remote player's score slot.
         var target = CreateTarget(isLocal ? zfMonoBehaviourSingleton<CommerceController>.Instance.GetScoreVisual() : playerInfo.GetScoreTarget());
@@ -169,7 +170,7 @@ public class TokenAnimationHelper : zfMonoBehaviourSingleton<TokenAnimationHelpe
     public Promise TurnGoldToScore(Guid gainingPlayer, GameObject coinToken)
     {
         var def = new Deferred();
-        var isLocal = zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer == gainingPlayer;
+        var isLocal = GameDisplayCommand.IsActive(gainingPlayer);
         var playerInfo = zfMonoBehaviourSingleton<TurnOrderController>.Instance.GetPlayerInfo(gainingPlayer);
         Transform target = isLocal ? zfMonoBehaviourSingleton<CommerceController>.Instance.GetScoreVisual() : playerInfo.GetScoreTarget();
         var targetRect = CreateTarget(target);

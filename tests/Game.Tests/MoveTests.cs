@@ -239,12 +239,16 @@ public class MoveTests
     {
         MenuTests.ToLobby();
         StartTests.Type("drag \"Easy AI\" Seat2", "wait 1", "drag \"Medium AI\" Seat3", "wait 1", "click ScoringSelectionController.Continue", "wait 1",
-            "click MenuManager.StartGameClicked", "wait 10", "click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton", "wait 40");
+            "click MenuManager.StartGameClicked", "wait 10", "click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton");
+        var coins = UnityEngine.Host.FindByPath("Commerce/coinLabel", false).GetComponent<UnityEngine.UI.Text>().text;
+        StartTests.Type("wait 40");
         Assert.True(Game.CurrentRoundIndex >= 2);
         Assert.True(Me.Tiles.Count(id => id != Player.NoTile && UnityEngine.Host.FindByPath("TileHolder/Tile" + id + "(Clone)", false) != null) >= 2);
         // The seat's hand and prompt went with the surrender.
         Assert.DoesNotContain("promptText", StartTests.Type("screen"));
         Assert.Null(UnityEngine.Host.FindByPath("Slot1/*", false));
+        // Its income shows in its sidebar panel, no longer on the commerce counter.
+        Assert.Equal(coins, UnityEngine.Host.FindByPath("Commerce/coinLabel", false).GetComponent<UnityEngine.UI.Text>().text);
     }
 
     [Fact]

@@ -41,7 +41,7 @@ namespace Assets.Scripts.Commands.Display
         /// commerce panel. A seat the computer plays, even on screen (one it took over or that dropped
         /// out), shows only in the sidebar.
         /// </summary>
-        protected static bool IsActive(Guid playerId)
+        public static bool IsActive(Guid playerId)
         {
             return zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer == playerId && CurrentGame.LocalPlayers.Contains(playerId)
                 && !CurrentGame.Data.Players[playerId].IsAI && !CurrentGame.Data.Players[playerId].DroppedOut;
