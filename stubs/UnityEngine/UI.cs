@@ -223,7 +223,7 @@ namespace UnityEngine.UI
         public void ActivateInputField() { Select(); }
     }
 
-    /// <summary>A drag on an enabled scroll view moves its content and reports the move.</summary>
+    /// <summary>A drag on an enabled scroll view reports the move to onValueChanged; it does not move the content (panning is the engine's).</summary>
     public class ScrollRect : UIBehaviour, EventSystems.IBeginDragHandler, EventSystems.IDragHandler
     {
         public class ScrollRectEvent : UnityEvent<Vector2> { }
