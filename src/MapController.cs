@@ -343,8 +343,10 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
             transitioning = true;
             Go.to(transitionGroup, ParameterHolder._.GUIMovementDuration, new GoTweenConfig().floatProp("alpha", 1f).onComplete(a => {
                 // useData rebuilds from the stored tile snapshot instead of the player's live
-                // tiles and orders.
-                if(useData)
+                // tiles and orders; a game left during the fade is not rebuilt.
+                if(GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData() == null)
+                    Db.Log("Switch Map: no game");
+                else if(useData)
                     SetupMap(player.Id, DataHolder.Instance.GetStoredPlayerTiles(player.Id), DataHolder.Instance.GetStoredPlayerTilePlacementOrders(player.Id));
                 else
                     SetupMap(player.Id, player.Tiles, player.TilePlacementOrders);

@@ -50,6 +50,18 @@ public class MatchTests
     }
 
     [Fact]
+    public void AGameLeftDuringThePlayersIntroStartsNoRulesAndShowsNothingMore()
+    {
+        MenuTests.ToLobby();
+        StartTests.Type("click Seat1/PlayerCard(Clone)", "drag \"Easy AI\" Seat1", "wait 1", "drag \"Medium AI\" Seat2", "wait 1",
+            "click ScoringSelectionController.Continue", "wait 1", "click MenuManager.StartGameClicked", "wait 3");
+        var game = Current.Data;
+        var output = StartTests.Type("click MenuButton", "wait 0.3", "click ToMainMenuButton", "wait 8");
+        Assert.Equal(GamePhase.MatchterStarts, game.GamePhase);
+        Assert.DoesNotContain("Exception:", output);
+    }
+
+    [Fact]
     public void TheHardAIPlacesForMoreOfTheScoringCardsPointsThanTheMediumAI()
     {
         StartTests.Load();

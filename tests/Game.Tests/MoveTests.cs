@@ -252,6 +252,24 @@ public class MoveTests
     }
 
     [Fact]
+    public void LeavingWhileTheComputersStillMoveShowsTheMenuAtOnceAndAGameLeftWhileItLoadsStartsNothing()
+    {
+        MenuTests.ToLobby();
+        StartTests.Type("drag \"Easy AI\" Seat2", "wait 1", "drag \"Medium AI\" Seat3", "wait 1", "click ScoringSelectionController.Continue", "wait 1",
+            "click MenuManager.StartGameClicked", "wait 10", "click MenuButton", "wait 1", "click SurrenderButton", "wait 1", "click YesButton", "wait 1", "click MenuButton", "wait 1");
+        var id = GameHolder.Instance.CurrentGameGuid;
+        var output = StartTests.Type("click ToMainMenuButton", "wait 2", "screen");
+        Assert.Equal(Guid.Empty, GameHolder.Instance.CurrentGameGuid);
+        Assert.Contains("PlayButton \"Play\"", output);
+        // Continue opens it again; left again while it loads, its rules do not start.
+        output += StartTests.Type("click PlayButton", "wait 1.5", "click MenuManager.ContinueLocalGameClicked", "wait 1");
+        Assert.Equal(id, GameHolder.Instance.CurrentGameGuid);
+        output += StartTests.Type("click MenuButton", "wait 0.3", "click ToMainMenuButton", "wait 5");
+        Assert.Equal(Guid.Empty, GameHolder.Instance.CurrentGameGuid);
+        Assert.DoesNotContain("Exception:", output);
+    }
+
+    [Fact]
     public void ALocalGameSavedWhenTheAppLosesFocusOpensAgainWhereItWas()
     {
         StartGame();

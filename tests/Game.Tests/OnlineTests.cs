@@ -302,6 +302,19 @@ public class OnlineTests
     }
 
     [Fact]
+    public void AGameLeftForTheRunningGamesWhileTheAIsMovesPlayOpensAgainWithEveryMove()
+    {
+        var game = RankedGame("uma@example.org");
+        StartTests.Type("click EndTurn");
+        PlatformTests.Until(() => !MessageManager.Instance.AreQueuesEmpty());
+        StartTests.Type("click MenuButton", "wait 0.3", "click ToRunningGamesButton", "wait 2");
+        Assert.Equal(Guid.Empty, GameHolder.Instance.CurrentGameGuid);
+        Open(game.Id);
+        Func<Game, string> seats = g => string.Join(", ", g.Players.Values.OrderBy(p => p.Id).Select(p => p.Gold + " gold " + p.Score + " points " + p.AvailableTiles.Count + " tiles"));
+        Assert.Equal(seats(Server.FindGame(game.Id).Game), seats(GameHolder.Instance.GetCurrentGameData().Data));
+    }
+
+    [Fact]
     public void SigningOutWhileASurrenderedGamesMovesStillPlayLeavesItWithNoErrorAndNoBadge()
     {
         RankedGame("ivo@example.org");

@@ -144,9 +144,13 @@ namespace _DDNetSharedScripts.MessageManagerNamespace
             requestQueue.Clear();
         }
 
+        /// <summary>
+        /// Leaves the game at once, whatever is still queued: the loading fade covers the moves that
+        /// go on playing, and its callback empties the queues.
+        /// </summary>
         public void RequestBackToMenu(bool toRunning = false)
         {
-            TryRequest(new RequestBackToMenuCommand(toRunning));
+            new RequestBackToMenuCommand(toRunning).Execute().Fail(e => Db.LogException("RequestBackToMenuCommand", e));
         }
 
         public void RequestSurrenderAction(Guid playerId, Guid gameId)

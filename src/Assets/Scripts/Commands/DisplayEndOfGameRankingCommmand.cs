@@ -110,6 +110,12 @@ namespace Assets.Scripts.Commands
 
                                     zfMonoBehaviourSingleton<GameOverlaysManager>.Instance.DoStartAnimation(playerlist).Done(() =>
                                     {
+                                        // A game left during its intro is not started.
+                                        if (zfMonoBehaviourSingleton<GameHolderBase<ddNet.Logic.IXS.Model.Game, ddNet.Logic.IXS.Model.Player, ddNet.Logic.IXS.Model.Statistics>>.Instance.CurrentGameGuid != gameId)
+                                        {
+                                            def.Resolve();
+                                            return;
+                                        }
                                         this.StartGame().Done(() =>
                                         {
                                             // Reloading is cleared only after the full intro and

@@ -76,6 +76,12 @@ namespace Assets.Scripts.Commands
                 screen.gameObject.SetActive(true);
                 screen.InitGameScreen(true, false, rebuilt.Id).Done(() => AdditionalStartGameAnimations().Done(() =>
                 {
+                    // A game left while it was loading is not started.
+                    if (zfMonoBehaviourSingleton<GameHolderBase<TGame, TPlayer, TStatistics>>.Instance.CurrentGameGuid != rebuilt.Id)
+                    {
+                        def.Resolve();
+                        return;
+                    }
                     StartGame(rebuilt);
                     var sorted = ((ddNet.Logic.IXS.Model.Game)(object)rebuilt).PlayerGuidsSorted;
                     foreach (var ai in zfMonoBehaviourSingleton<GameHolderBase<TGame, TPlayer, TStatistics>>.Instance.Games[rebuilt.Id].AiPlayers)

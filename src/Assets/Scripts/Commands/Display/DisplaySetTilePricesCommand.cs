@@ -48,8 +48,9 @@ namespace Assets.Scripts.Commands.Display
                         .Done(() =>
                         {
                             // The player is read again from the game data when the shop finishes
-                            // opening, rather than reusing the earlier lookup.
-                            zfMonoBehaviourSingleton<PlayerShopController>.Instance.GetPlayerShop(PlayerId).ShowPricing(zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.GetCurrentGameData().Data.Players[PlayerId], false)
+                            // opening, rather than reusing the earlier lookup; from this game's
+                            // data, which is no longer current once the game is left.
+                            zfMonoBehaviourSingleton<PlayerShopController>.Instance.GetPlayerShop(PlayerId).ShowPricing(data.Data.Players[PlayerId], false)
                             .Done(() =>
                         {
                             deferred.Resolve();

@@ -39,11 +39,11 @@ namespace Assets.Scripts.Commands.Display
         /// <summary>
         /// True for the seat on screen when a person plays it here; its hand and coins are on the
         /// commerce panel. A seat the computer plays, even on screen (one it took over or that dropped
-        /// out), shows only in the sidebar.
+        /// out), shows only in the sidebar; so does every seat once the game is left.
         /// </summary>
         public static bool IsActive(Guid playerId)
         {
-            return zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer == playerId && CurrentGame.LocalPlayers.Contains(playerId)
+            return zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.ActiveLocalPlayer == playerId && CurrentGame != null && CurrentGame.LocalPlayers.Contains(playerId)
                 && !CurrentGame.Data.Players[playerId].IsAI && !CurrentGame.Data.Players[playerId].DroppedOut;
         }
 

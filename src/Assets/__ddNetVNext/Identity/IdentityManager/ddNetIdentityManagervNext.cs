@@ -660,13 +660,11 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
             Password = null;
             ClearPlayerPrefData();
             zfMonoBehaviourSingleton<AccountInformationHolder>.Instance.Id = Guid.Empty;
-            // The held online games are this account's, the one on screen too, with its queued moves; the next account loads its own.
+            // The held online games are this account's; the next account loads its own. The one on screen is left as any game is,
+            // its last moves reading it behind the loading fade.
             if (GameHolder.Instance.GetCurrentGameData() != null && !GameHolder.Instance.GetCurrentGameData().IsLocal)
-            {
-                zfMonoBehaviourSingleton<MessageManager>._.EmptyQueues();
                 MainGameScreenManager.Instance.ToMainMenuClicked();
-            }
-            foreach (var id in GameHolder.Instance.Games.Where(g => !g.Value.IsLocal).Select(g => g.Key).ToList())
+            foreach (var id in GameHolder.Instance.Games.Where(g => !g.Value.IsLocal && g.Key != GameHolder.Instance.CurrentGameGuid).Select(g => g.Key).ToList())
                 GameHolder.Instance.Games.Remove(id);
             // So are the running games on screen, their badge and the achievements; the next account's are loaded when asked for.
             IXSOnlinePlayManager.Instance.SetOpenOnlineGames(0);
