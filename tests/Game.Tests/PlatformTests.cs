@@ -32,7 +32,7 @@ public class PlatformTests
         get { return ddNetIdentityManagervNext.Instance.ddNetId; }
     }
 
-    /// <summary>An online game against the computer, found by matchmaking; its id.</summary>
+    /// <summary>An online game against the computer, found by matchmaking, opened by the client and left to the main menu; its id.</summary>
     private static Guid OnlineGame()
     {
         var delay = Scene.Server.AIFillDelay;
@@ -47,6 +47,10 @@ public class PlatformTests
         {
             Scene.Server.AIFillDelay = delay;
         }
+        // The client's own match handler holds and opens the game; once it shows, the player leaves it.
+        Until(() => GameHolder.Instance.CurrentGameGuid == id && StartTests.Type("screen").Contains("MenuButton"));
+        StartTests.Type("click MenuButton", "wait 1", "click ToMainMenuButton");
+        Until(() => GameHolder.Instance.CurrentGameGuid == Guid.Empty && StartTests.Type("screen").Contains("PlayButton"));
         return id;
     }
 
