@@ -111,9 +111,8 @@ public class GameDownloader : MonoBehaviour
             blob = "https://dev.gameservice.example:4443/ClientLog/GameAsJson?blobname=" + this.BugGuid;
         }
 
-        // FromDev picks the backend. The response text is saved without checking the request
-        // status.
-        var req = new HTTPRequest(new Uri(blob), (r,x)=> SaveGameFromJsonToLocalDir(x.DataAsText)).Send();
+        // FromDev picks the backend. Only a successful response's text is saved.
+        var req = new HTTPRequest(new Uri(blob), (r,x)=> { if (x != null && x.IsSuccess) SaveGameFromJsonToLocalDir(x.DataAsText); }).Send();
     }
 
     [ContextMenu("ShowReplay")]
@@ -137,8 +136,7 @@ public class GameDownloader : MonoBehaviour
                             {
                                 var g = signal.Game;
                                 // Elo takes the player's first ranking points from the match
-                                // results, or -1 when there are none. First throws when results
-                                // exist but none match the player.
+                                // results, or -1 when there are none for the player.
                                 var DictPlayerInfos =
                                     g.NetworkGameInfos.PlayerIds.ToDictionary(
                                         (guid) => guid,
@@ -151,7 +149,7 @@ public class GameDownloader : MonoBehaviour
                                                     ? g.NetworkGameInfos.EloMatchResults
                                                         .Where(result => result.AccountId == guid)
                                                         .Select(result => result.RankingPoints)
-                                                        .First()
+                                                        .DefaultIfEmpty(-1).First()
                                                     : (-1))
                                             });
                                 var replayinfo = new GameReplayData()

@@ -157,26 +157,32 @@ public class IXSOnlinePlayManager : OnlinePlayManagerBase<Game, Player, Statisti
                                 }
                             }
 
-                            // Games where the player has an AI seat get no try block, so a bad
-                            // entry here stops the rest of the load. They are not replayed, only
-                            // created and marked as simple AI.
+                            // Games where the player has an AI seat are not replayed, only
+                            // created and marked as simple AI; a bad entry is skipped like above.
                             foreach (TurnStepAdditionalDataTuple tuple in mygamessignal.GamesWithPlayerIsAi)
                             {
-                                var additionalData = (IXSAdditionalData)tuple.AdditionalGameData;
-                                Game game = GameLogicController.CreateNewGame(
-                                    additionalData.GameType,
-                                    additionalData.GameId,
-                                    additionalData.TurnTimeInMinutes,
-                                    additionalData.SortedPlayerNamePairs,
-                                    additionalData.Wanderer,
-                                    additionalData.ScoringTiles,
-                                    additionalData.RandomSeed,
-                                    additionalData.AsyncAIPriceing,
-                                    additionalData.AsyncAIConstruction,
-                                    queueMessages: false);
+                                try
+                                {
+                                    var additionalData = (IXSAdditionalData)tuple.AdditionalGameData;
+                                    Game game = GameLogicController.CreateNewGame(
+                                        additionalData.GameType,
+                                        additionalData.GameId,
+                                        additionalData.TurnTimeInMinutes,
+                                        additionalData.SortedPlayerNamePairs,
+                                        additionalData.Wanderer,
+                                        additionalData.ScoringTiles,
+                                        additionalData.RandomSeed,
+                                        additionalData.AsyncAIPriceing,
+                                        additionalData.AsyncAIConstruction,
+                                        queueMessages: false);
 
-                                 game.MetaGameInfos.GameType = GameType.SIMPLE_AI;
-                                 AINotJoinedGames.Add(game);
+                                     game.MetaGameInfos.GameType = GameType.SIMPLE_AI;
+                                     AINotJoinedGames.Add(game);
+                                }
+                                catch (Exception e)
+                                {
+                                    Db.LogException(e.Message, e);
+                                }
                             }
                             
                             zfMonoBehaviourSingleton<ServerTimeHolder>.Instance.Time = mygamessignal.ServerTime.ToUniversalTime();

@@ -27,6 +27,8 @@ public class IXSRunningGame : RunningGameBase<Game, Player, Statistics>
         RejectButton.gameObject.SetActive(false);
         SurrenderButton.gameObject.SetActive(true);
         VictoryButton.gameObject.SetActive(false);
+        Gametype.gameObject.SetActive(true);
+        Turn.gameObject.SetActive(true);
         Focus.SetActive(infocus);
         game = gameparam;
 
@@ -36,6 +38,7 @@ public class IXSRunningGame : RunningGameBase<Game, Player, Statistics>
         if (game.MetaGameInfos.GameType == ddNet.BaseLogic.BaseModel.GameType.Challenge)
         {
             TimeLeft.gameObject.SetActive(false);
+            ActionPending.gameObject.SetActive(true);
             ActionPending.color = Color.cyan;
             ActionPending.text = ScriptLocalization.Get("Waiting for game to end");
             VictoryButton.gameObject.SetActive(false);
@@ -112,7 +115,7 @@ public class IXSRunningGame : RunningGameBase<Game, Player, Statistics>
     {
         if(game.MetaGameInfos.GameEnded)
 		{
-            SurrenderButton.gameObject.SetActive(true);
+            SurrenderButton.gameObject.SetActive(false);
             VictoryButton.gameObject.SetActive(false);
             return;
 		}
@@ -132,13 +135,14 @@ public class IXSRunningGame : RunningGameBase<Game, Player, Statistics>
         // against the local clock would skew the countdown.
         var timeComponents = new TimeSpan(ttofirstreach.ToUniversalTime().Ticks - ServerTimeHolder.Instance.Time.Ticks);
         // Once the deadline has passed, updatetime is cleared to stop further refreshes. The
-        // victory button replaces surrender only when the overdue player is someone else.
+        // victory button replaces surrender only when the overdue player is someone else, and
+        // never on a challenge row, which shows only its waiting message.
         if (timeComponents.TotalMilliseconds<0)
 		{
             TimeLeft.color = Color.red;
             updatetime = false;
             TimeLeft.text = ScriptLocalization.Get("Out of Time");
-            if (neededaction != ddNetIdentityManagervNext.Instance.ddNetId)
+            if (neededaction != ddNetIdentityManagervNext.Instance.ddNetId && game.MetaGameInfos.GameType != ddNet.BaseLogic.BaseModel.GameType.Challenge)
             {
                 SurrenderButton.gameObject.SetActive(false);
                 VictoryButton.gameObject.SetActive(true);

@@ -439,7 +439,7 @@ public class JsonNetSREncoder : BestHTTP.SignalR.JsonEncoders.IJsonEncoder
     /// All Always write the .NET type name for JSON objects and arrays(items within the array).
     /// This information is needed to deserialize the array.
     /// </summary>
-    private static Newtonsoft.Json.JsonSerializerSettings serializerSettings = new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.Auto };
+    private static Newtonsoft.Json.JsonSerializerSettings serializerSettings = new Newtonsoft.Json.JsonSerializerSettings() { TypeNameHandling = Newtonsoft.Json.TypeNameHandling.Auto, SerializationBinder = new Assets._DDNetLibs.Net.GameTypesBinder() };
 
     public string Encode(object obj)
     {

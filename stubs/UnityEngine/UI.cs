@@ -214,9 +214,9 @@ namespace UnityEngine.UI
             }
         }
 
-        public int selectionFocusPosition { get; set; }
+        public int selectionAnchorPosition { get; set; }
 
-        public void MoveTextEnd(bool shift) { selectionFocusPosition = value.Length; }
+        public void MoveTextEnd(bool shift) { if (!shift) selectionAnchorPosition = value.Length; }
 
         public bool isFocused { get { return EventSystems.EventSystem.current?.currentSelectedGameObject == gameObject; } }
 

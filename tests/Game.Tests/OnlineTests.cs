@@ -239,7 +239,8 @@ public class OnlineTests
     {
         SignIn("rik@example.org");
         var friend = OtherDevice("sue@example.org");
-        Accept(Invite(friend, "sue", "rik"));
+        var id = Invite(friend, "sue", "rik");
+        Accept(id);
         StartTests.Type("click RunningGame(Clone)/SurrenderButton", "wait 1", "click YesButton");
         PlatformTests.Until(() => StartTests.Type("screen").Contains("Gametype \"" + Term("SIMPLE_AI") + "\""));
         var output = StartTests.Type("screen");
@@ -247,6 +248,11 @@ public class OnlineTests
         Assert.Contains("Turn \"1 / ", output);
         Assert.Contains("TimeLeft \"" + Term("Time Left") + " ", output);
         Assert.DoesNotContain("KeyNotFoundException", output);
+        // Sue gives up too: the AIs play the game to its end, and its row offers no surrender.
+        Server.Invoke(friend, "ddNetGameIXSHub", "SurrenderGame", new[] { JToken.FromObject(new GuidSignal(id)) });
+        StartTests.Type("click RunningGames/BackButton", "wait 1.5", "click RunningButton");
+        PlatformTests.Until(() => StartTests.Type("screen").Contains("ActionPending \"" + Term("Game Ended") + "\""));
+        Assert.DoesNotContain("SurrenderButton", StartTests.Type("screen"));
     }
 
     [Fact]

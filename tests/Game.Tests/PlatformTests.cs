@@ -147,6 +147,7 @@ public class PlatformTests
         Assert.Contains("\"player_count_human\":\"0\",\"player_count_ai\":\"2\"", events[1]);
         Assert.Contains("resume", events[2]);
         Assert.Contains("\"end_reason\":", events[3]);
+        Assert.Matches("\"client_event_time\":\"\\d{4}-\\d{2}-\\d{2} \\d{2}:\\d{2}:\\d{2}", events[0]);
     }
 
     [Fact]
@@ -158,6 +159,11 @@ public class PlatformTests
         var game = OnlineGame();
         StartTests.Type("push " + game);
         Until(() => GameHolder.Instance.CurrentGameGuid == game);
+        // A notification of a game this account has no seat in opens nothing, and the match's moves still go out.
+        StartTests.Type("push " + Guid.NewGuid());
+        Until(() => MessageManager.Instance.AreQueuesEmpty() && TurnOrderController.Instance.InteractionAllowed);
+        StartTests.Type("click EndTurn");
+        Until(() => Scene.Server.FindGame(game).Game.TurnSteps.SelectMany(s => s.Actions).Any(m => m is ddNet.Logic.IXS.Messages.Messages.NotifyEndTurnMessage end && end.PlayerId == Me));
     }
 
     [Fact]

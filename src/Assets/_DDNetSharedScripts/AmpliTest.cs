@@ -21,8 +21,9 @@ namespace Assets._DDNetSharedScripts
 
             });
             request.AddField("event", data);
-            // Setting RawData here sets the body directly, alongside the event field added above.
-            request.RawData = Encoding.UTF8.GetBytes("api_key=" + apiKey);
+            // Setting RawData sets the body directly, in place of the event field added above, so
+            // the event goes in the body beside the api key.
+            request.RawData = Encoding.UTF8.GetBytes("api_key=" + apiKey + "&" + data);
             request.SetHeader("Content-Type", "application/x-www-form-urlencoded");
             request.Send();
         }

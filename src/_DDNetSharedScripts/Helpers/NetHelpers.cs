@@ -88,8 +88,8 @@ namespace _DDNetSharedScripts.Helpers
         public static Promise CheckForOpenGamesWhereItIsMyTurn()
         {
             
-            // On success the deferred is never resolved, only rejected on failure, so callers
-            // should not wait on Done.
+            // The deferred resolves once the count is set, with or without the notifications, and
+            // is rejected when the turn count fails.
             var def = new Deferred();
             MessageManager
                 .GameHub
@@ -105,12 +105,14 @@ namespace _DDNetSharedScripts.Helpers
                                                                                    && msg.Notification.GamePrefix == ddNetIdentityManagervNext.Instance.GamePrefix
                                                                                    && msg.Notification.MessageType == typeof(ddNet.BaseLogic.ddNetMessaging.NotifyCustomTwoPlayerGameCreated).FullName);
                         BaseManagerHolder.OnlinePlayManager.SetOpenOnlineGames(signal.Integer + notifyCount);
+                        def.Resolve();
 
                     }).Fail(() =>
                     {
                         // When the notification request fails, the count still updates, using the
                         // turn count alone.
                         BaseManagerHolder.OnlinePlayManager.SetOpenOnlineGames(signal.Integer);
+                        def.Resolve();
 
                     });
 

@@ -55,7 +55,7 @@ namespace Assets._DDNetSharedScripts.Amplitude
                 uid = CoreApplication.Instance.OAuthGate.UserDetails.UserId.ToString();
             }
             this.user_id = uid;
-            this.client_event_time = System.DateTime.UtcNow.ToLongTimeString();
+            this.client_event_time = System.DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
             this.client_upload_time = this.client_event_time;
             // The event id is a counter persisted on the device. It is read and then incremented,
             // so the ids go 0, 1, 2 across runs.

@@ -26,20 +26,32 @@ namespace Assets.Scripts.Commands.Requests
             {
                 MainGameScreenManager.Instance.SkipAnimations = false;
                 var hub = MessageManager.GameHub;
-                // The deferred resolves only inside the reply callback, and nothing rejects it if
-                // the server call fails.
+                // The deferred settles in the reply callback: rejected, with the blocker hidden, when
+                // the server call fails or the callback throws.
                 hub.Game(new GameSignal {GameId = gameid}).Done((reply =>
                 {
-                    // The setup step runs before the game is stored, so its changes are what the
-                    // menu reloads.
-                    AdditionalGameSetupStep(reply.Game);
-                    // The indexer assumes gameid is already in Games; a missing key throws inside
-                    // the callback.
-                    GameHolderBase<Game, Player, Statistics>.Instance.Games[gameid].Data = reply.Game;
-                    MenuScreenManagerBase<Game, Player, Statistics>.Instance.ReloadGame(GameHolderBase<Game, Player, Statistics>.Instance.Games[gameid].Data);
+                    try
+                    {
+                        // The setup step runs before the game is stored, so its changes are what the
+                        // menu reloads.
+                        AdditionalGameSetupStep(reply.Game);
+                        // The indexer assumes gameid is already in Games; a missing key throws inside
+                        // the callback.
+                        GameHolderBase<Game, Player, Statistics>.Instance.Games[gameid].Data = reply.Game;
+                        MenuScreenManagerBase<Game, Player, Statistics>.Instance.ReloadGame(GameHolderBase<Game, Player, Statistics>.Instance.Games[gameid].Data);
+                        LoadingBlockerManager.Instance.HideBlock();
+                        def.Resolve();
+                    }
+                    catch (Exception exception)
+                    {
+                        LoadingBlockerManager.Instance.HideBlock();
+                        def.Reject(exception);
+                    }
+                })).Fail(() =>
+                {
                     LoadingBlockerManager.Instance.HideBlock();
-                    def.Resolve();
-                }));
+                    def.Reject();
+                });
             }
             catch (Exception exception)
             {

@@ -327,6 +327,7 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
                 });
             }).Fail(s1 =>
             {
+                zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.HideBlock();
                 global::_DDNetLibs.Db.Log("AccessToken().Fail(() =>, PC/WP: " + s1);
                 def.Reject(s1);
             });

@@ -41,8 +41,8 @@ namespace RentaBex.AccountManagement.Samples.UI
         {
             this.uiPopupInputField.InputField.Select();
             this.uiPopupInputField.InputField.ActivateInputField();
-            this.uiPopupInputField.InputField.selectionFocusPosition = 0;
-            this.uiPopupInputField.InputField.MoveTextEnd(false);
+            this.uiPopupInputField.InputField.selectionAnchorPosition = 0;
+            this.uiPopupInputField.InputField.MoveTextEnd(true);
         }
     }
 }
