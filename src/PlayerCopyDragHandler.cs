@@ -143,9 +143,12 @@ public class PlayerCopyDragHandler : MonoBehaviour, IBeginDragHandler, IEndDragH
     public void OnEndDrag(PointerEventData eventData)
     {
         var scrollRect = GetComponentInParent<ScrollRect>();
-        // A copy dropped outside any slot is destroyed.
+        // A copy dropped outside any slot is destroyed; one that came from a slot leaves the setup.
         if (draggedObject.DragState == DragState.Dragging && draggedObject.dragsuccess == false)
         {
+            var droph = startParentTransform.GetComponent<PlayerDropHandler>();
+            if (droph != null)
+                NewGameManager._.SetPlayer(null, droph.SlotIndex);
             Destroy(draggedObject.gameObject);
             draggedObject = null;
         }

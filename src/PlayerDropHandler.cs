@@ -50,15 +50,16 @@ public class PlayerDropHandler : MonoBehaviour, IDropHandler
         }
         else if (PlayerCopyDragHandler.draggedObject != null)
         {
+            var copy = PlayerCopyDragHandler.draggedObject;
             SwitchContent(PlayerCopyDragHandler.draggedObject.gameObject);
             PlayerCopyDragHandler.draggedObject.DragSuccess(transform).Done(() =>
                                                     {
-                                                            // Checked again because the copy reference may have
-                                                            // been cleared before the tween finished.
-                                                            if (PlayerCopyDragHandler.draggedObject != null)
+                                                            // Checked again because the copy may have been
+                                                            // destroyed before the tween finished.
+                                                            if (copy != null)
                                                             {
-                                                                var button = PlayerCopyDragHandler.draggedObject.GetComponent<Button>();
-                                                                button.onClick.AddListener(() => NewGameManager._.PlayerClicked(PlayerCopyDragHandler.draggedObject.gameObject));
+                                                                var button = copy.GetComponent<Button>();
+                                                                button.onClick.AddListener(() => NewGameManager._.PlayerClicked(copy.gameObject));
                                                                 NewGameManager.Instance.SetPlayer(Content.GetComponent<MenuPlayer>(), SlotIndex);
                                                             }
                                                     });

@@ -84,6 +84,18 @@ public class MenuTests
     }
 
     [Fact]
+    public void ACopyCardDraggedOutOfItsSeatOrTappedThereLeavesTheSetup()
+    {
+        ToLobby();
+        StartTests.Type("drag \"Easy AI\" Seat2", "wait 1", "drag Seat2/PlayerCopyCard(Clone)(Clone) Players", "wait 1");
+        Assert.Null(NewGameManager.Instance.Players[1]);
+        // A later drag that ends outside a seat clears the dragged copy; the seat's copy still answers its tap.
+        var output = StartTests.Type("drag \"Medium AI\" Seat3", "wait 1", "drag \"Hard AI\" Players", "wait 1", "click Seat3/PlayerCopyCard(Clone)(Clone)", "wait 1");
+        Assert.DoesNotContain("Exception:", output);
+        Assert.Null(NewGameManager.Instance.Players[2]);
+    }
+
+    [Fact]
     public void TheParentalGateRefusesAWrongSumPassesARightOneAndCanBeSwitchedOff()
     {
         StartTests.ToMenu();
