@@ -99,17 +99,17 @@ public class zfTransformTweener : MonoBehaviour
 
         this.currentTransition = transitionname;
 
+        // Before a new tween starts, any earlier one is completed rather than left running on the
+        // same transform, and before the activation below, so an earlier Exit cannot hide it again.
+        if (tween != null)
+            tween.complete();
+
         // The object is activated before tweening so an entering object is visible while it moves.
         if(transitionname.Contains(Transition.TransitionState.Enter.ToString()))
             gameObject.SetActive(true);
 
         var t = GetComponent<Transform>();
         var data = TransitionDictionary[transitionname];
-
-        // Before a new tween starts, any earlier one is completed rather than left running on the
-        // same transform.
-        if (tween != null)
-            tween.complete();
 
         // Speed shortens every duration. For example, 0.5 s at Speed 2 takes 0.25 s.
         tween = Go.to(t, data.TransitionTime/zfTransitionQueueManager.Instance.Speed, new GoTweenConfig().localRotation(data.LocalRotation).localPosition(data.LocalPosition).vector3Prop("localScale", data.LocalScale).setEaseType(data.EaseType)

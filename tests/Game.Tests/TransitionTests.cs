@@ -54,12 +54,19 @@ public class TransitionTests
         board.SetActive(false);
         var tweener = board.AddComponent<zfTransformTweener>();
         tweener.Transitions.Add(new zfTransformData { TransitionName = "Enter", LocalRotation = Quaternion.identity, LocalPosition = new Vector3(0, 10, 0), LocalScale = Vector3.one });
+        tweener.Transitions.Add(new zfTransformData { TransitionName = "Exit", LocalRotation = Quaternion.identity, LocalScale = Vector3.one });
         board.SetActive(true);
         var done = false;
         tweener.StartTransition("Enter", () => done = true);
         Host.Run(1f);
         Assert.True(done);
         Assert.Equal(new Vector3(0, 10, 0), board.transform.localPosition);
+        // An Enter started while an Exit still runs leaves the object shown.
+        tweener.StartTransition("Exit");
+        Host.Run(0.1f);
+        tweener.StartTransition("Enter");
+        Host.Run(1f);
+        Assert.True(board.activeSelf);
     }
 
     [Fact]
