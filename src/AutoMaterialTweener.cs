@@ -36,14 +36,14 @@ public class AutoMaterialTweener : MonoBehaviour
         instanceTaken = true;
         DontDestroyOnLoad(gameObject);
 
-        // A length mismatch is only logged and the cycle still runs. Both arrays are indexed with
-        // the same colorindex.
+        // A length mismatch is only logged and the cycle still runs over the pairs that both arrays
+        // hold. Both arrays are indexed with the same colorindex.
         if (MultColors.Length != AddColors.Length)
         {
             Db.Log("Multcolor and Addcolors need to be of same length", null);
         }
 
-        if (MultColors.Length == 0)
+        if (MultColors.Length == 0 || AddColors.Length == 0)
             return;
 
         // Sets the initial colors
@@ -66,7 +66,7 @@ public class AutoMaterialTweener : MonoBehaviour
         // pair 1. With 3 pairs the order is 1, 2, 0, 1, and so on.
         colorindex++; // Increments the color index
 
-        if (colorindex >= MultColors.Length)
+        if (colorindex >= MultColors.Length || colorindex >= AddColors.Length)
         {
             colorindex = 0; //if at the end of the array, jumps to the start
         }

@@ -14,12 +14,15 @@ public class MenuPlayer : MonoBehaviour {
     public FriendInfo FriendInfo;
     public UnityEngine.UI.Text NameText;
     public UnityEngine.UI.RawImage Image;
+    private string imageUrl;
 
     public void Init(bool local, bool ai, int aiId, string name, FriendInfo friendInfo, string profilepicurl) {
         // The texture is set whenever the download finishes, which may be after the other fields
-        // have been set or a later Init has run.
+        // have been set; a download that a later Init has replaced is not shown.
+        imageUrl = profilepicurl;
         ProfileManagerBase.GetProfileImage(profilepicurl).Done(d => {
-            Image.texture = d;
+            if (imageUrl == profilepicurl)
+                Image.texture = d;
         });
 
         Local = local;

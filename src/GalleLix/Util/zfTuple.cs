@@ -32,8 +32,8 @@ namespace GalleLix.Util
         {
             var hash = 17;
 
-            hash = hash * 23 + item1.GetHashCode();
-            hash = hash * 23 + item2.GetHashCode();
+            hash = hash * 23 + (item1 == null ? 0 : item1.GetHashCode());
+            hash = hash * 23 + (item2 == null ? 0 : item2.GetHashCode());
 
             return hash;
         }
@@ -57,7 +57,7 @@ namespace GalleLix.Util
         /// </summary>
         public static bool operator ==(zfTuple<T1, T2> a, zfTuple<T1, T2> b)
         {
-            return a.item1.Equals(b.item1) && a.item2.Equals(b.item2);
+            return Equals(a.item1, b.item1) && Equals(a.item2, b.item2);
         }
 
         public static bool operator !=(zfTuple<T1, T2> a, zfTuple<T1, T2> b)
