@@ -11,6 +11,7 @@ public class zfUGUITweener : ITweener
     private string currentTransition;
 
     private GoTween Tween;
+    private Action tweenComplete;
 
     public GameObject GameObject
     {
@@ -108,12 +109,14 @@ public class zfUGUITweener : ITweener
         var data = TransitionDictionary[transitionname];
 
         // A running tween is stopped where it stands, and the new tween starts from the current
-        // layout.
+        // layout. Its caller is still told it is done, so a group waiting on it finishes.
         if (Tween != null && Tween.state == GoTweenState.Running)
         {
             Tween.pause();
             Tween.destroy();
+            if (tweenComplete != null) tweenComplete();
         }
+        tweenComplete = onComplete;
 
         Tween = Go.to(t, data.TransitionTime/zfTransitionQueueManager.Instance.Speed, new GoTweenConfig().localRotation(data.LocalRotation).localPosition(data.LocalPosition).vector3Prop("localScale", data.LocalScale)
                 .vector2Prop("anchorMin", data.AnchorMin).vector2Prop("anchorMax", data.AnchorMax).vector2Prop("anchoredPosition", data.AnchoredPosition)

@@ -105,6 +105,19 @@ public class TransitionTests
     }
 
     [Fact]
+    public void ContinueTappedWhileTheLobbySlidesInDoesNotHangTheQueue()
+    {
+        MenuTests.ToLobby();
+        StartTests.Type("drag \"Easy AI\" Seat2", "wait 1", "click ScoringSelectionController.Continue", "wait 1", "click MenuManager.StartGameClicked", "wait 10",
+            "click MenuButton", "wait 0.3", "click ToMainMenuButton", "wait 3", "click MenuManager.PlayClicked", "wait 1.5",
+            "click IXSNewGameManager.LocalClicked", "wait 0.7", "click ScoringSelectionController.Continue");
+        var done = false;
+        zfTransitionQueueManager.Instance.Play("ToLoadingScreen", () => done = true);
+        Host.Run(2f);
+        Assert.True(done);
+    }
+
+    [Fact]
     public void FixAllReferencesFindsACanvasGroupTweener()
     {
         StartTests.Load();
