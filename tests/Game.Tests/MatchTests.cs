@@ -80,6 +80,12 @@ public class MatchTests
             return copy.RoundScorings.Sum(card => ActionController.ScoreCard(card.Id, player, copy, null));
         })).ToList();
         Assert.True(points[1] > points[0]);
+        // A holder with an AI per seat makes a fresh one once it has cleared them.
+        AIHolder.Instance.CreateAIInstances = true;
+        AIHolder.Instance.SelectedAI(1, game, false);
+        AIHolder.Instance.ClearAIInstances();
+        StartTests.Type("wait 0.1");
+        Assert.True((IXSAIObject)AIHolder.Instance.SelectedAI(1, game, false) != null);
     }
 
     [Fact]

@@ -164,6 +164,7 @@ namespace Assets.Scripts.AIBehaveRuntime
             {
                 TrashMan.despawn(ex);
             }
+            AIInstances.Clear();
         }
     }
 }
