@@ -120,6 +120,9 @@ public class TutorialTests
         var output = StartTests.Type("drag Tile31(Clone) Map", "wait 3", "screen");
         Assert.Contains("Slot1\n          Tile31(Clone)", output);
         Assert.Contains("Text \"Tutorial_103\"", output);
+        // The checkpoint after the last chapter leaves for the menu and settles; one past it fails.
+        Assert.Equal(Promises.PromiseState.Resolved, new Assets.Scripts.Commands.DisplayStartTutorialCommand(4).Execute().State);
+        Assert.Equal(Promises.PromiseState.Rejected, new Assets.Scripts.Commands.DisplayStartTutorialCommand(5).Execute().State);
     }
 
     [Fact]

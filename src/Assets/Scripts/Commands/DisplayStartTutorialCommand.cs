@@ -20,7 +20,7 @@ namespace Assets.Scripts.Commands
     {
         /// <summary>
         /// Checkpoint to start: 0 is the intro, 1 to 3 resume from a checkpoint, 4 leaves to the
-        /// main menu; any other value sets nothing up.
+        /// main menu; any other value sets nothing up and fails the command.
         /// </summary>
         private int tutindex;
 
@@ -40,8 +40,7 @@ namespace Assets.Scripts.Commands
             TopPanelManager.Instance.ChangeState(GameState.InGame);
             try
             {
-                // The checks are independent ifs, so exactly one branch runs for 0 to 4 and none
-                // for other values.
+                // The checks are independent ifs, so exactly one branch runs for any value.
                 if(tutindex == 0)
                     StartIntroTut(deferred);
 
@@ -54,10 +53,15 @@ namespace Assets.Scripts.Commands
                 if (tutindex == 3)
                     StartFromCheckPoint3(deferred);
 
-                // Step 4 never resolves or rejects the deferred, so a caller waiting on the
-                // promise is left pending.
+                // Step 4 has no game to set up and resolves once the way to the menu has started.
                 if (tutindex == 4)
+                {
                     MainGameScreenManager.Instance.ToMainMenuClicked();
+                    deferred.Resolve();
+                }
+
+                if (tutindex < 0 || tutindex > 4)
+                    deferred.Reject(new ArgumentOutOfRangeException("tutindex"));
 
             }
             catch (Exception ex)
