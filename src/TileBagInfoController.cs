@@ -6,7 +6,7 @@ using UnityEngine;
 public class TileBagInfoController : zfMonoBehaviourSingleton<TileBagInfoController>
 {
 	[SerializeField] Transform content;
-	private List<Image> tiles;
+	private List<Image> tiles = new List<Image>();
 
 	public void Setup()
 	{
@@ -85,6 +85,11 @@ public class TileBagInfoController : zfMonoBehaviourSingleton<TileBagInfoControl
 
 	private void Clear()
 	{
+		// The overlays go with their tiles, so a tile the pool hands out again carries none.
+		foreach (var overlay in tiles)
+		{
+			Destroy(overlay.gameObject);
+		}
 		var remove = new List<GameObject>();
 		// Children are first collected into a separate list, so despawning them does not change
 		// the hierarchy while it is being iterated.

@@ -282,5 +282,7 @@ public class MoveTests
         Assert.Equal(phase, Game.GamePhase);
         Assert.Equal(saved, Newtonsoft.Json.JsonConvert.SerializeObject(Game.Players.Values.Select(p => new { p.Gold, p.AvailableTiles })));
         Assert.True(Game.Players[Game.PlayerGuidsSorted[1]].IsAI);
+        // Opened again, the tile bag holds one overlay a tile.
+        Assert.Equal(74, UnityEngine.Host.FindByPath("TileBagInfoController/content", false).GetComponentsInChildren<UnityEngine.UI.Image>().Count(i => i.name == "New Game Object"));
     }
 }
