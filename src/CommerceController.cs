@@ -243,6 +243,7 @@ public class CommerceController : zfMonoBehaviourSingleton<CommerceController>
 		if (shopPreviewToken != null)
 		{
 			TrashMan.despawn( shopPreviewToken ) ;
+			shopPreviewToken = null;
 		}
 		
 		dontBuyDialog.StartTransition("Exit");

@@ -18,6 +18,7 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton>
 	Guid otherPlayer;
 	int purchaseTileID;
 	bool activated;
+	Coroutine pulse;
 	
 	
 	/// <summary>
@@ -69,9 +70,10 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton>
 		activated = true;
 		button.interactable = true;
 		currentPlayer = playerId;
-		// Each activation starts another Pulse; while Active stays true these loops run side by
-		// side.
-		StartCoroutine( Pulse() );
+		// Each activation restarts the Pulse, so only one loop scales the button.
+		if (pulse != null)
+			StopCoroutine( pulse );
+		pulse = StartCoroutine( Pulse() );
 	}
 	
 	

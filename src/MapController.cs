@@ -396,6 +396,8 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
     public Promise HighlightIncomeTile(GameObject tileObject, Guid PlayerId, int gold, bool pan) {		
         Deferred def = new Deferred();
         float duration = ParameterHolder.Instance.GUIMovementDuration * 1.5f;
+        // The barrels' punches keep this length; duration grows to the resolve time below.
+        float punch = duration;
 
         List<Transform> barrels = new List<Transform>();
         foreach (MapIcon icon in MapIcons[tileObject]) {
@@ -413,7 +415,7 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
                 for (int i = 0; i < barrels.Count; i++) {
                     var barrel = barrels[i];
                     Run.After(delay, delegate() {
-                        Go.to(barrel, duration, new GoTweenConfig().scale(1.5f).setEaseType(GoEaseType.Punch));
+                        Go.to(barrel, punch, new GoTweenConfig().scale(1.5f).setEaseType(GoEaseType.Punch));
                         ShowIncomeEffekt(PlayerId, gold, barrel);
                     });
                     delay += duration * 0.5f;
@@ -433,7 +435,7 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
                 for (int i = 0; i < barrels.Count; i++) {
                     var barrel = barrels[i];
                     Run.After(delay, delegate() {
-                        Go.to(barrel, duration, new GoTweenConfig().scale(1.5f).setEaseType(GoEaseType.Punch));
+                        Go.to(barrel, punch, new GoTweenConfig().scale(1.5f).setEaseType(GoEaseType.Punch));
                         ShowIncomeEffekt(PlayerId, gold, barrel);
                     });
                     delay += duration * 0.5f;

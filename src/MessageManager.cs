@@ -31,7 +31,14 @@ public class MessageManager : ClientMessageManagerBase<Game, Player, Statistics,
 
     public void DisplayRequestEndTurn(Guid playerId, bool priority = false)
     {
-        TryDisplay(new DisplayRequestEndTurnCommand(playerId));
+        if (priority)
+        {
+            TryDisplay(new DisplayRequestEndTurnCommand(playerId));
+        }
+        else
+        {
+            TryInteraction(new DisplayRequestEndTurnCommand(playerId));
+        }
     }
 
     public void DisplayRequestPlaceTile(Guid playerId, int tileId, int xPos, int yPos, int orientation, bool priority = false)

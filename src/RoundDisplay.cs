@@ -18,6 +18,7 @@ public class RoundDisplay : MonoBehaviour
     [SerializeField] RectTransform[] incomeMarker;
 
     bool highlightMarkers;
+    Coroutine pulse;
 
     /// <summary>
     /// Gives each round panel a button that shows the scoring cards counted in that round; call
@@ -145,7 +146,9 @@ public class RoundDisplay : MonoBehaviour
 
         if (highlight)
         {
-            StartCoroutine(Pulse());
+            if (pulse != null)
+                StopCoroutine(pulse);
+            pulse = StartCoroutine(Pulse());
         }        
     }
 

@@ -145,9 +145,9 @@ public class ScoringInfo : MonoBehaviour
                        .onComplete(
                            a =>
                            {
-                               def.Resolve();
                                this.animate = false;
                                this.showing = show;
+                               def.Resolve();
                            }));
             });
 

@@ -12,7 +12,7 @@ public class TileViewController : zfMonoBehaviourSingleton<TileViewController>
 {
 	[SerializeField] private Image block;
 
-	private int currentLocalTile;
+	private int currentLocalTile = -1;
 	
 	// Start is called before the first frame update
 	void Start()
@@ -119,9 +119,10 @@ public class TileViewController : zfMonoBehaviourSingleton<TileViewController>
 		TileDragController drag = t2.GetComponent<TileDragController>();
 		drag.Setup(tileId, MapController.Instance.ViewPlayer);
 
+		// A preview cleared or replaced before then takes no highlights.
 		Run.After(ParameterHolder.Instance.GUIMovementDuration, () =>
 		{
-			if (GameHolder._.GetCurrentGameData().Data.GamePhase != GamePhase.Construction)
+			if (currentLocalTile == tileId && GameHolder._.GetCurrentGameData().Data.GamePhase != GamePhase.Construction)
 			{
 				MapController.Instance.PrepareSlots(drag, true);
 			}

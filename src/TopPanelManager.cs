@@ -279,11 +279,12 @@ public class TopPanelManager : zfMonoBehaviourSingleton<TopPanelManager> {
                     timer.gameObject.SetActive(false);
                     SetVictoryState(false);
                     
-                    // The skip button appears two time units after calculation starts, even if the
-                    // state has moved on by then.
+                    // The skip button appears two time units after calculation starts, if the
+                    // state is still calculation by then.
                     Run.After(2, () =>
                     {
-                        SetSkipState(true);
+                        if (State == GameState.Calculation)
+                            SetSkipState(true);
                     });
                 }
                 break;
