@@ -31,7 +31,6 @@ using JWT.Algorithms;
 using JWT.Serializers;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Newtonsoft.Json.Serialization;
 
 namespace Server
 {
@@ -74,7 +73,7 @@ namespace Server
         private readonly JsonSerializer serializer = JsonSerializer.Create(new JsonSerializerSettings
         {
             TypeNameHandling = TypeNameHandling.Auto,
-            SerializationBinder = new GameTypesOnly(),
+            SerializationBinder = new GameTypesBinder(),
         });
         private HttpListener listener;
         private Timer clock;
@@ -463,19 +462,6 @@ namespace Server
         }
 
         /// <summary>Reads only the game's own types (and the framework's) from $type names a client sends.</summary>
-        private class GameTypesOnly : DefaultSerializationBinder
-        {
-            public override Type BindToType(string assemblyName, string typeName)
-            {
-                var type = base.BindToType(assemblyName, typeName);
-                if (type.Assembly != typeof(ddNetMessageBase).Assembly && type.Assembly != typeof(object).Assembly)
-                {
-                    throw new JsonSerializationException("type not allowed: " + typeName);
-                }
-                return type;
-            }
-        }
-
         private object Dispatch(string name, HubCall call)
         {
             var account = call.Account;
