@@ -121,28 +121,26 @@ public class ResetPasswordManager : zfMonoBehaviourSingleton<ResetPasswordManage
         var code = CodeTextField.text;
         var password = PasswordTextField.text;
         var repeat = RepeatTextField.text;
-        // Despite its name, err stays true only when every check passes and is cleared by any
-        // failure.
-        bool err = true;
+        bool valid = true;
         if(code == string.Empty)
         {
             CodeLabel.color = Color.red;
-            err = false;
+            valid = false;
         }
         if(password == string.Empty)
         {
             PasswordLabel.color = Color.red;
-            err = false;
+            valid = false;
         }
         // An empty password also marks the repeat field, so both labels turn red together rather
         // than the repeat passing on two empty strings.
         if(password == string.Empty || repeat != password)
         {
             RepeatLabel.color = Color.red;
-            err = false;
+            valid = false;
         }
 
-        if(err)
+        if(valid)
         {
             Step2Tweener.StartTransition("Exit");
             zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.ShowBlock(I2.Loc.ScriptLocalization.Get("Resetting password..."));
