@@ -105,7 +105,7 @@ namespace Assets._DDNetLibs.Net.SignalRHubs
                     game.TurnSteps = JsonHelper.Deserialize<List<TurnStep>>(game.SerializedTurnSteps);
                     // The concrete TAdditionalGameData is needed because the deserializer needs a
                     // real type, not the interface.
-                    game.AdditionalGameData = (IAdditionalGameData)JsonHelper.Deserialize<TAdditionalGameData>(game.SerializedAdditionalGameData);
+                    game.AdditionalGameData = JsonHelper.Deserialize<TAdditionalGameData>(game.SerializedAdditionalGameData);
                 }
                 catch (Exception e)
                 {

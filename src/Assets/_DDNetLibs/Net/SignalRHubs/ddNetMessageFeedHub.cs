@@ -281,7 +281,7 @@ namespace Assets._DDNetLibs.Net.SignalRHubs
                     }
 
 
-                    var deserms = JsonHelper.Deserialize((JToken)msg, type);
+                    var deserms = JsonHelper.Deserialize(msg, type);
                     zfMonoBehaviourSingleton<LPManager>._.HandleMessage(deserms);
 
                 }
@@ -322,7 +322,7 @@ namespace Assets._DDNetLibs.Net.SignalRHubs
                     }
 
 
-                    var deserms = JsonHelper.Deserialize((JToken)msg, type);
+                    var deserms = JsonHelper.Deserialize(msg, type);
                     zfMonoBehaviourSingleton<LPManager>._.HandleMessage(deserms);
 
                 }
