@@ -23,8 +23,8 @@ public class IXSSmallProfile : SmallProfileManager
             // The message is not passed through localization, unlike the button label.
             const string message = "An error occured";
             zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.ShowBlock(message,
-                ScriptLocalization.Get("Ok"), action: new Action(() =>
-                    zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.HideBlock()));
+                ScriptLocalization.Get("Ok"), action: () =>
+                    zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.HideBlock());
         });
     }
 
@@ -40,8 +40,8 @@ public class IXSSmallProfile : SmallProfileManager
         {
             const string message = "An error occured";
             zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.ShowBlock(message,
-                ScriptLocalization.Get("Ok"), action: new Action(() =>
-                    zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.HideBlock()));
+                ScriptLocalization.Get("Ok"), action: () =>
+                    zfMonoBehaviourSingleton<LoadingBlockerManager>.Instance.HideBlock());
 		});
     }
 }
