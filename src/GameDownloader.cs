@@ -112,7 +112,7 @@ public class GameDownloader : MonoBehaviour
         }
 
         // FromDev picks the backend. Only a successful response's text is saved.
-        var req = new HTTPRequest(new Uri(blob), (r,x)=> { if (x != null && x.IsSuccess) SaveGameFromJsonToLocalDir(x.DataAsText); }).Send();
+        new HTTPRequest(new Uri(blob), (r,x)=> { if (x != null && x.IsSuccess) SaveGameFromJsonToLocalDir(x.DataAsText); }).Send();
     }
 
     [ContextMenu("ShowReplay")]
