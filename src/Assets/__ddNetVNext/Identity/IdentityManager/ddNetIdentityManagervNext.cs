@@ -444,7 +444,7 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
 
         /// <summary>
         /// Prompts for credentials when none are held, else logs in with them and then reruns
-        /// AccessToken to return the fresh token; the 7 passed to ShowBlock is kept as given.
+        /// AccessToken to return the fresh token.
         /// </summary>
         private void AquireAccessTokenByUserCredentialsDoWork_PCWP(Deferred<string> def)
         {
