@@ -1,6 +1,6 @@
 // Stand-in for the BestHTTP plugin's SignalR Core authentication seam (BestHTTP.SignalRCore), as the
-// client's vNext HeaderAuthenticator implements it, and for the namespaces that the client imports
-// without using a type from them (BestHTTP.WebSocket, BestHTTP.SignalR.RawWebSocket).
+// client's vNext HeaderAuthenticator implements it, and for the namespace that the client imports
+// without using a type from it (BestHTTP.SignalR.RawWebSocket).
 
 namespace BestHTTP.SignalRCore
 {
@@ -18,13 +18,6 @@ namespace BestHTTP.SignalRCore
         void StartAuthentication();
 
         void PrepareRequest(HTTPRequest request);
-    }
-}
-
-namespace BestHTTP.WebSocket
-{
-    internal static class NamespaceOnly
-    {
     }
 }
 
