@@ -196,8 +196,7 @@ public class IXSRunningGame : RunningGameBase<Game, Player, Statistics>
         SetVisibilityAdditionalElements(false);
         AddAdditionalInfo(invitenotification.AdditionalGameData);
 
-        var creatorguid = invitenotification.CreatorPicture;
-        ProfileManagerBase.GetProfileImage(creatorguid).Done(texture =>
+        ProfileManagerBase.GetProfileImage(invitenotification.CreatorPicture).Done(texture =>
         {
             OpponentRawImage.texture = texture;
         });
