@@ -239,7 +239,7 @@ namespace Assets.__ddNetVNext.Identity.IdentityManager
         public Promise<string> RegisterOrLogin()
         {
             Deferred<string> def = new Deferred<string>();
-            RegisterOrLogin_Asmodee().Done((asmoerror) =>
+            RegisterOrLogin_Asmodee().Done((asmodeeEmail) =>
             {
                 if (PlayerPrefs.HasKey(playerPrefsToken))
                 {
