@@ -100,7 +100,7 @@ namespace Assets._DDNetSharedScripts.Amplitude
             this.device_brand = SystemInfo.deviceModel;
             this.device_manufacturer = SystemInfo.deviceModel;
             this.device_type = SystemInfo.deviceModel;
-            // Holds "null" until the GetLocalIPAddress coroutine has stored an address.
+            // Holds "null" until the GetExternalIPAddress coroutine has stored an address.
             this.ip = PlayerPrefs.GetString("ipadress", "null");
             this.language = Application.systemLanguage.ToString();
             this.platform = Application.platform.ToString();
@@ -147,7 +147,7 @@ namespace Assets._DDNetSharedScripts.Amplitude
             event_properties["unity_sdk_version"] = "3.0.1";
         }
 
-        public static IEnumerator GetLocalIPAddress()
+        public static IEnumerator GetExternalIPAddress()
         {
 
             WWW myExtIPWWW = new WWW("http://checkip.dyndns.org");

@@ -115,7 +115,7 @@ namespace Assets._DDNetSharedScripts.Amplitude
             // session_id is Unix seconds at start. For example, 1700000000.5 seconds becomes
             // "1700000000". The int cast overflows after the year 2038.
             TimeSpan t = DateTime.UtcNow - new DateTime(1970, 1, 1);
-            StartCoroutine(AmplitudeEventBase.GetLocalIPAddress());
+            StartCoroutine(AmplitudeEventBase.GetExternalIPAddress());
             session_id = ((int)t.TotalSeconds).ToString();
             startsessiontime = System.DateTime.Now;
             startfocustime = System.DateTime.Now;
