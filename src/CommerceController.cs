@@ -538,7 +538,7 @@ public class CommerceController : zfMonoBehaviourSingleton<CommerceController>
 		
 		// Tutorial 2, step 12 moves on only when prices are exactly 2, 2 and unpriced, so at least
 		// three counters must exist.
-		if (MainGameScreenManager.Instance.Tutorial == 2 &&
+		if (MainGameScreenManager.Instance.Tutorial == (int)TutorialHelper.TutorialType.Scoring &&
 			MainGameScreenManager.instance.TutorialStep == 12)
 		{
 			List<int> prices = new List<int>();

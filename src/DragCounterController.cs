@@ -341,7 +341,7 @@ public class DragCounterController : MonoBehaviour, IBeginDragHandler, IDragHand
     public void OnBeginDrag(PointerEventData eventData)
     {
         // In tutorial 2 dragging works only at step 12.
-        if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == 2 &&
+        if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == (int)TutorialHelper.TutorialType.Scoring &&
             zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.TutorialStep != 12)
         {
             return;
@@ -358,7 +358,7 @@ public class DragCounterController : MonoBehaviour, IBeginDragHandler, IDragHand
 
     public void OnDrag(PointerEventData eventData)
     {
-        if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == 2 &&
+        if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == (int)TutorialHelper.TutorialType.Scoring &&
             zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.TutorialStep != 12)
         {
             return;
@@ -420,7 +420,7 @@ public class DragCounterController : MonoBehaviour, IBeginDragHandler, IDragHand
 
     public void OnEndDrag(PointerEventData eventData)
     {
-        if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == 2 &&
+        if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == (int)TutorialHelper.TutorialType.Scoring &&
             zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.TutorialStep != 12)
         {
             return;

@@ -116,7 +116,7 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton>
 		
 		if (data.Data.GamePhase == GamePhase.SetPrice)
 		{
-			if (MainGameScreenManager.Instance.Tutorial == 2)
+			if (MainGameScreenManager.Instance.Tutorial == (int)TutorialHelper.TutorialType.Scoring)
 			{
 				if (MainGameScreenManager.Instance.TutorialStep == 13)
 				{
@@ -160,7 +160,7 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton>
 				{
 					TileDragController.draggedObject.Purchase().Done(() =>
 					{
-						if (MainGameScreenManager.Instance.Tutorial == 2)
+						if (MainGameScreenManager.Instance.Tutorial == (int)TutorialHelper.TutorialType.Scoring)
 						{
 							TutorialHelper.Instance.AdvanceTutorial(false);
 						}
@@ -175,7 +175,7 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton>
 				}
 				else
 				{
-					if (MainGameScreenManager.Instance.Tutorial == 2)
+					if (MainGameScreenManager.Instance.Tutorial == (int)TutorialHelper.TutorialType.Scoring)
 					{
 						// Tutorial purchase with no tile restores the flag and returns without
 						// deactivating, so the player can retry.
@@ -205,7 +205,7 @@ public class EndTurnButton : zfMonoBehaviourSingleton<EndTurnButton>
 			{
 				TileSlotController.Instance.Confirm().Done(() =>
 				{
-					if (MainGameScreenManager.Instance.Tutorial == 1 || MainGameScreenManager.Instance.Tutorial == 2)
+					if (MainGameScreenManager.Instance.Tutorial == (int)TutorialHelper.TutorialType.Placement || MainGameScreenManager.Instance.Tutorial == (int)TutorialHelper.TutorialType.Scoring)
 					{
 						TutorialHelper.Instance.AdvanceTutorial( false );
 					}

@@ -248,7 +248,7 @@ class MainGameScreenManager : IMainGameScreenManagerBase<MainGameScreenManager,G
 			// only for the final step of tutorial type 3.
 			string Identifier = Tutorial.ToString() + TutorialStep.ToString("00");
 			AmplitudeManager.Instance.SendAmplitudeEvent(new Tutorial_Step("Tutorial_" + Identifier,
-				Identifier, "completed", (Tutorial == 3 && TutorialStep == TutorialHelper.Step_Tutorial4_LastStep).ToString()));
+				Identifier, "completed", (Tutorial == (int)TutorialHelper.TutorialType.Finishing && TutorialStep == TutorialHelper.Step_Tutorial4_LastStep).ToString()));
 		}
 		if (Tutorial == (int)TutorialHelper.TutorialType.Basic) {
 			switch (TutorialStep) {

@@ -40,7 +40,7 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
     }
 
     private void Dragged() {
-        if(MainGameScreenManager.Instance.Tutorial == 0 && MainGameScreenManager.Instance.TutorialStep == 5)
+        if(MainGameScreenManager.Instance.Tutorial == (int)TutorialHelper.TutorialType.Basic && MainGameScreenManager.Instance.TutorialStep == 5)
             TutorialHelper.Instance.AdvanceTutorial(true);
     }   
 

@@ -110,7 +110,7 @@ public class MapZoom : zfMonoBehaviourSingleton<MapZoom>
         UpdateZoom();
 
         // Any zoom during tutorial 0, step 4 advances the tutorial.
-        if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == 0 && zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.TutorialStep == 4)
+        if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == (int)TutorialHelper.TutorialType.Basic && zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.TutorialStep == 4)
             zfMonoBehaviourSingleton<TutorialHelper>.Instance.AdvanceTutorial(true);
 	
     }
@@ -124,7 +124,7 @@ public class MapZoom : zfMonoBehaviourSingleton<MapZoom>
         }
         UpdateZoom();
 
-        if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == 0 && zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.TutorialStep == 4)
+        if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == (int)TutorialHelper.TutorialType.Basic && zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.TutorialStep == 4)
             zfMonoBehaviourSingleton<TutorialHelper>.Instance.AdvanceTutorial(true);
 
     }

@@ -177,7 +177,7 @@ public class ScoringController : zfMonoBehaviourSingleton<ScoringController>
 
                     if (infos.Contains(i) && !primeInteract)
                     {
-                        if (MainGameScreenManager.Instance.Tutorial == 3 && MainGameScreenManager.Instance.TutorialStep == 5)
+                        if (MainGameScreenManager.Instance.Tutorial == (int)TutorialHelper.TutorialType.Finishing && MainGameScreenManager.Instance.TutorialStep == 5)
                         {
                             TutorialHelper.Instance.AdvanceTutorial(false);
                         }
@@ -201,7 +201,7 @@ public class ScoringController : zfMonoBehaviourSingleton<ScoringController>
                         // In this tutorial step, each card opened once is dropped from the list;
                         // that also ends its tutorial pulse, and opening the last one advances the
                         // tutorial.
-                        if (MainGameScreenManager.Instance.Tutorial == 3 && MainGameScreenManager.Instance.TutorialStep == 3)
+                        if (MainGameScreenManager.Instance.Tutorial == (int)TutorialHelper.TutorialType.Finishing && MainGameScreenManager.Instance.TutorialStep == 3)
                         {
                             if(tutorialScorings != null)
                             {

@@ -42,7 +42,7 @@ public class ScrollInfoController : zfMonoBehaviourSingleton<ScrollInfoControlle
         }
 
         // Tutorial value 0 disables the tooltip.
-        if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == 0)
+        if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == (int)TutorialHelper.TutorialType.Basic)
         {
             return;
         }
@@ -122,7 +122,7 @@ public class ScrollInfoController : zfMonoBehaviourSingleton<ScrollInfoControlle
 
         // Closing the tooltip is what moves tutorial 3 forward; this runs even when the hide
         // itself was skipped.
-        if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == 3)
+        if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == (int)TutorialHelper.TutorialType.Finishing)
         {
             zfMonoBehaviourSingleton<TutorialHelper>.Instance.AdvanceTutorial(false);
         }

@@ -79,7 +79,7 @@ public class TileBagInfoController : zfMonoBehaviourSingleton<TileBagInfoControl
 		Go.to(transform.GetComponent<RectTransform>(), ParameterHolder.Instance.GUIMovementDuration, new GoTweenConfig()
 			.vector2Prop("anchoredPosition", new Vector2(280, 41.24f), false)
 			.onComplete((tween) => GetComponent<CanvasGroup>().alpha = 0));
-		if (MainGameScreenManager.Instance.Tutorial == 2 && MainGameScreenManager.Instance.TutorialStep == 25)
+		if (MainGameScreenManager.Instance.Tutorial == (int)TutorialHelper.TutorialType.Scoring && MainGameScreenManager.Instance.TutorialStep == 25)
 			TutorialHelper.Instance.AdvanceTutorial(false);
 	}
 

@@ -268,7 +268,7 @@ public class TileDragController : MonoBehaviour, IBeginDragHandler, IDragHandler
 
 		} else if(game.Data.GamePhase == GamePhase.Construction) {
 
-			if(MainGameScreenManager.Instance.Tutorial == 1 && snapDrop != null)
+			if(MainGameScreenManager.Instance.Tutorial == (int)TutorialHelper.TutorialType.Placement && snapDrop != null)
 				return;
 
 
@@ -340,7 +340,7 @@ public class TileDragController : MonoBehaviour, IBeginDragHandler, IDragHandler
 		// instead of dragging.
 		if(DragState == DragState.NoLongClick) {
 			return;
-		} else if (MainGameScreenManager.Instance.Tutorial == 1 && snapDrop != null) {
+		} else if (MainGameScreenManager.Instance.Tutorial == (int)TutorialHelper.TutorialType.Placement && snapDrop != null) {
 			SnapToDrop();
 		} else if(DragState == DragState.TriggerDist) {
 			Vector3 dist = Input.mousePosition - startMousePosition;
@@ -600,7 +600,7 @@ public class TileDragController : MonoBehaviour, IBeginDragHandler, IDragHandler
 	}
 
 	public void PlaceTile(int xPos, int yPos) {
-		if(MainGameScreenManager.Instance.Tutorial == 1)
+		if(MainGameScreenManager.Instance.Tutorial == (int)TutorialHelper.TutorialType.Placement)
 			return;
 		// The view coordinates are shifted by 18 and y is flipped before sending; for example xPos
 		// 2, yPos 3 is sent as x 20, y 15.
@@ -631,7 +631,7 @@ public class TileDragController : MonoBehaviour, IBeginDragHandler, IDragHandler
 			snapDrop.SetLegalOrientations(this);
 			snapDrop.SetNextOrientation(this);
 
-			if(MainGameScreenManager.Instance.Tutorial == 1) {
+			if(MainGameScreenManager.Instance.Tutorial == (int)TutorialHelper.TutorialType.Placement) {
 				if(MainGameScreenManager.Instance.TutorialStep == 4) {
 					zfMonoBehaviourSingleton<TutorialHelper>.Instance.AdvanceTutorial(false);
 				}

@@ -250,7 +250,7 @@ public class TileSlotController : zfMonoBehaviourSingleton<TileSlotController>
 		for (int i = 0; i < slots.Length; i++)
 		{
 			// In the first tutorial only the slot used by the current step is made draggable.
-			if (MainGameScreenManager.Instance.Tutorial == 1)
+			if (MainGameScreenManager.Instance.Tutorial == (int)TutorialHelper.TutorialType.Placement)
 			{
 				if (MainGameScreenManager.Instance.TutorialStep == 2 && i != 0)
 				{
@@ -318,7 +318,7 @@ public class TileSlotController : zfMonoBehaviourSingleton<TileSlotController>
 			EndTurnButton.Instance.Deactivate();
 		}
 
-		if (MainGameScreenManager.Instance.Tutorial == 1 && MainGameScreenManager.Instance.TutorialStep == 3)
+		if (MainGameScreenManager.Instance.Tutorial == (int)TutorialHelper.TutorialType.Placement && MainGameScreenManager.Instance.TutorialStep == 3)
 		{
 			TutorialHelper.Instance.AdvanceTutorial(false);
 		}

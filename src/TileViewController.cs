@@ -87,7 +87,7 @@ public class TileViewController : zfMonoBehaviourSingleton<TileViewController>
 			}
 		}));
 
-		if (MainGameScreenManager.Instance.Tutorial == 2 && MainGameScreenManager.instance.TutorialStep == 8)
+		if (MainGameScreenManager.Instance.Tutorial == (int)TutorialHelper.TutorialType.Scoring && MainGameScreenManager.instance.TutorialStep == 8)
 		{
 			TutorialHelper.Instance.AdvanceTutorial(false);
 		}
@@ -141,7 +141,7 @@ public class TileViewController : zfMonoBehaviourSingleton<TileViewController>
 			Clear();
 		}));
 
-		if (MainGameScreenManager.Instance.Tutorial == 2 && MainGameScreenManager.instance.TutorialStep == 9)
+		if (MainGameScreenManager.Instance.Tutorial == (int)TutorialHelper.TutorialType.Scoring && MainGameScreenManager.instance.TutorialStep == 9)
 		{
 			TutorialHelper.Instance.AdvanceTutorial(false);
 		}

@@ -25,7 +25,7 @@ namespace Assets.Scripts.Commands.Display
         {
             var ai = AIFor(playerId);
             // In tutorial step 2 the lesson scripts the computer's purchases.
-            if (ai != null && zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial != 2)
+            if (ai != null && zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial != (int)TutorialHelper.TutorialType.Scoring)
                 ai.DoPurchasePhase(CurrentGame.Data, zfMonoBehaviourSingleton<MessageManager>.Instance, playerId);
             else if (IsActive(playerId))
             {

@@ -37,7 +37,7 @@ namespace Assets.Scripts.Commands.Display
                     var playernumber = data.Data.PlayerGuidsSorted.IndexOf(this.playerId);
                     // Tutorial step 2 uses fixed prices so the scripted lesson always plays out
                     // the same way.
-                    if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == 2)
+                    if (zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Tutorial == (int)TutorialHelper.TutorialType.Scoring)
                     {
                         zfMonoBehaviourSingleton<MessageManager>.Instance.RequestSetPrice(playerId,
                             new List<int> { 2, -1, 2 });
