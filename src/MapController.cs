@@ -68,7 +68,7 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
         for (int i = 0; i < tiles.Length; i++) {
             var tileId = tiles[i];
             // 0xff marks an empty entry and is skipped.
-            if(tileId == 0xff) continue;
+            if(tileId == Player.NoTile) continue;
 
             LandscapeTile tile = game.Data.LandscapeTiles[tileId];
 
@@ -97,7 +97,7 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
         if(MainGameScreenManager.Instance.ActiveLocalPlayer == playerId) {
             foreach (var tileOrder in tilePlacementOrders) {
                 var tileId = tileOrder.Value;
-                if(tileId == 0xff) continue;
+                if(tileId == Player.NoTile) continue;
 
                 LandscapeTile tile = game.Data.LandscapeTiles[tileId];
 
@@ -224,7 +224,7 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
         // placement key is row * 37 + column, so (20,16) gives 16 * 37 + 20 = 612.
         int posX = (int)newTilePos.x + 18;
         int posY = (int)newTilePos.y * -1 + 18;
-        int tilePosition = posY * 37 + posX;
+        int tilePosition = posY * Player.BoardSize + posX;
 
         int tileId = control.TileID;
         // The shared game data is changed in place, so later lookups by tile id (GetTileObject,

@@ -18,10 +18,10 @@ public class TileRoadTester : MonoBehaviour {
         Player player = gameData.Players[gameData.PlayerOrder[PlayerIndex]];
 
         //Define the offset to receive from the given tile
-        int left = tile.Coordinate.Y * 37 + tile.Coordinate.X - 1;
-        int right = tile.Coordinate.Y * 37 + tile.Coordinate.X + 1;
-        int up = (tile.Coordinate.Y - 1) * 37 + tile.Coordinate.X;
-        int bottom = (tile.Coordinate.Y + 1) * 37 + tile.Coordinate.X;
+        int left = tile.Coordinate.Y * Player.BoardSize + tile.Coordinate.X - 1;
+        int right = tile.Coordinate.Y * Player.BoardSize + tile.Coordinate.X + 1;
+        int up = (tile.Coordinate.Y - 1) * Player.BoardSize + tile.Coordinate.X;
+        int bottom = (tile.Coordinate.Y + 1) * Player.BoardSize + tile.Coordinate.X;
 
         //Check the surrounding tiles
         TileController.CheckCastleConnection(player, gameData, up, Position.Up, tile);
