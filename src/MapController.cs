@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using ddNet.Logic.IXS.Controller;
 using ddNet.Logic.IXS.Model;
 using UnityEngine;
 using UnityEngine.Events;
@@ -80,7 +81,7 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
             // tile sits at local (0,0) and flips Y because board Y grows downward while UI Y grows
             // upward. Example: coordinate (20,16) becomes (2,2), drawn at (512,512) with mapScale
             // 256.
-            Vector2 newTilePos = new Vector2(tile.Coordinate.X - 18, (tile.Coordinate.Y - 18) * -1);
+            Vector2 newTilePos = new Vector2(tile.Coordinate.X - TileController.Centre, (tile.Coordinate.Y - TileController.Centre) * -1);
             RectTransform tileRect = tileObject.GetComponent<RectTransform>();
             tileRect.anchoredPosition = newTilePos * MapController.mapScale;          
             TileDragController tileDrag = tileObject.GetComponent<TileDragController>();
@@ -105,7 +106,7 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
                 tileObject.transform.SetParent(TileHolder);
                 tileObject.transform.localScale = Vector3.one;
                 tileObject.transform.localEulerAngles = Vector3.forward * 90 * tile.Orientation;
-                Vector2 newTilePos = new Vector2(tile.Coordinate.X - 18, (tile.Coordinate.Y - 18) * -1);
+                Vector2 newTilePos = new Vector2(tile.Coordinate.X - TileController.Centre, (tile.Coordinate.Y - TileController.Centre) * -1);
                 RectTransform tileRect = tileObject.GetComponent<RectTransform>();
                 tileRect.anchoredPosition = newTilePos * MapController.mapScale;
                 TileDragController tileDrag = tileObject.GetComponent<TileDragController>();
@@ -222,8 +223,8 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
 
         // Inverse of the mapping used in SetupMap: local (2,2) becomes board (20,16), and the
         // placement key is row * 37 + column, so (20,16) gives 16 * 37 + 20 = 612.
-        int posX = (int)newTilePos.x + 18;
-        int posY = (int)newTilePos.y * -1 + 18;
+        int posX = (int)newTilePos.x + TileController.Centre;
+        int posY = (int)newTilePos.y * -1 + TileController.Centre;
         int tilePosition = posY * Player.BoardSize + posX;
 
         int tileId = control.TileID;
@@ -376,7 +377,7 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
         var game = GameHolderBase<Game, Player, Statistics>.Instance.GetCurrentGameData();
 
         Coordinate tileCoordinate = game.Data.LandscapeTiles[tile].Coordinate;
-        Vector2 position = new Vector2(tileCoordinate.X - 18, (tileCoordinate.Y - 18) * -1);
+        Vector2 position = new Vector2(tileCoordinate.X - TileController.Centre, (tileCoordinate.Y - TileController.Centre) * -1);
         GameObject tileObject = Map[position];
 
         return tileObject;
@@ -525,7 +526,7 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
         length = lowestX - highestX;
         height = lowestY - highestY;
 
-        return new Vector2((length*0.5f)+highestX-18, ((height*0.5f)+highestY-18)*-1);
+        return new Vector2((length*0.5f)+highestX-TileController.Centre, ((height*0.5f)+highestY-TileController.Centre)*-1);
     } 
 
     /// <summary>
@@ -548,7 +549,7 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
             squareCenter.anchoredPosition = centerPosition * MapController.mapScale;
             for (int i = 0; i < tileIDs.Count; i++) {                
                 Coordinate tileCoordinate = game.Data.LandscapeTiles[tileIDs[i]].Coordinate;
-                Vector2 newTilePos = new Vector2(tileCoordinate.X - 18, (tileCoordinate.Y - 18) * -1);
+                Vector2 newTilePos = new Vector2(tileCoordinate.X - TileController.Centre, (tileCoordinate.Y - TileController.Centre) * -1);
                 GameObject tileObject = Map[newTilePos];
                 tileObject.transform.SetParent(squareCenter);
             }
@@ -631,7 +632,7 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
             for (int i = 0; i < tileIDs.Count; i++) {
                 var tileData = game.Data.LandscapeTiles[tileIDs[i]];
                 Coordinate tileCoordinate = tileData.Coordinate;
-                Vector2 newTilePos = new Vector2(tileCoordinate.X - 18, (tileCoordinate.Y - 18) * -1);
+                Vector2 newTilePos = new Vector2(tileCoordinate.X - TileController.Centre, (tileCoordinate.Y - TileController.Centre) * -1);
                 GameObject tileObject = Map[newTilePos];
                 // Regions animate spawned copies rather than the tiles themselves, so the board
                 // stays in place and only the copies are despawned with the holder.
@@ -676,7 +677,7 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
 
         LandscapeTile tile = game.Data.LandscapeTiles[scrollTileId];
         Coordinate scrollCoordinate = tile.Coordinate;
-        Vector2 newTilePos = new Vector2(scrollCoordinate.X - 18, (scrollCoordinate.Y - 18) * -1);
+        Vector2 newTilePos = new Vector2(scrollCoordinate.X - TileController.Centre, (scrollCoordinate.Y - TileController.Centre) * -1);
         GameObject tileObject = Map[newTilePos];
 
         MapIcon[] scrollIcons = MapIcons[tileObject];
@@ -704,7 +705,7 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
                 for (int i = 0; i < tileIDs.Count; i++) {
                     var tileData = game.Data.LandscapeTiles[tileIDs[i]];
                     Coordinate tileCoordinate = tileData.Coordinate;
-                    Vector2 newTilePos2 = new Vector2(tileCoordinate.X - 18, (tileCoordinate.Y - 18) * -1);
+                    Vector2 newTilePos2 = new Vector2(tileCoordinate.X - TileController.Centre, (tileCoordinate.Y - TileController.Centre) * -1);
                     GameObject tileObject2 = Map[newTilePos2];
                     var fxCopy = TrashMan.spawn(tileObject2);
                     fxCopy.transform.SetParent(tileObject2.transform.parent);
@@ -766,7 +767,7 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
         for (int i = 0; i < tileIDs.Count; i++) {
             var tileData = game.Data.LandscapeTiles[tileIDs[i]];
             Coordinate tileCoordinate = tileData.Coordinate;
-            Vector2 newTilePos = new Vector2(tileCoordinate.X - 18, (tileCoordinate.Y - 18) * -1);
+            Vector2 newTilePos = new Vector2(tileCoordinate.X - TileController.Centre, (tileCoordinate.Y - TileController.Centre) * -1);
             GameObject tileObject = Map[newTilePos];
             var fxCopy = TrashMan.spawn(tileObject);
             fxCopy.transform.SetParent(tileObject.transform.parent);
@@ -900,7 +901,7 @@ public class MapController : zfMonoBehaviourSingleton<MapController> {
         float delay = 0;
         for (int i = 0; i < tileIDs.Count; i++) {
             Coordinate tileCoordinate = game.Data.LandscapeTiles[tileIDs[i]].Coordinate;
-            Vector2 position = new Vector2(tileCoordinate.X - 18, (tileCoordinate.Y - 18) * -1);
+            Vector2 position = new Vector2(tileCoordinate.X - TileController.Centre, (tileCoordinate.Y - TileController.Centre) * -1);
             GameObject tileObject = Map[position];
             List<MapIcon> icons = new List<MapIcon>();
             Db.Log("Show Icons on " + tileObject.name);

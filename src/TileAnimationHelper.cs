@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using ddNet.Logic.IXS.Controller;
 using UnityEngine;
 using Promises;
 using UnityEngine.UI;
@@ -117,7 +118,7 @@ public class TileAnimationHelper : zfMonoBehaviourSingleton<TileAnimationHelper>
             {
                 // Map keys are offset by 18 and the y axis is flipped, so grid (18, 18) maps to
                 // key (0, 0) and grid (20, 15) maps to key (2, 3).
-                var position = new Vector2(xPos - 18, (yPos - 18) * (-1));
+                var position = new Vector2(xPos - TileController.Centre, (yPos - TileController.Centre) * (-1));
                 var tilePos = MapController.Instance.Map[position];
 
                 // The tile is parented under the map slot at unit scale and then moved back, which

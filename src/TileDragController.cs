@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using ddNet.BaseLogic;
+using ddNet.Logic.IXS.Controller;
 using ddNet.Logic.IXS.Model;
 using System.Collections;
 using Assets.Scripts.Shared;
@@ -604,8 +605,8 @@ public class TileDragController : MonoBehaviour, IBeginDragHandler, IDragHandler
 			return;
 		// The view coordinates are shifted by 18 and y is flipped before sending; for example xPos
 		// 2, yPos 3 is sent as x 20, y 15.
-		int x = xPos + 18;
-		int y = yPos * -1 + 18;
+		int x = xPos + TileController.Centre;
+		int y = yPos * -1 + TileController.Centre;
 		DataHolder.Instance.RemoveTileFromSlot(PlayerID, TileID);
 		MessageManager.Instance.RequestPlaceTile(PlayerID, TileID, x, y, GetOrientation());
 	}

@@ -58,8 +58,8 @@ public class TileDropController : MonoBehaviour, IDropHandler, IPointerExitHandl
                 board.Tiles[order.Key] = order.Value;
         }
         // Board coordinates: the centre is (18, 18) and y grows downward (see MapController).
-        int x = (int)tilePosition.x + 18;
-        int y = (int)tilePosition.y * -1 + 18;
+        int x = (int)tilePosition.x + TileController.Centre;
+        int y = (int)tilePosition.y * -1 + TileController.Centre;
         legalOrientations.Clear();
         for (int orientation = 0; orientation < 4; orientation++)
         {
