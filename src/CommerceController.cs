@@ -258,7 +258,7 @@ public class CommerceController : zfMonoBehaviourSingleton<CommerceController>
 	{
 		currentCoins = player.Gold;
 		availableCoins = currentCoins;
-		currentScore = (int)player.Score;
+		currentScore = player.Score;
 		
 		if (setup)
 		{

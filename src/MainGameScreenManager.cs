@@ -916,7 +916,7 @@ class MainGameScreenManager : IMainGameScreenManagerBase<MainGameScreenManager,G
 		string too = "--- Placement Order: ";
 		for (int i = 0; i < player.TilePlacementOrders.Count; i++) {
 			// Logs each placement order's Value as an integer.
-			too += ((int)player.TilePlacementOrders[i].Value) + ", ";
+			too += player.TilePlacementOrders[i].Value + ", ";
 		}
 		Db.Log(too);
 	}

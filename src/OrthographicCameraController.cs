@@ -19,7 +19,7 @@ public class OrthographicCameraController : MonoBehaviour {
 
     void Update()
     {
-        float screenRes = (float)Screen.width / (float)Screen.height;
+        float screenRes = (float)Screen.width / Screen.height;
         if (screenRes != resolution)
         {
             UpdateCamera();
@@ -28,9 +28,9 @@ public class OrthographicCameraController : MonoBehaviour {
 
     void UpdateCamera()
     {
-        resolution = (float)Screen.width / (float)Screen.height;
+        resolution = (float)Screen.width / Screen.height;
         // E.g. 1920x1080 gives about 10 world units.
-        fullSize = orthoWidth / (float)Screen.width * (float)Screen.height;
+        fullSize = orthoWidth / Screen.width * Screen.height;
 
         GetComponent<Camera>().orthographicSize = fullSize * zoom;
     }

@@ -27,7 +27,7 @@ public class TileBagInfoController : zfMonoBehaviourSingleton<TileBagInfoControl
 			var rectTransform = tile.GetComponent<RectTransform>();
 			// Tiles are laid out in a grid of 3 columns spaced 82 apart, filled from the top. For
 			// example, i = 7 lands at (0, 984 - 2*82 = 820).
-			rectTransform.anchoredPosition = new Vector2(-82 + 82 * (i % 3), 984 - (int)(i / 3) * 82);
+			rectTransform.anchoredPosition = new Vector2(-82 + 82 * (i % 3), 984 - i / 3 * 82);
 
 			var go = new GameObject();
 			go.transform.SetParent(tile.transform);

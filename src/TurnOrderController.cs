@@ -93,7 +93,7 @@ public class TurnOrderController : zfMonoBehaviourSingleton<TurnOrderController>
                 info.ShowWaitingIndicator(true);
                 // A non-local player who is no longer awaited gets the ready marker on top of the
                 // waiting indicator.
-                if (!data.Data.AwaitingInputFromPlayers.Contains((Guid)data.Data.PlayerOrder[i]))
+                if (!data.Data.AwaitingInputFromPlayers.Contains(data.Data.PlayerOrder[i]))
                 {
                     info.ShowPlayerReady();
                 }
@@ -139,7 +139,7 @@ public class TurnOrderController : zfMonoBehaviourSingleton<TurnOrderController>
             else
             {
                 // In other phases, anyone not awaited, plus PlayerId itself, counts as ready.
-                if (!data.Data.AwaitingInputFromPlayers.Contains((Guid)data.Data.PlayerOrder[i]) || data.Data.PlayerOrder[i] == PlayerId)
+                if (!data.Data.AwaitingInputFromPlayers.Contains(data.Data.PlayerOrder[i]) || data.Data.PlayerOrder[i] == PlayerId)
                 {
                     info.ShowPlayerReady();
                 }

@@ -359,7 +359,7 @@ public class TutorialHelper : zfMonoBehaviourSingleton<TutorialHelper> {
         float targetScale = 1.1f;
         pulse = true;
         while (pulse) {
-            timer += Time.deltaTime * (float) direction * speed;
+            timer += Time.deltaTime * direction * speed;
             button.localScale = UnityEngine.Vector3.Lerp(UnityEngine.Vector3.one, UnityEngine.Vector3.one * targetScale, timer);
             // Direction flips only when passing an end while moving toward it, so overshoot past 0
             // or 1 cannot flip it twice.
