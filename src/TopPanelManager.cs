@@ -98,19 +98,19 @@ public class TopPanelManager : zfMonoBehaviourSingleton<TopPanelManager> {
 	    if(State == GameState.InGame)
 	    {
             // A lost current game drops the panel back to the menu state.
-            if (zfMonoBehaviourSingleton<IXSGameHolder>.@_.CurrentGameGuid == Guid.Empty)
+            if (zfMonoBehaviourSingleton<IXSGameHolder>._.CurrentGameGuid == Guid.Empty)
 	        {
 	            ChangeState(GameState.InMenu);
 	            return;
 	        }
-	        if (zfMonoBehaviourSingleton<IXSGameHolder>.Instance.Games.ContainsKey(zfMonoBehaviourSingleton<IXSGameHolder>.@_.CurrentGameGuid))
+	        if (zfMonoBehaviourSingleton<IXSGameHolder>.Instance.Games.ContainsKey(zfMonoBehaviourSingleton<IXSGameHolder>._.CurrentGameGuid))
 	        {
-	            if (zfMonoBehaviourSingleton<IXSGameHolder>.Instance.Games[zfMonoBehaviourSingleton<IXSGameHolder>.@_.CurrentGameGuid].Data.MetaGameInfos.GameType == GameType.MultiplayerMatch || zfMonoBehaviourSingleton<IXSGameHolder>.Instance.Games[zfMonoBehaviourSingleton<IXSGameHolder>.@_.CurrentGameGuid].Data.MetaGameInfos.GameType == GameType.MultiplayerDuestMatch)
+	            if (zfMonoBehaviourSingleton<IXSGameHolder>.Instance.Games[zfMonoBehaviourSingleton<IXSGameHolder>._.CurrentGameGuid].Data.MetaGameInfos.GameType == GameType.MultiplayerMatch || zfMonoBehaviourSingleton<IXSGameHolder>.Instance.Games[zfMonoBehaviourSingleton<IXSGameHolder>._.CurrentGameGuid].Data.MetaGameInfos.GameType == GameType.MultiplayerDuestMatch)
 	            {
 
 	                if(!zfMonoBehaviourSingleton<MainGameScreenManager>.Instance.Reloading)
 	                {
-	                    var game = zfMonoBehaviourSingleton<IXSGameHolder>.Instance.Games[zfMonoBehaviourSingleton<IXSGameHolder>.@_.CurrentGameGuid];
+	                    var game = zfMonoBehaviourSingleton<IXSGameHolder>.Instance.Games[zfMonoBehaviourSingleton<IXSGameHolder>._.CurrentGameGuid];
 	                    Guid playerToCheckTime;
 	                    // The local player's own due time is shown while they must act; otherwise
 	                    // the opponent with the earliest due time is tracked.
@@ -161,7 +161,7 @@ public class TopPanelManager : zfMonoBehaviourSingleton<TopPanelManager> {
 	                    {
 	                        timer.text = ScriptLocalization.Get("Out of Time");
             
-	                        var currentGame = zfMonoBehaviourSingleton<IXSGameHolder>.Instance.Games[zfMonoBehaviourSingleton<IXSGameHolder>.@_.CurrentGameGuid];
+	                        var currentGame = zfMonoBehaviourSingleton<IXSGameHolder>.Instance.Games[zfMonoBehaviourSingleton<IXSGameHolder>._.CurrentGameGuid];
 	                        // Victory can be claimed only when the expired time belongs to someone
 	                        // else, no reload is running, the game has not ended, and no claim was
 	                        // just made.
@@ -174,7 +174,7 @@ public class TopPanelManager : zfMonoBehaviourSingleton<TopPanelManager> {
 	                    {
 	                        // A next-turn due time of DateTime.MaxValue means no deadline, so no
 	                        // countdown is shown.
-	                        if(zfMonoBehaviourSingleton<IXSGameHolder>.Instance.Games[zfMonoBehaviourSingleton<IXSGameHolder>.@_.CurrentGameGuid].Data.MetaGameInfos.NextTurnDueTime == DateTime.MaxValue)
+	                        if(zfMonoBehaviourSingleton<IXSGameHolder>.Instance.Games[zfMonoBehaviourSingleton<IXSGameHolder>._.CurrentGameGuid].Data.MetaGameInfos.NextTurnDueTime == DateTime.MaxValue)
 	                        {
 	                            SetVictoryState(false);
 	                            timer.text = string.Empty;
@@ -194,7 +194,7 @@ public class TopPanelManager : zfMonoBehaviourSingleton<TopPanelManager> {
 	        }
 	        // Tutorials keep whatever text SetTutorialState wrote; other non-multiplayer or
 	        // reloading games clear the timer.
-	        if (!zfMonoBehaviourSingleton<IXSGameHolder>.Instance.Games.ContainsKey(zfMonoBehaviourSingleton<IXSGameHolder>.Instance.CurrentGameGuid) || zfMonoBehaviourSingleton<IXSGameHolder>.Instance.Games[zfMonoBehaviourSingleton<IXSGameHolder>.@_.CurrentGameGuid].Data.MetaGameInfos.GameType != GameType.Tutorial)
+	        if (!zfMonoBehaviourSingleton<IXSGameHolder>.Instance.Games.ContainsKey(zfMonoBehaviourSingleton<IXSGameHolder>.Instance.CurrentGameGuid) || zfMonoBehaviourSingleton<IXSGameHolder>.Instance.Games[zfMonoBehaviourSingleton<IXSGameHolder>._.CurrentGameGuid].Data.MetaGameInfos.GameType != GameType.Tutorial)
 	        {
 	            timer.text = string.Empty;
 	            SetVictoryState(false);
@@ -329,7 +329,7 @@ public class TopPanelManager : zfMonoBehaviourSingleton<TopPanelManager> {
     public void MatchMakerClicked()
     {
         MonoBehaviourSingleton<SoundManager>.Instance.Play("Click");
-        zfMonoBehaviourSingleton<MatchmakingSelectManager>.@_.Init(false);
+        zfMonoBehaviourSingleton<MatchmakingSelectManager>._.Init(false);
 
     }
 
@@ -347,11 +347,11 @@ public class TopPanelManager : zfMonoBehaviourSingleton<TopPanelManager> {
     /// </summary>
     public void VictoryClicked()
     {
-        var currentGame = zfMonoBehaviourSingleton<IXSGameHolder>.@_.GetCurrentGameData();
+        var currentGame = zfMonoBehaviourSingleton<IXSGameHolder>._.GetCurrentGameData();
         if (currentGame == null)
             return;
 
-        MessageManager.GameHub.EndGameBecauseOfDueTime(new GuidSignal(zfMonoBehaviourSingleton<IXSGameHolder>.@_.CurrentGameGuid));
+        MessageManager.GameHub.EndGameBecauseOfDueTime(new GuidSignal(zfMonoBehaviourSingleton<IXSGameHolder>._.CurrentGameGuid));
         HideVictory = true;
         Run.After(120, () =>
             {
