@@ -144,9 +144,7 @@ public class MapZoom : zfMonoBehaviourSingleton<MapZoom>
     {
 		map.transform.localScale = new Vector3(zoom, zoom, 1);
 
-		var a = content.anchoredPosition * (1.0f / oldZoom);
-		var b = a * zoom;
-		content.anchoredPosition = b;
+		content.anchoredPosition = content.anchoredPosition * (1.0f / oldZoom) * zoom;
 
         // The camera size uses the inverse factor, so zoom 0.5 doubles the camera zoom value.
         cameraControl.Zoom(1/zoom);
