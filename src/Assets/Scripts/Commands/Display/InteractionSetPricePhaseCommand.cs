@@ -61,8 +61,8 @@ namespace Assets.Scripts.Commands.Display
                         {
                             try
                             {
-                                var command = zfMonoBehaviourSingleton<Assets.Scripts.AIBehaveRuntime.AIHolderBase<IAIObject<ddNet.Logic.IXS.AI.IIXSAI, Game>, ddNet.Logic.IXS.AI.IIXSAI, Game>>.Instance.SelectedAI(playernumber, zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.GetCurrentGameData().Data, false);
-                                command.AI.DoSetPricePhase(
+                                var aiObject = zfMonoBehaviourSingleton<Assets.Scripts.AIBehaveRuntime.AIHolderBase<IAIObject<ddNet.Logic.IXS.AI.IIXSAI, Game>, ddNet.Logic.IXS.AI.IIXSAI, Game>>.Instance.SelectedAI(playernumber, zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.GetCurrentGameData().Data, false);
+                                aiObject.AI.DoSetPricePhase(
                                     zfMonoBehaviourSingleton<GameHolderBase<Game, Player, Statistics>>.Instance.GetCurrentGameData().Data,
                                     zfMonoBehaviourSingleton<MessageManager>.Instance, playerId);
                                 
