@@ -81,9 +81,9 @@ public class MessageManager : ClientMessageManagerBase<Game, Player, Statistics,
         new DisplayReloadGameV2Command(data.Data, data.IsLocal).Execute();
     }
 
-    public void DisplayStartTutorial(int v)
+    public void DisplayStartTutorial(int tutindex)
     {
-        TryDisplay(new DisplayStartTutorialCommand(v));
+        TryDisplay(new DisplayStartTutorialCommand(tutindex));
     }
 
     public void DisplayRequestSetPrice(Guid playerId, List<int> prices, bool priority = false)
