@@ -189,7 +189,7 @@ namespace Assets.Scripts.Commands
                 {
                     // Tutorial and step are set only after the transition, so AdvanceTutorial
                     // starts from step 0 of the right checkpoint.
-                    MainGameScreenManager.Instance.Tutorial = 0;
+                    MainGameScreenManager.Instance.Tutorial = (int)TutorialHelper.TutorialType.Basic;
                     MainGameScreenManager.Instance.TutorialStep = 0;
                     MainGameScreenManager.Instance.AdvanceTutorial();
                     def.Resolve();
@@ -273,7 +273,7 @@ namespace Assets.Scripts.Commands
             {
                 zfTransitionQueueManager.Instance.Play("PlayStart", () =>
                 {
-                    MainGameScreenManager.Instance.Tutorial = 1;
+                    MainGameScreenManager.Instance.Tutorial = (int)TutorialHelper.TutorialType.Placement;
                     MainGameScreenManager.Instance.TutorialStep = 0;
                     MainGameScreenManager.Instance.AdvanceTutorial();
                     def.Resolve();
@@ -387,7 +387,7 @@ namespace Assets.Scripts.Commands
             {
                 zfTransitionQueueManager.Instance.Play("PlayStart", () =>
                 {
-                    MainGameScreenManager.Instance.Tutorial = 2;
+                    MainGameScreenManager.Instance.Tutorial = (int)TutorialHelper.TutorialType.Scoring;
                     MainGameScreenManager.Instance.TutorialStep = 0;
                     MainGameScreenManager.Instance.AdvanceTutorial();
                     def.Resolve();
@@ -502,7 +502,7 @@ namespace Assets.Scripts.Commands
             {
                 zfTransitionQueueManager.Instance.Play("PlayStart", () =>
                 {
-                    MainGameScreenManager.Instance.Tutorial = 3;
+                    MainGameScreenManager.Instance.Tutorial = (int)TutorialHelper.TutorialType.Finishing;
                     MainGameScreenManager.Instance.TutorialStep = 0;
                     MainGameScreenManager.Instance.AdvanceTutorial();
                     def.Resolve();
