@@ -227,7 +227,6 @@ public static partial class Scene
         }
     }
 
-    /// <summary>An inactive object to clone, with a label its clones show.</summary>
     /// <summary>An object or the scroll on a tile's field, the icon MapController shows and counts.</summary>
     private static void Icon(GameObject tile, LandscapeObjectType type, int field, bool scroll)
     {
@@ -239,6 +238,7 @@ public static partial class Scene
         icon.region = field;
     }
 
+    /// <summary>An inactive object to clone, with a label its clones show.</summary>
     private static GameObject Prefab(string name, string label)
     {
         var prefab = Host.Prefab(name);
