@@ -545,9 +545,9 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>A drag from one object onto another: begin, drag, drop, end, as the event system sends them, with frames between.</summary>
         private static GameObject pointerOver;
 
+        /// <summary>A drag from one object onto another: begin, drag, drop, end, as the event system sends them, with frames between.</summary>
         public static bool Drag(GameObject from, GameObject to)
         {
             if (from == null || !Clickable(from)) return false;
