@@ -1,6 +1,7 @@
 // Stands in for the UnifiedIO plugin (one file API over each platform's storage): the file calls
 // are handed on to System.IO under Application.persistentDataPath.
 using System.IO;
+using System.Linq;
 
 namespace UnifiedIO
 {
@@ -15,7 +16,7 @@ namespace UnifiedIO
         public static string[] GetFiles(string path)
         {
             var dir = new DirectoryInfo(Paths.Full(path));
-            return dir.Exists ? System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.OrderByDescending(dir.GetFiles(), f => f.LastWriteTimeUtc), f => path.TrimEnd('/') + "/" + f.Name)) : new string[0];
+            return dir.Exists ? dir.GetFiles().OrderByDescending(f => f.LastWriteTimeUtc).Select(f => path.TrimEnd('/') + "/" + f.Name).ToArray() : new string[0];
         }
 
         public static void DeleteContents(string path)
