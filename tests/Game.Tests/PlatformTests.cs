@@ -3,6 +3,7 @@ using System.Linq;
 using Assets.__ddNetVNext.Identity.IdentityManager;
 using ddNet.BaseLogic.ddNetMessaging.Signals;
 using ddNet.BaseLogic.ddNetMessaging.Signals.Matchmaking;
+using ddNet.Logic.IXS.Model;
 using GooglePlayGames;
 using UnityEngine;
 using Xunit;
@@ -216,7 +217,7 @@ public class PlatformTests
         StartTests.Type("wait 20");
         var game = GameHolder.Instance.GetCurrentGameData().Data;
         var tile = game.LandscapeTiles.First(t => t.ConnectedToCastle && !t.IsStartTile);
-        var seat = game.PlayerOrder.FindIndex(id => game.Players[id].Tiles[tile.Coordinate.Y * 37 + tile.Coordinate.X] == tile.Id);
+        var seat = game.PlayerOrder.FindIndex(id => game.Players[id].Tiles[tile.Coordinate.Y * Player.BoardSize + tile.Coordinate.X] == tile.Id);
         tile.ConnectedToCastle = false;
         Assert.Contains("Is Connected", StartTests.Type("menu TileRoadTester TestItem TileID=" + game.LandscapeTiles.IndexOf(tile) + " PlayerIndex=" + seat));
         Assert.True(tile.ConnectedToCastle);

@@ -40,7 +40,7 @@ public class RulesTests
         Assert.Equal(5, game.Rounds.Count);
         Assert.Equal(new[] { 0, 5, 9, 12 }, game.RoundScorings.Select(c => c.Id));
         Assert.Equal(GamePhase.MatchterStarts, game.GamePhase);
-        Assert.All(game.Players.Values, p => Assert.True(game.LandscapeTiles[p.Tiles[18 * 37 + 18]].IsStartTile));
+        Assert.All(game.Players.Values, p => Assert.True(game.LandscapeTiles[p.Tiles[18 * Player.BoardSize + 18]].IsStartTile));
         Assert.Equal(80, game.UnplacedTiles.Count);
         Assert.Equal(6, NewGame(4, 1).Rounds.Count);
     }
@@ -124,7 +124,7 @@ public class RulesTests
 
         Assert.Empty(player.TilesToPlace);
         Assert.Empty(player.TilePlacementOrders);
-        Assert.Equal(35, player.Tiles[20 * 37 + 19]);
+        Assert.Equal(35, player.Tiles[20 * Player.BoardSize + 19]);
         Assert.All(new[] { 35, 55, 33, 56 }, id => Assert.Contains(id, player.Regions[game.LandscapeTiles[id].RegionIds[4]].TileIds));
         Assert.DoesNotContain(35, game.UnplacedTiles);
     }
