@@ -19,9 +19,9 @@ public class MenuManager : MenuScreenManagerBase<Game, Player, Statistics>
 
     protected override IAdditionalGameData CreateAdditionalGameData(bool stripped)
     {
-        // The double cast through object lets the shared NewGameManager singleton be read as the
-        // IXS-specific manager; it throws if the scene holds another type.
-        var newManager = (IXSNewGameManager)(object)NewGameManager._;
+        // The cast lets the shared NewGameManager singleton be read as the IXS-specific manager; it
+        // throws if the scene holds another type.
+        var newManager = (IXSNewGameManager)NewGameManager._;
 
         return new IXSAdditionalData
         {
