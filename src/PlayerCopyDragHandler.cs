@@ -29,7 +29,7 @@ public class PlayerCopyDragHandler : MonoBehaviour, IBeginDragHandler, IEndDragH
         var dropHandler = startParentTransform.GetComponent<PlayerDropHandler>();
         if (dropHandler == null)
         {
-            draggedObject = Instantiate(this) as PlayerCopyDragHandler;
+            draggedObject = Instantiate(this);
             GetComponent<MenuPlayer>().ValueCopy(draggedObject.GetComponent<MenuPlayer>());
             draggedObject.GetComponent<RectTransform>().sizeDelta = GetComponent<RectTransform>().sizeDelta;
             var canvas = zfTransitionQueueManager._.GetComponent<Canvas>();
