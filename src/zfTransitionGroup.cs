@@ -72,18 +72,18 @@ public class zfTransitionGroup
 
     public void ApplyState()
     {
-        foreach (var tgroup in TransitionGroupMembers)
+        foreach (var member in TransitionGroupMembers)
         {
-            tgroup.Tweener.GoToTransition(tgroup.TransitionName);
+            member.Tweener.GoToTransition(member.TransitionName);
         }
     }
 
     public void ScreenSizeChangedUpdate()
     {
-        foreach (var tgroup in this.TransitionGroupMembers)
+        foreach (var member in this.TransitionGroupMembers)
         {
-            if (tgroup.Tweener != null)
-                tgroup.Tweener.UpdateAllTransitions();
+            if (member.Tweener != null)
+                member.Tweener.UpdateAllTransitions();
         }
     }
 }
