@@ -31,7 +31,7 @@ public class OneSignalInit : MonoBehaviour
             {
                 // Records a boot event sourced from the notification when no boot event has been
                 // sent yet.
-                zfMonoBehaviourSingleton<Assets._DDNetSharedScripts.Amplitude.AmplitudeManager>.@_.SendAmplitudeEvent(new Assets._DDNetSharedScripts.Amplitude.App_Boot("notification"));
+                zfMonoBehaviourSingleton<Assets._DDNetSharedScripts.Amplitude.AmplitudeManager>._.SendAmplitudeEvent(new Assets._DDNetSharedScripts.Amplitude.App_Boot("notification"));
             }
         }
         var payload = result.notification.payload;
