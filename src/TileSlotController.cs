@@ -249,7 +249,7 @@ public class TileSlotController : zfMonoBehaviourSingleton<TileSlotController>
 		
 		for (int i = 0; i < slots.Length; i++)
 		{
-			// In the first tutorial only the slot used by the current step is made draggable.
+			// In the placement tutorial only the slot used by the current step is made draggable.
 			if (MainGameScreenManager.Instance.Tutorial == (int)TutorialHelper.TutorialType.Placement)
 			{
 				if (MainGameScreenManager.Instance.TutorialStep == 2 && i != 0)
