@@ -461,7 +461,6 @@ namespace Server
             }
         }
 
-        /// <summary>Reads only the game's own types (and the framework's) from $type names a client sends.</summary>
         private object Dispatch(string name, HubCall call)
         {
             var account = call.Account;
